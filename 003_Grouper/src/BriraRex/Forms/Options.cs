@@ -1,0 +1,12 @@
+namespace BriraRex.Forms
+{
+	/// <summary>
+	/// Holds no state and no behaviour; constructing it does nothing.
+	/// </summary>
+	public class Options
+	{
+		public Options()
+		{
+		}
+	}
+}

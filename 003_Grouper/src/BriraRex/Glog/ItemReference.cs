@@ -1,0 +1,11 @@
+namespace BriraRex.Glog
+{
+	public class ItemReference
+	{
+		/// <summary>
+		/// Wraps one shared item attached to a Glog entry.
+		/// </summary>
+		public Priteren.Sharing.IBrowseItem item;
+		public bool  selected = false;
+	};
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections;
+
+namespace Grouper.CustomControls
+{
+    /// <summary>
+    /// Typed list of ImageItem. Every insert, remove, set and validate rejects any other type with
+    /// ArgumentException.
+    /// </summary>
+    public class ImageItemCollection : CollectionBase
+    {
+        public ImageItem this[int index]
+        {
+            get { return ((ImageItem)List[index]); }
+            set { List[index] = value; }
+        }
+
+        public int Add(ImageItem value)
+        {
+            int i = List.Add(value);
+            return i;
+        }
+
+        public int IndexOf(ImageItem value)
+        {
+            return List.IndexOf(value);
+        }
+
+        public void Insert(int index, ImageItem value)
+        {
+            List.Insert(index, value);
+        }
+
+        public void Remove(ImageItem value)
+        {
+            List.Remove(value);
+        }
+
+        public bool Contains(ImageItem value)
+        {
+            return List.Contains(value);
+        }
+
+        /// <summary>
+        /// CollectionBase calls this before inserting. Throwing here leaves the list unchanged.
+        /// </summary>
+        protected override void OnInsert(int index, Object value)
+        {
+            if (!(value is ImageItem))
+                throw new ArgumentException("value must be of type ImageItem", "value");
+        }
+
+        protected override void OnRemove(int index, Object value)
+        {
+            if (!(value is ImageItem))
+                throw new ArgumentException("value must be of type ImageItem", "value");
+        }
+
+        /// <summary>
+        /// Only the new value is checked. The old value already passed validation when it was
+        /// added.
+        /// </summary>
+        protected override void OnSet(int index, Object oldValue, Object newValue)
+        {
+            if (!(newValue is ImageItem))
+                throw new ArgumentException("newValue must be of type ImageItem", "newValue");
+        }
+
+        protected override void OnValidate(Object value)
+        {
+            if (!(value is ImageItem))
+                throw new ArgumentException("value must be of type ImageItem");
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using Priteren.Network;
+
+namespace Priteren.Sharing
+{
+/// <summary>
+/// Values are single bits so that statuses can be combined, for example Away | Typing equals 10.
+/// </summary>
+[Flags]
+public enum UserIMStatus
+{
+    Available = 1,
+    Typing = 2,
+    Busy = 4,
+    Away = 8,
+    Unknown = 16,
+    SessionAborted = 32,
+    BeRightBack = 64,
+    TextCleared = 128
+}
+
+} // namespace Priteren.Sharing
