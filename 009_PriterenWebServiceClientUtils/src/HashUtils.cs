@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace Priteren.WebServiceClientUtils
+namespace Grouper.WebServiceClientUtils
 {
 
 	/// <summary>

@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 using System.Text;
 
-namespace Priteren.WebServiceClientUtils
+namespace Grouper.WebServiceClientUtils
 {
 	/// <summary>
 	/// Summary description for Profiles.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace Priteren.WebServiceClientUtils
+namespace Grouper.WebServiceClientUtils
 {
 	/// <summary>
 	/// Summary description for Utils.
