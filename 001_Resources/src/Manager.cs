@@ -24,7 +24,7 @@ namespace Resources {
 
 				if (xmlDoc != null) {
 					
-					string cacheFolder = strDataPath + @"\cache\";
+					string cacheFolder = Path.Combine(strDataPath, "cache") + Path.DirectorySeparatorChar;
 					string resourceFolder = @"brand/";
 
 					// An exception stops the remaining entries, but the entries already added are
@@ -36,7 +36,7 @@ namespace Resources {
 						XmlNodeList downloadNodes = xmlDoc.SelectNodes("/Overrides/DownloadImage");
 						foreach (XmlNode node in downloadNodes) {
 							string image = node["Image"].InnerText;
-							string localFile = cacheFolder + image.Replace('/', '\\');
+							string localFile = cacheFolder + image.Replace('/', Path.DirectorySeparatorChar);
 							// Entries whose path resolves outside the cache folder, for example
 							// through "..\", are skipped.
 							if (!IsInsideFolder(cacheFolder, localFile)) {

@@ -401,6 +401,22 @@ public class Group {
 	}
 
 	/// <summary>
+	/// Takes the editable profile fields of gi (after the service accepted them); ID, creator,
+	/// key and dates stay as they were.
+	/// </summary>
+	public void UpdateProfile(Grouper.Network.UsersService.GroupInfo gi) {
+		_strName = gi.Name;
+		_strDescription = gi.Description;
+		_nImageType = gi.ImageType;
+		_fListed = gi.Listed;
+		_strRequestQuestion = gi.RequestQuestion;
+		_nCategory = gi.Category;
+		_nSubCategory = gi.SubCategory;
+		_fFeatured = gi.Featured;
+		_fAllMembersLead = gi.AllMembersLead;
+	}
+
+	/// <summary>
 	/// Each attribute carries the new value taken from gi. The document is returned only when at
 	/// least one compared field differs, and otherwise the result is null. Booleans and numbers are
 	/// written with ToString, for example "True" or "12".

@@ -1,6 +1,5 @@
 using System;
 
-using Grouper.RemoteClasses;
 using Grouper.Network.UsersService;
 
 namespace Grouper.Network {

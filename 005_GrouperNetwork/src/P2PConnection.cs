@@ -5,8 +5,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 
-using Grouper.NetUtils;
-using Grouper.RemoteClasses;
 using Grouper.Network.OutgoingRequests;
 using Grouper.Network.OutgoingResponses;
 

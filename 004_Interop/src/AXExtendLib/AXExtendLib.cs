@@ -230,8 +230,8 @@ namespace Interop.AXExtendLib
     [TypeLibType((short)0)]
     public enum PinDirection : int
     {
-        INPUT = 0,
-        OUTPUT = 1,
+        Input = 0,
+        Output = 1,
     }
 
     [TypeLibType((short)0)]

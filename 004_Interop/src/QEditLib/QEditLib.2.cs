@@ -218,21 +218,21 @@ namespace Interop.QEditLib
     [TypeLibType((short)0)]
     public enum RESIZEF
     {
-        Stretch = 0,
-        Crop = 1,
-        PreserveAspectRatio = 2,
-        PreserveAspectRatioNoLetterBox = 3,
+        RESIZEF_STRETCH = 0,
+        RESIZEF_CROP = 1,
+        RESIZEF_PRESERVEASPECTRATIO = 2,
+        RESIZEF_PRESERVEASPECTRATIO_NOLETTERBOX = 3,
     }
 
     [TypeLibType((short)0)]
     public enum TIMELINE_MAJOR_TYPE
     {
-        COMPOSITE = 1,
-        TRACK = 2,
-        SOURCE = 4,
-        TRANSITION = 8,
-        EFFECT = 16,
-        GROUP = 128,
+        TIMELINE_MAJOR_TYPE_COMPOSITE = 1,
+        TIMELINE_MAJOR_TYPE_TRACK = 2,
+        TIMELINE_MAJOR_TYPE_SOURCE = 4,
+        TIMELINE_MAJOR_TYPE_TRANSITION = 8,
+        TIMELINE_MAJOR_TYPE_EFFECT = 16,
+        TIMELINE_MAJOR_TYPE_GROUP = 128,
     }
 
     /// <summary>

@@ -9,13 +9,13 @@ namespace Interop.WMFSDK
     /// Values are implicit from zero, so DWORD is 0 and GUID is 6; the order is part of the native
     /// contract and must not change.
     /// </summary>
-    DWORD = 0,
-    STRING,
-    BINARY,
-    BOOL,
-    QWORD,
-    WORD,
-    GUID
+    WMT_TYPE_DWORD = 0,
+    WMT_TYPE_STRING,
+    WMT_TYPE_BINARY,
+    WMT_TYPE_BOOL,
+    WMT_TYPE_QWORD,
+    WMT_TYPE_WORD,
+    WMT_TYPE_GUID
   }
   // --------------------------------------------------------------------
   /// <summary>
@@ -35,7 +35,7 @@ namespace Interop.WMFSDK
     /// <summary>
     /// The operation has been completed.
     /// </summary>
-    OPENED = 1,
+    WMT_OPENED = 1,
 
     /// <summary>
     /// Buffering has started.
@@ -50,7 +50,7 @@ namespace Interop.WMFSDK
     /// <summary>
     /// The Windows Media Player engine has reached the end of the clip.
     /// </summary>
-    EOF = 4,
+    WMT_EOF = 4,
 
     /// <summary>
     /// The Windows Media Player engine in progressive download mode has reached the end of the clip.
@@ -92,12 +92,12 @@ namespace Interop.WMFSDK
     /// <summary>
     /// Playback has begun.
     /// </summary>
-    STARTED = 11,
+    WMT_STARTED = 11,
 
     /// <summary>
     /// Playback has stopped.
     /// </summary>
-    STOPPED = 12,
+    WMT_STOPPED = 12,
 
     /// <summary>
     /// The media clip has been closed.

@@ -1,5 +1,4 @@
 using Grouper.Network;
-using Grouper.Users;
 
 namespace Grouper.Network.OutgoingRequests {
     /// <summary>

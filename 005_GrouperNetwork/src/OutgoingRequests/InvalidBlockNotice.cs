@@ -1,4 +1,3 @@
-using Grouper.RemoteClasses;
 
 namespace Grouper.Network.OutgoingRequests {
   // This is sent to let the sender know we couldn't get the block

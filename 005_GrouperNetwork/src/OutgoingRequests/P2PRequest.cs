@@ -2,7 +2,6 @@ using System;
 using System.Net;
 
 using Grouper.Network.UsersService;
-using Grouper.RemoteClasses;
 
 namespace Grouper.Network.OutgoingRequests {
   internal class P2PRequest : OutgoingCommand {

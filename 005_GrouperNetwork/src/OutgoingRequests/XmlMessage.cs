@@ -1,5 +1,4 @@
 using Grouper.Network.UsersService;
-using Grouper.RemoteClasses;
 
 namespace Grouper.Network.OutgoingRequests {
   // This is a message, which might come from a user or the like...

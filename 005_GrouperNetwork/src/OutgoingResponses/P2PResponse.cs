@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 
-using Grouper.RemoteClasses;
 
 namespace Grouper.Network.OutgoingResponses {
   internal class P2PResponse : OutgoingCommandResponse {

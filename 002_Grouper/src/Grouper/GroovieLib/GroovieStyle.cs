@@ -163,6 +163,50 @@ namespace Grouper.GroovieLib {
 			}
 		}
 
+		/// <summary>
+		/// With KBAlternateZoomInOut the clips take turns zooming in and out, starting with in.
+		/// </summary>
+		private bool mNextZoomIn=true;
+
+		/// <summary>
+		/// Picks one of the style's pan-and-zoom effects for an image of imageSize and returns its
+		/// start and end rectangles in the image squished to canvasSize. The effect moves over the
+		/// largest centered part of the image with the canvas's aspect ratio, so the image is not
+		/// distorted once the squished rectangle is stretched back over the canvas.
+		/// </summary>
+		public ClipStyleParams MakeValuesFor(Size canvasSize, Size imageSize, Random random) {
+			ArrayList effects=imageSize.Width>=imageSize.Height ? mStillEffectsHorizontalAndEither : mStillEffectsVerticalAndEither;
+			ClipStyleParams csp=new ClipStyleParams();
+			csp.Id=Id;
+			if(effects.Count==0) {
+				csp.kbStartRect=new Rectangle(Point.Empty, canvasSize);
+				csp.kbEndRect=csp.kbStartRect;
+				return csp;
+			}
+			IKBParam param=(IKBParam)effects[random.Next(effects.Count)];
+			csp.kbEffectDescription=param.GetDescription();
+
+			Rectangle crop=LetterboxCenteredInFrame(canvasSize, imageSize);
+			Rectangle start, end;
+			param.GetStartAndEndRectFor(crop.Size, out start, out end);
+			start.Offset(crop.Location);
+			end.Offset(crop.Location);
+			if(KBAlternateZoomInOut) {
+				bool zoomsIn=start.Width>end.Width;
+				if(zoomsIn!=mNextZoomIn) {
+					Rectangle t=start;
+					start=end;
+					end=t;
+				}
+				mNextZoomIn=!mNextZoomIn;
+			}
+			double xMultiplier=((double)canvasSize.Width)/((double)imageSize.Width);
+			double yMultiplier=((double)canvasSize.Height)/((double)imageSize.Height);
+			csp.kbStartRect=ScaleRectBy(start, xMultiplier, yMultiplier);
+			csp.kbEndRect=ScaleRectBy(end, xMultiplier, yMultiplier);
+			return csp;
+		}
+
 		private static double ComputeBias(int val, int rangeLow, int rangeHigh) {
 			double f=0.5; // middle
 			if(rangeHigh!=rangeLow)

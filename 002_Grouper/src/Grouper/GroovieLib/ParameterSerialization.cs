@@ -37,6 +37,22 @@ namespace Grouper.GroovieLib {
 		public double yEnd=0.6;
 		public double zoomEnd=0.6;
 
+		/// <summary>
+		/// A zoom of z shows the canvas magnified 1+z times, so the rectangle is the canvas size
+		/// divided by 1+z; x and y place it in the room left over, 0 flush left or top, 1 flush
+		/// right or bottom.
+		/// </summary>
+		public void GetStartAndEndRectFor(System.Drawing.Size canvasSize, out System.Drawing.Rectangle startRect, out System.Drawing.Rectangle endRect) {
+			startRect=RectFor(canvasSize, xStart, yStart, zoomStart);
+			endRect=RectFor(canvasSize, xEnd, yEnd, zoomEnd);
+		}
+
+		private static Rectangle RectFor(Size canvasSize, double x, double y, double zoom) {
+			int width=(int)(canvasSize.Width/(1.0+zoom));
+			int height=(int)(canvasSize.Height/(1.0+zoom));
+			return new Rectangle((int)(x*(canvasSize.Width-width)), (int)(y*(canvasSize.Height-height)), width, height);
+		}
+
 	}
 
 	[Serializable()]

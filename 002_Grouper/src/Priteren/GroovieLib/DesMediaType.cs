@@ -1,4 +1,4 @@
-namespace Priteren.GroovieLib
+namespace Grouper.GroovieLib
 {
     /// <summary>
     /// Kind of media an item holds; Unknown is the default value.

@@ -1,7 +1,7 @@
 using System.Drawing;
-using GroovieStyle;
+using KBEffectAspectType = Grouper.GroovieLib.GroovieStyle.KBEffectAspectType;
 
-namespace Priteren.GroovieLib
+namespace Grouper.GroovieLib
 {
     /// <summary>
     /// For all different kinds of Ken Burns effects

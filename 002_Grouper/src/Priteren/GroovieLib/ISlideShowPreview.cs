@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-namespace Priteren.GroovieLib
+namespace Grouper.GroovieLib
 {
     /// <summary>
     /// Contract for a playable slideshow preview; callers dispose it when finished.

@@ -10,10 +10,10 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 
-using Priteren.MediaLib;
+using Grouper.MediaLib;
 using Microsoft.Win32;
 
-namespace Priteren.GroovieLib
+namespace Grouper.GroovieLib
 {
 	/// <summary>
 	/// This controls the Preview, the Timeline, and lots of other stuff
@@ -58,6 +58,36 @@ namespace Priteren.GroovieLib
 		private GroovieMediaTitleClip mTitleClip;
 		private GroovieMediaTitleClip mCreditsClip;
 		private string mDefaultTitleText;
+
+		/// <summary>
+		/// Size the slide show is laid out and rendered at when it holds only photos and titles.
+		/// </summary>
+		private static readonly Size sDefaultCanvasSize = new Size(320, 240);
+
+		/// <summary>
+		/// Starts an empty project in the style with the given id, previewing into previewControl.
+		/// The still and transition durations start at the style's own.
+		/// </summary>
+		public SlideShowManager(string styleId, Control previewControl)
+		{
+			mStyles = new GroovieStyles();
+			mSettings = new GroovieProjectSettings();
+			mRandom = new Random();
+			mCanvasSize = sDefaultCanvasSize;
+			mBuildAudioTrack = true;
+			mBuildVideoTrack = true;
+
+			mCurrentStyle = mStyles.FindStyleById(styleId);
+			if (mCurrentStyle != null)
+			{
+				mSettings.StyleName = mCurrentStyle.Id;
+				mKBDuration = mCurrentStyle.StillDuration;
+				mTransitionDuration = mCurrentStyle.TransitionDuration;
+			}
+
+			mSlideShowPreviewHolder = new SlideShowPreviewProxy();
+			mSlideShowPreviewHolder.Owner = previewControl;
+		}
 
 		public string Description
 		{
@@ -612,7 +642,7 @@ namespace Priteren.GroovieLib
 						Rectangle kbRectEnd = styleValues.kbEndRect;
 
 						GroovieMediaImageClip imageClip = (GroovieMediaImageClip) clip;
-						if (mCurrentStyle.PortraitImageTreatment == PortraitImageTreatmentType.KenBurns)
+						if (mCurrentStyle.PortraitImageTreatment == GroovieStyle.PortraitTreatment.Letterboxed)
 						{
 							clip.LocationOnTimeline = mSlideShowCore.AppendSlideShowMedia(imageClip.ImportedLetterboxImageFilename, 0, mKBDuration,
 								0, false, Rectangle.Empty, Rectangle.Empty, chosenEffect, transInDur, isLast);

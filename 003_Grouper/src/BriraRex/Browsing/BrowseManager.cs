@@ -302,13 +302,13 @@ namespace BriraRex.Browsing
 						break;
 					}
 					
-					ItemLUID id = ItemLUID.Empty;
+					ItemLUID id = ItemLUID.Invalid;
 						
 					// Each child element names the folder it extends; children whose folder is not
 					// loaded are ignored.
 					foreach (XmlElement eltChild in eltRoot.ChildNodes)
 					{
-						if (XmlUtils.Read(eltChild, "id", ref id))
+						if (XmlUtils.Read(eltChild, "id", out id))
 						{
 							RemoteFolder folder = membership.FindFolder(id);
 							
@@ -328,9 +328,9 @@ namespace BriraRex.Browsing
 				
 				case "items-removed":
 				{
-					ItemLUID id = ItemLUID.Empty;
+					ItemLUID id = ItemLUID.Invalid;
 					
-					if (membership != null && XmlUtils.Read(eltRoot, "id", ref id))
+					if (membership != null && XmlUtils.Read(eltRoot, "id", out id))
 					{
 						RemoteFolder folder = membership.FindFolder(id);
 						
@@ -349,7 +349,7 @@ namespace BriraRex.Browsing
 						
 					// The merge must happen before the finder is told, so the finder can locate
 					// the items the list just added.
-					if (membership != null && XmlUtils.Read(eltRoot, "lid", ref lid))
+					if (membership != null && XmlUtils.Read(eltRoot, "lid", out lid))
 					{
 						membership.MergeTree(eltRoot, true, null);
 						_finder.OnItemList(lid);
@@ -573,16 +573,16 @@ namespace BriraRex.Browsing
 			// of their own.
 			DateTime dateRoot = DateTime.MinValue;
 
-			if (!XmlUtils.Read(eltRoot, "date", ref dateRoot))
+			if (!XmlUtils.Read(eltRoot, "date", out dateRoot))
 			{
 				return;
 			}
 			
 			foreach (XmlElement fixup in eltRoot.ChildNodes)
 			{
-				ItemLUID id = ItemLUID.Empty;
+				ItemLUID id = ItemLUID.Invalid;
 
-				if (XmlUtils.Read(fixup, "id", ref id))
+				if (XmlUtils.Read(fixup, "id", out id))
 				{
 					RemoteFolder folder = membership.FindFolder(id);
 
@@ -590,7 +590,7 @@ namespace BriraRex.Browsing
 					{
 						DateTime date = DateTime.MinValue;
 					
-						if (XmlUtils.Read(fixup, "date", ref date))
+						if (XmlUtils.Read(fixup, "date", out date))
 						{
 							folder.SetModified(date);
 						}

@@ -240,7 +240,7 @@ namespace BriraRex.Browsing
 		/// <summary>
 		/// Convert.ToInt64 accepts whatever numeric type the Length property holds.
 		/// </summary>
-		public long Length { get { return Convert.ToInt64(GetProperty( ItemProperties.Length )); } }
+		public long Length { get { return Convert.ToInt64(GetProperty( ItemProperties.Size )); } }
 		public DateTime DateShared { get { return (DateTime)GetProperty( ItemProperties.DateShared ); } }
 		public DateTime DateModified { get { return (DateTime)GetProperty( ItemProperties.DateModified ); } }
 		public DateTime DateCreated { get { return (DateTime)GetProperty( ItemProperties.DateCreated ); } }

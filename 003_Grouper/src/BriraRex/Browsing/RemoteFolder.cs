@@ -378,7 +378,7 @@ namespace BriraRex.Browsing
 		{
 			// An area folder whose last known listing is at least as new as its modification date
 			// counts as current. An offline owner also returns true, so no request is outstanding.
-			if ( this.HasProperty(ItemProperties.Area) && _dateLastKnownModification >= this.DateModified )
+			if ( false /* ItemProperties has no Area */ && _dateLastKnownModification >= this.DateModified )
 				return (true);
 			
 			User owner = Owner;

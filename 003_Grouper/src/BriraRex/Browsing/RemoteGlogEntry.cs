@@ -21,6 +21,13 @@ namespace BriraRex.Browsing
 			XmlUtils.Read(elt, "uid", out _uid);
 		}
 
+		public RemoteGlogEntry(RemoteFolder parent, XmlTextReader xtr) : base(parent, xtr)
+		{
+			string strUid = xtr.GetAttribute("uid");
+			if (strUid != null)
+				_uid = new Guid(strUid);
+		}
+
 		#region Properties
 		
 		public Guid UID
@@ -35,12 +42,12 @@ namespace BriraRex.Browsing
 
 		private int ModCount
 		{
-			get { return ((int) GetProperty(ItemProperties.ModCount)); }	
+			get { return ((int) GetProperty(ItemProperties.GlogModCount)); }	
 		}
 
 		private bool IsDeleted
 		{
-			get { return ((bool) GetProperty(ItemProperties.IsDeleted)); }
+			get { return ((bool) GetProperty(ItemProperties.GlogEntryDeleted)); }
 		}
 		
 		#endregion
@@ -69,7 +76,7 @@ namespace BriraRex.Browsing
 					{
 						entry = GlogEntry.CreateNew(conn, parent, this.UID, this.Name,
 							this.Text, this.DateCreated, 
-							new UserID((int) GetProperty(ItemProperties.ModifiedBy)),
+							new UserID((int) GetProperty(ItemProperties.GlogEntryAuthor)),
 							this.IsDeleted, this.ModCount);
 					}
 					parent.AddChild(entry);

@@ -18,12 +18,12 @@ namespace BriraRex.Browsing
 		{
 			// Order is ensured at 0 when the source gives none, so the Order cast below has a
 			// value to read.
-			InternalEnsureProperty( ItemProperties.Order, 0 );
+			InternalEnsureProperty( ItemProperties.ReferenceOrder, 0 );
 		}
 
         public RemoteItemReference(RemoteFolder parent, XmlTextReader xtr) : base(parent, xtr)
         {
-            InternalEnsureProperty( ItemProperties.Order, 0 );
+            InternalEnsureProperty( ItemProperties.ReferenceOrder, 0 );
         }
 
         public override string XmlName { get { return Type; } }
@@ -32,10 +32,10 @@ namespace BriraRex.Browsing
 		/// These casts assume the owner, group and target properties were present in the source;
 		/// they are not defaulted like Order.
 		/// </summary>
-		public UserID OwnerID { get { return new UserID((int)GetProperty( ItemProperties.OwnerID )); } }
-		public GroupID GroupID { get { return new GroupID((int)GetProperty( ItemProperties.GroupID )); } }
-		public ItemLUID TargetID { get { return (ItemLUID)GetProperty( ItemProperties.TargetID ); } }
-		public int Order { get { return (int)GetProperty( ItemProperties.Order ); } }
+		public UserID OwnerID { get { return new UserID((int)GetProperty( ItemProperties.ReferenceTargetOwnerID )); } }
+		public GroupID GroupID { get { return new GroupID((int)GetProperty( ItemProperties.ReferenceTargetGroupID )); } }
+		public ItemLUID TargetID { get { return (ItemLUID)GetProperty( ItemProperties.ReferenceTargetID ); } }
+		public int Order { get { return (int)GetProperty( ItemProperties.ReferenceOrder ); } }
 	}
 
 	/// <summary>

@@ -14,15 +14,15 @@ namespace BriraRex.Browsing
 		public const string Type = "live365stream";
 		public RemoteLive365Stream(RemoteFolder parent, XmlElement elt) : base(parent,elt) {}
         public RemoteLive365Stream(RemoteFolder parent, XmlTextReader xtr) : base(parent, xtr) {}
-        public string Command	{get{return FormatProperty(ItemProperties.L365MediaPlayerCommand);}}
+        public string Command	{get{return FormatProperty(ItemProperties.Live365Stream);}}
         public string Homepage
         {
             get
             {
                 // A missing or empty homepage falls back to a fixed site address.
-                if ((base.FormatProperty(ItemProperties.L365Homepage) == null) || (base.FormatProperty(ItemProperties.L365Homepage) == ""))
+                if ((base.FormatProperty(ItemProperties.Live365Homepage) == null) || (base.FormatProperty(ItemProperties.Live365Homepage) == ""))
                     return "http://www.live365.com";
-                return base.FormatProperty(ItemProperties.L365Homepage);
+                return base.FormatProperty(ItemProperties.Live365Homepage);
             }
         }
         public string Live365Title
@@ -44,7 +44,7 @@ namespace BriraRex.Browsing
         {
             switch (prop)
             {
-                case ItemProperties.L365Homepage: return Homepage;
+                case ItemProperties.Live365Homepage: return Homepage;
                 case ItemProperties.Live365Title: return Live365Title;
                 default:    return base.FormatProperty(prop);
             }

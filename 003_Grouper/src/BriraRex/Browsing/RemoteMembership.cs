@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using Grouper.Network;
+using BriraRex.Core;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;
 using Grouper.WebClientUtils;
@@ -192,6 +193,11 @@ namespace BriraRex.Browsing
 		public bool IsWriteable
 		{
 			get { return (_ms.IsWriteable); }
+		}
+
+		public bool Activate(string strLocalRoot, string strRelativePath, bool fActivateIfLocal, bool fOpenWhenDone)
+		{
+			return _ms.Activate(strLocalRoot, strRelativePath, fActivateIfLocal, fOpenWhenDone);
 		}
 
 		public int FavoriteRank

@@ -36,35 +36,35 @@ namespace BriraRex.Browsing
 						switch (prop)
 						{
 							case ItemProperties.Name:
-							case ItemProperties.User:
-							case ItemProperties.Group:
-							case ItemProperties.Type:
+							case ItemProperties.Title:
+							case ItemProperties.Dimensions:
+							case ItemProperties.Live365Stream:
 							case ItemProperties.Description:
 							case ItemProperties.Genre:
-							case ItemProperties.Creator:
+							case ItemProperties.Live365Homepage:
 							case ItemProperties.Album:
-							case ItemProperties.Lyrics:
+							case ItemProperties.Live365Title:
 							case ItemProperties.Artist:
 								fChanges |= base.SetProperty(prop, strValue);
 								break;
 							case ItemProperties.Size:
 								fChanges |= base.SetProperty(prop, long.Parse(strValue));
 								break;
-							case ItemProperties.LID:
-								// LID and Downloadable go through the overridable SetProperty; the
+							case ItemProperties.ReferenceTargetID:
+								// ReferenceTargetID and GlogEntryDeleted go through the overridable SetProperty; the
 								// other cases call the base setter directly.
 								fChanges |= SetProperty(prop, ItemLUID.Parse(strValue));
 								break;					
 							case ItemProperties.BitRate:
-							case ItemProperties.FileCount:
-							case ItemProperties.FolderCount:
-							case ItemProperties.Popularity:
-							case ItemProperties.Frequency:
-							case ItemProperties.Minimized:
+							case ItemProperties.Favorite:
+							case ItemProperties.Downloads:
+							case ItemProperties.Track:
+							case ItemProperties.GlogModCount:
+							case ItemProperties.GlogEntryAuthor:
 							case ItemProperties.Duration:
-							case ItemProperties.VideoHeight:
-							case ItemProperties.VideoWidth:
-							case ItemProperties.Year:
+							case ItemProperties.ReferenceTargetOwnerID:
+							case ItemProperties.ReferenceTargetGroupID:
+							case ItemProperties.ReferenceOrder:
 								fChanges |= base.SetProperty(prop, int.Parse(strValue));
 								break;
 							case ItemProperties.DateShared:
@@ -72,7 +72,7 @@ namespace BriraRex.Browsing
 							case ItemProperties.DateModified:
 								fChanges |= base.SetProperty(prop, DateTime.Parse(strValue));
 								break;
-							case ItemProperties.Downloadable:
+							case ItemProperties.GlogEntryDeleted:
 								fChanges |= SetProperty(prop, bool.Parse(strValue));
 								break;
 						}

@@ -5,7 +5,7 @@ using System.Xml;
 using BriraRex.Core;
 using BriraRex.Forms;
 using Grouper.CustomControls;
-using Grouper.CustomControls.GMediaPlayer;
+using static Grouper.CustomControls.GMediaPlayer;
 using Grouper.Network;
 using Grouper.WebClientUtils;
 using Grouper.WebServiceClientUtils;
@@ -163,6 +163,7 @@ namespace BriraRex.Browsing
 		public String DefaultSearchText { get { return ""; } }
 		public void StartSearch(ISearchResults results) {}
 		public bool Searchable { get { return false; } }
+		public bool Activate(string strLocalRoot, string strRelativePath, bool fActivateIfLocal, bool fOpenWhenDone) { return false; }
 		
 		/// <summary>
 		/// Retrieve the name of this results object.
@@ -243,7 +244,7 @@ namespace BriraRex.Browsing
 				lock (this) {
 					// Results are held until every stream has ended, then queued together; the
 					// first batch is queued with the play flag set, later batches are only added.
-					ICollection mi = (_randomize) ? Utils.Randomize(_setChildren) : _setChildren;
+					ICollection mi = (_randomize) ? Grouper.WebServiceClientUtils.Utils.Randomize(_setChildren) : _setChildren;
 					MediaPlayer.AddMusicItems(mi, !_fPlayed, /*_fAdd*/true, /*fQuiet*/true);
 					_fPlayed = true;
 					_setChildren.Clear();

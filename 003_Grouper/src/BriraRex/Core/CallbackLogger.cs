@@ -6,12 +6,8 @@ namespace BriraRex.Core
     using System.Xml;
     using Grouper.Network;
     using BriraRex.Forms;
-    using BriraRex.Properties;
     using Grouper.Sharing;
-    using Grouper.Sharing.IOService;
-    using Logging = BriraRex.Core.Service.Logging;
     using Files = Grouper.Network.OutgoingResponses;
-    using WebServices = Grouper.Network.WebServices;
     using Grouper.CustomControls;
 
     /// <summary>
@@ -105,7 +101,7 @@ namespace BriraRex.Core
             _parent.OnInvalidBlockNotice(hostSource, group, doc);
         }
 
-        public void OnDownloadRequest(Host hostSource, Group group, XmlDocument docRequest, Files.Download resp, ConnectionTypes type)
+        public void OnDownloadRequest(Host hostSource, Group group, XmlDocument docRequest, Files.Download resp, Grouper.Network.ConnectionTypes type)
         {
             Add("OnDownloadRequest", string.Format("{0} in {1} [{2}]",
                 Format(hostSource), Format(group),
@@ -126,7 +122,7 @@ namespace BriraRex.Core
             return _parent.GetFileStream(user, group, idFile);
         }
 
-        public bool OnDownloadResponse(Host hostSource, Group group, Grouper.Network.IncomingResponses.Download resp, ConnectionTypes type)
+        public bool OnDownloadResponse(Host hostSource, Group group, Grouper.Network.IncomingResponses.Download resp, Grouper.Network.ConnectionTypes type)
         {
             Add("OnDownloadResponse",
                 string.Format("{0} in {1}", Format(hostSource), Format(group)));

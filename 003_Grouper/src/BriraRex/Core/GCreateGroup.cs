@@ -6,11 +6,8 @@ using System.Windows.Forms;
 
 using BriraRex;
 using BriraRex.Core;
-using BriraRex.Displays;
 using BriraRex.Forms;
-using Grouper.Common;
 using Grouper.CustomControls;
-using Grouper.Images;
 using Grouper.Network;
 using Grouper.Sharing;
 

@@ -669,7 +669,7 @@ namespace BriraRex.Core
             {
                 if (g != _group && groupName.Text == g.Name)
                 {
-                    CustomControls.EWM.MessageBox("You have already created another group with this name. Please choose a different name.",
+                    Grouper.CustomControls.EWM.MessageBox("You have already created another group with this name. Please choose a different name.",
                         "Can not rename group", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     e.Cancel = true;
                     return;

@@ -5,7 +5,6 @@ using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;
-using Grouper.Sharing.Transfers;
 using Grouper.Sharing.Utils;
 using Grouper.WebClientUtils;
 using BriraRex.Forms;

@@ -4,8 +4,8 @@ using System.Xml;
 using System.Collections;
 using System.Runtime.CompilerServices;
 
-using Priteren.Network;
-using Priteren.Network.UsersService;
+using Grouper.Network;
+using Grouper.Network.UsersService;
 
 namespace BriraRex.Core {
 

@@ -5,11 +5,10 @@ using System.Net;
 using System.Xml;
 using System.Text;
 
-using Priteren;
-using Priteren.Network;
-using Priteren.Sharing;
-using Priteren.Network.UsersService;
-using Priteren.WebServiceClientUtils;
+using Grouper.Network;
+using Grouper.Sharing;
+using Grouper.Network.UsersService;
+using Grouper.WebServiceClientUtils;
 
 namespace BriraRex.Core {
     #region class HomePage

@@ -22,7 +22,7 @@ namespace BriraRex.Core
             try
             {
                 if (File.Exists(strLogoPath))
-                    return Client.Picture.ImageUtility.CreateImage(strLogoPath, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+                    return BriraRex.Picture.ImageUtility.CreateImage(strLogoPath, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
                 else
                     return CreateLogoImage(strLogoPath);
             }
@@ -59,7 +59,7 @@ namespace BriraRex.Core
                 bmpLogo.Dispose();
                 bmpLogo = null;
                 
-                return Client.Picture.ImageUtility.CreateImage(strPath, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
+                return BriraRex.Picture.ImageUtility.CreateImage(strPath, System.Drawing.Imaging.PixelFormat.Format16bppRgb565);
             }
             catch(System.Exception)
             {

@@ -6,10 +6,7 @@ using Grouper.Sharing;
 using Grouper.Network;
 using BriraRex.Browsing;
 using BriraRex.Core;
-using BriraRex.XmlData;
-using BriraRex.Xml;
 using Grouper.CustomControls;
-using BriraRex.Dialogs;
 
 
 namespace BriraRex.Core
@@ -23,7 +20,7 @@ namespace BriraRex.Core
         /// <summary>
         /// Starts a search against the selected user and/or group.
         /// </summary>
-        public static void StartSearch(ISearchQuery query, SearchResultTypes searchType, string searchTitle, Network.User userSelected, Network.Group groupSelected, IBrowseFolder folder, ShareBrowser dstBrowser, SearchControl searchCancel)
+        public static void StartSearch(ISearchQuery query, SearchResultTypes searchType, string searchTitle, Grouper.Network.User userSelected, Grouper.Network.Group groupSelected, IBrowseFolder folder, ShareBrowser dstBrowser, SearchControl searchCancel)
         {
 
             // Only file searches count toward the requested-searches statistic.
@@ -34,7 +31,7 @@ namespace BriraRex.Core
             }
 
 
-            Network.User currUser = App.AppInstance.CurrentUser;
+            Grouper.Network.User currUser = App.AppInstance.CurrentUser;
 
             try
             {

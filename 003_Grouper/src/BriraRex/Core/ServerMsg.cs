@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Grouper.Sharing;
 using Grouper.CustomControls;
 using System.Web;
-using Grouper.Shell;
 using Grouper.Network.UsersService;
 
 namespace BriraRex.Core

@@ -3,8 +3,6 @@ namespace BriraRex.Core
 	using System.Windows.Forms;
     using BriraRex.Forms;
     using Grouper.Sharing;
-    using BriraRex.Core.Service;
-	using BriraRex.Properties;
 	using BriraRex.Core;
 	using Grouper.CustomControls;
 

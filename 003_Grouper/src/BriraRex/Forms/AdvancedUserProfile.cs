@@ -3,15 +3,15 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using BriraRex.Core;
-using Priteren.CustomControls;
-using Priteren.Network;
+using Grouper.CustomControls;
+using Grouper.Network;
 
 namespace BriraRex.Forms
 {
 	/// <summary>
 	/// Summary description for AdvancedUserProfile
 	/// </summary>
-	public partial class AdvancedUserProfile : Priteren.CustomControls.GenericForm
+	public partial class AdvancedUserProfile : Grouper.CustomControls.GenericForm
 	{
 		/// <summary>
 		/// This is the first selectable birth year. Year-box indices are offset from it by one for
@@ -19,33 +19,33 @@ namespace BriraRex.Forms
 		/// </summary>
 		private const int BaseYear = 1901;
 
-		private CustomControls.BitmapButton okButton;
-		private CustomControls.BitmapButton cancelButton;
+		private Grouper.CustomControls.BitmapButton okButton;
+		private Grouper.CustomControls.BitmapButton cancelButton;
 		private System.ComponentModel.Container components = null;
 
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.LinkLabel advancedLabel;
-		private Priteren.CustomControls.GRichText gRichText4;
-		private Priteren.CustomControls.GTextBox whoText;
-		private Priteren.CustomControls.GTextBox whyText;
-		private Priteren.CustomControls.GTextBox whatText;
-		private Priteren.CustomControls.GTextBox interestText;
+		private Grouper.CustomControls.GRichText gRichText4;
+		private Grouper.CustomControls.GTextBox whoText;
+		private Grouper.CustomControls.GTextBox whyText;
+		private Grouper.CustomControls.GTextBox whatText;
+		private Grouper.CustomControls.GTextBox interestText;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.Label label3;
 		private System.Windows.Forms.Label label4;
-		private Priteren.CustomControls.GTextBox msnText;
+		private Grouper.CustomControls.GTextBox msnText;
 		private System.Windows.Forms.Label label5;
 		private System.Windows.Forms.Label label6;
 		private System.Windows.Forms.Label label8;
-		private Priteren.CustomControls.GTextBox aimText;
+		private Grouper.CustomControls.GTextBox aimText;
 		private System.Windows.Forms.Label label9;
-		private Priteren.CustomControls.GTextBox yahooText;
+		private Grouper.CustomControls.GTextBox yahooText;
 		private System.Windows.Forms.CheckBox featureCheck;
 		private System.Windows.Forms.Label label10;
 		private System.Windows.Forms.Label label11;
 		private System.Windows.Forms.ComboBox astrologicalSign;
-		private Priteren.CustomControls.ListControlEmbellisher astroEmbellisher;
+		private Grouper.CustomControls.ListControlEmbellisher astroEmbellisher;
         private ComboBox monthBox;
         private ComboBox dayBox;
         private ComboBox yearBox;
@@ -120,7 +120,7 @@ namespace BriraRex.Forms
 			InitializeComponent();
 
 			// Register
-			CustomControls.ModalTracker.Singleton.AddForm(this);
+			Grouper.CustomControls.ModalTracker.Singleton.AddForm(this);
 		}
 
 		/// <summary>
@@ -146,40 +146,40 @@ namespace BriraRex.Forms
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			this.okButton = new Priteren.CustomControls.BitmapButton();
-			this.cancelButton = new Priteren.CustomControls.BitmapButton();
+			this.okButton = new Grouper.CustomControls.BitmapButton();
+			this.cancelButton = new Grouper.CustomControls.BitmapButton();
 			this.label7 = new System.Windows.Forms.Label();
 			this.advancedLabel = new System.Windows.Forms.LinkLabel();
-			this.gBox1 = new Priteren.CustomControls.PriterenBox();
+			this.gBox1 = new Grouper.CustomControls.PriterenBox();
 			this.label27 = new System.Windows.Forms.Label();
 			this.label26 = new System.Windows.Forms.Label();
 			this.label24 = new System.Windows.Forms.Label();
 			this.aeroLabel = new System.Windows.Forms.Label();
-			this.aeroBox = new Priteren.CustomControls.GTextBox();
+			this.aeroBox = new Grouper.CustomControls.GTextBox();
 			this.zipLabel = new System.Windows.Forms.Label();
 			this.label25 = new System.Windows.Forms.Label();
-			this.zipBox = new Priteren.CustomControls.GTextBox();
-			this.validatorZipcode = new Priteren.CustomControls.ValidatorZipcode();
-			this.cityBox = new Priteren.CustomControls.GTextBox();
+			this.zipBox = new Grouper.CustomControls.GTextBox();
+			this.validatorZipcode = new Grouper.CustomControls.ValidatorZipcode();
+			this.cityBox = new Grouper.CustomControls.GTextBox();
 			this.label23 = new System.Windows.Forms.Label();
 			this.label22 = new System.Windows.Forms.Label();
 			this.countryBox = new System.Windows.Forms.ComboBox();
 			this.label20 = new System.Windows.Forms.Label();
 			this.label21 = new System.Windows.Forms.Label();
-			this.urlDesc3 = new Priteren.CustomControls.GTextBox();
+			this.urlDesc3 = new Grouper.CustomControls.GTextBox();
 			this.label18 = new System.Windows.Forms.Label();
 			this.label19 = new System.Windows.Forms.Label();
-			this.urlDesc2 = new Priteren.CustomControls.GTextBox();
-			this.url2 = new Priteren.CustomControls.GTextBox();
-			this.validatorURL2 = new Priteren.CustomControls.ValidatorURL();
-			this.url3 = new Priteren.CustomControls.GTextBox();
-			this.validatorURL3 = new Priteren.CustomControls.ValidatorURL();
+			this.urlDesc2 = new Grouper.CustomControls.GTextBox();
+			this.url2 = new Grouper.CustomControls.GTextBox();
+			this.validatorURL2 = new Grouper.CustomControls.ValidatorURL();
+			this.url3 = new Grouper.CustomControls.GTextBox();
+			this.validatorURL3 = new Grouper.CustomControls.ValidatorURL();
 			this.label17 = new System.Windows.Forms.Label();
 			this.label16 = new System.Windows.Forms.Label();
 			this.label15 = new System.Windows.Forms.Label();
-			this.urlDesc1 = new Priteren.CustomControls.GTextBox();
-			this.url1 = new Priteren.CustomControls.GTextBox();
-			this.validatorURL1 = new Priteren.CustomControls.ValidatorURL();
+			this.urlDesc1 = new Grouper.CustomControls.GTextBox();
+			this.url1 = new Grouper.CustomControls.GTextBox();
+			this.validatorURL1 = new Grouper.CustomControls.ValidatorURL();
 			this.label14 = new System.Windows.Forms.Label();
 			this.label12 = new System.Windows.Forms.Label();
 			this.yearBox = new System.Windows.Forms.ComboBox();
@@ -188,29 +188,29 @@ namespace BriraRex.Forms
 			this.astrologicalSign = new System.Windows.Forms.ComboBox();
 			this.featureCheck = new System.Windows.Forms.CheckBox();
 			this.label9 = new System.Windows.Forms.Label();
-			this.yahooText = new Priteren.CustomControls.GTextBox();
+			this.yahooText = new Grouper.CustomControls.GTextBox();
 			this.label8 = new System.Windows.Forms.Label();
-			this.aimText = new Priteren.CustomControls.GTextBox();
+			this.aimText = new Grouper.CustomControls.GTextBox();
 			this.label6 = new System.Windows.Forms.Label();
 			this.label5 = new System.Windows.Forms.Label();
-			this.msnText = new Priteren.CustomControls.GTextBox();
+			this.msnText = new Grouper.CustomControls.GTextBox();
 			this.label4 = new System.Windows.Forms.Label();
 			this.label3 = new System.Windows.Forms.Label();
 			this.label2 = new System.Windows.Forms.Label();
 			this.label1 = new System.Windows.Forms.Label();
-			this.interestText = new Priteren.CustomControls.GTextBox();
-			this.whatText = new Priteren.CustomControls.GTextBox();
-			this.whyText = new Priteren.CustomControls.GTextBox();
-			this.whoText = new Priteren.CustomControls.GTextBox();
+			this.interestText = new Grouper.CustomControls.GTextBox();
+			this.whatText = new Grouper.CustomControls.GTextBox();
+			this.whyText = new Grouper.CustomControls.GTextBox();
+			this.whoText = new Grouper.CustomControls.GTextBox();
 			this.label13 = new System.Windows.Forms.Label();
 			this.label11 = new System.Windows.Forms.Label();
 			this.label10 = new System.Windows.Forms.Label();
-			this.gRichText4 = new Priteren.CustomControls.GRichText();
-			this.astroEmbellisher = new Priteren.CustomControls.ListControlEmbellisher(this.components);
-			this.dayEmbellish = new Priteren.CustomControls.ListControlEmbellisher(this.components);
-			this.monthEmbellish = new Priteren.CustomControls.ListControlEmbellisher(this.components);
-			this.yearEmbellish = new Priteren.CustomControls.ListControlEmbellisher(this.components);
-			this.countryEmbellish = new Priteren.CustomControls.ListControlEmbellisher(this.components);
+			this.gRichText4 = new Grouper.CustomControls.GRichText();
+			this.astroEmbellisher = new Grouper.CustomControls.ListControlEmbellisher(this.components);
+			this.dayEmbellish = new Grouper.CustomControls.ListControlEmbellisher(this.components);
+			this.monthEmbellish = new Grouper.CustomControls.ListControlEmbellisher(this.components);
+			this.yearEmbellish = new Grouper.CustomControls.ListControlEmbellisher(this.components);
+			this.countryEmbellish = new Grouper.CustomControls.ListControlEmbellisher(this.components);
 			this.buttonHolder.SuspendLayout();
 			this.gBox1.SuspendLayout();
 			this.SuspendLayout();
@@ -919,47 +919,47 @@ namespace BriraRex.Forms
 			// 
 			// gRichText4
 			// 
-			this.gRichText4.HiglightColor = Priteren.CustomControls.RtfColor.White;
+			this.gRichText4.HiglightColor = Grouper.CustomControls.RtfColor.White;
 			this.gRichText4.Location = new System.Drawing.Point(0, 0);
 			this.gRichText4.Name = "gRichText4";
 			this.gRichText4.TabIndex = 0;
 			this.gRichText4.Text = "";
-			this.gRichText4.TextColor = Priteren.CustomControls.RtfColor.Black;
+			this.gRichText4.TextColor = Grouper.CustomControls.RtfColor.Black;
 			// 
 			// astroEmbellisher
 			// 
 			this.astroEmbellisher.ItemSize = new System.Drawing.Size(23, 23);
 			this.astroEmbellisher.ListControl = this.astrologicalSign;
 			this.astroEmbellisher.TextColor = System.Drawing.Color.Black;
-			this.astroEmbellisher.GetItem += new Priteren.CustomControls.ListControlEmbellisher.OnGetItem(this.astroEmbellisher_GetItem);
+			this.astroEmbellisher.GetItem += new Grouper.CustomControls.ListControlEmbellisher.OnGetItem(this.astroEmbellisher_GetItem);
 			// 
 			// dayEmbellish
 			// 
 			this.dayEmbellish.ItemSize = new System.Drawing.Size(23, 23);
 			this.dayEmbellish.ListControl = this.dayBox;
 			this.dayEmbellish.TextColor = System.Drawing.Color.Black;
-			this.dayEmbellish.GetItem += new Priteren.CustomControls.ListControlEmbellisher.OnGetItem(this.dayEmbellish_GetItem);
+			this.dayEmbellish.GetItem += new Grouper.CustomControls.ListControlEmbellisher.OnGetItem(this.dayEmbellish_GetItem);
 			// 
 			// monthEmbellish
 			// 
 			this.monthEmbellish.ItemSize = new System.Drawing.Size(23, 23);
 			this.monthEmbellish.ListControl = this.monthBox;
 			this.monthEmbellish.TextColor = System.Drawing.Color.Black;
-			this.monthEmbellish.GetItem += new Priteren.CustomControls.ListControlEmbellisher.OnGetItem(this.monthEmbellish_GetItem);
+			this.monthEmbellish.GetItem += new Grouper.CustomControls.ListControlEmbellisher.OnGetItem(this.monthEmbellish_GetItem);
 			// 
 			// yearEmbellish
 			// 
 			this.yearEmbellish.ItemSize = new System.Drawing.Size(23, 23);
 			this.yearEmbellish.ListControl = this.yearBox;
 			this.yearEmbellish.TextColor = System.Drawing.Color.Black;
-			this.yearEmbellish.GetItem += new Priteren.CustomControls.ListControlEmbellisher.OnGetItem(this.yearEmbellish_GetItem);
+			this.yearEmbellish.GetItem += new Grouper.CustomControls.ListControlEmbellisher.OnGetItem(this.yearEmbellish_GetItem);
 			// 
 			// countryEmbellish
 			// 
 			this.countryEmbellish.ItemSize = new System.Drawing.Size(23, 23);
 			this.countryEmbellish.ListControl = this.countryBox;
 			this.countryEmbellish.TextColor = System.Drawing.Color.Black;
-			this.countryEmbellish.GetItem += new Priteren.CustomControls.ListControlEmbellisher.OnGetItem(this.GetCountryItem);
+			this.countryEmbellish.GetItem += new Grouper.CustomControls.ListControlEmbellisher.OnGetItem(this.GetCountryItem);
 			// 
 			// AdvancedUserProfile
 			// 

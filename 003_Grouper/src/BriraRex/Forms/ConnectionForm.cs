@@ -7,7 +7,6 @@ using BriraRex.Core;
 using Grouper.CustomControls;
 using Grouper.Sharing;
 using Grouper.Network;
-using Grouper.Resources;
 
 namespace BriraRex.Forms
 {

@@ -6,7 +6,6 @@ using Grouper.Sharing;
 using Grouper.Network;
 using BriraRex.Core;
 using Grouper.CustomControls;
-using BriraRex.Settings;
 
 
 namespace BriraRex.Forms	{

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Grouper.CustomControls;
-using Grouper.Resources;
 using Grouper.WebServiceClientUtils;
 
 namespace BriraRex.Forms

@@ -7,7 +7,6 @@ using BriraRex.Core;
 using BriraRex.Controls.UI2;
 using Grouper.CustomControls;
 using Grouper.Network;
-using Grouper.Resources;
 using Grouper.Sharing;
 using Grouper.WebServiceClientUtils;
 

@@ -84,7 +84,7 @@ namespace BriraRex.Forms
 			if ((e.State & DrawItemState.Selected)!=0)
 			{
 				Rectangle rect=new Rectangle(e.Bounds.X,e.Bounds.Y,e.Bounds.Width,e.Bounds.Height);
-				LinearGradientBrush lgb=new LinearGradientBrush(rect,CustomControls.UIPalette.Singleton.OrangeSelection,Color.White,0.0f,false);
+				LinearGradientBrush lgb=new LinearGradientBrush(rect,Grouper.CustomControls.UIPalette.Singleton.OrangeSelection,Color.White,0.0f,false);
 				try
 				{
 					e.Graphics.FillRectangle(lgb,rect);
@@ -112,8 +112,8 @@ namespace BriraRex.Forms
 			e.Graphics.DrawIcon(icon,1,cy);
 
 			e.Graphics.PixelOffsetMode=PixelOffsetMode.HighQuality;
-			e.Graphics.DrawString(title,fontBold,CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+36,e.Bounds.Y+4 ,StringFormat.GenericTypographic);
-			e.Graphics.DrawString(GetExtensions(),fontNormal,CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+36,e.Bounds.Y+20,StringFormat.GenericTypographic);
+			e.Graphics.DrawString(title,fontBold,Grouper.CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+36,e.Bounds.Y+4 ,StringFormat.GenericTypographic);
+			e.Graphics.DrawString(GetExtensions(),fontNormal,Grouper.CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+36,e.Bounds.Y+20,StringFormat.GenericTypographic);
 		}
 	}
 }

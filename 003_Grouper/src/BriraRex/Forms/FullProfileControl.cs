@@ -728,7 +728,7 @@ namespace BriraRex.Forms
         }
 		#endregion
 
-		private Network.User u;
+		private Grouper.Network.User u;
 
 		Grouper.Network.UsersService.AdvancedUserInfo aui;
 
@@ -862,7 +862,7 @@ namespace BriraRex.Forms
 			}
 		
 			
-			Network.User user = App.AppInstance.CurrentUser;
+			Grouper.Network.User user = App.AppInstance.CurrentUser;
 		
 			Grouper.Network.UsersService.UserInfoNew userinfo = user.GetUserInfo();
 			userinfo.Nickname = nicknameTextbox.Text;

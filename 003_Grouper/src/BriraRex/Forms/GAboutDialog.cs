@@ -12,15 +12,15 @@ namespace BriraRex.Forms
 	/// <summary>
 	/// Summary description for GAboutDialog.
 	/// </summary>
-	public class GAboutDialog : Priteren.CustomControls.GButtonDialog
+	public class GAboutDialog : Grouper.CustomControls.GButtonDialog
 	{
-		private Priteren.CustomControls.TextRegion tr2;
-		private Priteren.CustomControls.TextRegion tr1;
-		private Priteren.CustomControls.BitmapPanel bitmapPanel1;
-		private Priteren.CustomControls.PriterenBox priterenBox1;
-		private Priteren.CustomControls.TextRegion tr4;
-		private Priteren.CustomControls.TextRegion netVersion;
-		private Priteren.CustomControls.TextRegion osVersion;
+		private Grouper.CustomControls.TextRegion tr2;
+		private Grouper.CustomControls.TextRegion tr1;
+		private Grouper.CustomControls.BitmapPanel bitmapPanel1;
+		private Grouper.CustomControls.PriterenBox priterenBox1;
+		private Grouper.CustomControls.TextRegion tr4;
+		private Grouper.CustomControls.TextRegion netVersion;
+		private Grouper.CustomControls.TextRegion osVersion;
 		private System.ComponentModel.Container components = null;
 
 		public GAboutDialog()
@@ -32,8 +32,8 @@ namespace BriraRex.Forms
 			//
 			InitializeComponent();
 
-			EnableButton(CustomControls.GButtonDialog.Buttons.Right, "&OK");
-			this.AcceptButton = GetButton(CustomControls.GButtonDialog.Buttons.Right);
+			EnableButton(Grouper.CustomControls.GButtonDialog.Buttons.Right, "&OK");
+			this.AcceptButton = GetButton(Grouper.CustomControls.GButtonDialog.Buttons.Right);
 
 			// App settings are only read at runtime, so the designer can build the form without
 			// them.
@@ -99,13 +99,13 @@ namespace BriraRex.Forms
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.tr2 = new Priteren.CustomControls.TextRegion();
-			this.tr1 = new Priteren.CustomControls.TextRegion();
-			this.bitmapPanel1 = new Priteren.CustomControls.BitmapPanel();
-			this.priterenBox1 = new Priteren.CustomControls.PriterenBox();
-			this.tr4 = new Priteren.CustomControls.TextRegion();
-			this.netVersion = new Priteren.CustomControls.TextRegion();
-			this.osVersion = new Priteren.CustomControls.TextRegion();
+			this.tr2 = new Grouper.CustomControls.TextRegion();
+			this.tr1 = new Grouper.CustomControls.TextRegion();
+			this.bitmapPanel1 = new Grouper.CustomControls.BitmapPanel();
+			this.priterenBox1 = new Grouper.CustomControls.PriterenBox();
+			this.tr4 = new Grouper.CustomControls.TextRegion();
+			this.netVersion = new Grouper.CustomControls.TextRegion();
+			this.osVersion = new Grouper.CustomControls.TextRegion();
 			this.priterenBox1.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -151,7 +151,7 @@ namespace BriraRex.Forms
 			this.bitmapPanel1.BackColor = System.Drawing.Color.Transparent;
 			this.bitmapPanel1.DisposeImage = true;
 			this.bitmapPanel1.Enabled = false;
-			this.bitmapPanel1.ImageMode = Priteren.CustomControls.BitmapPanel.ImageModes.Stretched;
+			this.bitmapPanel1.ImageMode = Grouper.CustomControls.BitmapPanel.ImageModes.Stretched;
 			this.bitmapPanel1.Location = new System.Drawing.Point(19, 12);
 			this.bitmapPanel1.Name = "bitmapPanel1";
 			this.bitmapPanel1.PictureID = "Splash.png";
@@ -270,16 +270,16 @@ namespace BriraRex.Forms
 			// opens the thumbnail test.
 			if(Control.ModifierKeys == Keys.Control)
 			{
-				using(CustomControls.GBrowseTest dlg = new Priteren.CustomControls.GBrowseTest())
+				using(CustomControls.GBrowseTest dlg = new Grouper.CustomControls.GBrowseTest())
 				{
-					CustomControls.UIUtility.Singleton.ShowDialogSmart(dlg);
+					Grouper.CustomControls.UIUtility.Singleton.ShowDialogSmart(dlg);
 				}
 			}
 			else if(Control.ModifierKeys == (Keys.Alt | Keys.Control))
 			{
-				using(CustomControls.GThumbnailTest dlg = new Priteren.CustomControls.GThumbnailTest())
+				using(CustomControls.GThumbnailTest dlg = new Grouper.CustomControls.GThumbnailTest())
 				{
-					CustomControls.UIUtility.Singleton.ShowDialogSmart(dlg);
+					Grouper.CustomControls.UIUtility.Singleton.ShowDialogSmart(dlg);
 				}
 			}
 		}

@@ -6,11 +6,7 @@ using Grouper.GroovieLib;
 using Grouper.CustomControls;
 using BriraRex.Controls;
 using BriraRex.Controls.UI2;
-using BriraRex.Objects;
-using Grouper.Resources;
 
-using BriraRex.ProjectListObjects;
-using Grouper.Shared.Constants;
 using BriraRex.Utils;
 
 

@@ -4,10 +4,7 @@ using System.Windows.Forms;
 using IWshRuntimeLibrary;
 
 using Grouper.CustomControls;
-using Grouper.Utilities;
 using BriraRex.Core;
-using BriraRex.Tasks;
-using BriraRex.Animators;
 
 namespace BriraRex.Forms {
     /// <summary>Exit dialog box</summary>

@@ -95,7 +95,7 @@ namespace BriraRex.Forms
 				frameID = value;
 				// Loads the bitmap by resource ID and rebuilds the cells at once. SetFrame clones
 				// it.
-				SetFrame(BriraRex.Resources.Resources.Manager.GetBitmap(frameID));
+				SetFrame(Resources.Manager.GetBitmap(frameID));
 			}
 		}
 

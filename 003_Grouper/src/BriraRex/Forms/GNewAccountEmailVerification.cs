@@ -10,10 +10,7 @@ using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.CustomControls;
 using BriraRex.Core;
-using BriraRex.Messages;
-using BriraRex.Utilities;
 using BriraRex.Controls;
-using BriraRex.Communications;
 
 namespace BriraRex.Forms
 {

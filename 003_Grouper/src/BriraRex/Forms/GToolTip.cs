@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Grouper.CustomControls;
 using BriraRex.Core;
-using Grouper.Sharing.Messages;
 
 
 using System.Drawing.Imaging;

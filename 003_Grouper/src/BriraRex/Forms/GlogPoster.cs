@@ -6,13 +6,10 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using IWRL = IWshRuntimeLibrary;
 
-using Priteren.Sharing;
-using Priteren.Network;
-using Priteren.CustomControls;
-using Priteren.ServiceClient;
+using Grouper.Sharing;
+using Grouper.Network;
+using Grouper.CustomControls;
 
-using BriraRex.Core.App;
-using Priteren.WebClient.Client.Core.OleDragDrop;
 
 using BriraRex.Glog;
 
@@ -158,13 +155,13 @@ namespace BriraRex.Forms
 		{ 
             this.messageBox = new System.Windows.Forms.TextBox();
             this.subjectBox = new System.Windows.Forms.TextBox();
-            this.addButton = new Priteren.CustomControls.BitmapButton();
-            this.removeButton = new Priteren.CustomControls.BitmapButton();
-            this.priterenBox1 = new Priteren.CustomControls.PriterenBox();
+            this.addButton = new Grouper.CustomControls.BitmapButton();
+            this.removeButton = new Grouper.CustomControls.BitmapButton();
+            this.priterenBox1 = new Grouper.CustomControls.PriterenBox();
             this.textRegion1 = new System.Windows.Forms.Label();
             this.textRegion2 = new System.Windows.Forms.Label();
-            this.priterenBox2 = new Priteren.CustomControls.PriterenBox();
-            this.shareList = new Priteren.CustomControls.ShareList();
+            this.priterenBox2 = new Grouper.CustomControls.PriterenBox();
+            this.shareList = new Grouper.CustomControls.ShareList();
             this.panel2 = new System.Windows.Forms.Panel();
             this.priterenBox1.SuspendLayout();
             this.priterenBox2.SuspendLayout();
@@ -408,7 +405,7 @@ namespace BriraRex.Forms
 			if ((subjectBox.Text.Trim() == "") ||
 				(messageBox.Text == initialMessage)) { 
 
-				Priteren.CustomControls.EWM.MessageBox(
+				Grouper.CustomControls.EWM.MessageBox(
 					"Please enter a subject or message for this Glog entry.",
 					"Empty Glog Entry", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
@@ -431,7 +428,7 @@ namespace BriraRex.Forms
 					"\n\n" +
 					"Please remove some items before adding any new ones.";
 
-				Priteren.CustomControls.EWM.MessageBox(
+				Grouper.CustomControls.EWM.MessageBox(
 					message,
 					"Item Limit Reached", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
@@ -460,7 +457,7 @@ namespace BriraRex.Forms
 							"\n\n" +
 							"Some of your selected items will not be added to the Glog Entry.";
 
-						Priteren.CustomControls.EWM.MessageBox(
+						Grouper.CustomControls.EWM.MessageBox(
 							message,
 							"Item Limit Reached", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 					}

@@ -88,7 +88,7 @@ namespace BriraRex.Forms
 			if ((e.State & DrawItemState.Selected)!=0)
 			{
 				Rectangle rect=new Rectangle(e.Bounds.X,e.Bounds.Y,e.Bounds.Width,e.Bounds.Height);
-				LinearGradientBrush lgb=new LinearGradientBrush(rect,CustomControls.UIPalette.Singleton.OrangeSelection,Color.White,0.0f,false);
+				LinearGradientBrush lgb=new LinearGradientBrush(rect,Grouper.CustomControls.UIPalette.Singleton.OrangeSelection,Color.White,0.0f,false);
 				try
 				{
 					e.Graphics.FillRectangle(lgb,rect);
@@ -119,8 +119,8 @@ namespace BriraRex.Forms
 			// Must match the offset used in measure, or the title would overlap the badge.
 			int left=group==null?newGroupImage.Width+2:0;
 			e.Graphics.PixelOffsetMode=PixelOffsetMode.HighQuality;
-			e.Graphics.DrawString(Name,fontBold,CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+left+38,e.Bounds.Y+4 ,StringFormat.GenericTypographic);
-			e.Graphics.DrawString(GetMenuDescription(),fontNormal,CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+38,e.Bounds.Y+20,StringFormat.GenericTypographic);
+			e.Graphics.DrawString(Name,fontBold,Grouper.CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+left+38,e.Bounds.Y+4 ,StringFormat.GenericTypographic);
+			e.Graphics.DrawString(GetMenuDescription(),fontNormal,Grouper.CustomControls.UIPalette.Singleton.ItemTextBrush,e.Bounds.X+38,e.Bounds.Y+20,StringFormat.GenericTypographic);
 			if (group==null)
 			{
 				int size=newGroupImage.Width;

@@ -6,7 +6,6 @@ using Grouper.Network;
 using Grouper.Sharing;
 using BriraRex.Core;
 using BriraRex.Controls.UI2;
-using BriraRex.Utility;
 
 namespace BriraRex.Forms
 {
@@ -593,7 +592,7 @@ namespace BriraRex.Forms
                 return;
             // A non-null result from AllValid means some validator failed; cancelling the close
             // keeps the user's input so they can correct it.
-            if (CustomControls.Validator.AllValid(this, true) != null)
+            if (Grouper.CustomControls.Validator.AllValid(this, true) != null)
             {
                 e.Cancel = true;
                 return;
@@ -606,7 +605,7 @@ namespace BriraRex.Forms
                 // picture stays.
                 if (!PersistImage())
                 {
-                    CustomControls.EWM.MessageBox("Error saving group picture. Default picture will be used.",
+                    Grouper.CustomControls.EWM.MessageBox("Error saving group picture. Default picture will be used.",
                         "Group Picture Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
 
@@ -658,7 +657,7 @@ namespace BriraRex.Forms
                     if (responseCode != UsersService.GroupOpResCode.Succeeded)
                     {
                         //Invitation failed here, hence report a fail
-                        CustomControls.EWM.MessageBox("Error connecting to Jalvetra. The invites couldn't be sent. Please try inviting your friends to this group again later", 
+                        Grouper.CustomControls.EWM.MessageBox("Error connecting to Jalvetra. The invites couldn't be sent. Please try inviting your friends to this group again later", 
                             "Error Connecting to Jalvetra", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 
                         // The report carries how many people were asked for, not how many were
@@ -742,16 +741,16 @@ namespace BriraRex.Forms
                     // handing on a null group.
                     if (_group == null)
                     {
-                        CustomControls.EWM.MessageBox("There was an error creating the group.\n\nPlease restart Grouper and try again.");
+                        Grouper.CustomControls.EWM.MessageBox("There was an error creating the group.\n\nPlease restart Grouper and try again.");
                         return false;
                     }
                     return true;
                 case UsersService.CreateGroupResCode.GroupNameAlreadyInUse:
-                    CustomControls.EWM.MessageBox("You have previously created the Group, " + groupName.Text + ".\r\nEach of your groups must have a unique name.\r\nPlease type in a different name.",
+                    Grouper.CustomControls.EWM.MessageBox("You have previously created the Group, " + groupName.Text + ".\r\nEach of your groups must have a unique name.\r\nPlease type in a different name.",
                         "Group Name In Use", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return false;
                 case UsersService.CreateGroupResCode.TooManyGroupsCreated:
-                    CustomControls.EWM.MessageBox("You have reached the maximum number of groups.\r\nConsider deleting inactive groups first.",
+                    Grouper.CustomControls.EWM.MessageBox("You have reached the maximum number of groups.\r\nConsider deleting inactive groups first.",
                         "Can Not Create Group", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return false;
                 // Any other result code, unspecified errors included, shows nothing here and only

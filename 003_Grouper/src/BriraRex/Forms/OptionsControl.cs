@@ -13,7 +13,7 @@ namespace BriraRex.Forms
 	/// </summary>
 	public class OptionsControl : BaseControl
 	{
-		private CustomControls.GrouperBox grouperBox2;
+		private Grouper.CustomControls.GrouperBox grouperBox2;
 		private CheckBox filesBrowsedCheckbox;
 		private CheckBox filesDownloadedCheckbox;
 		private CheckBox fileStreamedCheckbox;
@@ -23,7 +23,7 @@ namespace BriraRex.Forms
 		private CheckBox startDownloadCheckbox;
 		private CheckBox endDownloadCheckbox;
 		private CheckBox desktopAlertsCheckbox;
-		private CustomControls.TextRegion textRegion1;
+		private Grouper.CustomControls.TextRegion textRegion1;
 		private CheckBox glogModifiedCheckbox;
 		private System.Windows.Forms.CheckBox showCheckbox;
 
@@ -167,7 +167,7 @@ namespace BriraRex.Forms
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.grouperBox2 = new CustomControls.GrouperBox();
+			this.grouperBox2 = new Grouper.CustomControls.GrouperBox();
 			this.showCheckbox = new System.Windows.Forms.CheckBox();
 			this.glogModifiedCheckbox = new System.Windows.Forms.CheckBox();
 			this.textRegion1 = new Grouper.CustomControls.TextRegion();

@@ -35,7 +35,7 @@ namespace BriraRex.Forms
         private UploadControl uploadControl;
 
         private Panel panelPlaceholder;
-        private CustomControls.GrouperBox categoryGroupBox;
+        private Grouper.CustomControls.GrouperBox categoryGroupBox;
         private ListBox categoryList;
         private System.Windows.Forms.Label label3;
         private Control _visibleControl;
@@ -277,7 +277,7 @@ namespace BriraRex.Forms
         private void InitializeComponent()
         {
             this.panelPlaceholder = new Panel();
-            this.categoryGroupBox = new CustomControls.GrouperBox();
+            this.categoryGroupBox = new Grouper.CustomControls.GrouperBox();
             this.categoryList = new ListBox();
             this.label3 = new Label();
             this.categoryGroupBox.SuspendLayout();

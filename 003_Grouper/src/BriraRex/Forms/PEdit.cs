@@ -9,7 +9,6 @@ using System.Threading;
 
 using BriraRex.Core;
 using Grouper.CustomControls;
-using BriraRex.GroupService;
 using BriraRex.Picture;
 
 namespace BriraRex.Forms

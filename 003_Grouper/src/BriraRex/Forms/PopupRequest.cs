@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Collections;
 
 using BriraRex.Core;
-using BriraRex.Core.BrowseAssist;
 using Grouper.Sharing;
 
 namespace BriraRex.Forms 

@@ -11,7 +11,7 @@ namespace BriraRex.Forms
 	/// <summary>
 	/// Settings and callbacks shared between the caller and the background folder search thread.
 	/// </summary>
-	public class SearchParameterBlock : CustomControls.ThreadParameterBlock
+	public class SearchParameterBlock : Grouper.CustomControls.ThreadParameterBlock
 	{
 		public delegate void SearchComplete();
 		public delegate void FolderAdded(ResultsFolder rf);

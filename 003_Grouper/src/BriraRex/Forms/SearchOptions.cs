@@ -8,11 +8,8 @@ using IWshShell 	= IWshRuntimeLibrary.IWshShell_Class;
 
 using Grouper;
 using Grouper.CustomControls;
-using Grouper.CustomGroupBox;
-using Grouper.CustomDataGrid;
 using BriraRex.Core;
 using Grouper;
-using Grouper.Core;
 
 namespace BriraRex.Forms
 {

@@ -5,13 +5,11 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Runtime.InteropServices;
 using Grouper.CustomControls;
 using Grouper.Network;
 using BriraRex.Core;
-using BriraRex.Utils.FileImagesManager;
 using BriraRex.Controls.UI2;
 
 namespace BriraRex.Forms
@@ -233,7 +231,7 @@ namespace BriraRex.Forms
 		/// too few matches, stops early or throws. The minimum-file rule is checked twice: once
 		/// against all files as a cheap pre-filter, and once against the matches.
 		/// </summary>
-		protected ResultsFolder ProcessFolder(string path, Regex pattern)
+		protected ResultsFolder ProcessFolder(string path, System.Text.RegularExpressions.Regex pattern)
 		{
 			try
 			{

@@ -9,7 +9,6 @@ namespace BriraRex.Forms
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Text;
-	using Grouper.Api;
 	using Grouper.Network;
 	using Grouper.CustomControls;
 	using BriraRex;

@@ -8,7 +8,6 @@ using BriraRex;
 using Grouper.CustomControls;
 using BriraRex.Controls;
 using BriraRex.Forms;
-using Grouper.Resources;
 
 namespace BriraRex.Forms
 {

@@ -678,8 +678,8 @@ namespace BriraRex.Forms
 		private Label label5;
 		private Label label2;
 		private System.Windows.Forms.Label percentLabel;
-		private CustomControls.TextRegion textRegion1;
-		private CustomControls.ValidatorUploadCount validatorUploadCount;
+		private Grouper.CustomControls.TextRegion textRegion1;
+		private Grouper.CustomControls.ValidatorUploadCount validatorUploadCount;
 	}
 	
 	/// <summary>

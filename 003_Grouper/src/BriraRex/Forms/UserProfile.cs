@@ -2,13 +2,9 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using Grouper.Resources;
 using BriraRex.Core;
-using BriraRex.Search;
 using BriraRex.Controls;
 using Grouper.CustomControls;
-using Grouper.WebServices;
-using Grouper.Security;
 
 namespace BriraRex.Forms
 {

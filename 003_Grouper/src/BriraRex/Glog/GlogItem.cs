@@ -9,7 +9,6 @@ using Grouper.Sharing;
 using Grouper.Network;
 using BriraRex.Core;
 using Grouper.CustomControls;
-using BriraRex.Utils.FileImagesManager;
 using BriraRex.Picture;
 
 namespace BriraRex.Glog {
@@ -787,7 +786,7 @@ namespace BriraRex.Glog {
       }
 
       foreach (IBrowseMembership m1 in f.Memberships) {
-        CustomControls.GShareBrowser.ActivateItems(m1, f.GetTagsFor(m1));
+        Grouper.CustomControls.GShareBrowser.ActivateItems(m1, f.GetTagsFor(m1));
       }
     }
 

@@ -5,7 +5,7 @@ namespace BriraRex.Glog
 		/// <summary>
 		/// Wraps one shared item attached to a Glog entry.
 		/// </summary>
-		public Priteren.Sharing.IBrowseItem item;
+		public Grouper.Sharing.IBrowseItem item;
 		public bool  selected = false;
 	};
 }

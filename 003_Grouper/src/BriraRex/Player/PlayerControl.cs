@@ -6,21 +6,19 @@ using System.Data ;
 using System.Windows.Forms ;
 using System.IO ;
 using System.Reflection ;
-using Utils ;
 using System.Xml ;
 using Microsoft.Win32 ;
 
-using Priteren.Sharing ;
+using Grouper.Sharing ;
 using BriraRex ;
 using BriraRex.Core ;
 using BriraRex.Browsing ;
 
-using Priteren.Network ;
+using Grouper.Network ;
 
 using BriraRex.Forms ;
-using Priteren.CustomControls ;
+using Grouper.CustomControls ;
 
-using GroovieLib.Webposer;
 
 using WMPLib;
 using AxWMPLib;
@@ -68,7 +66,7 @@ namespace BriraRex.Player
 		private static readonly Color _colorAvailableTrack = Color.Black ;
 		private static readonly Color _colorUnavailableTrack = Color.Gray ;
 
-		private Priteren.CustomControls.GList _playlist ;
+		private Grouper.CustomControls.GList _playlist ;
 
 		private delegate void PlaylistMethodDelegate() ;
 
@@ -98,18 +96,18 @@ namespace BriraRex.Player
 
 		private System.Windows.Forms.SaveFileDialog saveFileDialog1;
 		private System.Windows.Forms.OpenFileDialog openFileDialog1;
-		private Priteren.CustomControls.GUIElement playElement;
-		private Priteren.CustomControls.GUIElement moveUpElement;
-		private Priteren.CustomControls.GUIElement moveDownElement;
-		private Priteren.CustomControls.GUIElement shuffleElement;
-		private Priteren.CustomControls.GUIElement removeElement;
-		private Priteren.CustomControls.GUIElement saveElement;
-		private Priteren.CustomControls.GUIElement selectAllElement;
-		private Priteren.CustomControls.GUIElement clearAllElement;
-		private Priteren.CustomControls.GUIElement loadElement;
-		private Priteren.CustomControls.GUIElement findElement;
+		private Grouper.CustomControls.GUIElement playElement;
+		private Grouper.CustomControls.GUIElement moveUpElement;
+		private Grouper.CustomControls.GUIElement moveDownElement;
+		private Grouper.CustomControls.GUIElement shuffleElement;
+		private Grouper.CustomControls.GUIElement removeElement;
+		private Grouper.CustomControls.GUIElement saveElement;
+		private Grouper.CustomControls.GUIElement selectAllElement;
+		private Grouper.CustomControls.GUIElement clearAllElement;
+		private Grouper.CustomControls.GUIElement loadElement;
+		private Grouper.CustomControls.GUIElement findElement;
 		private System.Windows.Forms.ContextMenu menu;
-		private Priteren.CustomControls.GUIElement viewArtistInfo;
+		private Grouper.CustomControls.GUIElement viewArtistInfo;
 
 		private ResourceImageProvider rip ;
 
@@ -245,17 +243,17 @@ namespace BriraRex.Player
 			this._playlist = new GList() ;
 			this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
-			this.playElement = new Priteren.CustomControls.GUIElement();
-			this.moveUpElement = new Priteren.CustomControls.GUIElement();
-			this.moveDownElement = new Priteren.CustomControls.GUIElement();
-			this.shuffleElement = new Priteren.CustomControls.GUIElement();
-			this.removeElement = new Priteren.CustomControls.GUIElement();
-			this.saveElement = new Priteren.CustomControls.GUIElement();
-			this.selectAllElement = new Priteren.CustomControls.GUIElement();
-			this.clearAllElement = new Priteren.CustomControls.GUIElement();
-			this.loadElement = new Priteren.CustomControls.GUIElement();
-			this.viewArtistInfo = new Priteren.CustomControls.GUIElement();
-			this.findElement = new Priteren.CustomControls.GUIElement();
+			this.playElement = new Grouper.CustomControls.GUIElement();
+			this.moveUpElement = new Grouper.CustomControls.GUIElement();
+			this.moveDownElement = new Grouper.CustomControls.GUIElement();
+			this.shuffleElement = new Grouper.CustomControls.GUIElement();
+			this.removeElement = new Grouper.CustomControls.GUIElement();
+			this.saveElement = new Grouper.CustomControls.GUIElement();
+			this.selectAllElement = new Grouper.CustomControls.GUIElement();
+			this.clearAllElement = new Grouper.CustomControls.GUIElement();
+			this.loadElement = new Grouper.CustomControls.GUIElement();
+			this.viewArtistInfo = new Grouper.CustomControls.GUIElement();
+			this.findElement = new Grouper.CustomControls.GUIElement();
 			this.menu = new System.Windows.Forms.ContextMenu();
 			this.SuspendLayout();
 			// 
@@ -268,7 +266,7 @@ namespace BriraRex.Player
 			this._playlist.DrawSubItemImageMoreDetails = false;
 			this._playlist.EnableInsertCursor = false;
 			this._playlist.Font = new System.Drawing.Font("Arial", 11F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
-			this._playlist.GridStyle = Priteren.CustomControls.GList.GridStyles.Vertical;
+			this._playlist.GridStyle = Grouper.CustomControls.GList.GridStyles.Vertical;
 			this._playlist.HeaderHeight = 19;
 			this._playlist.ImageSize = 75;
 			this._playlist.InsertCursorId = -1;
@@ -277,19 +275,19 @@ namespace BriraRex.Player
 			this._playlist.Location = new System.Drawing.Point(0, 0);
 			this._playlist.MultiSelect = true;
 			this._playlist.Name = "_playlist";
-			this._playlist.ScrollBarFlag = Priteren.CustomControls.GList.ScrollBarFlags.Both;
+			this._playlist.ScrollBarFlag = Grouper.CustomControls.GList.ScrollBarFlags.Both;
 			this._playlist.ShowColumnHeaders = true;
 			this._playlist.ShowSelection = false;
 			this._playlist.Size = new System.Drawing.Size(479, 329);
 			this._playlist.SortColumn = -1;
-			this._playlist.SortDirection = Priteren.CustomControls.GList.SortDirections.None;
+			this._playlist.SortDirection = Grouper.CustomControls.GList.SortDirections.None;
 			this._playlist.SubItemRenderer = null;
 			this._playlist.TabIndex = 0;
-			this._playlist.ViewMode = Priteren.CustomControls.GList.ViewModes.Details;
+			this._playlist.ViewMode = Grouper.CustomControls.GList.ViewModes.Details;
 			this._playlist.DragOver += new System.Windows.Forms.DragEventHandler(this._playlist_DragOver);
 			this._playlist.DragLeave += new System.EventHandler(this._playlist_DragLeave);
 			this._playlist.DragDrop += new System.Windows.Forms.DragEventHandler(this._playlist_DragDrop);
-			this._playlist.ActivateItems += new Priteren.CustomControls.GList.GList_ActivationDelegate(this._playlist_ActivateItems);
+			this._playlist.ActivateItems += new Grouper.CustomControls.GList.GList_ActivationDelegate(this._playlist_ActivateItems);
 			// 
 			// saveFileDialog1
 			// 
@@ -314,7 +312,7 @@ namespace BriraRex.Player
 			this.playElement.Tag = null;
 			this.playElement.Text = "Play";
 			this.playElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.playElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this._playMenuItem_Click);
+			this.playElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this._playMenuItem_Click);
 			// 
 			// moveUpElement
 			// 
@@ -326,7 +324,7 @@ namespace BriraRex.Player
 			this.moveUpElement.Tag = null;
 			this.moveUpElement.Text = "Move Up";
 			this.moveUpElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.moveUpElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.moveUpElement_Click);
+			this.moveUpElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.moveUpElement_Click);
 			// 
 			// moveDownElement
 			// 
@@ -338,7 +336,7 @@ namespace BriraRex.Player
 			this.moveDownElement.Tag = null;
 			this.moveDownElement.Text = "Move Down";
 			this.moveDownElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.moveDownElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.moveDownElement_Click);
+			this.moveDownElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.moveDownElement_Click);
 			// 
 			// shuffleElement
 			// 
@@ -350,7 +348,7 @@ namespace BriraRex.Player
 			this.shuffleElement.Tag = null;
 			this.shuffleElement.Text = "Shuffle";
 			this.shuffleElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.shuffleElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.shuffleElement_Click);
+			this.shuffleElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.shuffleElement_Click);
 			// 
 			// removeElement
 			// 
@@ -362,7 +360,7 @@ namespace BriraRex.Player
 			this.removeElement.Tag = null;
 			this.removeElement.Text = "Remove";
 			this.removeElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.removeElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.removeElement_Click);
+			this.removeElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.removeElement_Click);
 			// 
 			// saveElement
 			// 
@@ -374,7 +372,7 @@ namespace BriraRex.Player
 			this.saveElement.Tag = null;
 			this.saveElement.Text = "Save Playlist As ..";
 			this.saveElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.saveElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.saveElement_Click);
+			this.saveElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.saveElement_Click);
 			// 
 			// selectAllElement
 			// 
@@ -386,7 +384,7 @@ namespace BriraRex.Player
 			this.selectAllElement.Tag = null;
 			this.selectAllElement.Text = "Select All";
 			this.selectAllElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.selectAllElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.OnSelectAll);
+			this.selectAllElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.OnSelectAll);
 			// 
 			// clearAllElement
 			// 
@@ -398,7 +396,7 @@ namespace BriraRex.Player
 			this.clearAllElement.Tag = null;
 			this.clearAllElement.Text = "Clear All";
 			this.clearAllElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.clearAllElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.OnClearAll);
+			this.clearAllElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.OnClearAll);
 			// 
 			// loadElement
 			// 
@@ -410,7 +408,7 @@ namespace BriraRex.Player
 			this.loadElement.Tag = null;
 			this.loadElement.Text = "Load Playlist ..";
 			this.loadElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.loadElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this._loadMItem_Click);
+			this.loadElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this._loadMItem_Click);
 			// 
 			// viewArtistInfo
 			// 
@@ -422,7 +420,7 @@ namespace BriraRex.Player
 			this.viewArtistInfo.Tag = null;
 			this.viewArtistInfo.Text = "View Artist Info";
 			this.viewArtistInfo.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.viewArtistInfo.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.viewArtistInfo_ElementClicked);
+			this.viewArtistInfo.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.viewArtistInfo_ElementClicked);
 			// 
 			// findElement
 			// 
@@ -434,7 +432,7 @@ namespace BriraRex.Player
 			this.findElement.Tag = null;
 			this.findElement.Text = "Browse To";
 			this.findElement.TextRegionSize = new System.Drawing.Size(0, 0);
-			this.findElement.ElementClicked += new Priteren.CustomControls.GUIElement.ClickDelegate(this.browseTo_Click);
+			this.findElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.browseTo_Click);
 			// 
 			// PlayerControl
 			// 
@@ -583,11 +581,11 @@ namespace BriraRex.Player
 
 			if( lviNext == null )
 			{
-				App.StatusText( "Track currently unavailable. The group member serving this track has run out of bandwidth. Please try later.", Priteren.Sharing.PopupFlags.Busy ) ;
+				App.StatusText( "Track currently unavailable. The group member serving this track has run out of bandwidth. Please try later.", Grouper.Sharing.PopupFlags.Busy ) ;
 			}
 			else
 			{
-				App.StatusText( "Track currently unavailable. The group member serving this track has run out of bandwidth. Moving to next track in the playlist.", Priteren.Sharing.PopupFlags.Busy ) ;
+				App.StatusText( "Track currently unavailable. The group member serving this track has run out of bandwidth. Moving to next track in the playlist.", Grouper.Sharing.PopupFlags.Busy ) ;
 				PlayTrack( lviNext ) ;
 			}
 		}
@@ -900,7 +898,7 @@ namespace BriraRex.Player
 			return null;
 		}
 
-		private GItem GetNextHostAvailableTrack( Priteren.Network.UsersService.HostID idHost )
+		private GItem GetNextHostAvailableTrack( Grouper.Network.UsersService.HostID idHost )
 		{
 			if( _playlist.Items.Count == 0 )
 			{

@@ -495,12 +495,12 @@ namespace BriraRex.Player
 			pi._nDuration = ReadInt(elt, "duration");
 			pi._nTrack = ReadInt(elt, "track");
 
-			XmlUtils.Read(elt, "idFile", ref pi._fileID);
-			XmlUtils.Read(elt, "idParent", ref pi._parentFolder);
+			XmlUtils.Read(elt, "idFile", out pi._fileID);
+			XmlUtils.Read(elt, "idParent", out pi._parentFolder);
 
-			XmlUtils.Read(elt, "idGroup", ref pi._idGroup);
-			XmlUtils.Read(elt, "idUser", ref pi._idUser);
-			XmlUtils.Read(elt, "idHost", ref pi._idHost);
+			XmlUtils.Read(elt, "idGroup", out pi._idGroup);
+			XmlUtils.Read(elt, "idUser", out pi._idUser);
+			XmlUtils.Read(elt, "idHost", out pi._idHost);
 
 			pi._strGroupName	= elt.Attributes["groupname"].Value;	
 			pi._strNickname = elt.Attributes["nickname"].Value;

@@ -4,7 +4,6 @@ using System.Xml;
 using System.Timers;
 using System.Collections;
 using Grouper;
-using Grouper.Node;
 using Grouper.CustomControls;
 using Grouper.CustomControls.Threading;
 using BriraRex.Core;

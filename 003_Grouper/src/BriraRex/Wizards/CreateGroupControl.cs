@@ -6,13 +6,10 @@ using System.Data;
 using Microsoft.Win32;
 using Grouper.Sharing;
 using BriraRex.Core;
-using BriraRex.Files;
-using BriraRex.Properties;
 using BriraRex.Controls.UI2;
 using Grouper.Network;
 using BriraRex.Forms;
 using Grouper.CustomControls;
-using BriraRex.Util;
 
 namespace BriraRex.Wizards
 {
@@ -158,7 +155,7 @@ namespace BriraRex.Wizards
 		/// when the current user did not create the group, so the caller's warning is not shown in
 		/// that case.
 		/// </summary>
-		public bool PersistImage(Network.Group group)
+		public bool PersistImage(Grouper.Network.Group group)
 		{
 			if (group == null)
 				return false;
@@ -623,7 +620,7 @@ namespace BriraRex.Wizards
 
                         // The invite setting is applied through a second profile update after
                         // creation, since CreateGroup always passes false for its own flag.
-                        Network.UsersService.GroupInfo g = this.Group.GetGroupInfo();
+                        Grouper.Network.UsersService.GroupInfo g = this.Group.GetGroupInfo();
                         g.AllMembersLead = friendOfFriendCheck.Checked;
                         App.AppInstance.Commands.UpdateGroupProfile(this.Group, g);
                         
@@ -667,8 +664,8 @@ namespace BriraRex.Wizards
         private bool CreateGroup()
         {
             PopupRequest groupPopup = null;
-            Network.Group gpc;
-            Network.UsersService.CreateGroupResCode res;
+            Grouper.Network.Group gpc;
+            Grouper.Network.UsersService.CreateGroupResCode res;
 
             try
             {

@@ -3,12 +3,10 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Grouper.Network;
-using BriraRex.SmartTips;
 
 using Grouper.CustomControls;
 using BriraRex.Controls.UI2;
 using BriraRex.Core;
-using BriraRex.Settings;
 
 namespace BriraRex.Wizards{
 	/// <summary>
@@ -27,7 +25,7 @@ namespace BriraRex.Wizards{
 		private IContainer components;
 		private Grouper.Network.Group _group;
 
-		public LeaveGroupControl(Grouper.Network.User user, Network.Group group){
+		public LeaveGroupControl(Grouper.Network.User user, Grouper.Network.Group group){
 			_user = user;
 			_group = group;
 

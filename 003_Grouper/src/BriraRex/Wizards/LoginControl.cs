@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Grouper.CustomControls;
 using BriraRex.Core;
-using BriraRex.Wizards.Core;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 

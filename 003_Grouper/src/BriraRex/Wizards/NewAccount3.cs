@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using BriraRex.Forms;
-using BriraRex.Net;
-using BriraRex.Util;
 using BriraRex.Core;
 using Grouper.Network;
 using Grouper.Sharing;
@@ -120,11 +118,11 @@ namespace BriraRex.Wizards {
 			switch(e.DialogButtons) {
 				case WizardWindow.DialogButtons.B2: {
 					// A non-null result means some validator failed, and nothing is sent.
-					if(CustomControls.Validator.AllValid(e.Control, true) != null) return;
+					if(Grouper.CustomControls.Validator.AllValid(e.Control, true) != null) return;
 					NewAccount3 na3 = (NewAccount3)this;
 
 					if(na3._passwordTBox.Text != na3._repasswordTBox.Text) {
-						CustomControls.EWM.MessageBox("Passwords do no match, please "
+						Grouper.CustomControls.EWM.MessageBox("Passwords do no match, please "
 											+ "ensure that both password boxes are "
 											+ "identical.",
 										"Passwords do match",
@@ -188,7 +186,7 @@ namespace BriraRex.Wizards {
 
 						case CreateAccountResCode.CreateAccountAlreadyExists: {
 							// Error
-							CustomControls.EWM.MessageBox("There is already a grouper user account "
+							Grouper.CustomControls.EWM.MessageBox("There is already a grouper user account "
 												+ "with this email. Please sign in to your account.",
 											"Email Address In User",
 											MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -196,7 +194,7 @@ namespace BriraRex.Wizards {
 						}
 
 						default: {
-							CustomControls.EWM.MessageBox("Grouper failed to create a new account. The "
+							Grouper.CustomControls.EWM.MessageBox("Grouper failed to create a new account. The "
 												+ "Grouper server may be down. Please try again later.",
 											"Error Creating Account",
 											MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -743,7 +741,7 @@ namespace BriraRex.Wizards {
 					// so the account name list always keeps at least one entry once any address
 					// has been checked.
 					e.NewValue = e.CurrentValue;
-					CustomControls.EWM.MessageBox("You must associate at least one verified email address"
+					Grouper.CustomControls.EWM.MessageBox("You must associate at least one verified email address"
 								+ " with your account. Please check another email "
 								+ "address and try again",						
 		                "Can not uncheck address",

@@ -12,8 +12,6 @@ using BriraRex.Core;
 using BriraRex.Browsing;
 using BriraRex.Controls;
 using BriraRex.Controls.UI2;
-using BriraRex.Browsing.Mk2;
-using BriraRex.Settings;
 
 
 namespace BriraRex.Wizards	{
@@ -101,7 +99,7 @@ namespace BriraRex.Wizards	{
 			// Only SUCCESS and NOT_A_LEADER give feedback; any other result closes the dialog
 			// without a message.
 			if (retCode == UsersService.GroupOpResCode.NOT_A_LEADER)
-				CustomControls.EWM.MessageBox("You are no longer a leader of the Group, " + _group.Name + ".",
+				Grouper.CustomControls.EWM.MessageBox("You are no longer a leader of the Group, " + _group.Name + ".",
 					"Can not Remove Users", MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 

@@ -32,7 +32,7 @@ namespace BriraRex.Wizards
         private Grouper.CustomControls.BitmapButton bitmapButton1;
         private Grouper.CustomControls.BitmapButton bitmapButton2;
         private System.Windows.Forms.ComboBox _cboxGroups;
-        private CustomControls.VSplitter vSplitter;
+        private Grouper.CustomControls.VSplitter vSplitter;
         private System.Windows.Forms.CheckBox filterCheckbox;
         private System.Windows.Forms.CheckBox smallCheckbox;
         private BitmapButton clearAllButton;
@@ -632,13 +632,13 @@ namespace BriraRex.Wizards
 
             // The count stops at 100, so it only answers "100 or more?". Folders are counted with
             // their contents because sharing a folder shares everything under it.
-            int wouldHaveAddedCount = CustomControls.MyComputerBrowser.CountFileItemsRecursive(this.localBrowser.SelectedTreeNodes, 100);
+            int wouldHaveAddedCount = Grouper.CustomControls.MyComputerBrowser.CountFileItemsRecursive(this.localBrowser.SelectedTreeNodes, 100);
 
             // Count files in subdir, sharing expands all directory shares...
             bool warned = (wouldHaveAddedCount >= 100);
             if (warned == true)
             {
-                if (CustomControls.EWM.MessageBox("You are about to share 100 or more items. Are you sure you want to proceed ?", "Warning", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.Cancel)
+                if (Grouper.CustomControls.EWM.MessageBox("You are about to share 100 or more items. Are you sure you want to proceed ?", "Warning", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == System.Windows.Forms.DialogResult.Cancel)
                     return;
             }
 
@@ -716,7 +716,7 @@ namespace BriraRex.Wizards
         {
             if (this.localBrowser.SelectedTreeNodes.Count > 0)
             {
-                DialogResult res = CustomControls.EWM.MessageBox("You have files selected in the 'My Computer' browser but those files will not be shared unless you click 'Share' button before closing this dialog.\nClick Ok to continue or Cancel to return to the Share Browser.", "Selected Files not Shared", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
+                DialogResult res = Grouper.CustomControls.EWM.MessageBox("You have files selected in the 'My Computer' browser but those files will not be shared unless you click 'Share' button before closing this dialog.\nClick Ok to continue or Cancel to return to the Share Browser.", "Selected Files not Shared", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
                 if (res == System.Windows.Forms.DialogResult.OK)
                     return true;
                 else

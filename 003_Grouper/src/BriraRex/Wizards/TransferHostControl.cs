@@ -3,12 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using BriraRex.Core;
-using BriraRex.Images;
 
 using Grouper.Network.UsersService;
 using Grouper.WebClientUtils;
-using BriraRex.Sharing;
-using BriraRex.Sharing.Downloading;
 using Grouper.CustomControls;
 
 

@@ -1,11 +1,9 @@
 using System.Drawing;
 using System.Windows.Forms;
 using BriraRex.Core;
-using BriraRex.Wizards.Templates;
-using BriraRex.Process;
-using Priteren.CustomControls;
-using Priteren.Network;
-using Priteren.Sharing;
+using Grouper.CustomControls;
+using Grouper.Network;
+using Grouper.Sharing;
 
 
 namespace BriraRex.Wizards
@@ -16,10 +14,10 @@ namespace BriraRex.Wizards
     /// </summary>
     public class UploadVideoLegal : WizardControl
     {
-        private Priteren.CustomControls.TextRegion textRegion1;
-        private Priteren.CustomControls.TextRegion textRegion2;
-        private Priteren.CustomControls.GTextBox gTextBox1;
-        private Priteren.CustomControls.TextRegion textRegion3;
+        private Grouper.CustomControls.TextRegion textRegion1;
+        private Grouper.CustomControls.TextRegion textRegion2;
+        private Grouper.CustomControls.GTextBox gTextBox1;
+        private Grouper.CustomControls.TextRegion textRegion3;
         /// <summary>
         /// The search and file are not used on this page; they are only carried through to
         /// UploadVideo on Accept.
@@ -138,10 +136,10 @@ namespace BriraRex.Wizards
         /// the contents of this method with the code editor.
         /// </summary>
         private void InitializeComponent() {
-            this.textRegion1 = new Priteren.CustomControls.TextRegion();
-            this.textRegion2 = new Priteren.CustomControls.TextRegion();
-            this.gTextBox1 = new Priteren.CustomControls.GTextBox();
-            this.textRegion3 = new Priteren.CustomControls.TextRegion();
+            this.textRegion1 = new Grouper.CustomControls.TextRegion();
+            this.textRegion2 = new Grouper.CustomControls.TextRegion();
+            this.gTextBox1 = new Grouper.CustomControls.GTextBox();
+            this.textRegion3 = new Grouper.CustomControls.TextRegion();
             this.SuspendLayout();
             // 
             // textRegion1

@@ -3,9 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using BriraRex.Core;
 using BriraRex.Wizards;
-using BriraRex.Wizards.Templates;
-using Priteren.Network;
-using Priteren.CustomControls;
+using Grouper.Network;
+using Grouper.CustomControls;
 
 namespace BriraRex.Wizards {
     /// <summary>
@@ -14,7 +13,7 @@ namespace BriraRex.Wizards {
     /// </summary>
     public class UploadVideoSearch : WizardControl {
         private System.Windows.Forms.CheckBox _showVideoUploadDialogCheckbox;
-        private Priteren.CustomControls.TextRegion textRegion1;
+        private Grouper.CustomControls.TextRegion textRegion1;
         private System.Windows.Forms.LinkLabel moreInformationLabel;
 
         /// <summary>
@@ -56,7 +55,7 @@ namespace BriraRex.Wizards {
         /// the contents of this method with the code editor.
         /// </summary>
         private void InitializeComponent() {
-            this.textRegion1 = new Priteren.CustomControls.TextRegion();
+            this.textRegion1 = new Grouper.CustomControls.TextRegion();
             this._showVideoUploadDialogCheckbox = new System.Windows.Forms.CheckBox();
             this.moreInformationLabel = new System.Windows.Forms.LinkLabel();
             this.SuspendLayout();

@@ -9,15 +9,15 @@ namespace BriraRex.Wizards {
 	/// </summary>
 	public class InviteDetailsControl : WizardControl {
         private Label label2;
-        private Priteren.CustomControls.GroupImageSelector groupImageSelector;
-        private Priteren.CustomControls.UserImageSelector userImageSelector;
-        private Priteren.CustomControls.PriterenBox senderBox;
-        private Priteren.CustomControls.PriterenBox groupInfoBox;
+        private Grouper.CustomControls.GroupImageSelector groupImageSelector;
+        private Grouper.CustomControls.UserImageSelector userImageSelector;
+        private Grouper.CustomControls.GrouperBox senderBox;
+        private Grouper.CustomControls.GrouperBox groupInfoBox;
         private Label senderInfo;
         private Label senderMessage;
         private Label groupName;
         private Label groupDescription;
-        private Priteren.CustomControls.PriterenBox priterenBox1;
+        private Grouper.CustomControls.GrouperBox priterenBox1;
         private ToolTip messageToolTip;
         private ToolTip descToolTip;
         private bool _fDisplayLaterButton;
@@ -118,13 +118,13 @@ namespace BriraRex.Wizards {
         private void InitializeComponent() {
             this.components = new System.ComponentModel.Container();
             this.label2 = new System.Windows.Forms.Label();
-            this.userImageSelector = new Priteren.CustomControls.UserImageSelector();
-            this.groupImageSelector = new Priteren.CustomControls.GroupImageSelector();
-            this.senderBox = new Priteren.CustomControls.PriterenBox();
-            this.priterenBox1 = new Priteren.CustomControls.PriterenBox();
+            this.userImageSelector = new Grouper.CustomControls.UserImageSelector();
+            this.groupImageSelector = new Grouper.CustomControls.GroupImageSelector();
+            this.senderBox = new Grouper.CustomControls.GrouperBox();
+            this.priterenBox1 = new Grouper.CustomControls.GrouperBox();
             this.senderMessage = new System.Windows.Forms.Label();
             this.senderInfo = new System.Windows.Forms.Label();
-            this.groupInfoBox = new Priteren.CustomControls.PriterenBox();
+            this.groupInfoBox = new Grouper.CustomControls.GrouperBox();
             this.allMembersLead = new System.Windows.Forms.Label();
             this.groupDescription = new System.Windows.Forms.Label();
             this.groupName = new System.Windows.Forms.Label();

@@ -13,12 +13,10 @@ using Grouper.Sharing;
 using Grouper.Network;
 using Grouper.GroovieLib;
 
-using GUIUtils = Grouper.GUIUtils;
 using GroupUtils = Grouper.Utils.GroupUtils;
-using UIPalette = Grouper.UIPalette;
-using UIUtility = Grouper.UIUtility;
 using User = Grouper.Network.User;
 using UsersService = Grouper.Network.UsersService;
+using Client = BriraRex;
 
 namespace Grouper.CustomControls
 {
@@ -499,6 +497,19 @@ namespace Grouper.CustomControls
 				new Rectangle(40,34,16,16)
 			};
 		
+		/// <summary>
+		/// Fits the layout to the list's width: the time keeps to the right edge, the title takes
+		/// the width between the picture and the time, the message the width to the right edge
+		/// and the height of the row below the title.
+		/// </summary>
+		public static void CalculateLayout(Rectangle area, int height)
+		{
+			int right = area.Width - 4;
+			rc[3] = new Rectangle(Math.Max(rc[1].X, right - rc[3].Width), rc[3].Y, rc[3].Width, rc[3].Height);
+			rc[1] = new Rectangle(rc[1].X, rc[1].Y, Math.Max(0, rc[3].X - 4 - rc[1].X), rc[1].Height);
+			rc[2] = new Rectangle(rc[2].X, rc[2].Y, Math.Max(0, right - rc[2].X), Math.Max(0, height - rc[2].Y - 2));
+		}
+
 		public void SetDateTimeString()
 		{
 			// Today shows only the time (e.g. "3:07 PM"); older entries show weekday and date

@@ -11,13 +11,10 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
-using SharingCOMWrapper;
 
 using Grouper.Network.UsersService;
 using BriraRex.Core;
 using BriraRex.Forms;
-using BriraRex.Framework;
-using BriraRex.Resources;
 using Grouper.Sharing;
 
 namespace Grouper.CustomControls

@@ -8,9 +8,6 @@ using BriraRex.Core;
 using Grouper.GroovieLib;
 
 using GroupUtils = Grouper.Utils.GroupUtils;
-using GUIUtils = Grouper.GUIUtils;
-using UIPalette = Grouper.UIPalette;
-using UIUtility = Grouper.UIUtility;
 using User = Grouper.Network.User;
 
 namespace Grouper.CustomControls

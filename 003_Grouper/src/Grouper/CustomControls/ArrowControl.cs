@@ -175,6 +175,26 @@ namespace Grouper.CustomControls
 		}
 
 		/// <summary>
+		/// The arrow as a triangle filling the client area, pointing the way ArrowStyle says
+		/// (tip first).
+		/// </summary>
+		protected virtual Point[] GetOutline()
+		{
+			int w = ClientRectangle.Width - 1, h = ClientRectangle.Height - 1;
+			switch (arrowStyle)
+			{
+				case ArrowStyles.East:
+					return new Point[] { new Point(w, h / 2), new Point(0, 0), new Point(0, h) };
+				case ArrowStyles.South:
+					return new Point[] { new Point(w / 2, h), new Point(w, 0), new Point(0, 0) };
+				case ArrowStyles.West:
+					return new Point[] { new Point(0, h / 2), new Point(w, h), new Point(w, 0) };
+				default:
+					return new Point[] { new Point(w / 2, 0), new Point(0, h), new Point(w, h) };
+			}
+		}
+
+		/// <summary>
 		/// GetOutline must return at least three points. Only the first three are tested, as a
 		/// triangle.
 		/// </summary>

@@ -41,7 +41,7 @@ namespace Grouper.CustomControls
 			backgroundPictureID = ID;
 			// Raises BackgroundPictureChanged after both the ID and the image are updated, so
 			// handlers see the new values.
-			backgroundPicture = Grouper.Resources.Manager.GetBitmap(ID);
+			backgroundPicture = Resources.Manager.GetBitmap(ID);
 			if (backgroundPictureChangedHandler != null)
 				backgroundPictureChangedHandler(this, EventArgs.Empty);
 		}

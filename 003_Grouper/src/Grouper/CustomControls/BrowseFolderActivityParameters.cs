@@ -10,9 +10,6 @@ using Grouper.Network.UsersService;
 using Grouper.GroovieLib;
 
 using GroupUtils = Grouper.Utils.GroupUtils;
-using GUIUtils = Grouper.GUIUtils;
-using UIUtility = Grouper.UIUtility;
-using UIPalette = Grouper.UIPalette;
 using User = Grouper.Network.User;
 
 namespace Grouper.CustomControls

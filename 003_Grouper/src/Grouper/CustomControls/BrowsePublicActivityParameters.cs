@@ -6,8 +6,6 @@ using Grouper.Sharing;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 
-using UIPalette = Grouper.UIPalette;
-using UIUtility = Grouper.UIUtility;
 using User = Grouper.Network.User;
 
 namespace Grouper.CustomControls

@@ -10,6 +10,7 @@ using BriraRex.Core;
 using Grouper.Network;
 using Grouper.Sharing;
 using System.Runtime.InteropServices;
+using Grouper.Network.UsersService;
 
 
 namespace Grouper.CustomControls

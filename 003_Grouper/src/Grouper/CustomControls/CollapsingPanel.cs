@@ -478,7 +478,7 @@ namespace Grouper.CustomControls
 
 		[Category("Appearance")]
 		[Description("The image contained in the caption.")]
-		[System.Drawing.Design.Editor(typeof(PictureIDEditor), typeof(UITypeEditor))]
+		[System.ComponentModel.Editor(typeof(PictureIDEditor), typeof(UITypeEditor))]
 		public string CaptionImageID
 		{
 			get
@@ -599,7 +599,7 @@ namespace Grouper.CustomControls
 			this.captionText.RollOver = false;
 			this.captionText.TextRegionSize = new System.Drawing.Size(0, 0);
 			this.captionText.TopLevelMenuItem = true;
-			this.captionText.ElementClicked+=new BriraRex.Core.GUIElement.ClickDelegate(captionClickHandler);
+			this.captionText.ElementClicked+=new Grouper.CustomControls.GUIElement.ClickDelegate(captionClickHandler);
 			this.captionText.IsTextBitmapped = true;
 
 			this._mainMenu = captionText.GetMenuItem();

@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using BriraRex.Core;
 using BriraRex.Forms;
+using System.ComponentModel;
 using System.ComponentModel.Design;
 
 #endregion

@@ -8,7 +8,6 @@ using Grouper.Network;
 using Grouper.Sharing;
 using BriraRex.Core;
 using BriraRex.Forms;
-using BriraRex.OS;
 using Grouper.Network.UsersService;
 
 namespace Grouper.CustomControls
@@ -961,7 +960,7 @@ namespace Grouper.CustomControls
         /// <param name="e"></param>
         /// <param name="r"></param>
         /// <returns></returns>
-        public bool DrawGListSubItem(GList list, int itemIndex, int subItemIndex, PaintEventArgs e, Rectangle r)
+        public bool DrawGListSubItem(GList list, int itemIndex, int subItemIndex, PaintEventArgs e, Rectangle r, bool inList)
         {
             // do not handle 
             if (subItemIndex != (int)Columns.Progress) return false;
@@ -1463,8 +1462,9 @@ namespace Grouper.CustomControls
         #endregion
         #region Image Providers' events
         // update local file image
-        private void lfip_OnImageReady(int index, GItem gitem)
+        private void lfip_OnImageReady(int index, object item)
         {
+            GItem gitem = item as GItem;
             // invoke back if done by different thread
             if (InvokeRequired)
             {
@@ -1485,9 +1485,9 @@ namespace Grouper.CustomControls
             // invoke back if done by different thread
             if (InvokeRequired)
             {
-                // The delegate type is LocalFileImageProvider's, but it only needs the (int,
+                // The delegate type is SharedFileImageProvider's; it has the (int,
                 // GItem) signature for BeginInvoke to call this method again on the UI thread.
-                BeginInvoke(new LocalFileImageProvider.ImageReadyDelegate(sfip_OnImageReady), new object[] { index, gitem });
+                BeginInvoke(new SharedFileImageProvider.ImageReadyDelegate(sfip_OnImageReady), new object[] { index, gitem });
                 return;
             }
             // The item may have left the list while the image was being fetched; stale items are

@@ -6,9 +6,7 @@ using Shell32;
 using BriraRex;
 using BriraRex.Browsing;
 using BriraRex.Core;
-using BriraRex.DragAndDrop;
 using Grouper.History;
-using Grouper.MainWindow;
 using Grouper.Network;
 using Grouper.Sharing;
 

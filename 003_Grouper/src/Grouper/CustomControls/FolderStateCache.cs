@@ -8,7 +8,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 using BriraRex.Browsing;
 using BriraRex.Core;
-using Grouper.Common;
 using Grouper.Network;
 using Grouper.Sharing;
 

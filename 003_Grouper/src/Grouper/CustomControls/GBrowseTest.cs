@@ -2,7 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using BriraRex.Core.App;
+using BriraRex.Core;
+using Client = BriraRex;
 namespace Grouper.CustomControls
 {
 	/// <summary>

@@ -7,6 +7,7 @@ using BriraRex.Core;
 using Grouper.Network;
 using Grouper.Sharing;
 using BriraRex.Forms;
+using UsersService = Grouper.Network.UsersService;
 
 namespace Grouper.CustomControls
 {

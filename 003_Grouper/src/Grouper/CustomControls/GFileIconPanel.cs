@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.IO;
 
 using Grouper.Sharing.Utils;
+using Client = BriraRex;
 
 
 namespace Grouper.CustomControls {

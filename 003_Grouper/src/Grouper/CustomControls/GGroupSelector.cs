@@ -6,7 +6,6 @@ using System.ComponentModel;
 
 using BriraRex.Core;
 using Grouper.Network;
-using BriraRex.Components.DataCore;
 
 namespace Grouper.CustomControls
 {

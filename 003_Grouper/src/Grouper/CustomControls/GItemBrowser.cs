@@ -3,7 +3,6 @@ using System.Collections;
 using System.Runtime.Serialization.Formatters.Binary;
 using Grouper.Sharing;
 using Grouper.Network;
-using Grouper.Util;
 using BriraRex.Core;
 using BriraRex.Browsing;
 namespace Grouper.CustomControls
@@ -69,6 +68,14 @@ namespace Grouper.CustomControls
 		public bool CanHaveDescription
 		{
 			get { return grouperItem.Owner == App.AppInstance.CurrentUser; }
+		}
+
+		// transfer over the LAN (its progress is drawn in the LAN colour)
+		protected bool isLAN = false;
+		public bool IsLAN
+		{
+			get {return isLAN;}
+			set {isLAN = value;}
 		}
 
 		// progress value

@@ -51,7 +51,7 @@ namespace Grouper.CustomControls
 		{
 			list			= l;
 			Text			= t;
-			if(l.ViewMode == GListViewMode.Details)
+			if(l.ViewMode == GList.ViewModes.Details)
 			{
 				switch(l.Columns[_subItemIndex].TextAlignment)
 				{

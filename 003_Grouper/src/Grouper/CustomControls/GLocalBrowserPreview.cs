@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Grouper.Resources;
 using Grouper.Sharing;
 using BriraRex.Core;
 using Grouper.Sharing.Utils;

@@ -11,11 +11,8 @@ using System.Web;
 
 using Grouper;
 using Grouper.DebugManager;
-using Grouper.Attachments;
 using Grouper.CustomControls;
-using Grouper.CustomControls.GImageViews;
 using Grouper.CustomControls.GHTML;
-using Grouper.CustomControls.GReportViews;
 using Grouper.WebClientUtils;
 using BriraRex.Core;
 using BriraRex.Forms;
@@ -23,13 +20,10 @@ using BriraRex.APSA;
 using Grouper.History;
 using Grouper.Network;
 using Grouper.Sharing;
-using Grouper.WebSpace;
 using Grouper.WebServiceClientUtils;
 using Shell32;
 using GroupID=Grouper.Network.UsersService.GroupID;
 using UserID=Grouper.Network.UsersService.UserID;
-using UIUtility = BriraRex.Core.UIUtility;
-using Resources=Grouper.Resources;
 
 namespace Grouper.CustomControls
 {

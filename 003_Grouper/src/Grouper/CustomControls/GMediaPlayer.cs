@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Collections;
 
-using BriraRex.Core.App;
+using BriraRex.Core;
 using BriraRex.Forms;
 using BriraRex.Player;
 using Grouper.Network;
@@ -85,31 +85,31 @@ namespace Grouper.CustomControls
 
       public void PlayMusicItem(IMusicItem item)
       {
-         AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
+         App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
          pc.AddMusicItem(item, true, true, true);
       }
 
       public void PlayMusic()
       {
-         AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
+         App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
          pc.Play();
       }
 
       public void PauseMusic()
       {
-         AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
+         App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
          pc.Pause();
       }
 
       public void NextMusicTrack()
       {
-         AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
+         App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
          pc.Next();
       }
 
       public void PreviousMusicTrack()
       {
-         AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
+         App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
          pc.Previous();
       }
 
@@ -131,13 +131,13 @@ namespace Grouper.CustomControls
 
       public void AddMusicItems(ICollection items, bool fAutoPlay, bool fSave, bool fSelect)
       {
-         AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
+         App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
          pc.AddMusicItems(items, fAutoPlay, fSave, fSelect);
       }
 
       public void AddMusicItem(IMusicItem item, bool fAutoPlay, bool fSave, bool fSelect)
       {
-         AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
+         App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
          pc.AddMusicItem(item, fAutoPlay, fSave, fSelect);
       }
 

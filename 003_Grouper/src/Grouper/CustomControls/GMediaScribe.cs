@@ -5,9 +5,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Grouper;
 using Grouper.Sharing;
-using Grouper.WebService.Client;
 using BriraRex.Core;
-using GroovieLib;
+using Grouper.GroovieLib;
 
 namespace Grouper.CustomControls
 {
@@ -313,7 +312,7 @@ namespace Grouper.CustomControls
 				if ( sf == current )
 				{
 					if ( lfip != null && imagePanel != null )
-						imagePanel.SetPicture( lfip.GetImage( index ) );
+						imagePanel.SetPicture( lfip.GetImage( index, RotateFlipType.RotateNoneFlipNone ) );
 				}
 			}
 		}

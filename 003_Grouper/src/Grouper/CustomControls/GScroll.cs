@@ -761,6 +761,34 @@ namespace Grouper.CustomControls
 			}
 		}
 
+		/// <summary>
+		/// Lays out the arrows at both ends (kTHUMBSIZE each), the thumb from the value and range,
+		/// and the page areas between them.
+		/// </summary>
+		protected void RecalcuateRegions()
+		{
+			int ws = 0, wl = 0;
+			CalculateWidgetSizeAndLocation( ref ws, ref wl );
+			switch( orient )
+			{
+				case Orientation.Vertical:
+					regions[(int)ScrollRegion.ThumbMin] = new Rectangle( 0, 0, Width, kTHUMBSIZE );
+					regions[(int)ScrollRegion.ThumbMax] = new Rectangle( 0, Height - kTHUMBSIZE, Width, kTHUMBSIZE );
+					regions[(int)ScrollRegion.Widget] = ws > 0 ? new Rectangle( 0, wl, Width, ws ) : Rectangle.Empty;
+					regions[(int)ScrollRegion.PageMin] = ws > 0 ? new Rectangle( 0, kTHUMBSIZE, Width, wl - kTHUMBSIZE ) : Rectangle.Empty;
+					regions[(int)ScrollRegion.PageMax] = ws > 0 ? new Rectangle( 0, wl + ws, Width, Height - kTHUMBSIZE - wl - ws ) : Rectangle.Empty;
+					break;
+				case Orientation.Horizontal:
+					regions[(int)ScrollRegion.ThumbMin] = new Rectangle( 0, 0, kTHUMBSIZE, Height );
+					regions[(int)ScrollRegion.ThumbMax] = new Rectangle( Width - kTHUMBSIZE, 0, kTHUMBSIZE, Height );
+					regions[(int)ScrollRegion.Widget] = ws > 0 ? new Rectangle( wl, 0, ws, Height ) : Rectangle.Empty;
+					regions[(int)ScrollRegion.PageMin] = ws > 0 ? new Rectangle( kTHUMBSIZE, 0, wl - kTHUMBSIZE, Height ) : Rectangle.Empty;
+					regions[(int)ScrollRegion.PageMax] = ws > 0 ? new Rectangle( wl + ws, 0, Width - kTHUMBSIZE - wl - ws, Height ) : Rectangle.Empty;
+					break;
+			}
+			regions[(int)ScrollRegion.None] = Rectangle.Empty;
+		}
+
 		protected void SetRegionState( ScrollRegion region, RegionStates state )
 		{
 			// The invalidate only happens on a real change, so the loops that reset every state do

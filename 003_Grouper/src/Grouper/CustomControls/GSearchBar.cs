@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using Grouper.Sharing;
-using Grouper.GUI;
 using BriraRex.Core;
 using Grouper;
 

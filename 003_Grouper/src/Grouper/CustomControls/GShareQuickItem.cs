@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using BriraRex.Browsing;
 using Grouper.Sharing;
-using Grouper.Util;
 
 namespace Grouper.CustomControls
 {

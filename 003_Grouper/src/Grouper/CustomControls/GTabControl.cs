@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Collections;
 using BriraRex.Forms;
+using Client = BriraRex;
 
 namespace Grouper.CustomControls
 {

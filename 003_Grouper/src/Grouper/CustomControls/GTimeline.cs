@@ -10,7 +10,6 @@ using Grouper.Sharing.Utils;
 using BriraRex.Forms;
 using Win32NameSpace;
 
-using EWM = BriraRex.Utils.EventWatchingMessageBox;
 
 namespace Grouper.CustomControls
 {

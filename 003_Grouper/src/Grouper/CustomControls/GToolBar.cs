@@ -370,7 +370,7 @@ namespace Grouper.CustomControls
 
     public class GToolBarItem {
 
-        protected Grouper.GUIElement element;
+        protected Grouper.CustomControls.GUIElement element;
         protected string buttonImageID;
         protected string overlayImageID;
         protected Control control;

@@ -1,4 +1,3 @@
-using GroovieUtility;
 using System;
 using System.Windows.Forms;
 using System.Drawing;
@@ -211,6 +210,18 @@ namespace Grouper.CustomControls
 			// The height argument adds workingArea.Top to the zone height, so the rectangle is
 			// taller than the thumb zone whenever Top is above zero.
 			return new Rectangle(workingArea.X + t, workingArea.Top, w, workingArea.Top + z.Bounds.Height);
+		}
+
+		/// <summary>
+		/// Recomputes the track (the client area less kINSET at each end) and whether the thumb
+		/// can be placed (its images loaded, a range to map, room for the thumb), then repaints.
+		/// </summary>
+		protected void UpdateLayout()
+		{
+			workingArea = new Rectangle(kINSET, 0, Math.Max(0, ClientRectangle.Width - kINSET * 2), ClientRectangle.Height);
+			Zone z = zones == null ? null : Zone.FindZone(zones, "Up");
+			valid = z != null && maximum > minimum && workingArea.Width > z.Bounds.Width;
+			Invalidate();
 		}
 
 		protected override void OnSizeChanged(EventArgs e)

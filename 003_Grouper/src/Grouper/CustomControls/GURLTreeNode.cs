@@ -5,9 +5,7 @@ using System.Windows.Forms;
 
 using BriraRex.Browsing;
 using BriraRex.Core;
-using BriraRex.Core.Pages;
 using Grouper.Sharing;
-using Grouper.Utility;
 using Grouper.History;
 
 namespace Grouper.CustomControls

@@ -765,7 +765,7 @@ namespace Grouper.CustomControls
 		protected override void OnSizeChanged(EventArgs e)
 		{
 			if (this.list != null)
-				this.list.Bounds = new Rectangle(0, GUploadPanel.kNAV_HEIGHT, this.ClientRectangle.Width, this.ClientRectangle.Height - GUploadPanel.kNAV_HEIGHT);
+				this.list.Bounds = new Rectangle(0, this.kNAV_HEIGHT, this.ClientRectangle.Width, this.ClientRectangle.Height - this.kNAV_HEIGHT);
 			base.OnSizeChanged (e);
 		}
 

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
-using MelleLin.UI.GScroll;
 using BriraRex;
 using BriraRex.Forms;
 using BriraRex.Core;
@@ -103,8 +102,8 @@ namespace Grouper.CustomControls
 			Rectangle r = Screen.PrimaryScreen.WorkingArea;
 			this.Location = new Point( r.Width / 2 - this.Width/2, r.Height / 2 - this.Height / 2);
 
-			this.Icon = (Icon) UI.Resources.Manager.GetIcon("AppGroovie.ico");
-			NCM.IconImage = UI.Resources.Manager.GetBitmap("AppGroovie.png");
+			this.Icon = (Icon) Resources.Manager.GetIcon("AppGroovie.ico");
+			NCM.IconImage = Resources.Manager.GetBitmap("AppGroovie.png");
 		}
 
 		/// <summary>

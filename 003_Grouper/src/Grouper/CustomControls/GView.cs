@@ -461,7 +461,7 @@ namespace Grouper.CustomControls
             this.refreshElement.Text = null;
             this.refreshElement.TextRegionSize = new System.Drawing.Size(0, 0);
             this.refreshElement.TooltipText = "Reload the View Browser";
-            this.refreshElement.ElementClicked += new Grouper.GUIElement.ClickDelegate(this.refreshElement_ElementClicked);
+            this.refreshElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.refreshElement_ElementClicked);
             // 
             // stopElement
             // 
@@ -475,7 +475,7 @@ namespace Grouper.CustomControls
             this.stopElement.Text = null;
             this.stopElement.TextRegionSize = new System.Drawing.Size(0, 0);
             this.stopElement.TooltipText = "Stop the View Browser";
-            this.stopElement.ElementClicked += new Grouper.GUIElement.ClickDelegate(this.stopElement_ElementClicked);
+            this.stopElement.ElementClicked += new Grouper.CustomControls.GUIElement.ClickDelegate(this.stopElement_ElementClicked);
             // 
             // GView
             // 

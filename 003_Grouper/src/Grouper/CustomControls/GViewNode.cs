@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using BriraRex.Core;
 using BriraRex.Browsing;
 using Grouper.Sharing;
-using Grouper.Utility;
 using Grouper.History;
 
 namespace Grouper.CustomControls
@@ -327,7 +326,7 @@ namespace Grouper.CustomControls
             {
                 w = this.FText.Measure(g);
             }
-            else if ((text != null) && (text.Length > 0) && (Appearance.Style == GNodeAppearance.Styles.Normal))
+            else if ((text != null) && (text.Length > 0) && (Appearance.Style == GNode.Styles.Normal))
             {
                 w = (int)Math.Ceiling(g.MeasureString(Text, font).Width);
             }

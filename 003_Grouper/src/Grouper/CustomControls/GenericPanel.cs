@@ -40,7 +40,7 @@ namespace Grouper.CustomControls
 
       // The three zones must exist in the skin file; FindZone results are used without null
       // checks, and the navigation height is taken from the left zone.
-      bool gotSkin = Zone.ReadZones("ShareNavBarBckgrnd.xml", out zones, out skin);
+      bool gotSkin = Zone.ReadZones("ShareNavBarBckgrnd.xml", ref zones, ref skin);
 
       Zone left = Zone.FindZone(zones, "ShareNavLeft");
       kNAV_HEIGHT = left.Bounds.Height;

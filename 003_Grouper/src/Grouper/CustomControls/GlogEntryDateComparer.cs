@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Grouper.Sharing;
-using Grouper.ManagedMediaPlayer;
 
 namespace Grouper.CustomControls
 {

@@ -16,7 +16,6 @@ using BriraRex.Forms;
 using Grouper.WebClientUtils;
 using Resources;
 using Win32NameSpace;
-using BriraRex.Logging;
 
 namespace Grouper.CustomControls
 {
@@ -2193,6 +2192,48 @@ namespace Grouper.CustomControls
             this.expandElement.Enabled = this.collapseElement.Enabled = items.Count > 0;
 
             this.sizeElement.Enabled = items.Count > 0;
+        }
+
+        /// <summary>
+        /// Lays the log out: the threads in order, each followed by its replies when expanded,
+        /// stacked at their required heights across the width left of the scrollbar. The
+        /// scrollbar counts items (one step each) and is on only when they do not all fit.
+        /// </summary>
+        protected void UpdateLayout()
+        {
+            if (items == null || gdisposed || IsDisposed)
+                return;
+            ArrayList active = new ArrayList();
+            foreach (GlogItem gi in items.Keys)
+            {
+                active.Add(gi);
+                if (gi.expanded)
+                    foreach (GlogItem child in gi.children.Keys)
+                        active.Add(child);
+            }
+            int width = Math.Max(0, ClientRectangle.Width - (scroll != null ? scroll.Width : 0));
+            int y = 0;
+            using (Graphics g = CreateGraphics())
+            {
+                foreach (GlogItem gi in active)
+                {
+                    int h = gi.GetRequiredHeight(g, width);
+                    gi.bounds = new Rectangle(0, y, width, h);
+                    y += h;
+                }
+            }
+            activeItems = active;
+            bool needScroll = y > ClientRectangle.Height && active.Count > 1;
+            if (firstVisibleItem >= active.Count || !needScroll)
+                firstVisibleItem = needScroll ? active.Count - 1 : 0;
+            if (scroll != null)
+            {
+                scroll.Minimum = 0;
+                scroll.Maximum = Math.Max(0, active.Count - 1);
+                scroll.Value = Math.Max(0, firstVisibleItem);
+                scroll.Enabled = needScroll;
+            }
+            Invalidate(true);
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using BriraRex.Controls.UI2;
 using BriraRex.ProfileCache;
 using BriraRex.Picture;
-using BriraRex.Misc;
 using BriraRex.Core;
 using Grouper.Network;
 using BriraRex.Forms;

@@ -7,6 +7,7 @@ using Grouper.Network;
 using BriraRex.Core;
 using BriraRex.Forms;
 using Grouper;
+using UsersService = Grouper.Network.UsersService;
 
 namespace Grouper.CustomControls
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Web;
 
-using Grouper.Resources;
 using Grouper.Sharing;
 using BriraRex.Core;
 using BriraRex.Glog;

@@ -158,7 +158,20 @@ namespace Grouper.CustomControls
 				{
 					if (s != null) s.Dispose();
 				}
+				// Without a skin, the grip picture (ResID) is drawn centred.
+				if (picture != null)
+					e.Graphics.DrawImage(picture, ClientRectangle.Width / 2 - picture.Width / 2, ClientRectangle.Height / 2 - picture.Height / 2, picture.Width, picture.Height);
 			}
+		}
+
+		/// <summary>
+		/// Resource name of the grip picture drawn when no skin is set.
+		/// </summary>
+		[BrowsableAttribute(true), CategoryAttribute("Grouper")]
+		public string ResID
+		{
+			get { return PictureID; }
+			set { PictureID = value; Invalidate(); }
 		}
 
 		private int dragX;
@@ -274,7 +287,7 @@ namespace Grouper.CustomControls
 			if (s != null && s.Length > 0)
 			{
 				skin = s;
-				bool b = Grouper.CustomControls.Zone.ReadZones(skin, out z, out skinBitmap);
+				bool b = Grouper.CustomControls.Zone.ReadZones(skin, ref z, ref skinBitmap);
 			}
 		}
 

@@ -5,9 +5,8 @@ using System.Windows.Forms;
 using System.Media;
 using System.Web.Services.Protocols;
 
-using GroovieLib;
-using BriraRex.Core.Data;
-using BriraRex.Core.App;
+using Grouper.GroovieLib;
+using BriraRex.Core;
 
 
 
@@ -63,10 +62,10 @@ namespace Grouper.CustomControls
 			_txtDetails.Text = string.Format ("{0} is requesting you to invite {1} to the group, {2}.",
 				info.SenderDispName, info.InviteeEmail, info.GroupName);
 
-			groupImageSelector.ConfigureFor (AppInstance.ConnManager.GetGroup(info.idGroup));
+			groupImageSelector.ConfigureFor (App.AppInstance.ConnManager.GetGroup(info.idGroup));
 			// Non-creators get "Abstain"; the reject handler reads this label back to pick the
 			// response, so the two strings must stay in step.
-			if (!AppInstance.CurrentUser.IsCreatorOf (AppInstance.ConnManager.GetGroup(info.idGroup))) {
+			if (!App.AppInstance.CurrentUser.IsCreatorOf (App.AppInstance.ConnManager.GetGroup(info.idGroup))) {
 				this.declineButton.Text = "Abstain";
 			}
 		}

@@ -10,26 +10,14 @@ using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using Grouper;
 using BriraRex;
-using BriraRex.Audio;
 using BriraRex.Forms;
-using BriraRex.Utilities;
-using BriraRex.Sharing;
-using BriraRex.Network;
-using BriraRex.Chat;
-using BriraRex.Chat.Room;
 using BriraRex.Core;
-using BriraRex.Core.Browser;
-using BriraRex.Core.Security;
-using BriraRex.Core.Data;
 using BriraRex.Picture;
 using BriraRex.ProfileCache;
-using BriraRex.Preferences;
-using BriraRex.MediaPlayer;
-using GrouperCore;
-using Grouper.Connector;
 using Grouper.Network;
 
 using System.Xml;
+using Group = Grouper.Network.Group;
 namespace Grouper.CustomControls
 {
     public class LeftMenuProfile : UIBaseControl

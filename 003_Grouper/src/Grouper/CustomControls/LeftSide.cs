@@ -4,7 +4,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using BriraRex;
-using BriraRex.Core.App;
+using BriraRex.Core;
+using Client = BriraRex;
 
 namespace Grouper.CustomControls
 {
@@ -443,7 +444,7 @@ namespace Grouper.CustomControls
         void OnUserImageChanged(ImageSelector sender)
         {
             // persist the image in the user's preferences
-            userImageSelector.PersistImage(AppInstance.CurrentUser);
+            userImageSelector.PersistImage(App.AppInstance.CurrentUser);
         }
 
 	}

@@ -8,10 +8,8 @@ using System.Runtime.CompilerServices;
 using Grouper;
 using AxWMPLib;
 using WMPLib;
-using Grouper.Properties;
 using BriraRex.Core;
 using BriraRex.Picture;
-using Grouper.Sharing.Client.Core;
 using Grouper.Sharing.Utils;
 namespace Grouper.CustomControls
 {

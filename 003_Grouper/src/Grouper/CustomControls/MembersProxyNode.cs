@@ -1,11 +1,8 @@
 namespace Grouper.CustomControls
 {
 	using BriraRex.Browsing;
-	using BriraRex.CustomItems;
 	using BriraRex.Core;
-	using BriraRex.Core.Pages;
 	using Grouper.History;
-	using Grouper.MainWindow;
 	using Grouper.Network;
 	using Grouper.Sharing;
 	using System;

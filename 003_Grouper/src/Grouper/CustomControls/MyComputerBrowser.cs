@@ -13,7 +13,7 @@ using System.Collections.Specialized;
 
 using Grouper.Utils;
 using BriraRex.Forms;
-using BriraRex.Utils.FileImagesManager;
+using static BriraRex.Utils.FileImagesManager;
 
 
 namespace Grouper.CustomControls

@@ -2,11 +2,8 @@ namespace Grouper.CustomControls
 {
 	using BriraRex.Browsing;
 	using BriraRex.Core;
-	using BriraRex.Core.Pages;
-	using BriraRex.DragAndDrop;
 	using BriraRex.Forms;
 	using Grouper.History;
-	using Grouper.MainWindow;
 	using Grouper.Sharing;
 	using System;
 	using System.Collections;

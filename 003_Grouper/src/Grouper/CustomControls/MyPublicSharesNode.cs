@@ -1,7 +1,6 @@
 using BriraRex.Browsing;
 using BriraRex.Core;
 using Grouper.History;
-using Grouper.MainWindow;
 using Grouper.Network;
 using Grouper.Sharing;
 using System;

@@ -3,8 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
-using Grouper.Resources;
-using BriraRex.Utilities;
+using Client = BriraRex;
 
 namespace Grouper.CustomControls
 {

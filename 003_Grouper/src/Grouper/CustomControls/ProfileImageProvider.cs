@@ -12,11 +12,9 @@ using Grouper.Network;
 using Grouper.Network.UsersService;
 
 using BriraRex.ProfileCache;
-using BriraRex.Widgets.Core;
 using BriraRex.Core;
 using Microsoft.Win32;
 using GLib = global::Resources;
-using Resources = global::BriraRex.Resources;
 
 
 namespace Grouper.CustomControls

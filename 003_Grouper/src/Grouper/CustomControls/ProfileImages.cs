@@ -5,7 +5,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Net;
 using System.Threading;
-using BriraRex.Core.App;
+using BriraRex.Core;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 
@@ -365,12 +365,12 @@ namespace Grouper.CustomControls
          // Upload first, then switch the image type to -1. The cache for this id is cleared only
          // after both steps succeed.
          if ( OpResCode.Success != 
-            AppInstance.ConnManager.UploadGroupFile(user, strPwordHash, group, 
+            App.AppInstance.ConnManager.UploadGroupFile(user, strPwordHash, group, 
             FileName, ImageBytes ) )
             return false;
 
          if ( GroupOpResCode.Success != 
-            AppInstance.ConnManager.SetGroupImageType(user, strPwordHash, group, 
+            App.AppInstance.ConnManager.SetGroupImageType(user, strPwordHash, group, 
             ImageType ) )
             return false;
 
@@ -390,13 +390,13 @@ namespace Grouper.CustomControls
       public override bool Persist(User user, Group group, string strPwordHash)
       {
          if ( OpResCode.Success != 
-            AppInstance.ConnManager.UploadUserFile(user, strPwordHash, 
+            App.AppInstance.ConnManager.UploadUserFile(user, strPwordHash, 
             FileName, ImageBytes ) )
             return false;
 
          if ( OpResCode.Success != 
-            AppInstance.ConnManager.SetUserImageType(user, strPwordHash, 
-            AppInstance.GetUserEmail(user.ID), ImageType ) )
+            App.AppInstance.ConnManager.SetUserImageType(user, strPwordHash, 
+            App.AppInstance.GetUserEmail(user.ID), ImageType ) )
             return false;
 
          UserServerImage.ClearCache(user.ID.Value);

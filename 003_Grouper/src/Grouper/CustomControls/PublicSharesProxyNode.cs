@@ -2,9 +2,7 @@ namespace Grouper.CustomControls
 {
 	using BriraRex.Browsing;
 	using BriraRex.Core;
-	using BriraRex.Core.Pages;
 	using Grouper.History;
-	using Grouper.MainWindow;
 	using System;
 	using System.Windows.Forms;
 	

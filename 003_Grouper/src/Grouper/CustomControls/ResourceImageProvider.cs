@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Collections;
 
 using GLib = global::Resources;
-using Resources = global::BriraRex.Resources;
 
 using Tools = BriraRex.Picture.ImageUtility;
 

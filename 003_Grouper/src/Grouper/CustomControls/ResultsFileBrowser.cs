@@ -42,8 +42,9 @@ namespace Grouper.CustomControls
             // indexes in the thumbnail-mode list.
             kLARGE_LOCAL_PROVIDER = list.ThumbnailModeImageProviders.Add(lfip);
         }
-        private void lfip_OnImageReady(int index, GItem gitem)
+        private void lfip_OnImageReady(int index, object item)
         {
+            GItem gitem = item as GItem;
             if (InvokeRequired)
             {
                 // Image-ready callbacks can come from a thread other than the UI thread, so the

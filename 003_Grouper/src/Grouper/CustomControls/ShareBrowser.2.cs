@@ -6,16 +6,12 @@ using System.Windows.Forms;
 
 using BriraRex.Browsing;
 using BriraRex.Core;
-using BriraRex.CustomControls;
 using BriraRex.Forms;
 using Grouper.Network;
-using Grouper.Network.Connect;
-using Grouper.Network.Core;
 using Grouper.Sharing;
 using Grouper.Sharing.Utils;
 
 using Grouper;
-using Grouper.Search;
 
 
 namespace Grouper.CustomControls

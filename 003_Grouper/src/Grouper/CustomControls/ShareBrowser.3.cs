@@ -331,8 +331,8 @@ namespace Grouper.CustomControls
 				// reopens in the same mode it was left in.
 				this.showGlog = bi.showGlog;
 				Browse(bi.Folder);
-				if (db != null)
-					db(bi.Folder);
+				if (ConfigureForFolder != null)
+					ConfigureForFolder(bi.Folder);
 				addHistory = true;
 			}
 
@@ -343,8 +343,8 @@ namespace Grouper.CustomControls
 		        addHistory = false;
                 this.showGlog = bi.showGlog;
 		        Browse(bi.Folder);
-                if (db != null)
-                    db(bi.Folder);
+                if (ConfigureForFolder != null)
+                    ConfigureForFolder(bi.Folder);
 		        addHistory = true;
 		    }
 
@@ -409,8 +409,8 @@ namespace Grouper.CustomControls
                 addHistory = false;
                 this.showGlog = bi2.showGlog;
 		        Browse(bi2.Folder);
-                if (db != null)
-                    db(bi2.Folder);
+                if (ConfigureForFolder != null)
+                    ConfigureForFolder(bi2.Folder);
 		        addHistory = true;
 		    }
 

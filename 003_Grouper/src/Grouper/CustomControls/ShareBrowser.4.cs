@@ -7,11 +7,10 @@ using System.Windows.Forms;
 using BriraRex.Browsing;
 using BriraRex.Core;
 using BriraRex.Forms;
-using BriraRex.GTracker;
-using BriraRex.Properties;
 using BriraRex.Wizards;
 using Grouper.Network;
 using Grouper.Sharing;
+using Group = Grouper.Network.Group;
 
 namespace Grouper.CustomControls
 {
@@ -603,6 +602,8 @@ namespace Grouper.CustomControls
 		public delegate void BrowserSelectionChangedDelegate();
 
 		public delegate void OnBusyChanged(object sender, bool b);
+
+		private GItemCollection.OnItemAddedDelegate df;
 
 		public event GItemCollection.OnItemAddedDelegate OnBrowseItemAdded
 		{

@@ -14,7 +14,6 @@ using Grouper.Sfp;					// for native methods
 
 using WebClientUtils.Images;	// for the image providers
 
-using Grouper.Audio.Audio;
 
 namespace Grouper.CustomControls {
   /// <summary>

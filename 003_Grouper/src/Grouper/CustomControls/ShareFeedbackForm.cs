@@ -2,8 +2,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
-using Grouper.Resources;
-using BriraRex.Utilities;
+using Client = BriraRex;
 
 namespace Grouper.CustomControls
 {
@@ -20,6 +19,14 @@ namespace Grouper.CustomControls
 
 		public bool CancelShare = false;
 		public bool CanClose = false;
+		/// <summary>
+		/// True while files are being added; the form closes without asking only when it is false.
+		/// </summary>
+		public bool running
+		{
+			get { return !CanClose; }
+			set { CanClose = !value; }
+		}
 
 		public ShareFeedbackForm()
 		{

@@ -4,10 +4,10 @@ using System.Collections;
 using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
-using BriraRex.Utilities;
 using Grouper.Network;
 using Grouper.Sharing;
 using BriraRex.Browsing;
+using Client = BriraRex;
 
 namespace Grouper.CustomControls
 {

@@ -8,6 +8,7 @@ using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;
 using BriraRex.Browsing;
+using Client = BriraRex;
 
 namespace Grouper.CustomControls
 {

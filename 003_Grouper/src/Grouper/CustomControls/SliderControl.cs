@@ -77,6 +77,43 @@ namespace Grouper.CustomControls {
 			DoLayout();
 		}
 
+		protected bool smallSlider = true;
+
+		/// <summary>
+		/// The compact layout: the track joins the minus and plus buttons; otherwise they are
+		/// kept apart by a gap.
+		/// </summary>
+		[Category("Grouper"), DefaultValue(true)]
+		public bool SmallSlider {
+			get { return smallSlider; }
+			set { smallSlider = value; DoLayout(); }
+		}
+
+		/// <summary>
+		/// Places the minus button at the left, the plus button at the right and the track between
+		/// them, all centred vertically; finds the ball's zones.
+		/// </summary>
+		protected void DoLayout() {
+			mZone = Zone.FindZone(sliderZones, "Minus");
+			pZone = Zone.FindZone(sliderZones, "Plus");
+			sZone = Zone.FindZone(sliderZones, "Slider");
+			upZone = Zone.FindZone(sliderBallZones, "Up");
+			downZone = Zone.FindZone(sliderBallZones, "Down");
+			hoverZone = Zone.FindZone(sliderBallZones, "Hover");
+			disabledZone = Zone.FindZone(sliderBallZones, "Disabled");
+			if (mZone == null || pZone == null || sZone == null || upZone == null) {
+				minusRect = plusRect = sliderRect = Rectangle.Empty;
+				return;
+			}
+			int gap = smallSlider ? 0 : 4;
+			int cy = ClientRectangle.Height / 2;
+			minusRect = new Rectangle(0, cy - mZone.Bounds.Height / 2, mZone.Bounds.Width, mZone.Bounds.Height);
+			plusRect = new Rectangle(ClientRectangle.Width - pZone.Bounds.Width, cy - pZone.Bounds.Height / 2, pZone.Bounds.Width, pZone.Bounds.Height);
+			sliderRect = new Rectangle(minusRect.Right + gap, cy - sZone.Bounds.Height / 2,
+				Math.Max(upZone.Bounds.Width, plusRect.Left - gap - minusRect.Right - gap), sZone.Bounds.Height);
+			Invalidate();
+		}
+
 		protected override void Dispose(bool disposing) {
 			if (disposing && components != null) {
 				components.Dispose();

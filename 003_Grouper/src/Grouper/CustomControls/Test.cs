@@ -10,7 +10,6 @@ using Grouper.Network;
 using Grouper.Sharing;
 using Grouper.Sharing.Utils;
 using Grouper.CustomControls;
-using Grouper.CustomControls.Wizard;
 using Grouper.CustomControls.GHTML;
 
 namespace Grouper.CustomControls

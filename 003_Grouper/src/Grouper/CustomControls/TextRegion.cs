@@ -31,6 +31,46 @@ namespace Grouper.CustomControls {
 		private UIUtility.FormattedString formattedText;
 		private ArrayList underlineFonts;
 		private ArrayList formattedFonts;
+		protected Color textColorShadow = Color.Transparent, textColorShadowHover = Color.Transparent;
+		protected bool isTextBitmapped;
+
+		public TextRegion() {
+			SetStyle(ControlStyles.SupportsTransparentBackColor | ControlStyles.AllPaintingInWmPaint | ControlStyles.UserPaint | ControlStyles.DoubleBuffer | ControlStyles.ResizeRedraw, true);
+			formattedFonts = new ArrayList();
+			underlineFonts = new ArrayList();
+			textColor = Color.FromArgb(28, 49, 92);
+			textColorDisabled = Color.FromArgb(124, 136, 162);
+			textColorHover = Color.FromArgb(0, 84, 255);
+			hAlign = StringAlignment.Near;
+			vAlign = StringAlignment.Center;
+			_stringTreaming = StringTrimming.EllipsisCharacter;
+			formattedText = new UIUtility.FormattedString("");
+			InitializeComponent();
+		}
+
+		/// <summary>
+		/// Colour of the text's drop shadow (one pixel down and right); transparent draws none.
+		/// </summary>
+		[Category("Grouper")]
+		public Color TextColorShadow {
+			get { return textColorShadow; }
+			set { textColorShadow = value; Invalidate(); }
+		}
+
+		[Category("Grouper")]
+		public Color TextColorShadowHover {
+			get { return textColorShadowHover; }
+			set { textColorShadowHover = value; Invalidate(); }
+		}
+
+		/// <summary>
+		/// Kept for the elements that set it; the text is always drawn as text.
+		/// </summary>
+		[Category("Grouper")]
+		public bool IsTextBitmapped {
+			get { return isTextBitmapped; }
+			set { isTextBitmapped = value; }
+		}
 
 		
 		/// <summary>
@@ -367,6 +407,11 @@ namespace Grouper.CustomControls {
 
 		private void DrawText(Graphics g, StringFormat format, Color tc, Rectangle r) {
 			format.Trimming = StringTrimming;
+			Color shadow = mouseIn ? textColorShadowHover : textColorShadow;
+			if(shadow.A > 0 && Enabled) {
+				Rectangle sr = new Rectangle(r.X + 1, r.Y + 1, r.Width, r.Height);
+				formattedText.Draw(g, mouseIn ? underlineFonts : formattedFonts, shadow, format, sr);
+			}
 			// In the hover state, text is drawn with the underlined fonts.
 			if(mouseIn)
 				formattedText.Draw(g, underlineFonts, tc, format, r);

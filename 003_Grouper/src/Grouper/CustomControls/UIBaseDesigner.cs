@@ -7,8 +7,6 @@ using System.Windows.Forms.Design;
 using System.Drawing.Design;
 using System.Reflection.Emit;
 using Microsoft.Win32;
-using BriraRex.Controls.UI2;
-using BriraRex.Core;
 
 namespace Grouper.CustomControls {
 	public class UIBaseDesigner : System.Windows.Forms.Design.ParentControlDesigner {

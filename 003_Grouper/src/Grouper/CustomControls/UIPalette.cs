@@ -7,10 +7,7 @@ using System.Net.Sockets;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
-using Grouper.ClientServices;
 
-using Grouper.FormManagement;
-using Grouper.MediaManagement;
 
 using Grouper;
 using BriraRex.Core;

@@ -316,8 +316,9 @@ namespace Grouper.CustomControls
 			}
 		}
 
-		private void lfip_OnImageReady(int index, GItem gitem)
+		private void lfip_OnImageReady(int index, object item)
 		{
+			GItem gitem = item as GItem;
 			// Image, upload and profile events can be raised off the UI thread. They are re-posted
 			// with BeginInvoke so the list is only changed on the thread that owns it.
 			if (InvokeRequired)
@@ -713,7 +714,7 @@ namespace Grouper.CustomControls
 		#endregion
 
 		#region GList
-		public bool DrawGListSubItem(GList list, int itemIndex, int subItemIndex, System.Windows.Forms.PaintEventArgs e, System.Drawing.Rectangle r)
+		public bool DrawGListSubItem(GList list, int itemIndex, int subItemIndex, System.Windows.Forms.PaintEventArgs e, System.Drawing.Rectangle r, bool inList)
 		{
 			// Returning false lets the list draw the cell itself. Only the Progress cell of a
 			// running upload is drawn here.

@@ -2,9 +2,7 @@ namespace Grouper.CustomControls
 {
 	using BriraRex.Browsing;
 	using BriraRex.Core;
-	using BriraRex.DragAndDrop;
 	using Grouper.History;
-	using Grouper.MainWindow;
 	using Grouper.Network;
 	using Grouper.Sharing;
 	using System;

@@ -2,9 +2,7 @@ namespace Grouper.CustomControls
 {
 	using BriraRex.Browsing;
 	using BriraRex.Core;
-	using BriraRex.Core.Pages;
 	using Grouper.History;
-	using Grouper.MainWindow;
 	using Grouper.Network;
 	using Grouper.Network.UsersService;
 	using System;

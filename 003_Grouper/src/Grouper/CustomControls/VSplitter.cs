@@ -148,7 +148,7 @@ namespace Grouper.CustomControls
 			skin = s;
 			if( s != null )
 			{
-				bool status = Zone.ReadZones(skin, out z, out skinBitmap);
+				bool status = Zone.ReadZones(skin, ref z, ref skinBitmap);
 			}
 		}
 

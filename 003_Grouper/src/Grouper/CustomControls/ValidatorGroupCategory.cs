@@ -1,4 +1,3 @@
-using BriraRex.Network;
 using BriraRex.Forms;
 
 namespace Grouper.CustomControls
@@ -21,9 +20,14 @@ namespace Grouper.CustomControls
 			return null;
 		}
 
-		protected override string ErrorMessage()
+		protected override string ErrorMessage
 		{
-			return string.Format( "Please select a category for your group.");
+			get { return string.Format( "Please select a category for your group."); }
+		}
+
+		protected override string ErrorTitle
+		{
+			get { return "Invalid Group Category"; }
 		}
 	}
 }

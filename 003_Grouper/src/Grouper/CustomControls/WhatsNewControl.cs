@@ -4,8 +4,8 @@ using Grouper.Network;
 using System.IO;
 using System.Drawing;
 using System.Net;
-using Grouper.Common;
 using System.Windows.Forms;
+using UsersService = Grouper.Network.UsersService;
 
 namespace Grouper.CustomControls
 {

@@ -60,7 +60,7 @@ namespace Grouper.URLSharer
 
 		protected string GetUniqueName(string filename)
 		{
-			string dir = Core.App.DownloadedFilesFolder;
+			string dir = BriraRex.Core.App.DownloadedFilesFolder;
             dir = Path.Combine(dir, "WebLinks");
 			try
 			{

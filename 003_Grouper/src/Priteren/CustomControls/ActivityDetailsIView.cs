@@ -1,7 +1,6 @@
-namespace Priteren.CustomControls
+namespace Grouper.CustomControls
 {
 	using System.Collections;
-	using Priteren.History;
 
 	/// <summary>
 	/// Empty view of type Activity: no toolbar, no history item, no search, and node actions do

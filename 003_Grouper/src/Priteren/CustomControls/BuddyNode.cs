@@ -1,4 +1,4 @@
-namespace Priteren.CustomControls
+namespace Grouper.CustomControls
 {
 	using System;
 	using System.Collections;
@@ -7,16 +7,11 @@ namespace Priteren.CustomControls
     using System.Text;
     using System.Web;
     using System.Windows.Forms;
-    using BriraRex.Core.Web;
-	using Priteren.CustomControls;
+	using Grouper.CustomControls;
 	using BriraRex.Browsing;
-	using BriraRex.Events;
-	using Priteren.Network;
-	using Priteren.Sharing;	 
-	using Priteren.Utilities;
+	using Grouper.Network;
+	using Grouper.Sharing;	 
     using BriraRex.Core;
-	using BriraRex.Core.Pages;
-	using BriraRex.Plugins;
     using SHDocVw;
 
 	/// <summary>

@@ -1,8 +1,7 @@
 using System.Windows.Forms;
-using BriraRex.Events;
-using Priteren.Sharing;
+using Grouper.Sharing;
 
-namespace Priteren.CustomControls
+namespace Grouper.CustomControls
 {
 	/// <summary>
 	/// Node with no behaviour beyond GNode's defaults.

@@ -1,4 +1,4 @@
-namespace Priteren.CustomControls
+namespace Grouper.CustomControls
 {
 	using System;
 	using System.Drawing;
@@ -6,7 +6,7 @@ namespace Priteren.CustomControls
 	using System.ComponentModel;
 	using System.Runtime.CompilerServices;
 	using System.Windows.Forms;
-	using Priteren.Resources;
+	using Resources;
 
 	/// <summary>
 	/// Tab strip drawn from a skin, with a toolbar row, search bar and busy indicator; below them,
@@ -106,7 +106,7 @@ namespace Priteren.CustomControls
 
 			// Tab zones and skin are loaded before InitializeComponent; the toolbar and view
 			// rectangles depend on the "TabBackground" zone height.
-			bool found = Zone.ReadZones("ShareWindowTabs.xml", out tabzones, out tabskin);
+			bool found = Zone.ReadZones("ShareWindowTabs.xml", ref tabzones, ref tabskin);
 	
             toolbarskin = Resources.Manager.GetBitmap("ShareWindowToolBckgrnd.png");
 
@@ -203,9 +203,9 @@ namespace Priteren.CustomControls
 					// focused and the system asks for keyboard cues.
 					if( selected == tab && this.Focused )
 					{
-						bool showKeyboardCues;
-						bool enableFocusRectangles;
-						UIUtility.Singleton.GetUIState(this.Handle, out showKeyboardCues, out enableFocusRectangles);
+						bool showKeyboardCues = false;
+						bool enableFocusRectangles = false;
+						UIUtility.Singleton.GetUIState(this.Handle, ref showKeyboardCues, ref enableFocusRectangles);
 
 						if( showKeyboardCues )
 						{
@@ -626,9 +626,9 @@ namespace Priteren.CustomControls
 
 		private void InitializeComponent()
 		{
-			this.toolbar = new Priteren.CustomControls.GToolBar();
-			this.searchbar = new Priteren.CustomControls.GSearchBar();
-			this.balls = new Priteren.CustomControls.GBalls();
+			this.toolbar = new Grouper.CustomControls.GToolBar();
+			this.searchbar = new Grouper.CustomControls.GSearchBar();
+			this.balls = new Grouper.CustomControls.GBalls();
 			this.SuspendLayout();
 			// 
 			// toolbar

@@ -1,13 +1,10 @@
-namespace Priteren.CustomControls
+namespace Grouper.CustomControls
 {
 	using System;
 	using System.Windows.Forms;
 	using System.Web;
-	using Priteren.Sharing;
+	using Grouper.Sharing;
 	using BriraRex.Core;
-	using BriraRex.Core.Web;
-	using BriraRex.Events;
-	using BriraRex.Plugins;
 
 	/// <summary>
 	/// Social-network entry node; shows the branded search home page and offers to build a group

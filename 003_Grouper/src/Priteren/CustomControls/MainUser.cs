@@ -6,16 +6,16 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Xml;
 
-using Priteren.Sharing;
-using Priteren.Network;
+using Grouper.Sharing;
+using Grouper.Network;
 
 using BriraRex.Core;
 
-namespace Priteren.CustomControls {
-	public class MainUser : Priteren.CustomControls.UIBaseControl {
+namespace Grouper.CustomControls {
+	public class MainUser : Grouper.CustomControls.UIBaseControl {
 		public UserImageSelector userImageSelector;
-		private Priteren.CustomControls.TextRegion nickNameTextRegion;
-		private Priteren.CustomControls.TextRegion chatStatusRegion;
+		private Grouper.CustomControls.TextRegion nickNameTextRegion;
+		private Grouper.CustomControls.TextRegion chatStatusRegion;
 		private GUIElement guiInvite;
 		private GUIElement guiProfile;
 		private GUIElement guiChatStatus;
@@ -127,9 +127,9 @@ namespace Priteren.CustomControls {
 		#region Control [CodeGeneration="Component Designer"]
 		private void InitializeComponent() {
 			this.userImageSelector = new UserImageSelector();
-			this.nickNameTextRegion = new Priteren.CustomControls.TextRegion();
-			this.chatStatusRegion = new Priteren.CustomControls.TextRegion();
-			this.toolbar = new Priteren.CustomControls.GToolBar();
+			this.nickNameTextRegion = new Grouper.CustomControls.TextRegion();
+			this.chatStatusRegion = new Grouper.CustomControls.TextRegion();
+			this.toolbar = new Grouper.CustomControls.GToolBar();
 			this.guiInvite = new GUIElement();
 			this.guiProfile = new GUIElement();
 			this.guiChatStatus = new GUIElement();
@@ -156,7 +156,7 @@ namespace Priteren.CustomControls {
 			this.userImageSelector.Text = "";
 			this.userImageSelector.TooltipText = "This is your current profile picture. Click to change.";
 			this.userImageSelector.Visible = false;
-			this.userImageSelector.OnSelectionChanged += new Priteren.CustomControls.ImageSelector.SelectionChanged(this.OnUserImageChanged);
+			this.userImageSelector.OnSelectionChanged += new Grouper.CustomControls.ImageSelector.SelectionChanged(this.OnUserImageChanged);
 			// 
 			// nickNameTextRegion
 			// 

@@ -1,4 +1,4 @@
-namespace Priteren.CustomControls {
+namespace Grouper.CustomControls {
 	using System;
 	using System.Collections;
 	using System.IO;
@@ -8,22 +8,16 @@ namespace Priteren.CustomControls {
 
 	using BriraRex.Core;
 	using BriraRex.Utils;
-	using BriraRex.Interfaces;
 	using BriraRex.Forms;
 	using BriraRex.Browsing;
-	using BriraRex.Core.App;
 	using BriraRex.Glog;
-	using BriraRex.Interfaces.SharingComponents;
-	using BriraRex.Restructure;
-	using BriraRex.Restructure.Controls;
 
-	using Priteren.Network;
+	using Grouper.Network;
 
-	using Priteren.Sharing;
+	using Grouper.Sharing;
 
-	using ExceptionReporter;
 
-	using Priteren.CustomControls;
+	using Grouper.CustomControls;
 
 	public partial class ShareBrowser : PrimaryPanel, GICompare, GIDrawSubItems {
 		protected GImageIndex GetLargeTypeIcon(string s) {
@@ -38,13 +32,13 @@ namespace Priteren.CustomControls {
 
 		protected void SetFavoriteImage(GItemBrowser gitem) {
 			GImageIndex giiRank = null;
-			int nRank = gitem.PriterenItem.FavoriteRank;
+			int nRank = gitem.GrouperItem.FavoriteRank;
 			GImageIndex giiStarBright = ShareBrowser.kSTAR_BRIGHT_INDEX;
 			GImageIndex giiStarDull = null;
-			if (gitem.PriterenItem.CanHaveFavorite && gitem.PriterenItem.Owner == AppInstance.CurrentUser)
+			if (gitem.GrouperItem.CanHaveFavorite && gitem.GrouperItem.Owner == App.AppInstance.CurrentUser)
 				giiStarDull = ShareBrowser.kSTAR_DULL_INDEX;
 
-			switch (gitem.PriterenItem.FavoriteRank) {
+			switch (gitem.GrouperItem.FavoriteRank) {
 				case 1: giiRank = ShareBrowser.kSTAR_LEVEL_1; break;
 				case 2: giiRank = ShareBrowser.kSTAR_LEVEL_2; break;
 				case 3: giiRank = ShareBrowser.kSTAR_LEVEL_3; break;
@@ -67,14 +61,14 @@ namespace Priteren.CustomControls {
             GImageIndex giiDescr = null;
             // The owner sees a dull comment icon when there is no comment, as a place to add one.
             // Other users' items show an icon only when a non-empty comment exists.
-            if (gitem.PriterenItem.CanHaveComment && gitem.PriterenItem.Owner == AppInstance.CurrentUser) {
-                if (gitem.PriterenItem.HasComment && gitem.PriterenItem.Comment.Length > 0)
+            if (gitem.GrouperItem.CanHaveComment && gitem.GrouperItem.Owner == App.AppInstance.CurrentUser) {
+                if (gitem.GrouperItem.HasComment && gitem.GrouperItem.Comment.Length > 0)
                     giiDescr = ShareBrowser.kDESC_BRIGHT_INDEX;
                 else
                     giiDescr = ShareBrowser.kDESC_DULL_INDEX;
             }
             else {
-                if(gitem.PriterenItem.HasComment && gitem.PriterenItem.Comment.Length > 0)
+                if(gitem.GrouperItem.HasComment && gitem.GrouperItem.Comment.Length > 0)
 					giiDescr = ShareBrowser.kDESC_BRIGHT_INDEX;
             }
 
@@ -85,7 +79,7 @@ namespace Priteren.CustomControls {
 		protected void SetNewImage(GItemBrowser gitem, bool isNew) {
 			GImageIndex giiNew = null;
             // The current user's own items never show the new mark.
-            if (gitem.PriterenItem.Owner != AppInstance.CurrentUser)
+            if (gitem.GrouperItem.Owner != App.AppInstance.CurrentUser)
                 giiNew = isNew ? ShareBrowser.kNEW_INDEX : null;
             gitem.SubItems[0].DetailsModeImageIndexes[ShareBrowser.kNEW_D] = giiNew;
             gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kNEW_T] = giiNew;
@@ -103,16 +97,16 @@ namespace Priteren.CustomControls {
 				return;
 
 			// The cast to SharedFile assumes every SharedItem that reaches here is a SharedFile.
-			if (gitem.PriterenItem is SharedItem) {
-				string strPath = (gitem.PriterenItem as SharedFile).LocalPath;
+			if (gitem.GrouperItem is SharedItem) {
+				string strPath = (gitem.GrouperItem as SharedFile).LocalPath;
 				int index = lfip.Add(strPath, gitem);
 				if (index != -1)
 					gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_LOCAL_PROVIDER, index);
 			}
-			else if (gitem.PriterenItem is RemoteFile) {
+			else if (gitem.GrouperItem is RemoteFile) {
 				// A remote file already downloaded is thumbnailed from the local copy rather than
 				// fetched from the remote side.
-				UserDownload ud = _downloads == null ? null : _downloads.GetDownload((Priteren.Network.ItemID)gitem.PriterenItem.ID);
+				UserDownload ud = _downloads == null ? null : _downloads.GetDownload((Grouper.Network.ItemID)gitem.GrouperItem.ID);
 				if (ud != null && ud.LocalFileExists) {
 					string strPath = ud.LocalPath;
 					int index = lfip.Add(strPath, gitem);
@@ -120,7 +114,7 @@ namespace Priteren.CustomControls {
 						gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_LOCAL_PROVIDER, index);
 				}
 				else {
-					int index = rfip.Add((Priteren.Network.ItemID)gitem.PriterenItem.ID, gitem.PriterenItem.Name, gitem);
+					int index = rfip.Add((Grouper.Network.ItemID)gitem.GrouperItem.ID, gitem.GrouperItem.Name, gitem);
 					if (index != -1)
 						gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_REMOTE_PROVIDER, index);
 				}
@@ -142,7 +136,8 @@ namespace Priteren.CustomControls {
 				gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_REMOTE_PROVIDER, index);
 		}
 
-		void lfip_OnImageReady(int index, GItem gitem) {
+		void lfip_OnImageReady(int index, object item) {
+			GItem gitem = item as GItem;
 			if (this.InvokeRequired) {
 				LocalFileImageProvider.ImageReadyDelegate d = new LocalFileImageProvider.ImageReadyDelegate(lfip_OnImageReady);
 				this.BeginInvoke(d, new object[] { index, gitem });
@@ -169,6 +164,8 @@ namespace Priteren.CustomControls {
 			if (de != null)
 				de(this, busy);
 		}
+
+		private OnBusyChanged de;
 
 		public event OnBusyChanged BusyChanged {
 			[MethodImpl(MethodImplOptions.Synchronized)]
@@ -256,7 +253,7 @@ namespace Priteren.CustomControls {
 				return;
 			}
 
-			AppInstance.HostSettings.Stats.IncrFoldersBrowsed();
+			App.AppInstance.HostSettings.Stats.IncrFoldersBrowsed();
 
 			if (_buttonMode == ButtonMode.Glog)
 				ConfigureButtons(ButtonMode.Regular);
@@ -309,7 +306,7 @@ namespace Priteren.CustomControls {
 			// For a membership view, Up is enabled only when a membership handler is attached,
 			// matching btnUp_UserClicked.
 			if (folder is IBrowseMembership)
-				btnUp.Enabled = da != null;
+				btnUp.Enabled = BrowseUpFromMembershipEvent != null;
 			else
 				btnUp.Enabled = folder.ParentFolder != null;
 
@@ -347,7 +344,7 @@ namespace Priteren.CustomControls {
 
 		private void OnSelectionChange() {
 			UpdateMenuItems();
-			if (dd != null) dd();
+			if (OnBrowserSelectionChanged != null) OnBrowserSelectionChanged();
         }
 
 		private void GlogSelectionChanged(GlogItem gi) {
@@ -360,29 +357,29 @@ namespace Priteren.CustomControls {
 
 		public bool ActivateItem(IBrowseItem item, bool fAlwaysShowTransfers, string strPath) {
 			if (item is IBrowseFolder) {
-				AppInstance.Commands.ShowPrimaryWindowCommand(true);
+				App.AppInstance.Commands.ShowPrimaryWindowCommand(true);
 
 				IBrowseFolder folder = (IBrowseFolder)item;
 
-				if (this == AppInstance.PrimaryWindow.ShareBrowser)
-					AppInstance.PrimaryWindow.BrowseFolder(folder);
+				if (this == App.AppInstance.PrimaryWindow.ShareBrowser)
+					App.AppInstance.PrimaryWindow.BrowseFolder(folder);
 				else
 					this.Browse(folder);
 			}
 			else if (item is IMusicItem) {
-				AppInstance.PrimaryWindow.PlayerControl.AddMusicItem(item as IMusicItem, true, true, true);
+				App.AppInstance.PrimaryWindow.PlayerControl.AddMusicItem(item as IMusicItem, true, true, true);
 			} else if (item is SharedLive365StreamFile) {
-				AppInstance.PrimaryWindow.BrowseToLive365("http://portal.example/live365/index.aspx?" + ((SharedLive365StreamFile)item).Command + "&homepage="+((SharedLive365StreamFile)item).Homepage +
+				App.AppInstance.PrimaryWindow.BrowseToLive365("http://portal.example/live365/index.aspx?" + ((SharedLive365StreamFile)item).Command + "&homepage="+((SharedLive365StreamFile)item).Homepage +
 					"&name=" + ((SharedLive365StreamFile)item).Live365Title);
 			} else if (item is RemoteLive365Stream) {
-				AppInstance.PrimaryWindow.BrowseToLive365("http://portal.example/live365/index.aspx?" + ((RemoteLive365Stream)item).Command + "&homepage="+((RemoteLive365Stream)item).Homepage +
+				App.AppInstance.PrimaryWindow.BrowseToLive365("http://portal.example/live365/index.aspx?" + ((RemoteLive365Stream)item).Command + "&homepage="+((RemoteLive365Stream)item).Homepage +
 					"&name=" + ((RemoteLive365Stream)item).Live365Title);
 			} else {
 				bool fOk = item.Activate(strPath, null, true, false);
 
 				if (fOk) {
-					if (fAlwaysShowTransfers || (AppInstance.CurrentUser != null && AppInstance.CurrentUserSetting.TransfersSwitch))
-						AppInstance.PrimaryWindow.ShowTransfers();
+					if (fAlwaysShowTransfers || (App.AppInstance.CurrentUser != null && App.AppInstance.CurrentUserSetting.TransfersSwitch))
+						App.AppInstance.PrimaryWindow.ShowTransfers();
 					return true;
 				}
 			}
@@ -405,7 +402,7 @@ namespace Priteren.CustomControls {
 
 				// The filter is stored even when filtering is off, but the list is re-filtered
 				// only while the user setting is enabled.
-				if (AppInstance.CurrentUser == null || !AppInstance.CurrentUserSetting.FilterItems)
+				if (App.AppInstance.CurrentUser == null || !App.AppInstance.CurrentUserSetting.FilterItems)
 					return;
 
 				BrowseMgr_UpdateFolderEvent(CurrentFolder, false);
@@ -416,7 +413,7 @@ namespace Priteren.CustomControls {
 			get {
 				// Returns null unless a user is signed in with FilterItems on, so callers treat
 				// null as "show everything".
-				if (AppInstance.CurrentUser == null || !AppInstance.CurrentUserSetting.FilterItems)
+				if (App.AppInstance.CurrentUser == null || !App.AppInstance.CurrentUserSetting.FilterItems)
 					return null;
 				return this._filter;
 			}
@@ -426,8 +423,8 @@ namespace Priteren.CustomControls {
 			if (CurrentFolder == null)
 				return;
 
-			if (CurrentFolder is IBrowseMembership && da != null) {
-				da((IBrowseMembership)CurrentFolder);
+			if (CurrentFolder is IBrowseMembership && BrowseUpFromMembershipEvent != null) {
+				BrowseUpFromMembershipEvent((IBrowseMembership)CurrentFolder);
 				return;
 			}
 
@@ -456,7 +453,6 @@ namespace Priteren.CustomControls {
 			if (fsOld != null) fsOld.DateReferenced = DateTime.UtcNow;
 		}
 
-		delegate void UpdateFolderHandler(IBrowseFolder folder, bool fSort, DateTime lastBrowsed);
 
 		private void UpdateFolder(IBrowseFolder folder, bool fSort, DateTime lastBrowsed) {
 			// Refreshes can arrive from non-UI threads, so they are re-posted asynchronously to
@@ -489,7 +485,7 @@ namespace Priteren.CustomControls {
 								
 								// An existing row is removed when it is no longer a child or no
 								// longer passes the active filter.
-								if (!folder.HasChild((Priteren.Network.ItemLID)ibi.ID) || (fq != null && !fq.Matches(ibi)))
+								if (!folder.HasChild((Grouper.Network.ItemLID)ibi.ID) || (fq != null && !fq.Matches(ibi)))
 									Remove(gitem);
 							}
 						}
@@ -529,7 +525,7 @@ namespace Priteren.CustomControls {
 							
 							// Determine if the observed item is new based on whether its dates are greater than the lastBrowsed time
 							bool isNew = false;
-							IBrowseItem currentItem = gitem.PriterenItem;
+							IBrowseItem currentItem = gitem.GrouperItem;
 							if (currentItem != null) {
 
 								// New marks are never set for search results, memberships, glogs
@@ -627,7 +623,7 @@ namespace Priteren.CustomControls {
 		private void Remove(GItem glvi) {
 			list.Items.Remove(glvi);
 			IBrowseItem ibi = glvi.Tag as IBrowseItem;
-			if (ibi != null) _mapItemIDs.Remove((Priteren.Network.ItemID)ibi.ID);
+			if (ibi != null) _mapItemIDs.Remove((Grouper.Network.ItemID)ibi.ID);
 		}
 
 		public void AddItemFor(IBrowseItem child) {
@@ -645,7 +641,7 @@ namespace Priteren.CustomControls {
 
 			GItemBrowser gitem = new GItemBrowser();
 			gitem.Text = child.Name;
-			gitem.Tag = gitem.PriterenItem = child;
+			gitem.Tag = gitem.GrouperItem = child;
 			gitem.IsFolder = (child is IBrowseFolder) ? 1 : 0;
 
 			UpdateFields(gitem);
@@ -653,7 +649,7 @@ namespace Priteren.CustomControls {
 			list.Items.Add(gitem);
 			// The row is registered by item ID so later lookups match, and Remove undoes both
 			// steps.
-			_mapItemIDs[(Priteren.Network.ItemID)child.ID] = gitem;
+			_mapItemIDs[(Grouper.Network.ItemID)child.ID] = gitem;
 		}
 
 
@@ -662,7 +658,7 @@ namespace Priteren.CustomControls {
 			if (gitem == null)
 				return;
 
-			IBrowseItem item = gitem.PriterenItem;
+			IBrowseItem item = gitem.GrouperItem;
 			if (item == null)
 				return;
 
@@ -693,7 +689,7 @@ namespace Priteren.CustomControls {
 				}
 			}
 
-			if (item is Priteren.Sharing.SharedItem ||
+			if (item is Grouper.Sharing.SharedItem ||
 				(item is BriraRex.Browsing.GroupProxy && ((BriraRex.Browsing.GroupProxy)item).Owner.Host == ConnectionMgr.Host )) {
 				gitem.SubItems[8].Text = __strLocal;
                 gitem.SubItems[8].DetailsModeImageIndexes[kSTATUS_D] = kLOCAL_INDEX;
@@ -707,7 +703,7 @@ namespace Priteren.CustomControls {
 				// A remote item with a download in progress or finished shows the download's
 				// status text and local or download icon instead of "remote".
 				if (_downloads != null) {
-					UserDownload ud = _downloads.GetDownload((Priteren.Network.ItemID)item.ID);
+					UserDownload ud = _downloads.GetDownload((Grouper.Network.ItemID)item.ID);
 					if (ud != null) {
 						sStatus = ud.Status;
 						if (ud.IsCompleted) {
@@ -788,7 +784,7 @@ namespace Priteren.CustomControls {
 					// nothing is unshared.
 					foreach (IBrowseItem ibi in (ICollection)rgItems) {
 						ContainerItem ci = ibi.ParentFolder as ContainerItem;
-						if (ci != null && ci.IsWriteable && ((SharedItem)ci).Owner == AppInstance.CurrentUser) {
+						if (ci != null && ci.IsWriteable && ((SharedItem)ci).Owner == App.AppInstance.CurrentUser) {
 							ArrayList al = (ArrayList)ht[ci];
 							if (al == null)
 								ht[ci] = al = new ArrayList();
@@ -813,7 +809,7 @@ namespace Priteren.CustomControls {
 					}
 
 					if (c != 0)
-						AppInstance.HostSettings.Stats.IncrNewUnsharedItems(c);
+						App.AppInstance.HostSettings.Stats.IncrNewUnsharedItems(c);
 				}
 			}
 		}

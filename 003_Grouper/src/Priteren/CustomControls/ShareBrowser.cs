@@ -6,17 +6,13 @@ using System.Collections;
 using BriraRex.Core;
 using BriraRex.Forms;
 using BriraRex.Player;
-using BriraRex.Utilities;
 using BriraRex.Browsing;
-using BriraRex.Mail;
-using Utils;
-using Priteren.Network;
-using Priteren.Network.Commands;
-using Priteren.Sharing;
+using Grouper.Network;
+using Grouper.Sharing;
 using Shell32;
 using System.IO;
 
-namespace Priteren.CustomControls
+namespace Grouper.CustomControls
 {
     /// <summary>
     /// ShareBrowser.

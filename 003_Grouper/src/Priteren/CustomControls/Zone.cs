@@ -6,9 +6,9 @@ using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.Xml;
 
-using Priteren.Resources;
+using Resources;
 
-namespace Priteren.CustomControls
+namespace Grouper.CustomControls
 {
 	/// <summary>
 	/// Helper class for dealing with zones in bitmaps

@@ -1,6 +1,6 @@
 using System;
 
-namespace Priteren.Network
+namespace Grouper.Network
 {
 	public enum ItemRootIDValue : int
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 
-namespace Priteren.Network
+namespace Grouper.Network
 {
 	/// <summary>
 	/// Interface for receiving calls from the ConnectionManager

@@ -1,7 +1,7 @@
 using System;
 using System.Net;
 
-namespace Priteren.Network
+namespace Grouper.Network
 {
 	/// <summary>
 	/// Records routing events for bridged and direct connections through a Router.

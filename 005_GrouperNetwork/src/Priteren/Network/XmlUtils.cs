@@ -2,10 +2,10 @@ using System;
 using System.Xml;
 using System.Management;
 using System.Drawing;
-using Priteren.WebClientUtils;
-using Priteren.Network.UsersService;
+using Grouper.WebClientUtils;
+using Grouper.Network.UsersService;
 
-namespace Priteren.Network
+namespace Grouper.Network
 {
 	/// <summary>
 	/// Typed attribute readers share one contract: return true only when the attribute exists and
@@ -299,6 +299,24 @@ namespace Priteren.Network
 			}
 
 			value = UserID.Invalid;
+			return false;
+		}
+
+		public static bool Read(XmlElement elt, string strAttr, out Guid value)
+		{
+			if (Read(elt, strAttr, out string guidString))
+			{
+				try
+				{
+					value = new Guid(guidString);
+					return true;
+				}
+				catch
+				{
+				}
+			}
+
+			value = Guid.Empty;
 			return false;
 		}
 

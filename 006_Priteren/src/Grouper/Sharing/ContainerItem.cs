@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using System.Collections;
 using System.Threading;
 using Grouper.Network;
-using Grouper.Utility;
 
 namespace Grouper.Sharing
 {

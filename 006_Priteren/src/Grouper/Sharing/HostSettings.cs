@@ -10,10 +10,11 @@ using Microsoft.Win32;
 using Grouper.Sharing.Utils;
 using Grouper.WebClientUtils;
 using Grouper.Network;
+using UsersService = Grouper.Network.UsersService;
 
 namespace Grouper.Sharing
 {
-	public class HostSettings : ContainerItem
+	public class HostSettings : ContainerItem, IDownloadSettings
 	{
         //
         // Constants
@@ -362,13 +363,13 @@ namespace Grouper.Sharing
                         loginDoc.Load(strSettingFileName);
                         if (!InitializeFromXML(loginDoc.DocumentElement))
                         {
-                            return UsersService.StartHostResCode.server_error;
+                            return UsersService.StartHostResCode.InternalServerError;
                         }
                     }
                     catch (Exception)
                     {
                         _idHost = UsersService.HostID.Invalid;
-                        return UsersService.StartHostResCode.server_error;
+                        return UsersService.StartHostResCode.InternalServerError;
                     }
                 }
 
@@ -388,15 +389,15 @@ namespace Grouper.Sharing
                     {
                         // No idea what to do here.  Should never happen.  None of the [Out] params get set
 
-                        case UsersService.CreateHostResCode.server_error:
-                            return UsersService.StartHostResCode.server_error;
+                        case UsersService.CreateHostResCode.InternalServerError:
+                            return UsersService.StartHostResCode.InternalServerError;
 
                         // Server is telling us the idDistro is invalid, which means we can't persist our settings
 
-                        case UsersService.CreateHostResCode.distro_invalid:
-                            return UsersService.StartHostResCode.key_invalid;
+                        case UsersService.CreateHostResCode.AbortClient:
+                            return UsersService.StartHostResCode.BadSettings;
 
-                        case UsersService.CreateHostResCode.success:
+                        case UsersService.CreateHostResCode.OK:
                             break;
 
                         default:
@@ -458,7 +459,7 @@ namespace Grouper.Sharing
 
                 // Stats are only created on a successful start, so Stats stays null after any
                 // failure.
-                if (res == UsersService.StartHostResCode.success || res == UsersService.StartHostResCode.multiinstance_override)
+                if (res == UsersService.StartHostResCode.OK)
                 {
                     _fForceReportStats = fForceReportStats;
                     _fTestStats = fTestStats;
@@ -681,19 +682,19 @@ namespace Grouper.Sharing
             {
                 // The host id and listen port are required. Without either, loading fails and
                 // Initialize reports server_error.
-                if (!XmlUtils.Read(elt, "id", ref _idHost) ||
-                    !XmlUtils.Read(elt, "port-listen", ref _nPortListen))
+                if (!XmlUtils.Read(elt, "id", out _idHost) ||
+                    !XmlUtils.Read(elt, "port-listen", out _nPortListen))
                 {
                     return false;
                 }
                 _fForceNonRoutable = XmlUtils.Read(elt, "non-routable");
 
-                XmlUtils.Read(elt, "last-email", ref _strLastLogin);
+                XmlUtils.Read(elt, "last-email", out _strLastLogin);
                 XmlNodeList lastEmailList = elt.SelectNodes("last-email-list");
                 foreach (XmlElement EmailElement in lastEmailList)
                 {
                     string strEmail = "";
-                    XmlUtils.Read(EmailElement, "email", ref strEmail);
+                    XmlUtils.Read(EmailElement, "email", out strEmail);
                     // Blank and duplicate addresses are skipped, so the remembered list stays
                     // unique.
                     if (strEmail != "" && !_lastEmailList.Contains(strEmail))
@@ -701,16 +702,16 @@ namespace Grouper.Sharing
                         _lastEmailList.Add(strEmail);
                     }
                 }
-                XmlUtils.Read(elt, "auto-login", ref _fAutoLogin);
+                XmlUtils.Read(elt, "auto-login", out _fAutoLogin);
                 // The hashes are read only when auto-login was saved as true, which mirrors how
                 // Persist writes them.
                 if (_fAutoLogin)
                 {
-                    XmlUtils.Read(elt, "last-hash", ref _strPasswordHash);
-                    XmlUtils.Read(elt, "jalvetra-pword-hash", ref _strJalvetraPasswordHash);
+                    XmlUtils.Read(elt, "last-hash", out _strPasswordHash);
+                    XmlUtils.Read(elt, "jalvetra-pword-hash", out _strJalvetraPasswordHash);
                 }
 
-                XmlUtils.Read(elt, "key", ref _strKey);
+                XmlUtils.Read(elt, "key", out _strKey);
 
                 //
                 // Manage upstream connection and bandwidth
@@ -718,12 +719,12 @@ namespace Grouper.Sharing
 
                 // Newer versions
                 //
-                if (!XmlUtils.Read(elt, "upstreamConnectionSpeed", ref upstreamConnectionSpeed))
+                if (!XmlUtils.Read(elt, "upstreamConnectionSpeed", out upstreamConnectionSpeed))
                 {
                     // Legacy versions
                     //
                     int iULLimitKB = 0;
-                    if (!XmlUtils.Read(elt, "upstream-kbps-limit", ref iULLimitKB))
+                    if (!XmlUtils.Read(elt, "upstream-kbps-limit", out iULLimitKB))
                     {
                         // First time, no previous settings
                         //
@@ -760,11 +761,11 @@ namespace Grouper.Sharing
                     // Newer settings
                     //
 
-                    if (!XmlUtils.Read(elt, "upstreamConnection", ref upstreamConnection))
+                    if (!XmlUtils.Read(elt, "upstreamConnection", out upstreamConnection))
                     {
                         upstreamConnection = DEFAULT_UPSTREAM_CONNECTION;
                     }
-                    if (!XmlUtils.Read(elt, "upstreamConnectionAllocation", ref upstreamConnectionAllocation))
+                    if (!XmlUtils.Read(elt, "upstreamConnectionAllocation", out upstreamConnectionAllocation))
                     {
                         upstreamConnectionAllocation = DEFAULT_UPSTREAM_CONNECTION_ALLOCATION;
                     }
@@ -796,7 +797,7 @@ namespace Grouper.Sharing
                 string strDownloadsPath = null;
                 // The path from the file overrides the one passed to Initialize only when the
                 // attribute is present.
-                if (XmlUtils.Read(elt, "downloads-path", ref strDownloadsPath))
+                if (XmlUtils.Read(elt, "downloads-path", out strDownloadsPath))
                 {
                     _strDownloadsPath = strDownloadsPath;
                 }
@@ -806,14 +807,14 @@ namespace Grouper.Sharing
                     // The element name is misleading: each node is a port-connect element, and
                     // nodes that do not parse are skipped. Entries are appended to the existing
                     // list, so loading twice adds ports twice.
-                    if (XmlUtils.Read(movie, ref nPort))
+                    if (XmlUtils.Read(movie, out nPort))
                     {
                         _rgPortsConnect.Add(nPort);
                     }
                 }
                 // A missing attribute means older files still get the firewall configured
                 // automatically.
-                if (!XmlUtils.Read(elt, "auto-config-firewall", ref _fAutoConfigFirewall))
+                if (!XmlUtils.Read(elt, "auto-config-firewall", out _fAutoConfigFirewall))
                 {
                     _fAutoConfigFirewall = true;
                 }

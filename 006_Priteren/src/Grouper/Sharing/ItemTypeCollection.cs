@@ -19,19 +19,19 @@ namespace Grouper.Sharing
 
 			_rgTypes[ (int)ItemTypes.Item ] = SharedItem.AdapterInstance;
 			_rgTypes[ (int)ItemTypes.Host ] = HostSettings.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.UserSettings ] = UserSettings.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.Member ] = Membership.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.User ] = UserSettings.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.Membership ] = Membership.AdapterInstance;
 			_rgTypes[ (int)ItemTypes.Glog ] = Glog.AdapterInstance;
 			_rgTypes[ (int)ItemTypes.GlogEntry ] = GlogEntry.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.GlogModCounter ] = GlogModCount.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.ReferenceItem ] = SharedItemReference.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.ReferenceFolder ] = SharedFolderReference.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.GlogModCount ] = GlogModCount.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.ItemReference ] = SharedItemReference.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.FolderReference ] = SharedFolderReference.AdapterInstance;
 
 			_rgTypes[ (int)ItemTypes.Folder ] = SharedFolder.AdapterInstance;
 			_rgTypes[ (int)ItemTypes.File   ] = SharedFile.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.Audio  ] = SharedAudioFile.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.Video  ] = SharedVideoFile.AdapterInstance;
-			_rgTypes[ (int)ItemTypes.Image  ] = SharedImageFile.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.AudioFile ] = SharedAudioFile.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.VideoFile ] = SharedVideoFile.AdapterInstance;
+			_rgTypes[ (int)ItemTypes.ImageFile ] = SharedImageFile.AdapterInstance;
 		}
 
 							  

@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Xml;
 using Grouper.Network;
-using Grouper.Tools;
 
 namespace Grouper.Sharing
 {

@@ -221,7 +221,7 @@ namespace Grouper.Sharing
                     nServerPort, fForceNonRoutable, fAllowMultiInstances, fEnableWatchdog,
                     fForceReportStats, fTestStats, fDbErrors);
 				
-				if (code == StartHostResCode.Ok || code == StartHostResCode.Desktop)
+				if (code == StartHostResCode.OK)
 				{
 					_hostSettings = set;
 					_hostSettings.LoadUserSettings();
@@ -383,7 +383,7 @@ namespace Grouper.Sharing
 			XmlElement elInvalidBlockNotice = docRequest.DocumentElement;
 
 			Guid guidTransferID = Guid.Empty;
-			XmlUtils.Read(elInvalidBlockNotice, "tid", ref guidTransferID);
+			XmlUtils.Read(elInvalidBlockNotice, "tid", out guidTransferID);
 			if (guidTransferID == Guid.Empty)
 				return;
 
@@ -486,7 +486,7 @@ namespace Grouper.Sharing
 						break;
 					}
 
-					if (type == ConnectionTypes.UDP) // every stream request is accepted
+					if (type == ConnectionTypes.LAN) // every stream request is accepted
 					{
 						Stream fs = new FileStream(file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read);
 						resp.SetBody(fs, true, false, true, _cm.BandwidthManager, TransferType.Stream, true);
@@ -531,7 +531,7 @@ namespace Grouper.Sharing
 							{
 								Stream stm = _cacheTranscoder.GetStream(file.ID, file.LocalPath);
 
-								resp.SetBody(stm, true, false, true, _cm.BandwidthManager, TransferType.Stream, type == ConnectionTypes.UDP);
+								resp.SetBody(stm, true, false, true, _cm.BandwidthManager, TransferType.Stream, type == ConnectionTypes.LAN);
 
 								_mapUpStreams[hostSource] = new WeakReference(stm);
 
@@ -764,12 +764,12 @@ namespace Grouper.Sharing
 							if (strResource == "all" || strResource == "peers")
 							{
 								Trace.WriteLine("OnDownloadRequest: looking for peers");
-								foreach (UserP2PUpload up in uploads.FindP2PUploads(fileTo))
+								foreach (UserP2PUpload upPeer in uploads.FindP2PUploads(fileTo))
 								{
 									// don't report connections that have no associated user
-									if (up.User != null)
+									if (upPeer.User != null)
 									{
-										peers.Add(up.User.Host);
+										peers.Add(upPeer.User.Host);
 										// no need to return more than 40 peers
 										if (peers.Count >= 40)
 											break;
@@ -1006,7 +1006,7 @@ namespace Grouper.Sharing
 						resp.AddHeader("resource", strResource);
 						resp.AddHeader("flen", cbFile);
 
-						resp.SetBody(up.Stream, true, false, false, _cm.BandwidthManager, TransferType.FileDownload, type == ConnectionTypes.UDP);
+						resp.SetBody(up.Stream, true, false, false, _cm.BandwidthManager, TransferType.File, type == ConnectionTypes.LAN);
 
 						Trace.WriteLine("responding successfully to download request");
 					}
@@ -1105,7 +1105,7 @@ namespace Grouper.Sharing
 									resp.AddHeader("sid", guidSearchID);
 
 									QueuedStream stm = new QueuedStream("Search");
-                                    resp.SetBody(stm, true, false, true, _cm.BandwidthManager, TransferType.Search, type == ConnectionTypes.UDP);
+                                    resp.SetBody(stm, true, false, true, _cm.BandwidthManager, TransferType.Search, type == ConnectionTypes.LAN);
 									folderRoot.BeginSearch(query, stm, guidSearchID);
 								}
 							}
@@ -1139,7 +1139,7 @@ namespace Grouper.Sharing
         {
             QueuedStream stm = new QueuedStream("Thumbnails");
             resp.AddHeader("download-type", "thumbnails");
-            resp.SetBody(stm, true, false, true, _cm.BandwidthManager, TransferType.Thumbnails, type == ConnectionTypes.UDP);
+            resp.SetBody(stm, true, false, true, _cm.BandwidthManager, TransferType.Thumbnail, type == ConnectionTypes.LAN);
 
             if (tag != null)
                 _setThumbnailTags.Add(tag);
@@ -1231,7 +1231,7 @@ namespace Grouper.Sharing
 						if (!resp.GetHeader("download-status", out strStatus))
 						{
 							Stream stm = MeteredStream.Create(resp.DecryptedBody, _cm.BandwidthManager, TransferType.Stream,
-								TransferDirection.Download, type);
+								TransferDirection.Down, type);
 							fHandled = _cm.ReplyWithStream(guidStreamDescriptor, stm);
 
 							HostSettings.Stats.IncrDownStreams();
@@ -1315,8 +1315,8 @@ namespace Grouper.Sharing
 								inventorySource = new BlockInventory(cbFileLen, strInventory);
 							}
 
-							Stream stmResp = MeteredStream.Create(resp.DecryptedBody, _cm.BandwidthManager, TransferType.FileDownload,
-								TransferDirection.Download, type);
+							Stream stmResp = MeteredStream.Create(resp.DecryptedBody, _cm.BandwidthManager, TransferType.File,
+								TransferDirection.Down, type);
 							
 							fHandled = us.HandleDownloadResponse(hostSource, group, resp.Connection, stmResp, guidTransfer, strStatus, 
 								rootHash, cbFileLen, inventorySource, strResourceType, rangeBody);
@@ -1349,8 +1349,8 @@ namespace Grouper.Sharing
                             if (tag != null)
                                 _setThumbnailTags.Add(tag);
 
-						    Stream stmMetered = MeteredStream.Create(resp.DecryptedBody, _cm.BandwidthManager, TransferType.Thumbnails,
-							    TransferDirection.Download, type);
+						    Stream stmMetered = MeteredStream.Create(resp.DecryptedBody, _cm.BandwidthManager, TransferType.Thumbnail,
+							    TransferDirection.Down, type);
 						    using (stmMetered)
 						    {
 					            XmlTextReader reader = new XmlTextReader(stmMetered);

@@ -464,11 +464,11 @@ namespace Grouper.Sharing {
 							int Gs0Overflows						= 0;
 							bool Gs0Closed							= false;
 
-							XmlUtils.Read(doc.DocumentElement, "start-time", ref Gs0Time);
-							XmlUtils.Read(doc.DocumentElement, "start-ms", ref Gs0Ms);
-							XmlUtils.Read(doc.DocumentElement, "last-ms", ref Gs0LastMs);
-							XmlUtils.Read(doc.DocumentElement, "overflows", ref Gs0Overflows);
-							XmlUtils.Read(doc.DocumentElement, "closed", ref Gs0Closed);
+							XmlUtils.Read(doc.DocumentElement, "start-time", out Gs0Time);
+							XmlUtils.Read(doc.DocumentElement, "start-ms", out Gs0Ms);
+							XmlUtils.Read(doc.DocumentElement, "last-ms", out Gs0LastMs);
+							XmlUtils.Read(doc.DocumentElement, "overflows", out Gs0Overflows);
+							XmlUtils.Read(doc.DocumentElement, "closed", out Gs0Closed);
 							
 							// End of the old session = start-time + last-ms + overflows × 2147483
 							// s − start-ms. Example: start-ms 1000, last-ms 61000, no overflows
@@ -525,44 +525,44 @@ namespace Grouper.Sharing {
 
 							bool Gp0Closed							= false;
 							bool Gp0PeriodCrashed					= false;
-							XmlUtils.Read(doc.DocumentElement, "period-local-start-time", ref Gp1LocalTime);
-							XmlUtils.Read(doc.DocumentElement, "period-server-start-time", ref Gp1ServerTime);
-							XmlUtils.Read(doc.DocumentElement, "closed", ref Gp0Closed);
-							XmlUtils.Read(doc.DocumentElement, "period-crashed", ref Gp0PeriodCrashed);
+							XmlUtils.Read(doc.DocumentElement, "period-local-start-time", out Gp1LocalTime);
+							XmlUtils.Read(doc.DocumentElement, "period-server-start-time", out Gp1ServerTime);
+							XmlUtils.Read(doc.DocumentElement, "closed", out Gp0Closed);
+							XmlUtils.Read(doc.DocumentElement, "period-crashed", out Gp0PeriodCrashed);
 
 							// A missing attribute leaves that counter at 0. The shared value
 							// variable is written only when Read reports success.
-							if (XmlUtils.Read(doc.DocumentElement, "period-new-shared-items", ref value)) si.periodNewSharedItems					= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-new-unshared-items", ref value)) si.periodNewUnsharedItems				= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-downloads-started", ref value)) si.periodDownloadsStarted				= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-down-streams", ref value)) si.periodDownStreams							= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-instant-messages-sent", ref value)) si.periodInstantMessagesSent			= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-searches-requested", ref value)) si.periodSearchesRequested				= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-glog-entries-posted", ref value)) si.periodGlogEntriesPosted			= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-peak-up-bps", ref value)) si.periodPeakUpBps								= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-peak-down-bps", ref value)) si.periodPeakDownBps							= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-gurls-handled", ref value)) si.periodGurlsHandled						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-potential-ads-served", ref value)) si.periodPotentialAdsServed			= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-all-video-groovies-created", ref value)) si.periodAllVideoGrooviesCreated	= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-all-picture-groovies-created", ref value)) si.periodAllPictureGrooviesCreated= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-mixed-groovies-created", ref value)) si.periodMixedGrooviesCreated			= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-publicly-shared-groovies-created", ref value)) si.periodPubliclySharedGrooviesCreated = value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-privately-shared-groovies-created", ref value)) si.periodPrivatelySharedGrooviesCreated = value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-camera-imports", ref value)) si.periodCameraImports						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-adobepa-imports", ref value)) si.periodAdobePAImports					= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-private-downloads-started", ref value)) si.periodPrivateDownloadsStarted	= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-public-downloads-started", ref value)) si.periodPublicDownloadsStarted					= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-lan-connections", ref value)) si.periodLanConnections							= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-nat-punch-connections", ref value)) si.periodP2PConnections						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-direct-connections", ref value)) si.periodDirectConnections						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-none-connections", ref value)) si.periodNoneConnections						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-full-connections", ref value)) si.periodFullConnections						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-reverse-connections", ref value)) si.periodReverseConnections						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-started", ref value)) si.periodPublicUploadsStarted						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period_public-uploads-completed", ref value)) si.periodPublicUploadsCompleted						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-thumbnail-errors", ref value)) si.periodPublicUploadsThumbnailErrors						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-transcode-errors", ref value)) si.periodPublicUploadsTranscodeErrors						= value;
-							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-uploading-errors", ref value)) si.periodPublicUploadsUploadingErrors						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-new-shared-items", out value)) si.periodNewSharedItems					= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-new-unshared-items", out value)) si.periodNewUnsharedItems				= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-downloads-started", out value)) si.periodDownloadsStarted				= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-down-streams", out value)) si.periodDownStreams							= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-instant-messages-sent", out value)) si.periodInstantMessagesSent			= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-searches-requested", out value)) si.periodSearchesRequested				= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-glog-entries-posted", out value)) si.periodGlogEntriesPosted			= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-peak-up-bps", out value)) si.periodPeakUpBps								= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-peak-down-bps", out value)) si.periodPeakDownBps							= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-gurls-handled", out value)) si.periodGurlsHandled						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-potential-ads-served", out value)) si.periodPotentialAdsServed			= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-all-video-groovies-created", out value)) si.periodAllVideoGrooviesCreated	= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-all-picture-groovies-created", out value)) si.periodAllPictureGrooviesCreated= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-mixed-groovies-created", out value)) si.periodMixedGrooviesCreated			= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-publicly-shared-groovies-created", out value)) si.periodPubliclySharedGrooviesCreated = value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-privately-shared-groovies-created", out value)) si.periodPrivatelySharedGrooviesCreated = value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-camera-imports", out value)) si.periodCameraImports						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-adobepa-imports", out value)) si.periodAdobePAImports					= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-private-downloads-started", out value)) si.periodPrivateDownloadsStarted	= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-public-downloads-started", out value)) si.periodPublicDownloadsStarted					= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-lan-connections", out value)) si.periodLanConnections							= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-nat-punch-connections", out value)) si.periodP2PConnections						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-direct-connections", out value)) si.periodDirectConnections						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-none-connections", out value)) si.periodNoneConnections						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-full-connections", out value)) si.periodFullConnections						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-reverse-connections", out value)) si.periodReverseConnections						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-started", out value)) si.periodPublicUploadsStarted						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period_public-uploads-completed", out value)) si.periodPublicUploadsCompleted						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-thumbnail-errors", out value)) si.periodPublicUploadsThumbnailErrors						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-transcode-errors", out value)) si.periodPublicUploadsTranscodeErrors						= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-public-uploads-uploading-errors", out value)) si.periodPublicUploadsUploadingErrors						= value;
 
 							//
 							// IMPLEMENTATION NOTE: Since setting the period-crashed flag to true just below

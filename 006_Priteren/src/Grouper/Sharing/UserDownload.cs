@@ -12,7 +12,7 @@ using Grouper.WebClientUtils;
 
 namespace Grouper.Sharing
 {
-	public class UserDownload
+	public partial class UserDownload
 	{
 		/*** P/INVOKE **************************************************************/
 
@@ -381,12 +381,12 @@ namespace Grouper.Sharing
 
 		protected bool Initialize(XmlElement elt, UserDownloads parent)
 		{
-			XmlUtils.Read(elt, "remotepath", ref _strRemotePath);
+			XmlUtils.Read(elt, "remotepath", out _strRemotePath);
 			
 			Guid idFile = Guid.Empty;
 			// A "file" value that parses as a GUID marks a record this code refuses to load. It is
 			// dropped by returning false.
-			if (XmlUtils.Read(elt, "file", ref idFile))
+			if (XmlUtils.Read(elt, "file", out idFile))
 			{
 				String strNewFileName = Path.GetFileNameWithoutExtension(FileName) + "_" + idFile.ToString() + Path.GetExtension(FileName);
 				File.Delete(strNewFileName);
@@ -399,31 +399,31 @@ namespace Grouper.Sharing
 
 			// root-hash
 			_rootHash = null;
-			bool fRootHash = XmlUtils.Read(elt, "root-hash", ref _rootHash);
+			bool fRootHash = XmlUtils.Read(elt, "root-hash", out _rootHash);
 
 			// A record without group, file and parent IDs is taken as a swarm-tracked download. It
 			// is kept only if it has a root hash, because that is its only identity.
-			if (!XmlUtils.Read(elt, "group", ref _idGroup) ||
-				!XmlUtils.Read(elt, "file", ref _idFile) ||
-				!XmlUtils.Read(elt, "parent", ref _idParent))
+			if (!XmlUtils.Read(elt, "group", out _idGroup) ||
+				!XmlUtils.Read(elt, "file", out _idFile) ||
+				!XmlUtils.Read(elt, "parent", out _idParent))
 			{
 				_fGloballyTracked = true;
 				if (!fRootHash)
 					return false;
 			}
 		
-			if (!XmlUtils.Read(elt, "user", ref _idUser))
+			if (!XmlUtils.Read(elt, "user", out _idUser))
 				_idUser = UserID.Invalid;
 		
-			if (!XmlUtils.Read(elt, "media", ref _idMedia))
+			if (!XmlUtils.Read(elt, "media", out _idMedia))
 				_idMedia = -1;
 
-			XmlUtils.Read(elt, "hide", ref _fHide);
+			XmlUtils.Read(elt, "hide", out _fHide);
 
-			XmlUtils.Read(elt, "completed", ref _dateCompleted);
+			XmlUtils.Read(elt, "completed", out _dateCompleted);
 
 			string strLocalFull = null;
-			if (XmlUtils.Read(elt, "localpath", ref strLocalFull))
+			if (XmlUtils.Read(elt, "localpath", out strLocalFull))
 			{
 				string strLocalUser;
 				string strRemote;
@@ -459,9 +459,9 @@ namespace Grouper.Sharing
 			}
 			else
 			{
-				XmlUtils.Read(elt, "local-root", ref _strLocalRoot);
-				XmlUtils.Read(elt, "local-path", ref _strLocalRelativePath);
-				XmlUtils.Read(elt, "user-name", ref _strRemoteUserName);
+				XmlUtils.Read(elt, "local-root", out _strLocalRoot);
+				XmlUtils.Read(elt, "local-path", out _strLocalRelativePath);
+				XmlUtils.Read(elt, "user-name", out _strRemoteUserName);
 			}
 
 			if (_strRemotePath == null)
@@ -505,10 +505,10 @@ namespace Grouper.Sharing
 			}
 			else
 			{
-				XmlUtils.Read(elt, "length", ref _cbLength);
-				XmlUtils.Read(elt, "received", ref _cbDownloaded);
-				XmlUtils.Read(elt, "paused", ref _fPaused);
-				XmlUtils.Read(elt, "open", ref _fOpenWhenDone);
+				XmlUtils.Read(elt, "length", out _cbLength);
+				XmlUtils.Read(elt, "received", out _cbDownloaded);
+				XmlUtils.Read(elt, "paused", out _fPaused);
+				XmlUtils.Read(elt, "open", out _fOpenWhenDone);
 
 				_biDownloaded = new BlockInventory(_cbLength, false);
 				_biVerified = new BlockInventory(_cbLength, false);
@@ -517,8 +517,8 @@ namespace Grouper.Sharing
 				_nVerifiedBlocks = 0;
 			}
 
-			XmlUtils.Read(elt, "requested", ref _dateRequested);
-			XmlUtils.Read(elt, "started", ref _dateStarted);
+			XmlUtils.Read(elt, "requested", out _dateRequested);
+			XmlUtils.Read(elt, "started", out _dateStarted);
 
 			return true;
 		}
@@ -1462,7 +1462,7 @@ namespace Grouper.Sharing
 					Trace.WriteLine("UserDownload.Resume: " + FileName + " -- " + _nDownloadedBlocks + " downloaded, " + _nVerifiedBlocks + " verified");
 
 					_fDownloading = true;
-					_meter = new BandwidthMeter(null, TransferType.Download, TransferDirection.Outgoing);
+					_meter = new BandwidthMeter(null, TransferType.File, TransferDirection.Down);
 
 					if (!IsGloballyTracked && FileID != Grouper.Network.ItemID.Invalid)
 					{
@@ -2717,9 +2717,9 @@ namespace Grouper.Sharing
 					{
 						switch (peer.HttpConnection.ConnectionType)
 						{
-							case ConnectionTypes.Direct:
-								return ConnectionTypes.Direct;
-							case ConnectionTypes.Http:
+							case ConnectionTypes.Normal:
+								return ConnectionTypes.Normal;
+							case ConnectionTypes.Web:
 								fHTTP = true;
 								break;
 						}
@@ -2727,7 +2727,7 @@ namespace Grouper.Sharing
 				}
 
 				if (fHTTP)
-					return ConnectionTypes.Http;
+					return ConnectionTypes.Web;
 
 				return 0;
 			}

@@ -8,6 +8,7 @@ namespace Grouper.Sharing {
 	using System.Globalization;
 
 	using Grouper.Network;
+	using UsersService = Grouper.Network.UsersService;
 
 	using Grouper.WebClientUtils;
 
@@ -463,7 +464,7 @@ namespace Grouper.Sharing {
 				_csb.Tag = this;
 				_csb.ClosingEvent += new CallbackStream.StreamCallback(_stream_ClosingEvent);
 				_csb.ReadEvent += new CallbackStream.StreamBytesCallback(_stream_ReadEvent);
-				_meter = new BandwidthMeter(null, TransferType.RandomBlocks, TransferDirection.Upstream);
+				_meter = new BandwidthMeter(null, TransferType.File, TransferDirection.Up);
 			}
 		}
 

@@ -1,9 +1,9 @@
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	using System;
 	using System.IO;
 	using System.Diagnostics;
-	using Priteren.WebClientUtils;
+	using Grouper.WebClientUtils;
 
 	/// <summary>
 	/// Keeps one bit per block of a transferred file. A new instance starts with no block complete

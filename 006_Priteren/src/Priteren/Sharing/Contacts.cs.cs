@@ -1,10 +1,10 @@
 using System;
 using System.Collections;
 using System.Xml;
-using Priteren.Network;
-using Priteren.Network.JalvetraAPI;
+using Grouper.Network;
+using Grouper.Network.JalvetraAPI;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	public class Contacts : ICollection
 	{

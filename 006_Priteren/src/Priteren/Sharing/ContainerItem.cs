@@ -3,12 +3,12 @@ using System.Collections;
 using System.Drawing.Drawing2D;
 using System.Xml;
 
-using Priteren.MediaLib;
-using Priteren.Network;
-using Priteren.WebClientUtils;
+using Grouper.MediaLib;
+using Grouper.Network;
+using Grouper.WebClientUtils;
 using Shell32;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Begin/End pair in the standard async pattern; EndCreate returns the result for the
@@ -66,8 +66,8 @@ namespace Priteren.Sharing
     bool IsDescendantOf(IBrowseFolder folder);
     bool Activate(string strLocalRoot, string strRelativePath, bool fActivateIfLocal, bool fOpenWhenDone);
     bool Downloadable { get; }
-    Priteren.Network.User Owner { get; }
-    Priteren.Network.Group Group { get; }
+    Grouper.Network.User Owner { get; }
+    Grouper.Network.Group Group { get; }
     string SharedPath { get; }
     int FavoriteRank { get; }
     string Description { get; }

@@ -7,10 +7,10 @@ using System.Diagnostics;
 
 using Microsoft.Win32;
 
-using Priteren.Network;
-using Priteren.WebClientUtils;
+using Grouper.Network;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
     public class DBCon : IDisposable
     {
@@ -432,7 +432,7 @@ namespace Priteren.Sharing
 
         private static void CreateDatabase(string strFileName)
         {
-            Type typeCatalog = Type.GetTypeFromProgID("ADOX.Catalog");
+            Type typeCatalog = typeof(ADOX.CatalogClass);
 
             if (typeCatalog == null)
                 throw new InvalidOperationException();
@@ -463,12 +463,12 @@ namespace Priteren.Sharing
                 {
                     // Both COM objects are released in finally blocks so the new file is not held
                     // open after creation.
-                    Marshal.ReleaseComObject(objCC);
+                    if (Marshal.IsComObject(objCC)) Marshal.ReleaseComObject(objCC);
                 }
             }
             finally
             {
-                Marshal.ReleaseComObject(objCatalog);
+                if (Marshal.IsComObject(objCatalog)) Marshal.ReleaseComObject(objCatalog);
             }
         }
 
@@ -751,7 +751,7 @@ namespace Priteren.Sharing
             if (! File.Exists(_strFileName))
                 return;
 
-            Type typeJro = Type.GetTypeFromProgID("JRO.JetEngine");
+            Type typeJro = typeof(JRO.JetEngine);
             object objJro = Activator.CreateInstance(typeJro);
 
             try
@@ -796,7 +796,7 @@ namespace Priteren.Sharing
             }
             finally
             {
-                Marshal.ReleaseComObject(objJro);
+                if (Marshal.IsComObject(objJro)) Marshal.ReleaseComObject(objJro);
             }
         }
 

@@ -1,8 +1,8 @@
 using System;
 using System.Xml;
-using Priteren.WebServiceClientUtils;
+using Grouper.WebServiceClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	public class EmailContact : IContact
 	{

@@ -5,10 +5,10 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-using Priteren.Network;
-using Priteren.WebClientUtils;
+using Grouper.Network;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	public class FileRootHash
 	{
@@ -271,7 +271,7 @@ namespace Priteren.Sharing
 				}
 				finally
 				{
-					_ccFindFileByRootHash.ReleaseInsertCommand(cmd);
+					_ccFindFileByRootHash.ReleaseCommand(cmd);
 				}
 
 				return result;
@@ -318,7 +318,7 @@ namespace Priteren.Sharing
 				}
 				finally
 				{
-					_ccFindFileByID.ReleaseInsertCommand(cmd);
+					_ccFindFileByID.ReleaseCommand(cmd);
 				}
 
 				return result;
@@ -372,7 +372,7 @@ namespace Priteren.Sharing
 				}
 				finally
 				{
-					_ccInsert.ReleaseInsertCommand(cmd);
+					_ccInsert.ReleaseCommand(cmd);
 				}
 			}
 
@@ -407,6 +407,8 @@ namespace Priteren.Sharing
 			}
 
 
+			// CommandCollection is built once, from Grouper/Sharing/CommandCollection.cs (the same pool); this copy stays out.
+#if FILEROOTHASH_OWN_COMMANDCOLLECTION
 			protected class CommandCollection
 			{
 				private CreateCommandCallback _callback;
@@ -457,6 +459,7 @@ namespace Priteren.Sharing
 					}
 				}
 			}
+#endif
 		}
 	}
 }

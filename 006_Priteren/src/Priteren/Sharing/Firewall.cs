@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using Interop;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	public abstract class Firewall
 	{

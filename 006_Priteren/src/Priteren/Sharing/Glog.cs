@@ -4,11 +4,11 @@ using System.Data.OleDb;
 using System.Text;
 using System.Web;
 
-using Priteren.Network;
+using Grouper.Network;
 
-using Priteren.WebClientUtils;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	//
 	// Glog - has a set of GlogEntries as children

@@ -2,11 +2,11 @@
 
 using System.Collections;
 using System.Xml;
-using Priteren.Network.UsersService;
+using Grouper.Network.UsersService;
 
 #endregion
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Matches journal entries whose modification count is higher than the count the asker sent for

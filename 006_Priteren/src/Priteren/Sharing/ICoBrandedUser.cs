@@ -1,6 +1,6 @@
-using Priteren.Network.UsersService;
+using Grouper.Network.UsersService;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	/// <summary>
 	/// Interface for cobranded users

@@ -1,6 +1,6 @@
 using System.Xml;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	/// <summary>
 	/// Summary description for IContact.

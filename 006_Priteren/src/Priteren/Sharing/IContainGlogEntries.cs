@@ -1,10 +1,10 @@
 using System;
 using System.Drawing.Drawing2D;
 
-using Priteren.Network;
-using Priteren.WebClientUtils;
+using Grouper.Network;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Summary description for IContainGlogEntries.

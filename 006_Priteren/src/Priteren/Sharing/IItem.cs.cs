@@ -1,9 +1,9 @@
 using System;
 using System.Collections;
 using System.Xml;
-using Priteren.Network;
+using Grouper.Network;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	public abstract class PropertyCollection
 	{

@@ -1,6 +1,6 @@
-using Priteren.WebClientUtils;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   public interface IMusicItem : IBrowseItem
   {

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Net.Sockets;
-using Priteren.Network;
-using Priteren.Network.UsersService;
+using Grouper.Network;
+using Grouper.Network.UsersService;
 using System.Diagnostics;
-using Priteren.WebClientUtils;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing {
+namespace Grouper.Sharing {
 	/// <summary>
 	/// Summary description for Peer.
 	/// </summary>

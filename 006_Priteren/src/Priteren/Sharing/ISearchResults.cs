@@ -5,11 +5,11 @@ using System.Xml.XPath;
 using System.Xml.Xsl;
 using System.Xml.Serialization;
 
-using Priteren.MediaLib;
-using Priteren.Network;
-using Priteren.WebClientUtils;
+using Grouper.MediaLib;
+using Grouper.Network;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   public delegate void OnSearchStartedDelegate();
   public delegate void OnSearchStoppedDelegate();
@@ -33,8 +33,8 @@ namespace Priteren.Sharing
     /// A result set can gather from several user and group streams; the return value reports
     /// whether the stream was added or removed.
     /// </summary>
-    bool AddStream(Priteren.Network.User user, Priteren.Network.Group group);
-    bool RemoveStream(Priteren.Network.User user, Priteren.Network.Group group);
+    bool AddStream(Grouper.Network.User user, Grouper.Network.Group group);
+    bool RemoveStream(Grouper.Network.User user, Grouper.Network.Group group);
     void AddResult(IBrowseItem item);
     string GUrlResultType { get; }
 

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	/// <summary>
 	/// Summary description for IShareFeedback.

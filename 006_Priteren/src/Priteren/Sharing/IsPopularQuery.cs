@@ -1,11 +1,11 @@
 #region
 
 using System.Xml;
-using Priteren.WebClientUtils;
+using Grouper.WebClientUtils;
 
 #endregion
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Matches shared items whose numeric ID is in the membership's popular file set.

@@ -1,4 +1,4 @@
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	/// <summary>
 	/// Summary description for ItemTypes.

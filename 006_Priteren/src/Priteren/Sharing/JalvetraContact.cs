@@ -1,9 +1,9 @@
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	using System;
-	using Priteren.Network.JalvetraAPI;
+	using Grouper.Network.JalvetraAPI;
 	using System.Xml ;
-	using Priteren.WebServiceClientUtils ;
+	using Grouper.WebServiceClientUtils ;
 
 	public class JalvetraContact : IContact
 	{

@@ -6,13 +6,11 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Xml;
 using System.Web;
-using Priteren.WebClientUtils;
-using Priteren.Network;
-using Priteren.Network.UsersService;
-using Priteren.Network.Extensions;
-using Priteren.Network.Utils;
+using Grouper.WebClientUtils;
+using Grouper.Network;
+using Grouper.Network.UsersService;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	//=============================================================================
 	public class Membership : SharedFolder, IBrowseMembership
@@ -123,7 +121,7 @@ namespace Priteren.Sharing
 			}
 
 			// A nonzero RootID always returns null; the lookup result is discarded.
-			FindItem(id.RootID);
+			FindItem((ItemIDValue)id.RootID);
 			return null;
 		}
 
@@ -220,7 +218,7 @@ namespace Priteren.Sharing
 
 		internal Set GetMusicFilesBelow(ItemLID id)
 		{
-			return GetFilesBelow(id, "nType=?", (int) ItemTypes.MediaFile);
+			return GetFilesBelow(id, "nType=?", (int) ItemTypes.AudioFile);
 		}
 
 		internal static Set GetFilesBelow(ItemLID id)
@@ -289,7 +287,7 @@ namespace Priteren.Sharing
 
 		internal Set GetPopularMusicFiles()
 		{ 
-			return GetFilesBelow((ItemLID) ID, "cDownloads>0 AND nType=? ORDER BY cDownloads DESC", (int) ItemTypes.MediaFile);
+			return GetFilesBelow((ItemLID) ID, "cDownloads>0 AND nType=? ORDER BY cDownloads DESC", (int) ItemTypes.AudioFile);
 		}
 
 		internal Set GetRandomMusicFiles(int limit)
@@ -297,13 +295,13 @@ namespace Priteren.Sharing
 			// The current millisecond and Len(ID) are folded into the ORDER BY expression so the
 			// order changes from call to call. The limit argument is not applied.
 			return GetFilesBelow((ItemLID) ID, "nType=? ORDER BY (Sin(" + DateTime.Now.Millisecond
-				+ " * Rnd(1+0*Len(ID))))", (int) ItemTypes.MediaFile);
+				+ " * Rnd(1+0*Len(ID))))", (int) ItemTypes.AudioFile);
 		}
 
 		internal Set GetRandomFavoriteMusicFiles(int limit)
 		{ 
 			return GetFilesBelow((ItemLID) ID, "nType=? AND nFavorite>0 ORDER BY (Sin(" + DateTime.Now.Millisecond
-				+ " * Rnd(1+0*Len(ID))))", (int) ItemTypes.MediaFile);
+				+ " * Rnd(1+0*Len(ID))))", (int) ItemTypes.AudioFile);
 		}
 		#endregion
 

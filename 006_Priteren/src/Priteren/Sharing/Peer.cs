@@ -2,15 +2,13 @@ using System;
 using System.IO;
 using System.Diagnostics;
 using System.Xml;
-using Priteren;
-using Priteren.Network;
-using Priteren.Network.UsersService;
-using Priteren.GroovieClient;
-using Priteren.Sharing;
-using Priteren.WebClientUtils;
-using Priteren.WebServiceClientUtils;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.Sharing;
+using Grouper.WebClientUtils;
+using Grouper.WebServiceClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	internal class Peer: IPeer
 	{

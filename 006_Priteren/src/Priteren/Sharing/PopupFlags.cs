@@ -1,6 +1,6 @@
 using System;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   [Flags]
 	public enum PopupFlags

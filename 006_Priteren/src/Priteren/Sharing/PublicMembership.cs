@@ -13,13 +13,13 @@ using System.Xml;
 
 using Microsoft.Win32;
 
-using Priteren.Network;
-using Priteren.Network.UsersService;
-using Priteren.WebClientUtils;
-using Priteren.GroovieLib;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.WebClientUtils;
+using Grouper.GroovieLib;
 
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
     public class PublicMembership : Membership
     {
@@ -146,7 +146,7 @@ namespace Priteren.Sharing
         }
 
         public PublicMembership(ContainerItem parent, Hashtable mapResultSet)
-            : base(parent, mapResultSet, (Group)null)
+            : base(parent, mapResultSet, (Grouper.Network.Group)null)
         {
             _uploads = new PublicUploads(this);
         }
@@ -268,7 +268,7 @@ namespace Priteren.Sharing
         public void PendingFromXml(XmlElement eltPending)
         {
             int id = 0;
-            XmlUtils.Read(eltPending, "PendingEmailId", ref id);
+            XmlUtils.Read(eltPending, "PendingEmailId", out id);
             // The id counter must be restored before new emails are created, or fresh ids could
             // repeat the ids of loaded emails.
             PendingEmail.PendingEmailId = id;
@@ -291,13 +291,13 @@ namespace Priteren.Sharing
                 foreach (XmlElement eltFile in eltFiles.ChildNodes)
                 {
                     string strId = null;
-                    XmlUtils.Read(eltFile, "Id", ref strId);
+                    XmlUtils.Read(eltFile, "Id", out strId);
                     ArrayList messages = new ArrayList();
                     XmlElement eltMessages = eltFile.SelectSingleNode("Messages") as XmlElement;
                     foreach (XmlElement eltMessage in eltMessages.ChildNodes)
                     {
                         int i = 0;
-                        XmlUtils.Read(eltMessage, "Id", ref i);
+                        XmlUtils.Read(eltMessage, "Id", out i);
                         messages.Add(i);
                     }
                     // File keys are LUID strings, which must match ToLUIDString used when queuing.
@@ -597,11 +597,11 @@ namespace Priteren.Sharing
 
             public PendingEmail(XmlElement eltEmail)
             {
-                XmlUtils.Read(eltEmail, "Id", ref id);
-                XmlUtils.Read(eltEmail, "userId", ref userId);
-                XmlUtils.Read(eltEmail, "Password", ref passwordHash);
-                XmlUtils.Read(eltEmail, "Subject", ref subject);
-                XmlUtils.Read(eltEmail, "Message", ref body);
+                XmlUtils.Read(eltEmail, "Id", out id);
+                XmlUtils.Read(eltEmail, "userId", out userId);
+                XmlUtils.Read(eltEmail, "Password", out passwordHash);
+                XmlUtils.Read(eltEmail, "Subject", out subject);
+                XmlUtils.Read(eltEmail, "Message", out body);
                 XmlElement eltRecipients = eltEmail.SelectSingleNode("Recipients") as XmlElement;
                 if (eltRecipients != null)
                 {
@@ -609,7 +609,7 @@ namespace Priteren.Sharing
                     foreach (XmlElement eltRecip in eltRecipients.ChildNodes)
                     {
                         string email = null;
-                        XmlUtils.Read(eltRecip, "Value", ref email);
+                        XmlUtils.Read(eltRecip, "Value", out email);
                         recips.Add(email);
                     }
                     recipients = (String[])recips.ToArray(typeof(string));
@@ -621,7 +621,7 @@ namespace Priteren.Sharing
                     foreach (XmlElement eltFile in eltDependents.ChildNodes)
                     {
                         string fileId = null;
-                        XmlUtils.Read(eltFile, "Value", ref fileId);
+                        XmlUtils.Read(eltFile, "Value", out fileId);
                         dependentFiles.Add(fileId);
                     }
                 }
@@ -801,7 +801,7 @@ namespace Priteren.Sharing
                 {
                     try
                     {
-                        string strURL = String.Format("http://upload.example/Upload/Check.ashx?u={0}&f={1}", Base36.ToString(file.Owner.ID.Value), Base36.ToString((int)(file.ID.ID)));
+                        string strURL = String.Format(_ms.SharingManager.WebSiteURL + "Upload/Check.ashx?u={0}&f={1}", Base36.ToString(file.Owner.ID.Value), Base36.ToString((int)(file.ID.ID)));
                         WebClient wc = new WebClient();
                         wc.DownloadData(strURL);
                     }

@@ -1,11 +1,11 @@
 #region
 
 using System.Xml;
-using Priteren.WebClientUtils;
+using Grouper.WebClientUtils;
 
 #endregion
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Matches an item only when its numeric ID is in a set of random favourite music files drawn

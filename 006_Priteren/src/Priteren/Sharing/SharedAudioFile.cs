@@ -8,7 +8,7 @@ using Shell32;
 
 #endregion
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// An audio file whose artist, album, title, genre, track, bit rate and duration come from the

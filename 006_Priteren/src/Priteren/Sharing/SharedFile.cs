@@ -8,15 +8,15 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Xml;
-using Priteren.GroovieLib;
-using Priteren.Network;
-using Priteren.Sharing.Utils;
-using Priteren.WebClientUtils;
+using Grouper.GroovieLib;
+using Grouper.Network;
+using Grouper.Sharing.Utils;
+using Grouper.WebClientUtils;
 using Shell32;
 
 #endregion
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Holds one shell folder per thread for the last folder path asked for.

@@ -1,19 +1,18 @@
 using System;
 using System.Collections;
-using Priteren.WebClientUtils;
-using Priteren.MediaUtils;
+using Grouper.WebClientUtils;
+using Grouper.MediaLib;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Priteren.Network;
+using Grouper.Network;
 using System.IO;
 using System.Xml;
 
-using Priteren.Sharing.Utils;
-using Priteren.Network.Utils;
+using Grouper.Sharing.Utils;
 using Shell32;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	/// <summary>
 	/// Shared folder item that maps its file children by lower-cased local path, so a file already

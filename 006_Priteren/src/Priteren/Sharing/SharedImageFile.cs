@@ -6,7 +6,7 @@ using Shell32;
 
 #endregion
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// An image file whose only extra detail is the dimensions string from the shell.

@@ -9,7 +9,7 @@ using Shell32;
 
 #endregion
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// A video file whose duration, bit rate and dimensions come from DirectShow when it works, and

@@ -3,11 +3,11 @@ using System.Collections;
 using System.IO;
 using System.Drawing;
 using System.Text;
-using Priteren.Sharing.Utils;
-using Priteren.Network;
+using Grouper.Sharing.Utils;
+using Grouper.Network;
 using System.Drawing.Imaging;
 
-namespace Priteren.Sharing {
+namespace Grouper.Sharing {
 	/// <summary>
 	/// Summary description for ThumbnailCache.
 	/// </summary>

@@ -4,14 +4,14 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Xml;
-using Priteren.Network;
+using Grouper.Network;
 using System.Diagnostics;
-using Priteren.WebClientUtils;
-using Priteren.WebServiceClientUtils;
+using Grouper.WebClientUtils;
+using Grouper.WebServiceClientUtils;
 using System.Web;
-using Priteren.Network.UsersService;
+using Grouper.Network.UsersService;
 
-namespace Priteren.Sharing {
+namespace Grouper.Sharing {
 	/// <summary>
 	/// An object that communications with the tracker
 	/// </summary>
@@ -406,7 +406,7 @@ namespace Priteren.Sharing {
 						rgPeers.AddRange(RoutablePeers);
 					}
 					// Shuffling spreads requests so all clients don't hit the same first peers.
-					return Priteren.WebServiceClientUtils.Utils.Randomize(rgPeers);
+					return Grouper.WebServiceClientUtils.Utils.Randomize(rgPeers);
 				}
 			}
 		}

@@ -1,11 +1,11 @@
 using System;
 using System.Xml;
 
-using Priteren.WebServiceClientUtils;
-using Priteren.Network ;
-using Priteren.Network.JalvetraAPI;
+using Grouper.WebServiceClientUtils;
+using Grouper.Network ;
+using Grouper.Network.JalvetraAPI;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	public class UserContact : IContact
 	{

@@ -9,13 +9,11 @@ using System.Web;
 using System.Windows.Forms;
 using System.Xml;
 
-using Priteren;
-using Priteren.Media;
-using Priteren.Network;
-using Priteren.Network.UsersService;
-using Priteren.WebClientUtils;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	/// <summary>
 	/// UserDownloads manages the download queue for a user. It is responsible for serializing and

@@ -1,7 +1,7 @@
 using System;
-using Priteren.Network;
+using Grouper.Network;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 /// <summary>
 /// Values are single bits so that statuses can be combined, for example Away | Typing equals 10.

@@ -3,13 +3,16 @@ using System.Drawing;
 using System.IO;
 using System.Xml;
 using System.Collections;
-using Priteren.Network;
-using Priteren.MediaLib;
-using Priteren.WebClientUtils;
-using Priteren.Sharing.Utils;
+using Grouper.Network;
+using UsersService = Grouper.Network.UsersService;
+using Grouper.MediaLib;
+using Grouper.WebClientUtils;
+using Grouper.Sharing.Utils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
+	// UserIMStatus is built once, from UserIMStatus.cs (the fuller, with flags); this copy stays out.
+#if USERIMSTATUS_SECOND_COPY
 	public enum UserIMStatus
 	{
 		Available,
@@ -18,6 +21,7 @@ namespace Priteren.Sharing
 		Away,
 		BeRightBack
 	}
+#endif
 
 	public partial class UserSettings : ContainerItem
 	{
@@ -964,7 +968,7 @@ namespace Priteren.Sharing
 					
 					using (DBCon con = DBCon.GetConnection())
 					{
-						_msPublic = Priteren.Sharing.PublicMembership.CreateNew(con, this, ChildMap);
+						_msPublic = Grouper.Sharing.PublicMembership.CreateNew(con, this, ChildMap);
 					}
 					
 					return _msPublic;
@@ -1230,7 +1234,7 @@ namespace Priteren.Sharing
 			get { return Path.Combine(this.SettingsDir, "share.xml"); }
 		}
 
-		public override Priteren.Network.ConnectionManager ConnectionManager
+		public override Grouper.Network.ConnectionManager ConnectionManager
 		{
 			get { return HostSettings.ConnectionManager; }
 		}

@@ -6,10 +6,10 @@ using System.Xml;
 using System.Threading;
 using System.Collections;
 
-using Priteren.Network;
-using Priteren.WebClientUtils;
+using Grouper.Network;
+using Grouper.WebClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Summary description for Uploads.
@@ -45,7 +45,7 @@ namespace Priteren.Sharing
       return true;
     }
 
-    Priteren.WebClientUtils.Set _setUploads = new Priteren.WebClientUtils.Set();
+    Grouper.WebClientUtils.Set _setUploads = new Grouper.WebClientUtils.Set();
     private UserSettings _parent = null;
 
     public UserUploads(UserSettings parent)
@@ -114,7 +114,7 @@ namespace Priteren.Sharing
     /// <summary>
     /// Matches by reference equality on both item and user, not by path or ID.
     /// </summary>
-    private UserP2PUpload FindP2PUpload(SharedFile item, Priteren.Network.User user)
+    private UserP2PUpload FindP2PUpload(SharedFile item, Grouper.Network.User user)
     {
       if ((item == null)  || (user == null))
       {
@@ -283,7 +283,7 @@ namespace Priteren.Sharing
     /// Reuses an existing session, first by transfer ID and then by file and user, so that a
     /// reconnecting peer resumes its upload rather than opening a second one.
     /// </summary>
-    public UserP2PUpload AddP2PUpload(System.Guid idTransfer, SharedFile file, Priteren.Network.User userDest, Stream stream, ConnectionTypes type, BlockInventory blockInventory, string strResource, Range range)
+    public UserP2PUpload AddP2PUpload(System.Guid idTransfer, SharedFile file, Grouper.Network.User userDest, Stream stream, ConnectionTypes type, BlockInventory blockInventory, string strResource, Range range)
     {
       Trace.WriteLine("UserUploads.AddUpload: " + file.Name);
 
@@ -338,7 +338,7 @@ namespace Priteren.Sharing
     /// Unlike the file overload, this one looks up only by transfer ID and has no fallback to the
     /// user.
     /// </summary>
-    public UserP2PUpload AddP2PUpload(System.Guid idTransfer, UserDownload dl, Priteren.Network.User user, Stream stream, ConnectionTypes type, BlockInventory blockInventory, string strResource, Range range)
+    public UserP2PUpload AddP2PUpload(System.Guid idTransfer, UserDownload dl, Grouper.Network.User user, Stream stream, ConnectionTypes type, BlockInventory blockInventory, string strResource, Range range)
     {
       // dl must not be null; it is dereferenced before any check.
       Trace.WriteLine("UserUploads.AddUpload: " + dl.RootHash.ToString());

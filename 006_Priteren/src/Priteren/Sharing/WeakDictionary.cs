@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
   /// <summary>
   /// Summary description for WeakDictionary.

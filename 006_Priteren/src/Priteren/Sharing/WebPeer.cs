@@ -1,14 +1,13 @@
 using System;
 using System.IO;
 using System.Net;
-using Priteren;
-using Priteren.Network;
-using Priteren.Network.UsersService;
-using Priteren.Sharing;
-using Priteren.WebClientUtils;
-using Priteren.WebServiceClientUtils;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.Sharing;
+using Grouper.WebClientUtils;
+using Grouper.WebServiceClientUtils;
 
-namespace Priteren.Sharing
+namespace Grouper.Sharing
 {
 	internal class WebPeer: IPeer
 	{

@@ -5,12 +5,12 @@ using System.Windows.Forms;
 
 namespace BriraRex.Controls.UI2
 {
-	public class GProgress : CustomControls.UIBaseControl
+	public class GProgress : Grouper.CustomControls.UIBaseControl
 	{
 		private int _value = 50; // progress percentage
 		private int _min = 0; 
 		private int _max = 100;
-		private CustomControls.BusyControl busyControl1;
+		private Grouper.CustomControls.BusyControl busyControl1;
 		private System.ComponentModel.Container components = null;
 	
 		public GProgress() : base()
@@ -22,7 +22,7 @@ namespace BriraRex.Controls.UI2
 			this.TabStop = false;
 
 			this.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-			this.BackColor = CustomControls.UIPalette.Singleton.kLIGHT_STRIPE;
+			this.BackColor = Grouper.CustomControls.UIPalette.Singleton.kLIGHT_STRIPE;
 
 		}
 
@@ -43,7 +43,7 @@ namespace BriraRex.Controls.UI2
 
 		private void InitializeComponent()
 		{
-			this.busyControl1 = new CustomControls.BusyControl();
+			this.busyControl1 = new Grouper.CustomControls.BusyControl();
 			this.SuspendLayout();
 			// 
 			// busyControl1

@@ -3,20 +3,14 @@ using System.Drawing;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using WebServiceClientUtils;
-using WebClientUtils;
 using System.Web;
 using BriraRex.Core;
 using Microsoft;
-using Network;
 using System.Web.Services;
 using System.Drawing.Drawing2D;
-using Sharing;
 using System.Xml.XPath;
 using BriraRex.Forms;
-using Grouper.CustomControls.Progress;
 using IWshRuntimeLibrary;
-using Grouper.CustomControls.CameraControl;
 
 namespace Grouper.CustomControls.AutoPlay {
     /// <summary>

@@ -30,6 +30,29 @@ namespace Grouper.CustomControls.GHTML {
     }
 
     /// <summary>
+    /// The hosting side of the browser: context menu, host info, UI and accelerator hooks.
+    /// </summary>
+    [ComImport, Guid("BD3F23C0-D43E-11CF-893B-00AA00BDCE1A"),
+     InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    public interface IDocHostUIHandler {
+        [PreserveSig] uint ShowContextMenu(uint dwID, ref Point ppt, [MarshalAs(UnmanagedType.IUnknown)] object pcmdtReserved, [MarshalAs(UnmanagedType.IDispatch)] object pdispReserved);
+        void GetHostInfo(ref DOCHOSTUIINFO theHostUIInfo);
+        void ShowUI(uint dwID, ref object pActiveObject, ref object pCommandTarget, ref object pFrame, ref object pDoc);
+        void HideUI();
+        void UpdateUI();
+        void EnableModeless(int fEnable);
+        void OnDocWindowActivate(int fActivate);
+        void OnFrameWindowActivate(int fActivate);
+        void ResizeBorder(ref Win32NameSpace.W32.RECT prcBorder, int pUIWindow, int fRameWindow);
+        [PreserveSig] uint TranslateAccelerator(ref Message lpMsg, ref Guid pguidCmdGroup, uint nCmdID);
+        void GetOptionKeyPath(ref string pchKey, uint dw);
+        object GetDropTarget(ref object pDropTarget);
+        [return: MarshalAs(UnmanagedType.IDispatch)] object GetExternal();
+        [PreserveSig] uint TranslateUrl(uint dwTranslate, [MarshalAs(UnmanagedType.LPWStr)] string URLIn, [MarshalAs(UnmanagedType.LPWStr)] ref string URLOut);
+        IDataObject FilterDataObject(IDataObject pDO);
+    }
+
+    /// <summary>
     /// Exposes methods that show messages and Help.
     /// </summary>
     [ComImport, Guid("C4D244B0-D43E-11CF-893B-00AA00BDCE1A"),

@@ -12,9 +12,6 @@ namespace Grouper.CustomControls.GHTML
     using Grouper.Sharing;
     using App = BriraRex.Core.App;
     using Mshtm = BriraRex.Mshtm;
-    using BriraRex.Enforcers;
-    using BriraRex.Core.Controls;
-    using Grouper.CustomControls.GUI;
 
 
     /// <include file='doc\GHtml.uex' path='docs/doc[@for="GHtml"]/*' />
@@ -219,7 +216,7 @@ namespace Grouper.CustomControls.GHTML
 
             // Get the CLSID of HTMLDocument.  We'll use reflection to call write
             // to output the results.
-            Type t = Type.GetTypeFromCLSID(new Guid("{332C4425-26CB-11D0-B483-00C04FD90119}"));
+            Type t = oHtmlDoc.GetType();
             t.InvokeMember("clear", 
                 BindingFlags.InvokeMethod,
                 null, oHtmlDoc, null);

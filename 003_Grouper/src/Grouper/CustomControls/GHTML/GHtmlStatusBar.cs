@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Grouper.CustomControls.GUI;
 
 namespace Grouper.CustomControls.GHTML
 {
@@ -81,8 +80,8 @@ namespace Grouper.CustomControls.GHTML
 		/// the contents of this method with the code editor.
 		/// </summary>
 		private void InitializeComponent() {
-            this.statusRegion = new Grouper.CustomControls.GHTML.TextRegion();
-            this.tr3 = new Grouper.CustomControls.GHTML.TextRegion();
+            this.statusRegion = new Grouper.CustomControls.TextRegion();
+            this.tr3 = new Grouper.CustomControls.TextRegion();
             this.SuspendLayout();
             // 
             // statusRegion

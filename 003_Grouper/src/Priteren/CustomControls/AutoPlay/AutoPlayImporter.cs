@@ -2,13 +2,14 @@ using System;
 using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
-using Priteren.Network;
-using Priteren.CustomControls;
+using Grouper.Network;
+using Grouper.CustomControls;
 using BriraRex.Core;
 using BriraRex.Controls;
 using Microsoft.Win32;
+using Client = BriraRex;
 
-namespace Priteren.CustomControls.AutoPlay
+namespace Grouper.CustomControls.AutoPlay
 {
 	/// <summary>
 	/// Summary description for AutoPlayImportDialog.
@@ -306,10 +307,10 @@ namespace Priteren.CustomControls.AutoPlay
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.nextButton = new Priteren.CustomControls.BitmapButton();
-			this.cancelButton = new Priteren.CustomControls.BitmapButton();
-			this.backButton = new Priteren.CustomControls.BitmapButton();
-			this.tabber = new Priteren.CustomControls.GTabbedBrowser();
+			this.nextButton = new Grouper.CustomControls.BitmapButton();
+			this.cancelButton = new Grouper.CustomControls.BitmapButton();
+			this.backButton = new Grouper.CustomControls.BitmapButton();
+			this.tabber = new Grouper.CustomControls.GTabbedBrowser();
 			this.SuspendLayout();
 			// 
 			// nextButton
@@ -700,13 +701,13 @@ namespace Priteren.CustomControls.AutoPlay
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.pathLabel = new Priteren.CustomControls.TextRegion();
-			this.destbox = new Priteren.CustomControls.GText();
-			this.currentFileTextBox = new Priteren.CustomControls.GText();
-			this.textRegion1 = new Priteren.CustomControls.TextRegion();
-			this.allProgressLabel = new Priteren.CustomControls.TextRegion();
+			this.pathLabel = new Grouper.CustomControls.TextRegion();
+			this.destbox = new Grouper.CustomControls.GText();
+			this.currentFileTextBox = new Grouper.CustomControls.GText();
+			this.textRegion1 = new Grouper.CustomControls.TextRegion();
+			this.allProgressLabel = new Grouper.CustomControls.TextRegion();
 			this.allProgress = new BriraRex.Controls.UI2.GProgress();
-			this.finalLabel = new Priteren.CustomControls.TextRegion();
+			this.finalLabel = new Grouper.CustomControls.TextRegion();
 			this.SuspendLayout();
 			// 
 			// pathLabel

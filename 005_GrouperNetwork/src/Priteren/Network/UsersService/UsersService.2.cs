@@ -3,7 +3,7 @@ using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Web.Services.Description;
 
-namespace Priteren.Network.UsersService
+namespace Grouper.Network.UsersService
 {
 	/// <summary>
 	/// Result codes of the account web service. The XmlType namespace and member names must match
@@ -26,6 +26,16 @@ namespace Priteren.Network.UsersService
 		HostMismatch = 7,
 		NetworkError = 8,
 		AbortClient = 9,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
+		InvalidPassword = BadPassword,
+		UsernameValidPasswordInvalid = BadPassword,
+		EmailNotVerified = Unvalidated,
+		InvalidUser = UnrecognizedUser,
+		AccountLoggedIn = HostMismatch,
+		Resync = Unhosted,
+		TimeOut = NetworkError,
+		loginvalidaccount_InternalError = InternalServerError,
 	}
 
 	[XmlType(Namespace="http://priteren.example/")]
@@ -43,6 +53,14 @@ namespace Priteren.Network.UsersService
 		HostMismatch = 5,
 		NetworkError = 6,
 		AbortClient = 7,
+		// names callers use for the same codes (the wire carries the names above)
+		Ok = OK,
+		LoginAccountSuccess = OK,
+		IncorrectPassword = BadPassword,
+		LoginAccountBadPassword = BadPassword,
+		EmailNotFound = UnrecognizedUser,
+		LoginAccountUnknownUser = UnrecognizedUser,
+		AccountSignedIn = HostMismatch,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -83,7 +101,13 @@ namespace Priteren.Network.UsersService
 		Accept = 0,
 		Reject = 1,
 		MoreInfo = 2,
-		Abstain = 3
+		Abstain = 3,
+		// names callers use for the same codes (the wire carries the names above)
+		Accepted = Accept,
+		Rejected = Reject,
+		RequestingMoreInfo = MoreInfo,
+		Abstained = Abstain,
+		AbstainGroupCreate = Abstain,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -91,7 +115,9 @@ namespace Priteren.Network.UsersService
 	{
 		Unknown = 0,
 		Female = 1,
-		Male = 2
+		Male = 2,
+		// names callers use for the same codes (the wire carries the names above)
+		Not_Saying = Unknown,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -105,6 +131,14 @@ namespace Priteren.Network.UsersService
 		NetworkError = 5,
 		UnknownHost = 6,
 		AbortClient = 7,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
+		CreateAccountSuccess = OK,
+		EmailAlreadyInUse = EmailAddressUsed,
+		EmailExists = EmailAddressUsed,
+		CreateAccountAlreadyExists = EmailAddressUsed,
+		CreateAccountBadToken = InvalidEmailtoken,
+		CreateAccountNetworkError = NetworkError,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -118,6 +152,9 @@ namespace Priteren.Network.UsersService
 		InvalidCode = 5,
 		AccountExists = 6,
 		AbortClient = 7,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
+		AlreadyAssigned = AccountExists,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -149,7 +186,11 @@ namespace Priteren.Network.UsersService
 		UnrecognizedHost = 6,
 		UsingAnotherHost = 7,
 		AbortClient = 8,
-		OldHostOnline = 9
+		OldHostOnline = 9,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
+		AlreadyLoggedInDifferentHost = OldHostOnline,
+		HOSTID_AND_ACCOUNT_NOT_ASSOC = UsingAnotherHost,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -194,7 +235,9 @@ namespace Priteren.Network.UsersService
 		UnrecognizedUser = 5,
 		UnahuthorizedHost = 6,
 		UnrecognizedHost = 7,
-		AbortClient = 8
+		AbortClient = 8,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -205,6 +248,9 @@ namespace Priteren.Network.UsersService
 		InternalServerError = 2,
 		NetworkError = 3,
 		AbortClient = 4,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
+		success = OK,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -215,6 +261,8 @@ namespace Priteren.Network.UsersService
 		InternalServerError = 2,
 		NetworkError = 3,
 		AbortClient = 4,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -233,6 +281,13 @@ namespace Priteren.Network.UsersService
 		AbortClient = 10,
 		GroupFull = 11,
 		InvalidInvite = 12,
+		// names callers use for the same codes (the wire carries the names above)
+		Created = OK,
+		MaxMembersReached = GroupFull,
+		MembershipExists = AlreadyMember,
+		GroupNotFound = UnrecognizedGroupId,
+		JoiningGroupNotCreator = InvalidInvite,
+		MemberNoLongerExists = UnrecognizedInviter,
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
@@ -248,6 +303,18 @@ namespace Priteren.Network.UsersService
 		NetworkError = 7,
 		CapReached = 8,
 		AbortClient = 9,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
+		Succeeded = OK,
+		UnspecifiedError = InternalServerError,
+		GroupNameAlreadyInUse = GroupExists,
+		DuplicateName = GroupExists,
+		NameInUse = GroupExists,
+		Failure_GroupNameNotUnique = GroupExists,
+		TooManyGroupsCreated = CapReached,
+		OverMaxGroups = CapReached,
+		ExceedsGroupLimit = CapReached,
+		Failure_MaxGroupsReached = CapReached,
 	}
 
 	[XmlType(Namespace="http://priteren.example/")]
@@ -264,6 +331,20 @@ namespace Priteren.Network.UsersService
 		Full = 8,
 		AlreadyMember = 9,
 		AbortClient = 10,
-		MembershipAlreadyDeclined = 11
+		MembershipAlreadyDeclined = 11,
+		// names callers use for the same codes (the wire carries the names above)
+		Success = OK,
+		SUCCESS = OK,
+		OPSUCCESS = OK,
+		Succeeded = OK,
+		ERROR = InternalServerError,
+		UnspecifiedError = InternalServerError,
+		GFULL = Full,
+		NOT_A_LEADER = UnahuthorizedUser,
+		IsNotAGroupCreator = UnahuthorizedUser,
+		NOT_FOUND = UnrecognizedGroupId,
+		NotEnoughMembersLeftInGroup = MembershipAlreadyDeclined,
+		InvalidServerAddress = AlreadyMember,
+		Cancelled = AbortClient,
 	}
 }

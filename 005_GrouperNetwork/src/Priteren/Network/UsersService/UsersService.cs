@@ -1,4 +1,4 @@
-namespace Priteren.Network.UsersService {
+namespace Grouper.Network.UsersService {
     using System.Diagnostics;
     using System.Web.Services;
     using System.ComponentModel;
@@ -662,10 +662,10 @@ namespace Priteren.Network.UsersService {
         /// Takes only idUser, with no password hash. info comes back at index 1.
         /// </summary>
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://priteren.com/GetPriterenMessage", RequestNamespace="http://priteren.com/", ResponseNamespace="http://priteren.com/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
-        public OpResCode GetPriterenMessage(UserID idUser, out PriterenMessageInfo info) {
+        public OpResCode GetPriterenMessage(UserID idUser, out GrouperMessageInfo info) {
             object[] results = this.Invoke("GetPriterenMessage", new object[] {
                         idUser});
-            info = ((PriterenMessageInfo)(results[1]));
+            info = ((GrouperMessageInfo)(results[1]));
             return ((OpResCode)(results[0]));
         }
         
@@ -674,9 +674,9 @@ namespace Priteren.Network.UsersService {
                         idUser}, callback, asyncState);
         }
         
-        public OpResCode EndGetPriterenMessage(System.IAsyncResult asyncResult, out PriterenMessageInfo info) {
+        public OpResCode EndGetPriterenMessage(System.IAsyncResult asyncResult, out GrouperMessageInfo info) {
             object[] results = this.EndInvoke(asyncResult);
-            info = ((PriterenMessageInfo)(results[1]));
+            info = ((GrouperMessageInfo)(results[1]));
             return ((OpResCode)(results[0]));
         }
         

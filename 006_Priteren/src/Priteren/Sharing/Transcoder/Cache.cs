@@ -2,11 +2,11 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Web;
-using Priteren.Network;
+using Grouper.Network;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Binary;
 
-namespace Priteren.Sharing.Transcoder
+namespace Grouper.Sharing.Transcoder
 {
 	/// <summary>
 	/// Maps item IDs to finished WMA files in the cache directory and hands out streams that either
@@ -49,7 +49,7 @@ namespace Priteren.Sharing.Transcoder
 					Hashtable mapValid = new Hashtable();
 					foreach (DictionaryEntry de in mapLastCache)
 					{
-						ItemID id = de.Key as ItemID;
+						ItemID? id = de.Key as ItemID?;
 						CacheItem item = de.Value as CacheItem;
 						// An entry with a null key but a valid item still falls to the else
 						// branch, so its file is deleted even if it exists.

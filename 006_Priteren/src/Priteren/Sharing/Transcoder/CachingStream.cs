@@ -1,8 +1,8 @@
 using System;
 using System.IO;
-using Priteren.Network;
+using Grouper.Network;
 
-namespace Priteren.Sharing.Transcoder
+namespace Grouper.Sharing.Transcoder
 {
 	/// <summary>
 	/// Passes reads through to the wrapped stream and copies every byte returned into the cache

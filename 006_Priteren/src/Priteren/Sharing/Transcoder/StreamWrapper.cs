@@ -5,8 +5,9 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Interop.WMFSDK;
+using STATSTG = Interop.WMFSDK.STATSTG;
 
-namespace Priteren.Sharing.Transcoder
+namespace Grouper.Sharing.Transcoder
 {
     /// <summary>
     /// Adapts a .NET Stream to the WMF IStream. Only Read, Write, Seek, Commit and Stat do any
@@ -57,13 +58,13 @@ namespace Priteren.Sharing.Transcoder
             SeekOrigin so;
             switch(dwOrigin)
             {
-                case STREAM_SEEK.STREAM_SEEK_SET:
+                case STREAM_SEEK.SET:
                     so = SeekOrigin.Begin;
                     break;
-                case STREAM_SEEK.STREAM_SEEK_CUR:
+                case STREAM_SEEK.CUR:
                     so = SeekOrigin.Current;
                     break;
-                case STREAM_SEEK.STREAM_SEEK_END:
+                case STREAM_SEEK.END:
                     so = SeekOrigin.End;
                     break;
                 // An unknown origin is treated as a seek from the start.
@@ -118,7 +119,7 @@ namespace Priteren.Sharing.Transcoder
             pstatstg.pwcsName_ = 0;
             // it could be other things too, but there is no option that
             // signifies memory for all STGM's in this interface
-            pstatstg.Type = STGTY.STGTY_STREAM;
+            pstatstg.Type = STGTY.STREAM;
             // size
             try
             {

@@ -4,10 +4,10 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using Priteren.Network;
+using Grouper.Network;
 using Interop.WMFSDK;
 
-namespace Priteren.Sharing.Transcoder
+namespace Grouper.Sharing.Transcoder
 {
 	/// <summary>
 	/// Decodes the input with a WM reader and re-encodes it with a WM writer whose sink is this

@@ -1,4 +1,4 @@
-namespace Priteren.Sharing.Utils
+namespace Grouper.Sharing.Utils
 {
 	/// <summary>
 	/// Sharing Constant values.  Should only be used by the Sharing namespace.

@@ -1,7 +1,7 @@
 using System.IO;
 using System.Text;
 
-namespace Priteren.Sharing.Utils
+namespace Grouper.Sharing.Utils
 {
 	/// <summary>
 	/// A text writer that discards everything written to it.

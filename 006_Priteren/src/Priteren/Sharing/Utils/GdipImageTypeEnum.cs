@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 
-namespace Priteren.Sharing.Utils
+namespace Grouper.Sharing.Utils
 {
   internal enum GdipImageTypeEnum
 	{

@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Runtime.InteropServices;
 
-namespace Priteren.Sharing.Utils
+namespace Grouper.Sharing.Utils
 {
     public class SharingUtils
     {

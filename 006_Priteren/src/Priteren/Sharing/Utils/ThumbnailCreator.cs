@@ -3,9 +3,9 @@ using System.IO;
 using System.Runtime.InteropServices ;
 using System.Drawing ;
 using System.Drawing.Imaging ;
-using Priteren.GroovieLib ;
+using Grouper.GroovieLib ;
 
-namespace Priteren.Sharing.Utils
+namespace Grouper.Sharing.Utils
 {
 	/// <summary>
 	/// Static helpers for building thumbnails. GetThumbnail tries, in order, drawing the decoded

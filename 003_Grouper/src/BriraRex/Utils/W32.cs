@@ -1,0 +1,171 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace Win32NameSpace
+{
+	/// <summary>
+	/// The Windows calls the program makes, as P/Invoke declarations, with the structures,
+	/// messages and constants they take.
+	/// </summary>
+	public class W32
+	{
+		public const int MAX_PATH = 260;
+
+		public const int WM_WINDOWPOSCHANGING = 0x0046;
+		public const int WM_COPYDATA = 0x004A;
+
+		public const int SW_SHOWNOACTIVATE = 4;
+		public const int SW_RESTORE = 9;
+
+		public const int SWP_SHOWWINDOW = 0x0040;
+		public const int SWP_HIDEWINDOW = 0x0080;
+
+		public const uint GA_PARENT = 1;
+		public const uint GA_ROOT = 2;
+
+		public const int TME_HOVER = 0x00000001;
+
+		public const int FLASHW_STOP = 0;
+
+		public enum Msgs
+		{
+			WM_GETMINMAXINFO = 0x0024,
+			WM_NCHITTEST = 0x0084,
+			WM_NCLBUTTONDOWN = 0x00A1
+		}
+
+		public enum HitTest
+		{
+			HTCLIENT = 1,
+			HTCAPTION = 2
+		}
+
+		public enum CSIDL
+		{
+			PERSONAL = 0x0005,
+			MYVIDEO = 0x000e,
+			MYPICTURES = 0x0027
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct POINT
+		{
+			public int x;
+			public int y;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct RECT
+		{
+			public int left;
+			public int top;
+			public int right;
+			public int bottom;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct MINMAXINFO
+		{
+			public POINT ptReserved;
+			public POINT ptMaxSize;
+			public POINT ptMaxPosition;
+			public POINT ptMinTrackSize;
+			public POINT ptMaxTrackSize;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct WINDOWPOS
+		{
+			public IntPtr hwnd;
+			public IntPtr hwndInsertAfter;
+			public int x;
+			public int y;
+			public int cx;
+			public int cy;
+			public int flags;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct COPYDATASTRUCT
+		{
+			public IntPtr dwData;
+			public int cbData;
+			public IntPtr lpData;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct TRACKMOUSEEVENT
+		{
+			public int size;
+			public int flags;
+			public IntPtr handle;
+			public int hoverTime;
+		}
+
+		[StructLayout(LayoutKind.Sequential)]
+		public struct FLASHINFO
+		{
+			public int size;
+			public IntPtr hwnd;
+			public int dwFlags;
+			public int count;
+			public int dwTimeout;
+		}
+
+		[DllImport("user32.dll", CharSet = CharSet.Auto)]
+		public static extern uint RegisterWindowMessage(string lpString);
+
+		[DllImport("user32.dll")]
+		public static extern bool BringWindowToTop(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr SetActiveWindow(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+
+		[DllImport("user32.dll")]
+		public static extern bool IsWindowVisible(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern bool IsIconic(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr GetAncestor(IntPtr hWnd, uint gaFlags);
+
+		[DllImport("user32.dll")]
+		public static extern IntPtr GetCapture();
+
+		[DllImport("user32.dll")]
+		public static extern bool UpdateWindow(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
+		public static extern bool PostMessage(IntPtr hWnd, int msg, int wParam, int lParam);
+
+		[DllImport("user32.dll")]
+		public static extern bool ClientToScreen(IntPtr hWnd, ref POINT lpPoint);
+
+		[DllImport("user32.dll")]
+		public static extern bool TrackMouseEvent(ref TRACKMOUSEEVENT lpEventTrack);
+
+		[DllImport("user32.dll")]
+		public static extern bool FlashWindowEx(ref FLASHINFO pwfi);
+
+		[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
+		public static extern uint GlobalGetAtomName(ushort nAtom, StringBuilder lpBuffer, int nSize);
+
+		[DllImport("kernel32.dll")]
+		public static extern ushort GlobalDeleteAtom(ushort nAtom);
+
+
+		[DllImport("kernel32.dll", CharSet = CharSet.Auto)]
+		public static extern uint GetDriveType(string lpRootPathName);
+
+		[DllImport("shell32.dll", CharSet = CharSet.Auto)]
+		public static extern bool SHGetSpecialFolderPath(IntPtr hwndOwner, StringBuilder lpszPath, int nFolder, bool fCreate);
+	}
+}
