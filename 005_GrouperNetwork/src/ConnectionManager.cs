@@ -341,6 +341,10 @@ namespace Grouper.Network
 			}
 
 			_fStartupCompleted = true;
+
+			// the users of this host and their groups are known from the start (they join the
+			// groups when they sign in)
+			LoadLayout(new GroupID[0]);
 			return StartHostResCode.OK;
 		}
 
@@ -502,7 +506,11 @@ namespace Grouper.Network
 		{
 			Group group = GetGroup(id);
 			if (group == null && LoadLayout(new GroupID[] { id }))
+			{
 				group = GetGroup(id);
+				// a group just joined is connected like the groups of a sign-in
+				ConnectGroups();
+			}
 			return group;
 		}
 
@@ -564,10 +572,14 @@ namespace Grouper.Network
 		public Group AddGroup(User creator, GroupInfo gi)
 		{
 			Group group;
+			// the service made the group's key: the group is taken from its layout, as members get it
+			if (gi.Key == null)
+				LoadLayout(new GroupID[] { gi.ID });
 			lock (this)
 			{
-				group = new Group(creator, gi);
-				_mapGroups[gi.ID] = group;
+				group = (Group)_mapGroups[gi.ID];
+				if (group == null)
+					_mapGroups[gi.ID] = group = new Group(creator, gi);
 				creator.AddMembership(group, DateTime.UtcNow, true);
 				if (_host != null)
 					_host.SetOnlineIn(group, true);

@@ -30,7 +30,7 @@ namespace Grouper.Network
 		{
 			if (_stream == null || _cbRemaining <= 0)
 			{
-				IOAsyncResult ar = new IOAsyncResult(rgb, ib, cb, callback, state);
+				EndAsyncResult ar = new EndAsyncResult(rgb, ib, cb, callback, state);
 				ar.DoCallback(true);
 				return ar;
 			}
@@ -40,9 +40,8 @@ namespace Grouper.Network
 
 		protected override int InnerEndRead(IAsyncResult ar)
 		{
-			IOAsyncResult iar = ar as IOAsyncResult;
-			if (iar != null)
-				return iar.Result;
+			if (ar is EndAsyncResult)
+				return 0;
 
 			int cbRead = _stream.EndRead(ar);
 			_cbRemaining -= cbRead;
@@ -52,6 +51,15 @@ namespace Grouper.Network
 		public override long Length
 		{
 			get { return _cbRemaining; }
+		}
+
+		// a read at the end of the body, answered at once with 0 bytes
+		private class EndAsyncResult : IOAsyncResult
+		{
+			public EndAsyncResult(byte[] rgb, int ib, int cb, AsyncCallback callback, object state)
+				: base(rgb, ib, cb, callback, state)
+			{
+			}
 		}
 	}
 }

@@ -615,9 +615,13 @@ public class Group {
 			if (_crypto == null) {
 				lock (this) {
 					if (_crypto == null) {
-						_crypto = new RijndaelManaged();
-						_crypto.Key = Convert.FromBase64String(_strKey);
+						// key and IV are fixed before other threads see the instance (a lazily made
+						// IV or key differs between two first senders)
+						RijndaelManaged crypto = new RijndaelManaged();
+						crypto.Key = Convert.FromBase64String(_strKey);
+						_strIV = Convert.ToBase64String(crypto.IV);
 						_strKey = null;
+						_crypto = crypto;
 					}
 				}
 			}

@@ -82,6 +82,9 @@ namespace UsersServiceStub
 			HashSet<int> groupIds = new HashSet<int>(groups.Select(g => g.Id));
 			memberships = D.Memberships.Where(m => groupIds.Contains(m.GroupId)).ToList();
 			HashSet<int> userIds = new HashSet<int>(memberships.Select(m => m.UserId));
+			// the whole layout (no groups asked) also holds the host's own accounts that are in no group
+			if (asked == null)
+				userIds.UnionWith(hostUsers);
 			accounts = D.Accounts.Where(a => userIds.Contains(a.Id)).ToList();
 			HashSet<int> hostIds = new HashSet<int>(accounts.Select(a => a.HostId));
 			hosts = D.Hosts.Where(x => hostIds.Contains(x.Id)).ToList();

@@ -33,8 +33,21 @@ namespace Grouper.Tests.Accounts
 			_process.OutputDataReceived += (s, e) => { lock (_log) _log.AppendLine(e.Data); };
 			_process.BeginOutputReadLine();
 			Url = "http://127.0.0.1:" + port + "/PriterenWebService/UsersService.asmx";
-			for (int i = 0; i < 100 && Log.IndexOf("listening") < 0; i++)
+			for (int i = 0; i < 600 && !Accepts(port); i++)
 				Thread.Sleep(100);
+		}
+
+		static bool Accepts(int port)
+		{
+			try
+			{
+				using (TcpClient client = new TcpClient("127.0.0.1", port))
+					return true;
+			}
+			catch (SocketException)
+			{
+				return false;
+			}
 		}
 
 		public string Log

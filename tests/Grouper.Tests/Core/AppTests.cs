@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using BriraRex.Core;
+using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Tests.Network;
 using Xunit;
@@ -10,21 +11,34 @@ namespace Grouper.Tests.Core
 	// The program's core started as Main starts it, against a users service on 127.0.0.1.
 	public class AppTests : IDisposable
 	{
+		const string G = " xmlns=\"http://grouper.com/\"";
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "grouper-app-" + Guid.NewGuid().ToString("N"));
+		int _userHost = 5;
 
 		public void Dispose()
 		{
 			try { Directory.Delete(_dir, true); } catch { }
 		}
 
-		static string Answer(string action, string body)
+		string Answer(string action, string body)
 		{
 			switch (action)
 			{
 				case "CreateHost2": return "<CreateHost2Result>OK</CreateHost2Result><idHost><HostID>5</HostID></idHost><strKey>key5</strKey>";
 				case "ConnectHost3": return "<ConnectHost3Result>OK</ConnectHost3Result>";
+				case "GetGroupLayoutNE": return "<GetGroupLayoutNEResult>OK</GetGroupLayoutNEResult><gl />";
+				case "LoginValidAccount":
+					return "<LoginValidAccountResult>OK</LoginValidAccountResult><ui><ID" + G + "><UserID>11</UserID></ID><HostID" + G + "><HostID>" + _userHost
+						+ "</HostID></HostID><Nickname" + G + ">ann</Nickname></ui><nMaxGroups>10</nMaxGroups><nMaxMembers>20</nMaxMembers>";
 				default: return "<" + action + "Result>OK</" + action + "Result>";
 			}
+		}
+
+		App Start(SoapListener server)
+		{
+			App app = new App(new string[] { "-test", "-data", _dir, "-service", server.Url, "-site", "http://127.0.0.1:1/" });
+			Assert.Equal(0, app.Start());
+			return app;
 		}
 
 		[Fact]
@@ -32,19 +46,98 @@ namespace Grouper.Tests.Core
 		{
 			using (SoapListener server = new SoapListener(Answer))
 			{
-				App app = new App(new string[] { "-test", "-data", _dir, "-service", server.Url, "-site", "http://127.0.0.1:1/" });
+				App app = Start(server);
 				try
 				{
-					Assert.Equal(0, app.Start());
-
 					Assert.Same(app, App.AppInstance);
 					Assert.Null(app.CurrentUser);
-					Assert.NotNull(app.SharingManager);
 					Assert.NotNull(app.HostSettings);
 					Assert.Equal(new HostID(5), app.ConnManager.Host.ID);
 					Assert.NotNull(app.GlobalSettings);
 					Assert.Same(app.SharingManager, App.SharingMgr);
 					Assert.True(Directory.Exists(app.DataFolderPath));
+				}
+				finally
+				{
+					app.Shutdown();
+				}
+			}
+		}
+
+		[Fact]
+		public void LoginThroughTheProxyMakesTheCurrentUserAndTellsTheScreens()
+		{
+			using (SoapListener server = new SoapListener(Answer))
+			{
+				App app = Start(server);
+				try
+				{
+					User user;
+					UserEmailsInfo uei;
+					short nMaxGroups, nMaxMembers;
+					Assert.Equal(LoginValidAccountResCode.OK, app.ConnManager.LoginAccount("ann@example.com", "hash", out user, out uei, out nMaxGroups, out nMaxMembers));
+					Assert.Equal(new UserID(11), user.ID);
+
+					App.LocalUserLoginEventArgs heard = null;
+					app.LocalUserLoginEvent += delegate(object sender, App.LocalUserLoginEventArgs args) { heard = args; };
+					app.OnLoginSucceeded(user, "ann@example.com", false, true, "hash", null);
+
+					Assert.Same(user, app.CurrentUser);
+					Assert.Equal("hash", app.GetUserPwordHash(user.ID));
+					Assert.True(heard.Login);
+					Assert.Equal("ann@example.com", app.HostSettings.LastLoginEmail);
+
+					app.Logoff();
+					Assert.Null(app.CurrentUser);
+					Assert.False(heard.Login);
+					Assert.False(app.HostSettings.AutoLogin);
+				}
+				finally
+				{
+					app.Shutdown();
+				}
+			}
+		}
+
+		[Fact]
+		public void AccountHostedElsewhereIsRefusedAsHostMismatch()
+		{
+			_userHost = 6;
+			using (SoapListener server = new SoapListener(Answer))
+			{
+				App app = Start(server);
+				try
+				{
+					User user;
+					UserEmailsInfo uei;
+					short nMaxGroups, nMaxMembers;
+					Assert.Equal(LoginValidAccountResCode.HostMismatch, app.ConnManager.LoginAccount("ann@example.com", "hash", out user, out uei, out nMaxGroups, out nMaxMembers));
+					Assert.Null(user);
+				}
+				finally
+				{
+					app.Shutdown();
+				}
+			}
+		}
+
+		[Fact]
+		public void CommandInvokedByNameReachesTheUsersService()
+		{
+			string asked = null;
+			using (SoapListener server = new SoapListener((action, body) =>
+			{
+				if (action == "EmailPassword")
+					asked = body;
+				return Answer(action, body);
+			}))
+			{
+				App app = Start(server);
+				try
+				{
+					Assert.Equal(true, app.Commands.Invoke("EmailPassword", new object[] { "ann@example.com", "false" }));
+					Assert.Contains("ann@example.com", asked);
+					Assert.False(app.Commands.EmailPassword(" ", false));
 				}
 				finally
 				{

@@ -49,5 +49,31 @@ namespace Grouper.Tests.CustomControls
 			element.Text = "Renamed";
 			Assert.Equal("Renamed", item.Text);
 		}
+
+		[Fact]
+		public void TextBoxShowsItsEmptyTextOnlyWhileEmptyAndReportsNoText()
+		{
+			using (Form f = new Form())
+			{
+				Button other = new Button();
+				GText box = new GText();
+				box.EmptyText = "Search Grouper";
+				f.Controls.Add(other);
+				f.Controls.Add(box);
+				f.Show();
+				other.Focus();
+
+				Assert.Equal("", box.Text);
+				Assert.Equal("Search Grouper", box.InnerTextBox.Text);
+
+				box.Text = "cats";
+				Assert.Equal("cats", box.Text);
+				Assert.Equal("cats", box.InnerTextBox.Text);
+
+				box.Text = "";
+				Assert.Equal("", box.Text);
+				Assert.Equal("Search Grouper", box.InnerTextBox.Text);
+			}
+		}
 	}
 }

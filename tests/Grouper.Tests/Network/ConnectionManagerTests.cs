@@ -66,7 +66,7 @@ namespace Grouper.Tests.Network
 						ui.ID = new UserID(11 * (i + 1));
 						ui.HostID = new HostID(i + 1);
 						cms[i].AddLocalUser(ui);
-						Assert.True(i == order[0] || callbacks[i].HostOnline.WaitOne(10000));
+						Assert.True(i == order[0] || callbacks[i].HostOnline.WaitOne(10000), "host " + (i + 1) + " joined no host");
 					}
 
 					ConnectionManager cmA = cms[0];
@@ -75,7 +75,7 @@ namespace Grouper.Tests.Network
 					Assert.True(cmA.SendXml(cmA.GetUser(new UserID(11)), cmA.GetUser(new UserID(22)), cmA.GetGroup(new GroupID(7)), doc));
 
 					Callback cbB = callbacks[1];
-					Assert.True(cbB.Message.WaitOne(15000));
+					Assert.True(cbB.Message.WaitOne(15000), "no message");
 					Assert.Equal("hello from A", cbB.MessageDoc.DocumentElement.GetAttribute("text"));
 					Assert.Equal(new UserID(11), cbB.MessageFrom.ID);
 					Assert.Same(cms[1].GetGroup(new GroupID(7)), cbB.MessageGroup);

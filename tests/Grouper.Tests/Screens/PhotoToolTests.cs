@@ -1,14 +1,16 @@
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Windows.Forms;
+using BriraRex.Forms;
 using BriraRex.Picture;
 using Xunit;
 
 namespace Grouper.Tests.Screens
 {
-	// The photo editor's picture operations on a small bitmap loaded from a file.
+	// The photo editor's tools (as PEdit lists them) on a small picture loaded from a file, driven
+	// through their panels.
 	public class PhotoToolTests : IDisposable
 	{
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "grouper-photo-" + Guid.NewGuid().ToString("N"));
@@ -23,10 +25,18 @@ namespace Grouper.Tests.Screens
 			try { Directory.Delete(_dir, true); } catch { }
 		}
 
+		internal static BriraRex.Picture.Picture Load(string dir, Bitmap b)
+		{
+			string path = Path.Combine(dir, "p" + Guid.NewGuid().ToString("N") + ".png");
+			b.Save(path, ImageFormat.Png);
+			BriraRex.Picture.Picture p = new BriraRex.Picture.Picture();
+			p.Filename = path;
+			return p;
+		}
+
 		// 3x2: red at top-left, blue at bottom-right, white elsewhere
 		BriraRex.Picture.Picture Load()
 		{
-			string path = Path.Combine(_dir, "p" + Guid.NewGuid().ToString("N") + ".png");
 			using (Bitmap b = new Bitmap(3, 2, PixelFormat.Format32bppArgb))
 			{
 				for (int y = 0; y < 2; y++)
@@ -34,16 +44,20 @@ namespace Grouper.Tests.Screens
 						b.SetPixel(x, y, Color.White);
 				b.SetPixel(0, 0, Color.Red);
 				b.SetPixel(2, 1, Color.Blue);
-				b.Save(path, ImageFormat.Png);
+				return Load(_dir, b);
 			}
-			BriraRex.Picture.Picture p = new BriraRex.Picture.Picture();
-			p.Filename = path;
-			return p;
 		}
 
-		static int Argb(BriraRex.Picture.Picture p, int x, int y)
+		// The panel's buttons are pressed as the editor shows them: on a visible form.
+		internal static void Press(Control panel, Button button)
 		{
-			return p.Bitmap.GetPixel(x, y).ToArgb();
+			using (Form f = new Form())
+			{
+				f.Controls.Add(panel);
+				f.Show();
+				button.PerformClick();
+				f.Controls.Remove(panel);
+			}
 		}
 
 		[Fact]
@@ -54,57 +68,66 @@ namespace Grouper.Tests.Screens
 				int sized = 0;
 				p.PictureSizeChanged += delegate { sized++; };
 
-				p.RotateFlip(RotateFlipType.Rotate90FlipNone);
+				RotateFlipTool rotate = new RotateFlipTool();
+				rotate.Activate(p);
+				RotateFlipControl rc = (RotateFlipControl)rotate.GetInterface();
+				Press(rc, rc.rightButton);
 				Assert.Equal(new Size(2, 3), p.Bitmap.Size);
-				Assert.Equal(Color.Red.ToArgb(), Argb(p, 1, 0));
-				Assert.Equal(Color.Blue.ToArgb(), Argb(p, 0, 2));
-
-				p.RotateFlip(RotateFlipType.Rotate270FlipNone);
+				Assert.Equal(Color.Red.ToArgb(), p.Bitmap.GetPixel(1, 0).ToArgb());
+				Assert.Equal(Color.Blue.ToArgb(), p.Bitmap.GetPixel(0, 2).ToArgb());
+				Press(rc, rc.leftButton);
 				Assert.Equal(new Size(3, 2), p.Bitmap.Size);
-				Assert.Equal(Color.Red.ToArgb(), Argb(p, 0, 0));
+				Assert.Equal(Color.Red.ToArgb(), p.Bitmap.GetPixel(0, 0).ToArgb());
 				// (flips are not checked: libgdiplus 6.1 here leaves 32bpp ARGB bitmaps unflipped)
 
-				// clipped to the picture: (1,0,5,5) keeps columns 1..2
-				p.Crop(new Rectangle(1, 0, 5, 5));
+				// the selection is clipped to the picture: (1,0,5,5) keeps columns 1..2
+				CropTool crop = new CropTool();
+				crop.Activate(p);
+				CropControl cc = (CropControl)crop.GetInterface();
+				crop.SelectionChanged(Rectangle.Empty);
+				Assert.False(cc.applyButton.Enabled);
+				crop.SelectionChanged(new Rectangle(1, 0, 5, 5));
+				Press(cc, cc.applyButton);
 				Assert.Equal(new Size(2, 2), p.Bitmap.Size);
-				Assert.Equal(Color.Blue.ToArgb(), Argb(p, 1, 1));
-				Assert.Equal(Color.White.ToArgb(), Argb(p, 0, 0));
+				Assert.Equal(Color.Blue.ToArgb(), p.Bitmap.GetPixel(1, 1).ToArgb());
+				Assert.Equal(Color.White.ToArgb(), p.Bitmap.GetPixel(0, 0).ToArgb());
 				Assert.Equal(3, sized);
 			}
 		}
 
 		[Fact]
-		public void ColourAdjustmentsChangeThePixels()
+		public void ColourSlidersPreviewTheChangedPixels()
 		{
 			using (Bitmap b = new Bitmap(1, 1, PixelFormat.Format32bppArgb))
 			{
-				b.SetPixel(0, 0, Color.FromArgb(255, 100, 50, 0));
-				ImageUtility.SetBrightness(b, 0.2f);
-				Color c = b.GetPixel(0, 0);
-				Assert.InRange(c.R, 149, 152);
-				Assert.InRange(c.G, 99, 102);
-				Assert.InRange(c.B, 49, 52);
-
-				b.SetPixel(0, 0, Color.FromArgb(255, 64, 128, 255));
-				ImageUtility.SetGamma(b, 2.0f);
-				c = b.GetPixel(0, 0);
-				Assert.True(c.R < 64 && c.G < 128);
-				Assert.Equal(255, c.B);
-
-				// saturation 0 gives the gray of the luminance weights
 				b.SetPixel(0, 0, Color.FromArgb(255, 200, 100, 50));
-				XColorMatrix matrix = new XColorMatrix();
-				matrix.SetSaturation(0f, MatrixOrder.Prepend);
-				using (ImageAttributes attr = new ImageAttributes())
+				using (BriraRex.Picture.Picture p = Load(_dir, b))
 				{
-					attr.SetColorMatrix(matrix.ColorMatrix);
-					ImageUtility.ApplyImageAttributes(b, attr);
+					BrightnessContrastTool bright = new BrightnessContrastTool();
+					bright.Activate(p);
+					((BrightnessContrastControl)bright.GetInterface()).brightTrack.Value = 20;
+					Color c = p.Proxy.GetPixel(0, 0);
+					Assert.InRange(c.G, 149, 152);
+					Assert.InRange(c.B, 99, 102);
+					// the preview leaves the picture itself as it was
+					Assert.Equal(100, p.Bitmap.GetPixel(0, 0).G);
+
+					GammaTool gamma = new GammaTool();
+					gamma.Activate(p);
+					((GammaControl)gamma.GetInterface()).gammaTrack.Value = 2000;
+					c = p.Proxy.GetPixel(0, 0);
+					Assert.True(c.R < 200 && c.G < 100 && c.B < 50);
+
+					// saturation 0 gives the gray of the luminance weights
+					SaturationTool saturation = new SaturationTool();
+					saturation.Activate(p);
+					((SaturationControl)saturation.GetInterface()).saturationTrack.Value = 0;
+					c = p.Proxy.GetPixel(0, 0);
+					int gray = (int)(200 * 0.3086 + 100 * 0.6094 + 50 * 0.0820);
+					Assert.InRange(c.R, gray - 2, gray + 2);
+					Assert.Equal(c.R, c.G);
+					Assert.Equal(c.G, c.B);
 				}
-				c = b.GetPixel(0, 0);
-				int gray = (int)(200 * 0.3086 + 100 * 0.6094 + 50 * 0.0820);
-				Assert.InRange(c.R, gray - 2, gray + 2);
-				Assert.Equal(c.R, c.G);
-				Assert.Equal(c.G, c.B);
 			}
 		}
 	}

@@ -131,9 +131,4 @@ namespace Grouper.Tests.Sharing
 			public Guid GetFileStream(User user, Group group, ItemLID idFile) { return Guid.Empty; }
 		}
 	}
-
-	[CollectionDefinition("Sharing database")]
-	public class SharingDatabaseCollection : ICollectionFixture<SharingHost>
-	{
-	}
 }

@@ -9,15 +9,47 @@ using Xunit;
 
 namespace Grouper.Tests.Sharing
 {
-	/// The database (DBCon) is one per process, so these tests share one host and run one after another.
-	[Collection("Sharing database")]
-	public class SharingTests
+	/// <summary>
+	/// The sharing part keeps one database a process (its adapters bind to the first one opened),
+	/// so these tests run in an application domain of their own, on one host started there; each
+	/// test body is a static method run in that domain.
+	/// </summary>
+	public sealed class SharingDomain : IDisposable
 	{
-		private readonly SharingHost host;
+		public readonly AppDomain Domain = AppDomain.CreateDomain("sharing", null, AppDomain.CurrentDomain.SetupInformation);
 
-		public SharingTests(SharingHost host)
+		public void Dispose()
 		{
-			this.host = host;
+			Domain.DoCallBack(SharingTests.StopHost);
+			AppDomain.Unload(Domain);
+		}
+	}
+
+	public class SharingTests : IClassFixture<SharingDomain>
+	{
+		private static SharingHost host;
+		private readonly AppDomain domain;
+
+		public SharingTests(SharingDomain fixture)
+		{
+			domain = fixture.Domain;
+		}
+
+		private void Run(CrossAppDomainDelegate body)
+		{
+			domain.DoCallBack(body);
+		}
+
+		private static void StartHost()
+		{
+			if (host == null)
+				host = new SharingHost();
+		}
+
+		internal static void StopHost()
+		{
+			if (host != null)
+				host.Dispose();
 		}
 
 		private static SharedItem Child(ContainerItem folder, string strName)
@@ -30,7 +62,7 @@ namespace Grouper.Tests.Sharing
 			return null;
 		}
 
-		private SharedFolder ShareFolder(string strFolder, params string[] rgFiles)
+		private static SharedFolder ShareFolder(string strFolder, params string[] rgFiles)
 		{
 			string strDir = Path.Combine(host.Folder, strFolder);
 			Directory.CreateDirectory(strDir);
@@ -44,6 +76,12 @@ namespace Grouper.Tests.Sharing
 		[Fact]
 		public void EnsureDatabaseCreatesOnFirstRunAndOpensOnSecond()
 		{
+			Run(EnsureDatabaseCreatesOnFirstRunAndOpensOnSecondIn);
+		}
+
+		private static void EnsureDatabaseCreatesOnFirstRunAndOpensOnSecondIn()
+		{
+			StartHost();
 			Assert.True(host.DatabaseCreated);
 
 			host.Stop();
@@ -62,6 +100,12 @@ namespace Grouper.Tests.Sharing
 		[Fact]
 		public void SharedFolderListsItsFilesAndARemovedFileLeaves()
 		{
+			Run(SharedFolderListsItsFilesAndARemovedFileLeavesIn);
+		}
+
+		private static void SharedFolderListsItsFilesAndARemovedFileLeavesIn()
+		{
+			StartHost();
 			SharedFolder folder = ShareFolder("Photos", "alpha.txt", "beta.txt");
 
 			SharedFile alpha = (SharedFile)Child(folder, "alpha.txt");
@@ -80,6 +124,12 @@ namespace Grouper.Tests.Sharing
 		[Fact]
 		public void GlogEntryWrittenIsReadBack()
 		{
+			Run(GlogEntryWrittenIsReadBackIn);
+		}
+
+		private static void GlogEntryWrittenIsReadBackIn()
+		{
+			StartHost();
 			GlogEntry entry;
 			using (DBCon con = DBCon.GetConnection())
 				entry = GlogEntry.CreateNew(con, host.Membership.Glog, "hello", "first post", host.User.ID);
@@ -94,6 +144,12 @@ namespace Grouper.Tests.Sharing
 		[Fact]
 		public void UserSettingsSavedAreLoaded()
 		{
+			Run(UserSettingsSavedAreLoadedIn);
+		}
+
+		private static void UserSettingsSavedAreLoadedIn()
+		{
+			StartHost();
 			host.Settings.TimeStampChat = false;
 			host.Settings.StartPageIndex = 3;
 			host.Settings.Contacts.Add("ann@example.org", "Ann");
@@ -110,6 +166,12 @@ namespace Grouper.Tests.Sharing
 		[Fact]
 		public void SearchFindsAMatchAndNotAMiss()
 		{
+			Run(SearchFindsAMatchAndNotAMissIn);
+		}
+
+		private static void SearchFindsAMatchAndNotAMissIn()
+		{
+			StartHost();
 			ShareFolder("Music", "gamma.txt", "delta.txt");
 
 			XmlDocument doc = new XmlDocument();

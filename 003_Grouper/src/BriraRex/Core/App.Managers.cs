@@ -54,7 +54,5 @@ namespace BriraRex.Core
 			_browseManager = new BrowseManager();
 			CreateChatManager();
 		}
-
-		partial void CreateChatManager();
 	}
 }

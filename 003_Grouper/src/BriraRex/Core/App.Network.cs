@@ -197,6 +197,7 @@ namespace BriraRex.Core
 		/// chat), in App.Managers.cs.
 		/// </summary>
 		partial void CreateScreenManagers();
+		partial void CreateChatManager();
 		partial void WrapCallback(ref IConnectionManagerCallback callback);
 		partial void QueuePopup(string strText, PopupFlags flags);
 

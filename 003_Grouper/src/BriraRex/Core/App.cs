@@ -148,11 +148,18 @@ namespace BriraRex.Core
 		/// </summary>
 		public int Run()
 		{
+			// The splash shows while the host starts (the users service is asked, the database
+			// opened); the screens close it.
+			_splash = BriraRex.Forms.GSplash.Start();
 			int nExit = Start();
 			if (nExit != 0)
+			{
+				CloseSplash();
 				return nExit;
+			}
 
 			RunWindows();
+			CloseSplash();
 
 			Shutdown();
 			return 0;
@@ -172,6 +179,19 @@ namespace BriraRex.Core
 			int nExit = 0;
 			CreateManagers(ref nExit);
 			return nExit;
+		}
+
+		private BriraRex.Forms.GSplash _splash = null;
+
+		/// <summary>
+		/// Closes the start's splash, once.
+		/// </summary>
+		public void CloseSplash()
+		{
+			if (_splash == null)
+				return;
+			_splash.ReallyClose();
+			_splash = null;
 		}
 
 		partial void CreateManagers(ref int nExit);

@@ -360,7 +360,7 @@ namespace BriraRex.Core
 		/// Returns null when the user is null, the group is unknown, or there is no browse
 		/// membership. Callers treat null as "no folder context".
 		/// </summary>
-		protected IBrowseMembership GetMembership(User user, UsersService.GroupID idGroup)
+		protected IBrowseMembership GetMembership(User user, Grouper.Network.UsersService.GroupID idGroup)
 		{
 			if(user == null)
 			{

@@ -85,7 +85,7 @@ namespace BriraRex.Forms
         private Label label24;
         private Label label26;
         private Label label27;
-        private PriterenBox gBox1;
+        private GrouperBox gBox1;
 
 		/// <summary>
 		/// This is a list entry pairing a numeric country code, as exchanged with the server, with
@@ -150,7 +150,7 @@ namespace BriraRex.Forms
 			this.cancelButton = new Grouper.CustomControls.BitmapButton();
 			this.label7 = new System.Windows.Forms.Label();
 			this.advancedLabel = new System.Windows.Forms.LinkLabel();
-			this.gBox1 = new Grouper.CustomControls.PriterenBox();
+			this.gBox1 = new Grouper.CustomControls.GrouperBox();
 			this.label27 = new System.Windows.Forms.Label();
 			this.label26 = new System.Windows.Forms.Label();
 			this.label24 = new System.Windows.Forms.Label();

@@ -17,7 +17,7 @@ namespace BriraRex.Forms
 		private Grouper.CustomControls.TextRegion tr2;
 		private Grouper.CustomControls.TextRegion tr1;
 		private Grouper.CustomControls.BitmapPanel bitmapPanel1;
-		private Grouper.CustomControls.PriterenBox priterenBox1;
+		private Grouper.CustomControls.GrouperBox priterenBox1;
 		private Grouper.CustomControls.TextRegion tr4;
 		private Grouper.CustomControls.TextRegion netVersion;
 		private Grouper.CustomControls.TextRegion osVersion;
@@ -102,7 +102,7 @@ namespace BriraRex.Forms
 			this.tr2 = new Grouper.CustomControls.TextRegion();
 			this.tr1 = new Grouper.CustomControls.TextRegion();
 			this.bitmapPanel1 = new Grouper.CustomControls.BitmapPanel();
-			this.priterenBox1 = new Grouper.CustomControls.PriterenBox();
+			this.priterenBox1 = new Grouper.CustomControls.GrouperBox();
 			this.tr4 = new Grouper.CustomControls.TextRegion();
 			this.netVersion = new Grouper.CustomControls.TextRegion();
 			this.osVersion = new Grouper.CustomControls.TextRegion();

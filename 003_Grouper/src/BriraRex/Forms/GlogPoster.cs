@@ -36,8 +36,8 @@ namespace BriraRex.Forms
 		private ShareList shareList;
 		private BitmapButton addButton;
 		private BitmapButton removeButton;
-		private PriterenBox priterenBox1;
-		private PriterenBox priterenBox2;
+		private GrouperBox priterenBox1;
+		private GrouperBox priterenBox2;
 		private System.Windows.Forms.Label textRegion2;
 		private System.Windows.Forms.Label textRegion1;
 		private System.Windows.Forms.Panel panel2;
@@ -157,10 +157,10 @@ namespace BriraRex.Forms
             this.subjectBox = new System.Windows.Forms.TextBox();
             this.addButton = new Grouper.CustomControls.BitmapButton();
             this.removeButton = new Grouper.CustomControls.BitmapButton();
-            this.priterenBox1 = new Grouper.CustomControls.PriterenBox();
+            this.priterenBox1 = new Grouper.CustomControls.GrouperBox();
             this.textRegion1 = new System.Windows.Forms.Label();
             this.textRegion2 = new System.Windows.Forms.Label();
-            this.priterenBox2 = new Grouper.CustomControls.PriterenBox();
+            this.priterenBox2 = new Grouper.CustomControls.GrouperBox();
             this.shareList = new Grouper.CustomControls.ShareList();
             this.panel2 = new System.Windows.Forms.Panel();
             this.priterenBox1.SuspendLayout();

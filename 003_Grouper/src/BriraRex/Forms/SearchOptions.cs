@@ -16,7 +16,7 @@ namespace BriraRex.Forms
 	/// <summary>
 	/// Summary description for SearchOptions.
 	/// </summary>
-	public class SearchOptions : Grouper.GenericForm
+	public class SearchOptions : Grouper.CustomControls.GenericForm
 	{
 		private Grouper.CustomControls.BitmapButton cancelButton;
 		private Grouper.CustomControls.BitmapButton okButton;

@@ -60,7 +60,7 @@ namespace BriraRex.Forms
 		private Label selectedLabel;
 		private BitmapButton shareButton;
 		private LinkLabel advancedLabel;
-		private GPanel resultsPanel;
+		private BriraRex.Controls.UI2.GPanel resultsPanel;
 		private BitmapPanel newGroupImage;
 		private TextRegion folderName;
 		private BitmapPanel num1, num2, num3;

@@ -205,5 +205,15 @@ namespace BriraRex.Picture
 			}
 			return bmp;
 		}
+
+		/// <summary>
+		/// Full-range YCbCr (as JPEG uses) of an RGB colour, each 0 to 255.
+		/// </summary>
+		public static void RGB2YCbCr(int r, int g, int b, ref float y, ref float cb, ref float cr)
+		{
+			y = 0.299f * r + 0.587f * g + 0.114f * b;
+			cb = 128f - 0.168736f * r - 0.331264f * g + 0.5f * b;
+			cr = 128f + 0.5f * r - 0.418688f * g - 0.081312f * b;
+		}
 	}
 }

@@ -626,7 +626,7 @@ namespace BriraRex.Wizards
                         
 						string statusText = "You have successfully started to create your group, " + Group.Name + ".";
 
-                        App.StatusText(statusText, Sharing.PopupFlags.PriorityHigh);
+                        App.StatusText(statusText, Grouper.Sharing.PopupFlags.PriorityHigh);
 
                         App.FireGroupCreatedEvent(Group);
 

@@ -3,6 +3,8 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Grouper.Network;
+using Grouper.Sharing;
+using UsersService = Grouper.Network.UsersService;
 
 using Grouper.CustomControls;
 using BriraRex.Controls.UI2;

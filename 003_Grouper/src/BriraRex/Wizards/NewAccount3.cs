@@ -269,7 +269,7 @@ namespace BriraRex.Wizards {
 					alOtherTokens.CopyTo(otherEmailIds);
 				}
 				
-				strPwordHash = Utils.GetPasswordHash(na3.Password);
+				strPwordHash = Grouper.WebServiceClientUtils.HashUtils.GetPasswordHash(na3.Password);
 
 				AccountCreationInfo info = new AccountCreationInfo();
 				info.FirstName = "";

@@ -8,6 +8,7 @@ using Grouper;
 using Grouper.CustomControls;
 using Grouper.Sharing;
 using Grouper.Network;
+using UsersService = Grouper.Network.UsersService;
 using BriraRex.Core;
 using BriraRex.Browsing;
 using BriraRex.Controls;

@@ -81,8 +81,8 @@ namespace BriraRex.Wizards
 
             Title = "Share Browser";
 
-            groupImage = Grouper.Resources.Manager.GetBitmap("EbtnGroupOnline.png");
-            groupOwnerImage = Grouper.Resources.Manager.GetBitmap("EbtnGroupLeaderOn.png");
+            groupImage = Resources.Manager.GetBitmap("EbtnGroupOnline.png");
+            groupOwnerImage = Resources.Manager.GetBitmap("EbtnGroupLeaderOn.png");
 
             shareBrowser.ConfigureButtons(ShareBrowser.ButtonMode.Minimal);
 		}

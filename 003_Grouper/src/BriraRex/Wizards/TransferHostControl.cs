@@ -188,7 +188,7 @@ namespace BriraRex.Wizards
                             Cursor = Cursors.WaitCursor;
                             // The password is sent only as a hash, together with this host's ID
                             // and key; the previous host's ID comes back through oldHostID.
-                            loginRes = App.ConnManager.TransferHost(AccountName, Utils.GetPasswordHash(Password),
+                            loginRes = App.ConnManager.TransferHost(AccountName, Grouper.WebServiceClientUtils.HashUtils.GetPasswordHash(Password),
                               App.HostSettings.Host.ID, App.HostSettings.Key, out oldHostID);
                         }
                         finally

@@ -96,7 +96,7 @@ namespace BriraRex.Wizards
             :base()
         {
             // FP fix
-            Client.Core.App.FixFPU();
+            BriraRex.Core.App.FixFPU();
 
             InitializeComponent();
         }

@@ -408,7 +408,7 @@ namespace BriraRex.Wizards
 		}
 		#endregion Main Content panel management
 		#region Content specific configuration
-		public void ConfigureWizardButtons( WizardButtonConfig[] wbca )
+		public void ConfigureWizardButtons( params WizardButtonConfig[] wbca )
 		{
 			// Exactly three configs are required, one per button in b1, b2, b3 order.
 			if ( wbca == null || wbca.Length != 3 )

@@ -6,14 +6,12 @@ using System.Windows.Forms;
 using System.IO;
 
 using Grouper;
-using Grouper.Utils;
 using BriraRex.Core;
 using BriraRex.Utils;
 using Grouper.Sharing;
 using Grouper.Network;
 using Grouper.GroovieLib;
 
-using GroupUtils = Grouper.Utils.GroupUtils;
 using User = Grouper.Network.User;
 using UsersService = Grouper.Network.UsersService;
 using Client = BriraRex;

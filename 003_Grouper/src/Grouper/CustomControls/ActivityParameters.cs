@@ -7,7 +7,6 @@ using Grouper.Network.UsersService;
 using BriraRex.Core;
 using Grouper.GroovieLib;
 
-using GroupUtils = Grouper.Utils.GroupUtils;
 using User = Grouper.Network.User;
 
 namespace Grouper.CustomControls

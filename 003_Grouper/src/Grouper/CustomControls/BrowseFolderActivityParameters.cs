@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Grouper;
-using Grouper.Utils;
 using BriraRex.Core;
 using BriraRex.Utils;
 using Grouper.Sharing;
@@ -9,7 +8,6 @@ using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.GroovieLib;
 
-using GroupUtils = Grouper.Utils.GroupUtils;
 using User = Grouper.Network.User;
 
 namespace Grouper.CustomControls

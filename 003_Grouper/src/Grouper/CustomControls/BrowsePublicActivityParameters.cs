@@ -1,6 +1,5 @@
 using System;
 using Grouper;
-using Grouper.Utils;
 using BriraRex.Core;
 using Grouper.Sharing;
 using Grouper.Network;

@@ -146,7 +146,7 @@ namespace Grouper.CustomControls
 				{
 					Rectangle r = ItemRect(e.Graphics, i);
 					if (i == hot)
-						using (SolidBrush hb = new SolidBrush(UIPalette.Singleton.kSELECTION_COLOR))
+						using (SolidBrush hb = new SolidBrush(SystemColors.Highlight))
 						{
 							e.Graphics.FillRectangle(hb, r);
 						}

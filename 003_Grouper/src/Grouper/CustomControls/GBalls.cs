@@ -96,7 +96,7 @@ namespace Grouper.CustomControls
 				double a = 2 * Math.PI * i / kBALLS;
 				int age = (phase - i + kBALLS) % kBALLS;
 				int alpha = 255 - age * (200 / kBALLS);
-				using (SolidBrush b = new SolidBrush(Color.FromArgb(alpha, UIPalette.Singleton.kTEXT_COLOR)))
+				using (SolidBrush b = new SolidBrush(Color.FromArgb(alpha, ForeColor)))
 				{
 					g.FillEllipse(b, c.X + (float)Math.Cos(a) * r - ball / 2, c.Y + (float)Math.Sin(a) * r - ball / 2, ball, ball);
 				}

@@ -136,7 +136,9 @@ namespace Grouper.CustomControls
 			base.OnResize(e);
 			if (WindowState == FormWindowState.Normal && Visible)
 				lastBounds = Bounds;
-			Invalidate(ncm.CaptionRect);
+			// GForm's constructor sizes the form before ncm exists.
+			if (ncm != null)
+				Invalidate(ncm.CaptionRect);
 		}
 
 		protected override void OnMove(EventArgs e)
@@ -149,11 +151,14 @@ namespace Grouper.CustomControls
 		protected override void OnTextChanged(EventArgs e)
 		{
 			base.OnTextChanged(e);
-			Invalidate(ncm.CaptionRect);
+			if (ncm != null)
+				Invalidate(ncm.CaptionRect);
 		}
 
 		protected override NonClient GetNonClient()
 		{
+			if (ncm == null)
+				return null;
 			NonClient n = new NonClient();
 			int b = NonClientManager.kBORDER;
 			int w = ClientSize.Width;
@@ -173,7 +178,8 @@ namespace Grouper.CustomControls
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			ncm.Paint(e.Graphics);
+			if (ncm != null)
+				ncm.Paint(e.Graphics);
 		}
 
 		protected override void OnMouseDown(MouseEventArgs e)

@@ -50,13 +50,22 @@ namespace Grouper.CustomControls
 			Fill();
 		}
 
-		public void SelectGroup(Group g)
+		/// <returns>true when the selection changed (SharePanel then relies on the selection
+		/// handler; on false it browses by itself).</returns>
+		public bool SelectGroup(Group g)
 		{
+			bool hadSelection = list.SelectedItems.Count > 0;
+			object before = hadSelection ? list.SelectedTag : null;
+
 			GItem i = list.FindTag(g);
 			if (i != null)
 				list.SelectItem(i);
 			else
 				list.ClearSelections();
+
+			bool hasSelection = list.SelectedItems.Count > 0;
+			object after = hasSelection ? list.SelectedTag : null;
+			return hadSelection != hasSelection || !object.Equals(before, after);
 		}
 
 		/// <summary>

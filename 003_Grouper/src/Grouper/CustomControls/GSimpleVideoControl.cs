@@ -75,6 +75,57 @@ namespace Grouper.CustomControls
 			SetClip(tli.Clip);
 		}
 
+		/// <summary>
+		/// Shows the given clip: the old clip's player is torn down (as in Dispose), the new clip's
+		/// file gets its own player hosted in this control, the tracker runs in milliseconds over the
+		/// clip's full length with the In/Out marks at the clip's start and end, and the player is
+		/// placed at the In mark. A null clip leaves the control empty. Mark changes made elsewhere on
+		/// the clip come back through clip_OnMediaChanged.
+		/// </summary>
+		public void SetClip(GroovieMediaClip newClip)
+		{
+			if(clip != null)
+				clip.OnMediaChanged -= new GroovieMediaClip.OnMediaChangedDelegate(this.clip_OnMediaChanged);
+
+			if(mPlayer != null)
+			{
+				mPlayer.PlayStateChanged -= new System.EventHandler(this.mPlayer_IsPlayingChanged);
+				mPlayer.Stop();
+				mPlayer.Visible = false;
+				mPlayer.Owner = null;
+				mPlayer.Dispose();
+				mPlayer = null;
+			}
+
+			clip = newClip;
+			mediaSize = Size.Empty;
+			aspectRatio = 1;
+
+			if(clip != null)
+			{
+				clip.OnMediaChanged += new GroovieMediaClip.OnMediaChangedDelegate(this.clip_OnMediaChanged);
+
+				mediaSize = clip.GetNativeMediaSizeRotated();
+				if(mediaSize.Width > 0 && mediaSize.Height > 0)
+					aspectRatio = (float)mediaSize.Height / (float)mediaSize.Width;
+
+				// Maximum first, so the marks are not clamped to the old clip's length.
+				positionTracker.Maximum = (int)(clip.FullDuration * 1000.0d);
+				positionTracker.SetOutPos((int)(clip.EndTime * 1000.0d));
+				positionTracker.SetInPos((int)(clip.StartTime * 1000.0d));
+				positionTracker.SetValue(positionTracker.InPos);
+
+				mPlayer = new SlideShowPreviewTimeline(clip.Filename, this, GetVideoDestination());
+				mPlayer.PlayStateChanged += new System.EventHandler(this.mPlayer_IsPlayingChanged);
+				mPlayer.Mute = !mSoundStatus;
+				mPlayer.Position = clip.StartTime;
+			}
+
+			SetPlayButton(false);
+			DoLayout();
+			Invalidate();
+		}
+
 		public bool ShowInOut
 		{
 			get{return positionTracker.ShowInOut;}

@@ -83,7 +83,7 @@ namespace Grouper.CustomControls
 
 			// Opens the current user's home page in the HTML view and passes this node as the
 			// page's source.
-			App.AppInstance.PrimaryWindow.HomePageNavigate(HomePages.GetHomePage(App.AppInstance.CurrentUser.ID), this);
+			App.AppInstance.PrimaryWindow.HomePageNavigate(Pages.HomePages.GetHomePage(App.AppInstance.CurrentUser.ID), this);
 		}
 
 		/// <summary>

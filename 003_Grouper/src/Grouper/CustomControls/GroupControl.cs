@@ -169,6 +169,40 @@ namespace Grouper.CustomControls
 		}
 
 		/// <summary>
+		/// Layout of the three parts, in the order OnPaint reads them: [0] the group picture, a square
+		/// at the left edge as tall as the control less the gaps; [1] the title row (kTITLE high) to
+		/// its right; [2] the description below the title. A part with no room is Rectangle.Empty.
+		/// </summary>
+		protected Rectangle[] GetItemRects()
+		{
+			Rectangle[] rects = new Rectangle[3];
+			Rectangle client = ClientRectangle;
+
+			int side = Math.Min( client.Height - 2 * kGAP, client.Width - 2 * kGAP );
+			int left = client.Left + kGAP;
+			if ( side > 0 )
+			{
+				rects[0] = new Rectangle( left, client.Top + kGAP, side, side );
+				left = rects[0].Right + kGAP;
+			}
+
+			int width = client.Right - kGAP - left;
+			if ( width > 0 )
+			{
+				int titleHeight = Math.Min( kTITLE, client.Height - 2 * kGAP );
+				if ( titleHeight > 0 )
+					rects[1] = new Rectangle( left, client.Top + kGAP, width, titleHeight );
+
+				int top = client.Top + kGAP + kTITLE + kGAP;
+				int height = client.Bottom - kGAP - top;
+				if ( height > 0 )
+					rects[2] = new Rectangle( left, top, width, height );
+			}
+
+			return rects;
+		}
+
+		/// <summary>
 		/// The font is shared by all instances through a static field and made only once; if it
 		/// cannot be created, the default control font is used.
 		/// </summary>

@@ -374,7 +374,7 @@ namespace Grouper.CustomControls
 
 		public override bool AllowSearch
 		{
-			get { return !(_folder is ISearchResults); }
+			get { return !(_folder is Grouper.Sharing.ISearchResults); }
 		}
 
 		public override string SearchText

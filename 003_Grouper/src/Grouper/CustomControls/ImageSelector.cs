@@ -203,7 +203,7 @@ namespace Grouper.CustomControls
 			MenuItem mi = (MenuItem)sender;
 			ImageItem item = MenuImageItem(mi.Index);
 			bool selected = (e.State & DrawItemState.Selected) != 0;
-			using (SolidBrush b = new SolidBrush(selected ? UIPalette.Singleton.kSELECTION_COLOR : SystemColors.Menu))
+			using (SolidBrush b = new SolidBrush(selected ? SystemColors.Highlight : SystemColors.Menu))
 			{
 				e.Graphics.FillRectangle(b, e.Bounds);
 			}

@@ -63,13 +63,22 @@ namespace Grouper.CustomControls
 		/// <summary>
 		/// Selects the row of u (the "All" row for null).
 		/// </summary>
-		public void SelectUser(User u)
+		/// <returns>true when the selection changed (SharePanel then relies on the selection
+		/// handler; on false it browses by itself).</returns>
+		public bool SelectUser(User u)
 		{
+			bool hadSelection = list.SelectedItems.Count > 0;
+			object before = hadSelection ? list.SelectedTag : null;
+
 			GItem i = list.FindTag(u);
 			if (i != null)
 				list.SelectItem(i);
 			else
 				list.ClearSelections();
+
+			bool hasSelection = list.SelectedItems.Count > 0;
+			object after = hasSelection ? list.SelectedTag : null;
+			return hadSelection != hasSelection || !object.Equals(before, after);
 		}
 
 		protected void Fill()

@@ -320,7 +320,7 @@ namespace Grouper.CustomControls
 		{
 			// Search is turned off while the node is already showing search results, so searches
 			// are not nested.
-			get { return !(_folder is ISearchResults); }
+			get { return !(_folder is Grouper.Sharing.ISearchResults); }
 		}
 
 		public override string SearchText

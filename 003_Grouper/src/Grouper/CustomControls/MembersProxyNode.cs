@@ -69,7 +69,7 @@ namespace Grouper.CustomControls
 				
 			// Runs after the base action so the web page load follows whatever the base class does
 			// on selection.
-			App.AppInstance.PrimaryWindow.HomePageNavigate( HomePages.GetMyMembersPage( App.AppInstance.CurrentUser.ID ), this );
+			App.AppInstance.PrimaryWindow.HomePageNavigate( Pages.HomePages.GetMyMembersPage( App.AppInstance.CurrentUser.ID ), this );
 		}
 		
 		public override ArrayList GetToolBarItems()

@@ -11,7 +11,6 @@ using Shell32;
 using System.Drawing.Drawing2D;
 using System.Collections.Specialized;
 
-using Grouper.Utils;
 using BriraRex.Forms;
 using static BriraRex.Utils.FileImagesManager;
 

@@ -141,7 +141,7 @@ namespace Grouper.CustomControls
 			base.DoNodeAction( view );
 			
 			// Needs CurrentUser to be set, because the page address is built from its ID.
-			App.AppInstance.PrimaryWindow.HomePageNavigate( HomePages.GetMyFilesPage( App.AppInstance.CurrentUser.ID ), this );
+			App.AppInstance.PrimaryWindow.HomePageNavigate( Pages.HomePages.GetMyFilesPage( App.AppInstance.CurrentUser.ID ), this );
 		}
 		
 		public override ArrayList GetToolBarItems()

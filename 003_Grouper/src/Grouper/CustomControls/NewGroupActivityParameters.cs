@@ -1,11 +1,9 @@
 using System;
 using Grouper;
 using BriraRex.Core;
-using Grouper.Utils;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 
-using GroupUtils = Grouper.Utils.GroupUtils;
 
 namespace Grouper.CustomControls
 {

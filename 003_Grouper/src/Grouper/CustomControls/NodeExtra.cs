@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Shell32;
-using Grouper.Utils;
 namespace Grouper.CustomControls
 {
 

@@ -140,8 +140,8 @@ namespace Grouper.CustomControls
 			string title = form.Text;
 			if (title != null && title.Length > 0)
 			{
-				Font f = UIPalette.Singleton.kFORM_CAPTION_FONT;
-				using (SolidBrush b = new SolidBrush(UIPalette.Singleton.kFORM_CAPTION_TEXT))
+				Font f = SystemFonts.CaptionFont;
+				using (SolidBrush b = new SolidBrush(form.ForeColor))
 				using (StringFormat sf = new StringFormat(StringFormatFlags.NoWrap))
 				{
 					sf.LineAlignment = StringAlignment.Center;
@@ -166,17 +166,17 @@ namespace Grouper.CustomControls
 
 		protected void PaintButton(Graphics g, CaptionButton cb, Rectangle r)
 		{
-			Color face = cb == pressed ? UIPalette.Singleton.kBUTTON_FACE_DOWN
-				: cb == hot ? UIPalette.Singleton.kBUTTON_FACE_HOVER : UIPalette.Singleton.kBUTTON_FACE;
+			Color face = cb == pressed ? SystemColors.ControlDark
+				: cb == hot ? SystemColors.ControlLight : SystemColors.Control;
 			using (SolidBrush b = new SolidBrush(face))
 			{
 				g.FillRectangle(b, r);
 			}
-			using (Pen p = new Pen(UIPalette.Singleton.kBUTTON_OUTLINE))
+			using (Pen p = new Pen(SystemColors.ControlDarkDark))
 			{
 				g.DrawRectangle(p, r.X, r.Y, r.Width - 1, r.Height - 1);
 			}
-			using (Pen p = new Pen(UIPalette.Singleton.kBUTTON_FACE_TEXT, 2))
+			using (Pen p = new Pen(SystemColors.ControlText, 2))
 			{
 				Rectangle i = Rectangle.Inflate(r, -5, -5);
 				switch (cb)

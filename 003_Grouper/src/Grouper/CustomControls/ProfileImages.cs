@@ -364,12 +364,12 @@ namespace Grouper.CustomControls
       {
          // Upload first, then switch the image type to -1. The cache for this id is cleared only
          // after both steps succeed.
-         if ( OpResCode.Success != 
+         if ( !
             App.AppInstance.ConnManager.UploadGroupFile(user, strPwordHash, group, 
             FileName, ImageBytes ) )
             return false;
 
-         if ( GroupOpResCode.Success != 
+         if ( !
             App.AppInstance.ConnManager.SetGroupImageType(user, strPwordHash, group, 
             ImageType ) )
             return false;
@@ -389,12 +389,12 @@ namespace Grouper.CustomControls
 
       public override bool Persist(User user, Group group, string strPwordHash)
       {
-         if ( OpResCode.Success != 
+         if ( !
             App.AppInstance.ConnManager.UploadUserFile(user, strPwordHash, 
             FileName, ImageBytes ) )
             return false;
 
-         if ( OpResCode.Success != 
+         if ( !
             App.AppInstance.ConnManager.SetUserImageType(user, strPwordHash, 
             App.AppInstance.GetUserEmail(user.ID), ImageType ) )
             return false;

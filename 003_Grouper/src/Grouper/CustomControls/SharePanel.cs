@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using BriraRex.Forms;
 using BriraRex.Core;
-using Grouper.Utils;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;

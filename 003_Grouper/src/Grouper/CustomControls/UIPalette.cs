@@ -646,8 +646,8 @@ namespace Grouper.CustomControls
         protected Font panelCaptionFont;
         /// <summary>
         /// Fallback order on failure: bold Arial 13 px, then regular Arial 13 px, then the font of
-        /// the primary window. There is no FixFPU step here. The final fallback needs
-        /// App.AppInstance.PrimaryWindow to exist when this getter is first read.
+        /// the primary window. There is no FixFPU step here. The primary window (GMain) sets its Font to
+        /// kTREE_FONT in its constructor, so the final fallback reads kTREE_FONT directly.
         /// </summary>
         public Font PanelCaptionFont {
             get {
@@ -660,7 +660,7 @@ namespace Grouper.CustomControls
                             this.panelCaptionFont = new Font("Arial", 13, FontStyle.Regular, GraphicsUnit.Pixel);
                         }
                         catch {
-                            this.panelCaptionFont = App.AppInstance.PrimaryWindow.Font;
+                            this.panelCaptionFont = this.kTREE_FONT;
                         }
                     }
                 }

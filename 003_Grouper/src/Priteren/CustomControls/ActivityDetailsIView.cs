@@ -1,6 +1,7 @@
 namespace Grouper.CustomControls
 {
 	using System.Collections;
+	using Grouper.History;
 
 	/// <summary>
 	/// Empty view of type Activity: no toolbar, no history item, no search, and node actions do

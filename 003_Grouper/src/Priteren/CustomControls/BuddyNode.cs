@@ -176,7 +176,7 @@ namespace Grouper.CustomControls
         {
             if (_folder == null)
             {
-                App.AppInstance.PrimaryWindow.HomePageNavigate(HomePages.GetMemberPage(App.AppInstance.CurrentUser.ID, User.ID), this);
+                App.AppInstance.PrimaryWindow.HomePageNavigate(Pages.HomePages.GetMemberPage(App.AppInstance.CurrentUser.ID, User.ID), this);
             }
             else
             {

@@ -146,7 +146,9 @@ namespace Grouper.CustomControls
 			if(z.Bounds.Width <= 0 || z.Bounds.Height <= 0)
 				return;
 
-			UIUtility.Singleton.TileImage(g, b, dst, z.Bounds);
+			// The zone is cut out first, then tiled over dst (UIUtility tiles whole images only).
+			using(System.Drawing.Image zoneImage = UIUtility.Singleton.CreateImage(b, z.Bounds))
+				UIUtility.Singleton.TileImage(g, zoneImage, dst);
 		}
 
 		/// <summary>

@@ -80,7 +80,7 @@ public abstract class ContainerItem : SharedItem, IBrowseFolder, IBrowseItem {
 		lock (this) {
 			Hashtable ht = (Hashtable)_wrChildren.Target;
 			if (ht != null)
-				ht[item.ID] = item;
+				ht[(ItemLID)item.ID] = item;
 		}
 	}
 
@@ -109,7 +109,7 @@ public abstract class ContainerItem : SharedItem, IBrowseFolder, IBrowseItem {
 		lock (this) {
 			Hashtable ht = (Hashtable)_wrChildren.Target;
 			if (ht != null)
-				ht.Remove(item.ID);
+				ht.Remove((ItemLID)item.ID);
 		}
 		DBCon.ExecuteNonQuery("DELETE FROM tblItems WHERE ID=?", item.ID.ID);
 	}
@@ -140,7 +140,7 @@ public abstract class ContainerItem : SharedItem, IBrowseFolder, IBrowseItem {
 				
 				removedItems.Add(item);
 				if (htChildren != null)
-					htChildren.Remove(item.ID);
+					htChildren.Remove((ItemLID)item.ID);
 				// Ids are batched into comma-separated IN lists. A batch is flushed once its text
 				// passes 1000 characters, which keeps each DELETE statement bounded in length.
 				// With 5-digit ids that is about 167 ids per statement. The remainder is flushed
@@ -267,7 +267,7 @@ public abstract class ContainerItem : SharedItem, IBrowseFolder, IBrowseItem {
 									try {
 										SharedItem itemChild = adapter.CreateSharedItem(this, ht, rgChildrenData);
 										if (itemChild != null)
-											ht[itemChild.ID] = itemChild;
+											ht[(ItemLID)itemChild.ID] = itemChild;
 									} catch (Exception) {
 										// This is not a perfect solution, but it will at least prevent errors from recurring
 										try {

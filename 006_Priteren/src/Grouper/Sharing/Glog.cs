@@ -521,7 +521,8 @@ namespace Grouper.Sharing
             Logon = 0,
             Create = 1,
             Delete = 2,
-            Modify = 3
+            Modify = 3,
+            Update = 4
         };
         private const int SEARCH_TIMEOUT_SECONDS = 60;
         private SharingManager _sm;

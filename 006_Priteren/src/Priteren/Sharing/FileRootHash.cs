@@ -232,9 +232,9 @@ namespace Grouper.Sharing
 				// Column order follows the SELECT lists: 0 is id, 1 is idRoot, 2 is rootHash;
 				// ItemLUID takes the root id first.
 				frh.SetLocalID(new ItemLUID((ItemRootIDValue)reader.GetInt32(1), (ItemIDValue)reader.GetInt32(0)));
-				// SetRootHash also writes the row back through PersistChanges, so every find opens
-				// a second connection and issues an UPDATE with the values just read.
-				frh.SetRootHash(Hash.Parse(reader.GetString(2)));
+				// The value read is only kept: writing the row back through SetRootHash while this
+				// reader is open waits on the reader's own lock (SQLite) until the busy timeout.
+				frh._rootHash = Hash.Parse(reader.GetString(2));
 			}
 
 			private CommandCollection _ccFindFileByRootHash;

@@ -34,8 +34,9 @@ namespace Grouper.CustomControls.AutoPlay
 
 		private AutoPlayImporter()
 		{
-			Settings.Init(false);
-			GWindow.SetCSIDLs(Client.Core.App.AppInstance.HostSettings.Windows.WindowCSIDLs);
+			// The original set up a shell-window library here (Settings.Init, GWindow.SetCSIDLs from
+			// HostSettings.Windows). That library is not part of the project and nothing in the
+			// importer reads it, so there is nothing to set up.
 
 			//
 			// Required for Windows Form Designer support

@@ -1,0 +1,260 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+using BriraRex.Forms;
+using BriraRex.Wizards;
+using Grouper.CustomControls;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.Sharing;
+
+namespace BriraRex.Core
+{
+	/// <summary>
+	/// The commands that open the program's dialogs and wizards.
+	/// </summary>
+	public partial class Commands
+	{
+		private DialogResult RunWizard(WizardControl control)
+		{
+			using (WizardWindow wiz = new WizardWindow(_app, control))
+				return ShowDialog(wiz);
+		}
+
+		public void NewAccountCommand()
+		{
+			NewAccountCommand(null);
+		}
+
+		/// <summary>
+		/// The new account screen; it signs the new account in when it is made.
+		/// </summary>
+		public void NewAccountCommand(string strEmail)
+		{
+			using (GNewAccount dlg = new GNewAccount(strEmail))
+				ShowDialog(dlg);
+		}
+
+		/// <summary>
+		/// The account is hosted on another computer: offers to move it to this one.
+		/// </summary>
+		public void HostMismatchCommand()
+		{
+			DialogResult dr = EWM.MessageBox(
+				"Your Grouper account is set up on another computer. Do you want to move it to this computer?",
+				"Grouper", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+			if (dr != DialogResult.Yes)
+				return;
+			RunWizard(new TransferHostControl(_app, _app.CurrentEmail, null));
+		}
+
+		public bool CheckForUpdatesCommand(bool fInteractive, bool fExitOnCancel)
+		{
+			return UpdatesManager.StartUpdate(fInteractive, fExitOnCancel);
+		}
+
+		public void ShowAboutCommand()
+		{
+			using (GAboutDialog dlg = new GAboutDialog())
+				ShowDialog(dlg);
+		}
+
+		public void ShowOptionsCommand()
+		{
+			ShowOptionsCommand(OptionsDialog.Tab.account);
+		}
+
+		public void ShowOptionsCommand(OptionsDialog.Tab tab)
+		{
+			using (OptionsDialog dlg = new OptionsDialog(_app, _app.CurrentUser, _app.CurrentUserSetting, _app.HostSettings))
+			{
+				dlg.ShowTab(tab);
+				ShowDialog(dlg);
+			}
+		}
+
+		/// <summary>
+		/// The network dump: connections, hosts and the callback log.
+		/// </summary>
+		public void ShowDiagCommand()
+		{
+			Dump dlg = new Dump();
+			dlg.Show();
+		}
+
+		public void FeedbackCommand()
+		{
+			using (FeedbackForm dlg = new FeedbackForm())
+				ShowDialog(dlg);
+		}
+
+		/// <summary>
+		/// The getting started screen; the choice made there is run as a command.
+		/// </summary>
+		public void OutOfBoxCommand(Rectangle r)
+		{
+			string strChoice = null;
+			using (GGettingStartedDialog dlg = new GGettingStartedDialog(r))
+			{
+				if (ShowDialog(dlg) == DialogResult.OK)
+					strChoice = dlg.ChoiceFunction;
+			}
+			if (strChoice != null && strChoice.Length > 0)
+				GInvoke(strChoice);
+		}
+
+		public void ImportContactsCommand()
+		{
+			using (ImportContactsDialog dlg = new ImportContactsDialog())
+				ShowDialog(dlg);
+		}
+
+		public void EditMyProfileCommand()
+		{
+			using (UserProfile dlg = new UserProfile())
+				ShowDialog(dlg);
+		}
+
+		public void NewGroupCommand()
+		{
+			NewGroup1Command(true);
+		}
+
+		public void NewGroup()
+		{
+			NewGroup1Command(true);
+		}
+
+		public void CreateNewGroup()
+		{
+			NewGroup1Command(true);
+		}
+
+		/// <summary>
+		/// The create group wizard; returns the group made, or null.
+		/// </summary>
+		public Group NewGroup1Command(bool fShowClose)
+		{
+			if (_app.CurrentUser == null)
+				return null;
+			CreateGroupControl control = new CreateGroupControl(_app, _app.CurrentUser, fShowClose);
+			RunWizard(control);
+			return control.Group;
+		}
+
+		public void CreateJalvetraGroup(bool fShowQuestion)
+		{
+			using (JalvetraGroupCreationForm dlg = new JalvetraGroupCreationForm(fShowQuestion))
+				ShowDialog(dlg);
+		}
+
+		public void EditGroupProfile(int idGroup)
+		{
+			Group group = _app.ConnManager.GetGroup(new GroupID(idGroup));
+			if (group == null)
+				return;
+			using (GEditGroup dlg = new GEditGroup(group))
+				ShowDialog(dlg);
+		}
+
+		public void DeleteGroupCommand(Group group)
+		{
+			if (group != null && RunWizard(new DeleteGroupControl(_app.CurrentUser, group)) == DialogResult.OK)
+				_app.FireGroupDeletedEvent(group);
+		}
+
+		public void LeaveGroupCommand(Group group)
+		{
+			if (group != null && RunWizard(new LeaveGroupControl(_app.CurrentUser, group)) == DialogResult.OK)
+				_app.FireUserLeaveGroupEvent(_app.CurrentUser, group);
+		}
+
+		public void RemoveMembersCommand(ICollection users, Group group)
+		{
+			RunWizard(new RemoveControl(_app.CurrentUser, group, users));
+		}
+
+		public void InviteCommand()
+		{
+			InviteCommand(null);
+		}
+
+		/// <summary>
+		/// The invite wizard for the group (or for a group the user picks there).
+		/// </summary>
+		public void InviteCommand(Group group)
+		{
+			RunWizard(new OpenInviteControl(group, InviteControl.InviteFlow.FromGroupCreation));
+		}
+
+		public void CheckForInvitesCommand()
+		{
+			_app.InviteManager.CheckServerInvites(false);
+		}
+
+		/// <summary>
+		/// Shows each pending invitation in turn.
+		/// </summary>
+		public void RunInvitesDialog()
+		{
+			foreach (InviteInfo info in new ArrayList(_app.InviteManager.Invites))
+			{
+				if (!_app.InviteManager.ShowInviteDetails(info))
+					break;
+			}
+		}
+
+		public void PasteInviteCodeCommand()
+		{
+			using (PasteInviteCodeForm dlg = new PasteInviteCodeForm())
+				ShowDialog(dlg);
+		}
+
+		/// <summary>
+		/// An e-mail verification or invitation code pasted by the user; without one the paste
+		/// screen asks for it.
+		/// </summary>
+		public void PasteEmailCodeCommand(string strCode)
+		{
+			if (strCode == null)
+			{
+				PasteInviteCodeCommand();
+				return;
+			}
+			if (_app.ServerMsgsManager.AddServerMsg("t=" + strCode, Guid.Empty) == null)
+				App.StatusText("The code you have pasted is invalid.", PopupFlags.Invites);
+		}
+
+		public void MiniMailUser(User user)
+		{
+			using (EmailForm dlg = new EmailForm())
+			{
+				dlg.EmailUser(user);
+				ShowDialog(dlg);
+			}
+		}
+
+		public void MiniMailGroup(int idGroup)
+		{
+			Group group = _app.ConnManager.GetGroup(new GroupID(idGroup));
+			if (group == null)
+				return;
+			using (EmailForm dlg = new EmailForm())
+			{
+				dlg.EmailGroup(group, _app.CurrentUser, EmailForm.GroupCommunicationType.MiniMail);
+				ShowDialog(dlg);
+			}
+		}
+
+		public void ShareCommand()
+		{
+			RunWizard(new ShareControl(_app, _app.CurrentUser, null, true));
+		}
+	}
+}
