@@ -64,6 +64,7 @@ namespace BriraRex.Core
 		public event GroupProfileChangedHandler GroupProfileChanged;
 		public event GroupLeaderChangedHandler GroupLeaderChanged;
 		public event StreamFailureEventHandler StreamFailureEvent;
+		public event DownloadRequestHandler DownloadRequestEvent;
 		public event UserStatusChangedEventHandler UserStatusChangedEvent;
 		public event HostOnlineStatusChangedEventHandler HostOnlineStatusChangedEvent;
 		public event UserLeaveGroupEventHandler UserLeaveGroupEvent;
@@ -469,6 +470,8 @@ namespace BriraRex.Core
 		public void OnDownloadRequest(Host hostSource, Group group, XmlDocument docRequest,
 			Grouper.Network.OutgoingResponses.Download resp, ConnectionTypes type)
 		{
+			if (DownloadRequestEvent != null)
+				DownloadRequestEvent(this, hostSource, group, docRequest, resp);
 		}
 
 		public bool OnDownloadResponse(Host hostSource, Group group, Grouper.Network.IncomingResponses.Download resp, ConnectionTypes type)

@@ -148,15 +148,18 @@ namespace BriraRex.Core
 			return control.Group;
 		}
 
-		public void CreateJalvetraGroup(bool fShowQuestion)
+		public Group CreateJalvetraGroup(bool fShowQuestion)
 		{
 			using (JalvetraGroupCreationForm dlg = new JalvetraGroupCreationForm(fShowQuestion))
+			{
 				ShowDialog(dlg);
+				return dlg.Group;
+			}
 		}
 
-		public void EditGroupProfile(int idGroup)
+		public void EditGroupProfile(GroupID idGroup)
 		{
-			Group group = _app.ConnManager.GetGroup(new GroupID(idGroup));
+			Group group = _app.ConnManager.GetGroup(idGroup);
 			if (group == null)
 				return;
 			using (GEditGroup dlg = new GEditGroup(group))

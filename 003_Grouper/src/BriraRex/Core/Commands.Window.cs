@@ -10,6 +10,7 @@ using Microsoft.Win32;
 using BriraRex.Forms;
 using BriraRex.Wizards;
 using Grouper.CustomControls;
+using Grouper.CustomControls.AutoPlay;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;

@@ -211,8 +211,8 @@ namespace BriraRex.Core
             {
                 if (!_waiting)
                 {
-                    if (((ibm.Owner.EmailSettings & UserEmailSettingsFlags.HasEmail) == UserEmailSettingsFlags.HasEmail) &&
-                        ((ibm.Owner.EmailSettings & UserEmailSettingsFlags.ReceiveEmail) == UserEmailSettingsFlags.ReceiveEmail))
+                    if (((ibm.Owner.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.Valid) == Grouper.WebServiceClientUtils.EmailFlags.Valid) &&
+                        ((ibm.Owner.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.CanReceive) == Grouper.WebServiceClientUtils.EmailFlags.CanReceive))
                     {
                         DialogResult dr = EWM.MessageBox("When a user is offline you cannot access their shared files. Would you like to send them a mini-mail that asks them to start Grouper?", ibm.Owner.Nickname + " is Offline", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                         if (dr == DialogResult.Yes)

@@ -247,8 +247,8 @@ namespace BriraRex.Core {
         protected string _strXslStyleFile;
 
 		protected UserID _idUser;
-        protected UserID _idMember = null;
-        protected GroupID _idGroup = null;
+        protected UserID _idMember;
+        protected GroupID _idGroup;
 		protected string _strXmlDataFile;
         #endregion
     }

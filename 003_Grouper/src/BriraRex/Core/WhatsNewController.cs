@@ -5,6 +5,8 @@ using System.Xml;
 using Grouper.Network;
 using Grouper.Sharing;
 using Grouper.CustomControls;
+using UsersService = Grouper.Network.UsersService;
+using Sharing = Grouper.Sharing;
 
 namespace BriraRex.Core
 {
@@ -227,9 +229,9 @@ namespace BriraRex.Core
 				// request kinds are ignored here.
 				if(el.Name =="stream")
 				{
-					if(XmlUtils.Read(el, "uid", ref idUser))
+					if(XmlUtils.Read(el, "uid", out idUser))
 					{
-						if(XmlUtils.Read(el, "fid", ref idFile))
+						if(XmlUtils.Read(el, "fid", out idFile))
 						{
 							User user = App.AppInstance.ConnManager.GetUser(idUser);
 							if(user == null)
@@ -288,7 +290,7 @@ namespace BriraRex.Core
 
 									text = userOnline.Nickname + " is listening to the audio file '" + subject + "' from your computer in the group '" + mem.Group.Name + "'.";
 
-									Client.Forms.PopupRequest popup = new BriraRex.Forms.PopupRequest(text);
+									BriraRex.Forms.PopupRequest popup = new BriraRex.Forms.PopupRequest(text);
 									// NotBefore holds the toast back 4 seconds after queuing.
 									popup.NotBefore = DateTime.Now.AddSeconds(4);
 									Forms.PopupFormManager.Singleton.QueuePopup(popup, PopupFlags.Sound | PopupFlags.ToastMessage);
@@ -542,12 +544,12 @@ namespace BriraRex.Core
 
 						// sync-type is matched against the enum names of GlogSyncType. Only Add
 						// and Delete are reported.
-						if(type != Sharing.GlogPropagator.GlogSyncType.Add.ToString() && type != Sharing.GlogPropagator.GlogSyncType.Delete.ToString())
+						if(type != Sharing.GlogPropagator.GlogSyncType.Create.ToString() && type != Sharing.GlogPropagator.GlogSyncType.Delete.ToString())
 						{
 							return;
 						}
 
-						if(type == Sharing.GlogPropagator.GlogSyncType.Add.ToString())
+						if(type == Sharing.GlogPropagator.GlogSyncType.Create.ToString())
 						{
 							szText = "has just posted a glog entry in " + group.Name + ".";
 						}
@@ -562,7 +564,7 @@ namespace BriraRex.Core
 
 						// The status text is rebuilt with the poster's nickname. The feed entry
 						// above carries the user separately.
-						if(type == Sharing.GlogPropagator.GlogSyncType.Add.ToString())
+						if(type == Sharing.GlogPropagator.GlogSyncType.Create.ToString())
 						{
 							szText = userFrom.Nickname + " has just posted a glog entry in " + group.Name + ".";
 						}
@@ -593,7 +595,7 @@ namespace BriraRex.Core
 						ItemLUID idDir = default(ItemLUID);
 						// The folder ID is read from the "did" attribute of the child "list"
 						// element. Without it, nothing is shown.
-						if(XmlUtils.Read(elList, "did", ref idDir) == false)
+						if(XmlUtils.Read(elList, "did", out idDir) == false)
 						{
 							return;
 						}
@@ -781,7 +783,7 @@ namespace BriraRex.Core
                     text = "Described new files in the group, '" + group.Name + "'";
                     type = Grouper.CustomControls.ActivityItem.ImageTypes.Described;
                   }
-                  else if (stype == Membership.FileModifiedType.Favorited.ToString())
+                  else if (stype == Membership.FileModifiedType.Favorite.ToString())
                   {
                     text = "Made new favorites in the group, '" + group.Name + "'";
                     type = Grouper.CustomControls.ActivityItem.ImageTypes.Favorite;

@@ -26,7 +26,7 @@ namespace BriraRex.Forms
 		#region Public Methods
 		public GBusyDialog ()
         {
-            Client.Core.App.FixFPU();
+            BriraRex.Core.App.FixFPU();
 			InitializeComponent ();
 			this.Resizable = false;
         }

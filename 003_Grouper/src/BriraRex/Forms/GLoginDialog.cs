@@ -56,7 +56,7 @@ namespace BriraRex.Forms
 
             EnableOK("&Sign In");
 
-            System.Collections.Specialized.StringCollection sc = App.AppInstance.ServerMsgsManager.GetUniqueEmailList();
+            System.Collections.ArrayList sc = App.AppInstance.ServerMsgsManager.GetUniqueEmailList();
 
             foreach (string str in sc)
             {

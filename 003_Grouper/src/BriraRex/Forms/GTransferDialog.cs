@@ -150,7 +150,7 @@ namespace BriraRex.Forms
                 return;
 
             // Passed by ref to EndTransferHost. Its returned value is not read here.
-            HostID curHostId = null;
+            HostID curHostId;
 
             bool failed = false;
             do
@@ -177,7 +177,7 @@ namespace BriraRex.Forms
                             busyDlg.ShowDialog("Transferring...", "Please wait while Grouper transfers your account information to this machine...", aRes.AsyncWaitHandle, this);
                         }
 
-                        res = usersService.EndTransferHost(aRes, ref curHostId);
+                        res = usersService.EndTransferHost(aRes, out curHostId);
 
                         // Called on every result, including refusals. It is skipped only when
                         // EndTransferHost throws.

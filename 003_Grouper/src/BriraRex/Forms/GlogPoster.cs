@@ -69,7 +69,7 @@ namespace BriraRex.Forms
 
 			// A new entry starts with the current user and the server time. Modify replaces this
 			// whole object.
-			item = new BriraRex.Glog.GlogItem(AppInstance.CurrentUser, String.Empty, String.Empty, AppInstance.ConnManager.ServerTime, null);
+			item = new BriraRex.Glog.GlogItem(BriraRex.Core.App.AppInstance.CurrentUser, String.Empty, String.Empty, BriraRex.Core.App.AppInstance.ConnManager.ServerTime, null);
 
 			shareList.list.SelectionChanged += new GList.GList_SelectionChangedDelegate(OnSelectionChanged);
 		}

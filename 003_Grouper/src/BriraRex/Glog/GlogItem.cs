@@ -10,6 +10,7 @@ using Grouper.Network;
 using BriraRex.Core;
 using Grouper.CustomControls;
 using BriraRex.Picture;
+using static BriraRex.Utils.FileImagesManager;
 
 namespace BriraRex.Glog {
   public partial class GlogItem: IComparer {

@@ -140,7 +140,7 @@ namespace Grouper.CustomControls
 
 
 		public   bool DrawGListSubItem(GList glist, int itemIndex, int subItemIndex, 
-			PaintEventArgs e, Rectangle r)
+			PaintEventArgs e, Rectangle r, bool inList)
 		{
 			// Only sub-item 8, the progress column, is owner-drawn. Returning false leaves the
 			// default drawing in place.

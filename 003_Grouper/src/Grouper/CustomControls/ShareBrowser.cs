@@ -7,12 +7,9 @@ using System.Windows.Forms;
 using BriraRex.Browsing;	// for BrowseManager
 using BriraRex.Forms;			// for popup forms
 using BriraRex.Core;			// for App global
-using BriraRex.Utility;	// for options ui wrapper
 using Grouper.Network;				// for User
 using Grouper.Sharing;			// for IBrowseItem
-using Grouper.Sfp;					// for native methods
 
-using WebClientUtils.Images;	// for the image providers
 
 
 namespace Grouper.CustomControls {

@@ -4,7 +4,8 @@ namespace Grouper.Network
 {
 	public enum ItemRootIDValue : int
 	{
-		Invalid = 0
+		Invalid = 0,
+		Shared = 0	// the shared items' root (Sharing looks shared items up under root 0)
 	}
 
 	public enum ItemIDValue : int

@@ -251,6 +251,7 @@ namespace Grouper.Network.UsersService
 		// names callers use for the same codes (the wire carries the names above)
 		Success = OK,
 		success = OK,
+		Unvalidated = OK,	// a code was mailed: the address waits for it
 	}
 	
 	[XmlType(Namespace="http://priteren.example/")]
