@@ -1,7 +1,9 @@
 using System;
+using System.Xml;
 
 using BriraRex.Browsing;
 using Grouper.Network;
+using Grouper.Network.UsersService;
 
 namespace BriraRex.Core
 {
@@ -53,6 +55,23 @@ namespace BriraRex.Core
 			_serverMsgsManager = new ServerMsgsManager(this, _invitesManager);
 			_browseManager = new BrowseManager();
 			CreateChatManager();
+		}
+
+		/// <summary>
+		/// A member's answer to a search of the member's shares (download-type "search", the
+		/// search id in "sid", the searched user in "uid") goes to the browse manager.
+		/// </summary>
+		partial void HandleDownloadResponse(Host hostSource, Group group, Grouper.Network.IncomingResponses.Download resp, ref bool fHandled)
+		{
+			string strType;
+			Guid idSearch;
+			UserID idUser;
+			if (!resp.GetHeader("download-type", out strType) || strType != "search")
+				return;
+			if (!resp.GetHeader("sid", out idSearch) || !resp.GetHeader("uid", out idUser))
+				return;
+			_browseManager.HandleSearchResponse(hostSource, group, _connManager.GetUser(idUser), idSearch, new XmlTextReader(resp.DecryptedBody));
+			fHandled = true;
 		}
 	}
 }

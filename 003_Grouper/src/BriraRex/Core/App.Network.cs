@@ -476,8 +476,15 @@ namespace BriraRex.Core
 
 		public bool OnDownloadResponse(Host hostSource, Group group, Grouper.Network.IncomingResponses.Download resp, ConnectionTypes type)
 		{
-			return false;
+			bool fHandled = false;
+			HandleDownloadResponse(hostSource, group, resp, ref fHandled);
+			return fHandled;
 		}
+
+		/// <summary>
+		/// Answers the screens' managers asked for (a search of a member's shares), in App.Managers.cs.
+		/// </summary>
+		partial void HandleDownloadResponse(Host hostSource, Group group, Grouper.Network.IncomingResponses.Download resp, ref bool fHandled);
 
 		public void OnStreamFailure(Host hostSource, Group group, string strStatus)
 		{

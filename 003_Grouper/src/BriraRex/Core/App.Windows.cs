@@ -27,12 +27,16 @@ namespace BriraRex.Core
 		}
 
 		/// <summary>
-		/// The saved sign-in under the splash, the sign-in screen when there is none, then
-		/// the main window until the program is shut down.
+		/// The main window is made first, hidden (its panels hear the sign-in through
+		/// LocalUserLoginEvent); then the saved sign-in under the splash, the sign-in screen when
+		/// there is none, then the main window until the program is shut down.
 		/// </summary>
 		partial void RunWindows()
 		{
 			PopupFormManager.Singleton.Initialize();
+
+			GrouperMain main = new GrouperMain();
+			_primaryWindow = main.gmain;
 
 			bool fLoggedIn = TryAutoLogin();
 			CloseSplash();
@@ -40,10 +44,11 @@ namespace BriraRex.Core
 			if (!fLoggedIn)
 				Commands.LoginCommand(LoginType.AttemptManualLogin);
 			if (_currentUser == null)
+			{
+				main.Dispose();
 				return;
+			}
 
-			GrouperMain main = new GrouperMain();
-			_primaryWindow = main.gmain;
 			if (_fMinimized)
 				main.WindowState = FormWindowState.Minimized;
 			Application.Run(main);

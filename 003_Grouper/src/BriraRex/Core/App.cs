@@ -96,6 +96,14 @@ namespace BriraRex.Core
 				MessageBox.Show(strMessage + (excp != null ? "\n\n" + excp.Message : ""), "Grouper", MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 
+		/// <summary>
+		/// A failure told by a result code (or another detail) rather than an exception.
+		/// </summary>
+		public static void SendErrorReport(string strMessage, object detail, bool fShow)
+		{
+			SendErrorReport(strMessage + " (" + detail + ")", null, fShow);
+		}
+
 		public static void SendErrorReport(string strMessage)
 		{
 			SendErrorReport(strMessage, null, false);

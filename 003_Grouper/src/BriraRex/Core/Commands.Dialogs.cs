@@ -90,8 +90,8 @@ namespace BriraRex.Core
 
 		public void FeedbackCommand()
 		{
-			using (FeedbackForm dlg = new FeedbackForm())
-				ShowDialog(dlg);
+			// FeedbackForm is the sharing wait screen's abstract base: feedback goes through the site.
+			BrowseSiteCommand("support/feedback.aspx");
 		}
 
 		/// <summary>
@@ -168,19 +168,19 @@ namespace BriraRex.Core
 
 		public void DeleteGroupCommand(Group group)
 		{
-			if (group != null && RunWizard(new DeleteGroupControl(_app.CurrentUser, group)) == DialogResult.OK)
+			if (group != null && ShowDialog(new DeleteGroupControl(_app.CurrentUser, group)) == DialogResult.OK)
 				_app.FireGroupDeletedEvent(group);
 		}
 
 		public void LeaveGroupCommand(Group group)
 		{
-			if (group != null && RunWizard(new LeaveGroupControl(_app.CurrentUser, group)) == DialogResult.OK)
+			if (group != null && ShowDialog(new LeaveGroupControl(_app.CurrentUser, group)) == DialogResult.OK)
 				_app.FireUserLeaveGroupEvent(_app.CurrentUser, group);
 		}
 
 		public void RemoveMembersCommand(ICollection users, Group group)
 		{
-			RunWizard(new RemoveControl(_app.CurrentUser, group, users));
+			ShowDialog(new RemoveControl(_app.CurrentUser, group, users));
 		}
 
 		public void InviteCommand()
@@ -193,7 +193,19 @@ namespace BriraRex.Core
 		/// </summary>
 		public void InviteCommand(Group group)
 		{
-			RunWizard(new OpenInviteControl(group, InviteControl.InviteFlow.FromGroupCreation));
+			if (group == null && _app.CurrentUser != null)
+			{
+				// No group at hand: the user's first group, or a new one when there is none.
+				foreach (Group g in _app.CurrentUser.Groups)
+				{
+					group = g;
+					break;
+				}
+				if (group == null)
+					group = NewGroup1Command(true);
+			}
+			if (group != null)
+				RunWizard(new OpenInviteControl(group, InviteControl.InviteFlow.FromGroup));
 		}
 
 		public void CheckForInvitesCommand()

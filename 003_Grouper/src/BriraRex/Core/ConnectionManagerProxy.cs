@@ -341,6 +341,25 @@ namespace BriraRex.Core
 				return false;
 			}
 		}
+
+		/// <summary>
+		/// The service's message for the user (what's new), shown on the what's new billboard.
+		/// </summary>
+		public OpResCode GetGrouperMessage(UserID idUser, out GrouperMessageInfo info)
+		{
+			info = null;
+			try
+			{
+				using (UsersService us = _cm.GetUsersService())
+					return us.GetPriterenMessage(idUser, out info);
+			}
+			catch (Exception excp)
+			{
+				if (!IsNetworkFailure(excp))
+					throw;
+				return OpResCode.NetworkError;
+			}
+		}
 		#endregion
 
 		#region Groups

@@ -9,6 +9,7 @@ using BriraRex.Core;
 using BriraRex.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
+using UsersService = Grouper.Network.UsersService;
 using Grouper.Sharing;
 
 namespace BriraRex.Core
@@ -627,7 +628,7 @@ namespace BriraRex.Core
 		/// </summary>
 		private void helpButton_Click(object sender, System.EventArgs e)
 		{
-			BriraRex.App.AppInstance.Commands.BrowseSiteCommand(@"support/groupListing.aspx");
+			BriraRex.Core.App.AppInstance.Commands.BrowseSiteCommand(@"support/groupListing.aspx");
 		}
 
 		/// <summary>

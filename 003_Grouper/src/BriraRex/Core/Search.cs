@@ -24,7 +24,7 @@ namespace BriraRex.Core
         {
 
             // Only file searches count toward the requested-searches statistic.
-            if (searchType == SearchResultTypes.File)
+            if (searchType == SearchResultTypes.Browse)
             {
                 // track the searches running
                 App.AppInstance.HostSettings.Stats.IncrSearchesRequested();
@@ -124,7 +124,7 @@ namespace BriraRex.Core
 
                     // Only file searches are shown in the destination browser and mark it busy.
                     // The listen modes produce results without taking over the view.
-                    if (searchType == SearchResultTypes.File &&
+                    if (searchType == SearchResultTypes.Browse &&
                         results is SearchResults
                        )
                     {

@@ -116,7 +116,7 @@ namespace BriraRex.Forms
 					systemFolders.Add(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
 					systemFolders.Add(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache));
 					systemFolders.Add(App.AppInstance.HostSettings.DownloadsPath);
-					systemFolders.Add(App.DataFolderPath);
+					systemFolders.Add(App.AppInstance.DataFolderPath);
 				}
 				DirectoryInfo di=new DirectoryInfo(path);
 				if ((di.Attributes & kIGNORE) != 0) return false;

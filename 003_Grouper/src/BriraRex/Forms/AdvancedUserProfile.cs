@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using BriraRex.Core;
 using Grouper.CustomControls;
 using Grouper.Network;
+using UsersService = Grouper.Network.UsersService;
 
 namespace BriraRex.Forms
 {

@@ -95,7 +95,7 @@ namespace BriraRex.Forms
       {
         HostSettings          hs                  = App.AppInstance.HostSettings;
         string                oldHostDownloadPath = hs.DownloadsPath;
-        UserSetting           us                  = App.AppInstance.CurrentUserSetting;
+        UserSettings          us                  = App.AppInstance.CurrentUserSetting;
         string                oldUserDownloadPath = us.DownloadsPath;
 
         try
@@ -437,7 +437,7 @@ namespace BriraRex.Forms
         g.Text        = "Grouper Downloads";
         g.Hint        = "Select a folder for Grouper downloads";
 
-        if (UIUtility.Singleton.ShowDialogSmart(g) == DialogResult.OK)
+        if (g.ShowDialog(this) == DialogResult.OK)
         {
           pathText.Text = g.SelectedPath;
         }

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
+using Grouper.Network.UsersService;
 using BriraRex.Core;
 
 namespace BriraRex.Forms
@@ -153,8 +154,7 @@ namespace BriraRex.Forms
 						user.FirstName + " " + user.LastName,
 						"Network Dump",
 						_tbDump.Text,
-						UsersService.TargetMailBin.Beta,
-						true))
+						TargetMailBin.ClientErrors))
 					{
 						MessageBox.Show(this,
 							"The diagnostic information has been sent.\n\nThank you.",

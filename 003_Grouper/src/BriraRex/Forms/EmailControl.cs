@@ -37,14 +37,14 @@ namespace BriraRex.Forms
             EmailFlags flags = optionsDialog.User.EmailSettings;
 
             this.personalTextCheckbox.Checked = ((flags & EmailFlags.PersonalText) != 0);
-            this.ownerReceiveJoinCheckbox.Checked = ((flags & EmailFlags.OwnerReceiveJoinLeave) != 0);
-            this.memberReceiveJoinCheckbox.Checked = ((flags & EmailFlags.MemberReceiveJoinLeave) != 0);
+            this.ownerReceiveJoinCheckbox.Checked = ((flags & EmailFlags.OwnerReceiveLeaveJoin) != 0);
+            this.memberReceiveJoinCheckbox.Checked = ((flags & EmailFlags.MemberReceiveLeaveJoin) != 0);
             this.groupTextCheckbox.Checked = ((flags & EmailFlags.GroupText) != 0);
             this.groupAnnounceCheckbox.Checked = ((flags & EmailFlags.GroupAnnounce) != 0);
-            this.canReceiveCheckbox.Checked = ((flags & EmailFlags.EmailOptedIn) != 0);
+            this.canReceiveCheckbox.Checked = ((flags & EmailFlags.CanReceive) != 0);
             // The web-invite box shows the inverse of EmailOptedOut: checked means the flag is
             // clear, so allowing web invites is the default when no flag is set.
-            this.webInviteBox.Checked = ((flags & EmailFlags.EmailOptedOut) == 0);
+            this.webInviteBox.Checked = ((flags & EmailFlags.DisallowWebInvite) == 0);
 
             // Must run after canReceiveCheckbox is set, because the sub-options' enabled state is
             // derived from it and setting Checked here may not raise the handler if the value is
@@ -60,7 +60,7 @@ namespace BriraRex.Forms
         {
             // Starts from NoEmail and ORs in one flag per checked box, so unchecked boxes
             // contribute nothing.
-            EmailFlags flags = EmailFlags.NoEmail;
+            EmailFlags flags = EmailFlags.None;
 
             if (this.groupAnnounceCheckbox.Checked)
             {
@@ -74,12 +74,12 @@ namespace BriraRex.Forms
 
             if (this.memberReceiveJoinCheckbox.Checked)
             {
-                flags |= EmailFlags.MemberReceiveJoinLeave;
+                flags |= EmailFlags.MemberReceiveLeaveJoin;
             }
 
             if (this.ownerReceiveJoinCheckbox.Checked)
             {
-                flags |= EmailFlags.OwnerReceiveJoinLeave;
+                flags |= EmailFlags.OwnerReceiveLeaveJoin;
             }
 
             if (this.personalTextCheckbox.Checked)
@@ -89,14 +89,14 @@ namespace BriraRex.Forms
 
             if (this.canReceiveCheckbox.Checked)
             {
-                flags |= EmailFlags.EmailOptedIn;
+                flags |= EmailFlags.CanReceive;
             }
 
             // Inverted like in Init: an unchecked web-invite box sets EmailOptedOut, keeping the
             // round trip with Init consistent.
             if (!this.webInviteBox.Checked)
             {
-                flags |= EmailFlags.EmailOptedOut;
+                flags |= EmailFlags.DisallowWebInvite;
             }
 
             return flags;

@@ -116,8 +116,8 @@ namespace BriraRex.Forms
         {
             InitializeComponent();
             // These images are what OnMembersListGetItem draws beside each member row.
-            checkedImage = Manager.GetBitmap("InviteDown.png");
-            uncheckedImage = Manager.GetBitmap("InviteUp.png");
+            checkedImage = global::Resources.Manager.GetBitmap("InviteDown.png");
+            uncheckedImage = global::Resources.Manager.GetBitmap("InviteUp.png");
             EnableOK("&Send");
         }
         #endregion
@@ -150,7 +150,7 @@ namespace BriraRex.Forms
             user = u;
             // Personal messages always carry the personal-message flag, whatever files are
             // attached.
-            this.emailType = EmailFlags.EMAIL_PERSONAL_MESSAGE;
+            this.emailType = EmailFlags.PersonalText;
 
             groupMemberArea.Enabled = false;
             groupMemberArea.Visible = false;
@@ -235,10 +235,10 @@ namespace BriraRex.Forms
                 case EmailForm.GroupCommunicationType.NewFilesShared:
                     // The same flag also limits the members list to people who accept file-change
                     // mail.
-                    this.emailType = EmailFlags.EMAIL_FILE_CHANGE;
+                    this.emailType = EmailFlags.GroupAnnounce;
                     break;
                 default:
-                    this.emailType = EmailFlags.EMAIL_GROUP_MESSAGE;
+                    this.emailType = EmailFlags.GroupText;
                     break;
             }
 

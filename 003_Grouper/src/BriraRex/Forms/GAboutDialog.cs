@@ -39,8 +39,8 @@ namespace BriraRex.Forms
 			// them.
 			if(!DesignMode)
 			{
-				tr1.Text = Client.Core.App.AppInstance.ShortVersion;
-				tr4.Text = Client.Core.App.AppInstance.GlobalSettings.CastOfThousands;
+				tr1.Text = BriraRex.Core.App.AppInstance.ShortVersion;
+				tr4.Text = BriraRex.Core.App.AppInstance.GlobalSettings.CastOfThousands;
 			}
 
 			try
@@ -270,14 +270,14 @@ namespace BriraRex.Forms
 			// opens the thumbnail test.
 			if(Control.ModifierKeys == Keys.Control)
 			{
-				using(CustomControls.GBrowseTest dlg = new Grouper.CustomControls.GBrowseTest())
+				using(Grouper.CustomControls.GBrowseTest dlg = new Grouper.CustomControls.GBrowseTest())
 				{
 					Grouper.CustomControls.UIUtility.Singleton.ShowDialogSmart(dlg);
 				}
 			}
 			else if(Control.ModifierKeys == (Keys.Alt | Keys.Control))
 			{
-				using(CustomControls.GThumbnailTest dlg = new Grouper.CustomControls.GThumbnailTest())
+				using(Grouper.CustomControls.GThumbnailTest dlg = new Grouper.CustomControls.GThumbnailTest())
 				{
 					Grouper.CustomControls.UIUtility.Singleton.ShowDialogSmart(dlg);
 				}

@@ -31,6 +31,29 @@ namespace BriraRex.Forms
 			set { dialog.SelectedPath = value; }
 		}
 
+		/// <summary>The folder the dialog opens on.</summary>
+		public string Start
+		{
+			get { return dialog.SelectedPath; }
+			set { dialog.SelectedPath = value; }
+		}
+
+		/// <summary>The dialog's title; the folder dialog shows it above the hint.</summary>
+		public string Text
+		{
+			get { return text; }
+			set { text = value; dialog.Description = hint != null ? text + "\n" + hint : text; }
+		}
+
+		/// <summary>The line under the title telling what to pick.</summary>
+		public string Hint
+		{
+			get { return hint; }
+			set { hint = value; dialog.Description = text != null ? text + "\n" + hint : hint; }
+		}
+		private string text;
+		private string hint;
+
 		public DialogResult ShowDialog(IWin32Window owner)
 		{
 			DialogResult result = dialog.ShowDialog(owner);

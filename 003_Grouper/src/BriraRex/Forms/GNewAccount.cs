@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using Grouper.Sharing;
 using Grouper.Network;
+using UsersService = Grouper.Network.UsersService;
 using Grouper.WebServiceClientUtils;
 
 using Grouper.CustomControls;
@@ -584,10 +585,8 @@ namespace BriraRex.Forms
 								break;
 							case UsersService.LoginValidAccountResCode.Success:
 								_user = newUser;
-								// Success records the created user, then shares the AllValid path
-								// below.
-								goto case UsersService.LoginValidAccountResCode.AllValid;
-							case UsersService.LoginValidAccountResCode.AllValid:
+								// Success records the created user, then goes on as the service's
+								// one success code (OK; no separate AllValid code).
 								App.StatusText("Your Grouper account was successfully created. Your user name is " + Email + ".", PopupFlags.Queue | PopupFlags.HighPriority);
 
 								// Set emails based on the ones sent to the server

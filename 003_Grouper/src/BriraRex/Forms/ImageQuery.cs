@@ -29,6 +29,17 @@ namespace BriraRex.Forms
 
 		}
 
+		/// <summary>
+		/// Shows the question over the top window; Yes (OK) means the user wants to share now.
+		/// </summary>
+		public static DialogResult RunDialog()
+		{
+			using (ImageQuery q = new ImageQuery())
+			{
+				return Grouper.CustomControls.UIUtility.Singleton.ShowDialogSmart(q) == DialogResult.OK ? DialogResult.Yes : DialogResult.No;
+			}
+		}
+
 		#region Windows Form Designer generated code
 		private void InitializeComponent()
 		{

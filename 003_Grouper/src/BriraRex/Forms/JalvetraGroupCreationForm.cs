@@ -3,6 +3,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Grouper.Network;
+using UsersService = Grouper.Network.UsersService;
 using Grouper.Sharing;
 using BriraRex.Core;
 using BriraRex.Controls.UI2;

@@ -18,6 +18,7 @@ namespace BriraRex.Forms
 		static PopupFormManager pfm = null;
 		bool suppressAllPopups = false;
 		PopupParameterBlock ppb;
+		Thread idleThread = null;
 		System.Collections.ArrayList popupQueue;
 
 		public static PopupFormManager Singleton
@@ -79,6 +80,7 @@ namespace BriraRex.Forms
 			// The queue is created only after the popup thread is ready; until then QueuePopup
 			// returns null and PumpQueue does nothing.
 			popupQueue = new System.Collections.ArrayList();
+			idleThread = Thread.CurrentThread;
 			Application.Idle += new EventHandler(this.Application_Idle);
 		}
 
@@ -122,6 +124,11 @@ namespace BriraRex.Forms
 		/// </summary>
 		private void Application_Idle(object sender, EventArgs e)
 		{
+			// Windows raises Idle only on the thread that subscribed; Mono raises it on every
+			// thread's loop, and the popup thread must not wait here for the lock that the pumping
+			// thread holds while it Invokes the popup.
+			if (Thread.CurrentThread != idleThread)
+				return;
 			this.PumpQueue();
 		}
 		

@@ -11,6 +11,7 @@ using Grouper.CustomControls;
 using Grouper.Network;
 using BriraRex.Core;
 using BriraRex.Controls.UI2;
+using static BriraRex.Utils.FileImagesManager;
 
 namespace BriraRex.Forms
 {
@@ -878,7 +879,7 @@ namespace BriraRex.Forms
 			StringCollection locations = GetCurrentSearchLocations();
 			if(locations == null)
 			{
-				VBalloon.ShowBalloon(searchPath, "Invalid search location.\n\nClick the down arrow to select a search location or type a valid path");
+				VBalloon.ShowBalloon(searchPath, "Search", "Invalid search location.\n\nClick the down arrow to select a search location or type a valid path");
 				return;
 			}
 
@@ -1971,7 +1972,7 @@ namespace BriraRex.Forms
 
 				base.Enabled = false;
 				fb = new ShareFeedbackForm();
-				Form mainForm = ModalTracker.Singleton.GetTop() == null ? App.AppInstance.PrimaryWindow : ModalTracker.Singleton.GetTop();
+				Form mainForm = ModalTracker.Singleton.GetTop() == null ? App.AppInstance.PrimaryWindow.Form : ModalTracker.Singleton.GetTop();
 				mainForm.AddOwnedForm(fb);
 				fb.Location = new Point(fb.Owner.Location.X + fb.Owner.Width / 2 - fb.Width / 2, fb.Owner.Location.Y + fb.Owner.Height / 2 - fb.Height / 2);
 				ModalTracker.Singleton.AddForm(fb);

@@ -139,7 +139,7 @@ namespace BriraRex.Forms {
 
 		private void List_SelectionChanged()
 		{
-			GButton m = GetButton(Grouper.CustomControls.GButtonDialog.Buttons.Middle);
+			BitmapButton m = GetButton(Grouper.CustomControls.GButtonDialog.Buttons.Middle);
 			ArrayList selected = browser.List.SelectedItems;
 			// The middle button is enabled only while at least one item is selected.
 			m.Enabled = (selected.Count > 0);

@@ -250,11 +250,11 @@ namespace BriraRex.Forms
 				XmlDocument xdocNew = BriraRex.Core.UpdatesManager.GetPatchedManifest();
 
 				int nBuildNumber = 0;
-				if (!XmlUtils.Read((XmlElement) xdocNew.DocumentElement, "version", ref nBuildNumber))
+				if (!XmlUtils.Read((XmlElement) xdocNew.DocumentElement, "version", out nBuildNumber))
 					return;
 
 				int cbc = 0;
-				if (!XmlUtils.Read((XmlElement) xdocNew.DocumentElement, "size", ref cbc))
+				if (!XmlUtils.Read((XmlElement) xdocNew.DocumentElement, "size", out cbc))
 					return;
 
 				SetMessageText("Updating to build " + nBuildNumber.ToString());
@@ -286,8 +286,8 @@ namespace BriraRex.Forms
 					string strHash = eleFile.GetAttribute("hash");				
 					string strHashLZX = eleFile.GetAttribute("hash-lzx");
 					long cb = 0, cbc1 = 0;
-					XmlUtils.Read((XmlElement) eleFile, "cb", ref cb);
-					XmlUtils.Read((XmlElement) eleFile, "cbc", ref cbc1);
+					XmlUtils.Read((XmlElement) eleFile, "cb", out cb);
+					XmlUtils.Read((XmlElement) eleFile, "cbc", out cbc1);
 					SetProgress(cbTotal);
 
 					// Get local file info

@@ -89,9 +89,9 @@ namespace BriraRex.Wizards
 				// Back is disabled on this first page; Next and Done are enabled.
 				this.WizardWindow.ConfigureWizardButtons
 					(
-						new WizardWindow.WizardButtonConfig(false, false, DialogResult.None, "&Back"),
-						new WizardWindow.WizardButtonConfig(true, true, DialogResult.None, "&Next", true, true),
-						new WizardWindow.WizardButtonConfig(true, true, DialogResult.None, "&Done", false, false, true)
+						new WizardButtonConfig(false, false, DialogResult.None, "&Back", false, false, false),
+						new WizardButtonConfig(true, true, DialogResult.None, "&Next", true, true, false),
+						new WizardButtonConfig(true, true, DialogResult.None, "&Done", false, false, true)
 					);
 
 				// Keeps an existing wizard object, so a return to this page does not lose contacts

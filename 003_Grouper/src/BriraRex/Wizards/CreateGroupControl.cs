@@ -600,7 +600,7 @@ namespace BriraRex.Wizards
                     if (App.CreateGroupValidation)
                     {
                         // make sure controls are all validated
-                        Control invalidControl = Validator.AllValid(e.Control, true);
+                        Validator invalidControl = Validator.AllValid(e.Control, true);
                         if (invalidControl != null)
                         {
                             // dont let the user proceed

@@ -7,6 +7,7 @@ using Grouper.CustomControls;
 using BriraRex.Core;
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.Sharing;
 
 
 namespace BriraRex.Wizards
@@ -488,14 +489,14 @@ namespace BriraRex.Wizards
 										// The hash is computed once. It is sent to the server and,
 										// on success, stored in the settings, so both use the same
 										// value.
-										string passwordHash = Grouper.WebClientUtils.Utils.GetPasswordHash(Password);
+										string passwordHash = Grouper.WebServiceClientUtils.HashUtils.GetPasswordHash(Password);
 										// User is cleared before the call, so after any result it
 										// holds only what LoginAccount returned.
 										User = null;
 										UserEmailsInfo userEmailsInfo;
 										Grouper.Network.User user;
 										short maxGroups = Int16.MaxValue;
-										LoginAccountResCode loginResCode;
+										LoginValidAccountResCode loginResCode;
 										short maxMembers = 1;
 										// The out parameters always overwrite maxGroups and
 										// maxMembers, so their starting values never reach the
@@ -511,14 +512,11 @@ namespace BriraRex.Wizards
 										// Settings are saved and the dialog result set to OK only
 										// on a successful sign-in; every other result code leaves
 										// the stored settings untouched.
-										if (loginResCode == LoginAccountResCode.Ok)
+										if (loginResCode == LoginValidAccountResCode.OK)
 										{
 												asettings = App.SharingManager.GetUserSettings(User);
 
-												asettings.AutoLogin = AutoLogin;
-												asettings.SetOtherEmailAddresses(userEmailsInfo);
-												asettings.PasswordHash = passwordHash;
-												asettings.Email = AccountName;
+												asettings.SetEmailAddresses(userEmailsInfo);
 
 												asettings.FirstRun = false;
 
@@ -527,6 +525,8 @@ namespace BriraRex.Wizards
 
 												// Persist the settings.
 												asettings.Persist();
+												// Auto sign-in, the password hash and the e-mail are the host's settings: signing in keeps them.
+												App.OnLoginSucceeded(User, AccountName, false, AutoLogin, passwordHash, null);
 
 												// set the Email attribute of the wizard object so the caller of the
 												// wizard can get it.
@@ -537,21 +537,21 @@ namespace BriraRex.Wizards
 										switch (loginResCode)
 										{
 
-												case LoginAccountResCode.IncorrectPassword:
+												case LoginValidAccountResCode.InvalidPassword:
 														EWM.MessageBox(
 																"The password you have typed is incorrect. Please type your correct password in the Password field.\r\n\r\nIf you have forgotten your password, then click 'I Forgot my password' and Grouper will email you your password.",
 																"Incorrect Password",
 																MessageBoxButtons.OK, MessageBoxIcon.Information);
 														break;
 
-												case LoginAccountResCode.EmailNotFound:
+												case LoginValidAccountResCode.InvalidUser:
 														EWM.MessageBox(
 																"There is no Grouper user account for the email address you have provided.\r\n\r\nPlease type the email address you used to create your Grouper user account, or create a new Grouper user account.",
 																"Unrecognized User Name",
 																MessageBoxButtons.OK, MessageBoxIcon.Information);
 														break;
 
-												case LoginAccountResCode.AccountSignedIn:
+												case LoginValidAccountResCode.AccountLoggedIn:
 														if (App.AllowAccountTransfer)
 														{
 																// user didnt logged out, so let them work on this new computer

@@ -161,14 +161,13 @@ namespace BriraRex.Wizards {
 
 							// Update user settings information and save it out.
 							UserSettings us = App.SharingManager.GetUserSettings(User);
-							us.AutoLogin = na3.AutoLogin;
 							us.FirstRun = true;
-							us.SetOtherEmailAddresses(uei);
-							us.PasswordHash = strPwordHash;
-							us.Email = AccountName;
+							us.SetEmailAddresses(uei);
 							us.MaxGroups = nMaxGroups;
 							us.MaxMembers = nMaxMembers;							
 							us.Persist();
+							// Auto sign-in, the password hash and the e-mail are the host's settings: signing in keeps them.
+							App.OnLoginSucceeded(User, AccountName, true, na3.AutoLogin, strPwordHash, null);
 
 							// Save out our profile image
 							try {
@@ -287,7 +286,7 @@ namespace BriraRex.Wizards {
 						// The new account signs in at once with the same hash. If sign-in fails,
 						// it is reported as a network error so the caller shows the generic
 						// failure message.
-						LoginAccountResCode lod = App.ConnManager.LoginAccount(
+						LoginValidAccountResCode lod = App.ConnManager.LoginAccount(
 							this.AccountName,
 							strPwordHash,
 							out u,
@@ -296,11 +295,11 @@ namespace BriraRex.Wizards {
 							out nMaxMembers);
 	
 						switch(lod) {
-							case LoginAccountResCode.LoginAccountSuccess:
+							case LoginValidAccountResCode.Success:
 								User = u;
 								return od;
-							case LoginAccountResCode.LoginAccountUnknownUser:
-							case LoginAccountResCode.LoginAccountBadPassword:
+							case LoginValidAccountResCode.InvalidUser:
+							case LoginValidAccountResCode.InvalidPassword:
 								return CreateAccountResCode.CreateAccountNetworkError;
 						}
 						// Should never reach here.

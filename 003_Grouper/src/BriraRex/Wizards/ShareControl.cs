@@ -680,8 +680,8 @@ namespace BriraRex.Wizards
             {
                 // The button is shown as soon as any other member has both the DisableAll and
                 // NewFileAvailable bits set.
-                if (u != User && (u.EmailSettings & EmailSettings.DisableAll) == EmailSettings.DisableAll &&
-                    (u.EmailSettings & EmailSettings.NewFileAvailable) == EmailSettings.NewFileAvailable)
+                if (u != User && (u.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.CanReceive) == Grouper.WebServiceClientUtils.EmailFlags.CanReceive &&
+                    (u.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.GroupAnnounce) == Grouper.WebServiceClientUtils.EmailFlags.GroupAnnounce)
                 {
                     announceButton.Visible = true;
                     break;

@@ -67,7 +67,7 @@ namespace BriraRex.Wizards
 		
 		public enum DialogButtons
 		{
-			B1, B2, B3
+			B1, B2, B3, Cancel
 		};
 		private IWizardObject _wObject;
 

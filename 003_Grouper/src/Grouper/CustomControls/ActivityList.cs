@@ -19,7 +19,7 @@ using Grouper.Sharing;
 
 namespace Grouper.CustomControls
 {
-	public class ActivityList : UIBaseControl, IMouseWheelConsumer
+	public class ActivityList : BillBoardPanel, IMouseWheelConsumer
 	{
 		public delegate void OnActivityDetailsDelegate();
 		public event OnActivityDetailsDelegate OnActivityDetails;

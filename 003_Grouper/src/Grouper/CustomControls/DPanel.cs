@@ -132,7 +132,7 @@ namespace Grouper.CustomControls
             User u = App.AppInstance.CurrentUser;
             // The panel can load after login has already happened, so the login handler is
             // replayed to fill the list and hook the download events.
-            if (u != null) AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(u, true, false, false));
+            if (u != null) AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(u, true, false));
 
             // initialize the slider control
             sliderControl.Visible = (list.ViewMode == GList.ViewModes.Thumbnail);
@@ -974,7 +974,7 @@ namespace Grouper.CustomControls
                 // The bar is inset kPROGRESS - 2 = 6 pixels on each side and centred vertically at
                 // 10 pixels tall; for a 76 pixel wide cell the bar is 64 pixels wide.
                 Rectangle b = new Rectangle(r.Left + kPROGRESS - 2, r.Top + r.Height / 2 - 5, r.Width - (kPROGRESS - 2) * 2, 10);
-                ShareBrowser.PaintProgress(e, p, b, ud.IsLAN);
+                ShareBrowser.PaintProgress(e, p, b, ud.ConnectionType == Grouper.Network.ConnectionTypes.LAN);
                 return true;
             }
 
@@ -1271,7 +1271,7 @@ namespace Grouper.CustomControls
                 if (result != DialogResult.Yes) return;
 
                 // cancel all items
-                using (App.AppInstance.PrimaryWindow.ShareBrowser.List.GetUpdateContext())
+                using (App.AppInstance.PrimaryWindow.View.ShareBrowser.List.GetUpdateContext())
                 using (list.GetUpdateContext())
                 {
                     foreach (UserDownload download in list.SelectedTags)
@@ -1364,7 +1364,7 @@ namespace Grouper.CustomControls
             IBrowseMembership membership = App.AppInstance.BrowseManager.GetMembership(ud.UserID, ud.GroupID);
             ArrayList tagArray = new ArrayList();
             tagArray.Add(new ItemLUID(ItemRootIDValue.Shared, ud.ParentID));
-            App.AppInstance.PrimaryWindow.ShareBrowser.ActivateItems(membership, tagArray);
+            GShareBrowser.ActivateItems(membership, tagArray);
         }
         #endregion
 
@@ -1550,7 +1550,7 @@ namespace Grouper.CustomControls
             {
                 // calc progress
                 Rectangle b = new Rectangle(r.X + kPROGRESS - 2, r.Bottom - kPROGRESS - 1, r.Width - (kPROGRESS - 2) * 2, kPROGRESS);
-                ShareBrowser.PaintProgress(e, ud.PercentDone, b, ud.IsLAN);
+                ShareBrowser.PaintProgress(e, ud.PercentDone, b, ud.ConnectionType == Grouper.Network.ConnectionTypes.LAN);
             }
         }
         #endregion

@@ -1058,6 +1058,24 @@ namespace Grouper.CustomControls
 			this.tree.SelectNode(this.tpn.UploadProxy,true);			
 		}
 
+		/// <summary>
+		/// Brings the share browser's tab to the front (the share panel and its browser call it
+		/// before they browse).
+		/// </summary>
+		public void ShowBrowser()
+		{
+			this.View.Select(this.View.ShareTab, false);
+		}
+
+		/// <summary>
+		/// Opens a Live365 station's page in the HTML tab.
+		/// </summary>
+		public void BrowseToLive365(string url)
+		{
+			this.View.HtmlView.Navigate(url);
+			this.View.Select(this.View.HtmlTab, false);
+		}
+
 		public void BrowseMyGroovies()
 		{
             if (this.tpn.MyGrooviesProxy != null)

@@ -135,7 +135,7 @@ namespace Grouper.CustomControls
 
 			// Update the web link visible status.
 			if( item.ParentFolder == folder && publicMembership != null )			
-				webLink.Visible = publicMembership.GetUploadStatus( item as Grouper.Sharing.SharedItem ) == PublicMembership.UploadStatus.Complete;			
+				webLink.Visible = publicMembership.GetUploadStatus( item as Grouper.Sharing.SharedItem ) == PublicMembership.UploadStatus.Uploaded;			
 		}
 
 		public void HideLinks()
@@ -323,7 +323,7 @@ namespace Grouper.CustomControls
 			{
 				this.Text = item.Name;
 				// The web link shows only once the public upload of this item is complete.
-				webLink.Visible = publicMembership != null && publicMembership.GetUploadStatus(item as Grouper.Sharing.SharedItem ) == PublicMembership.UploadStatus.Complete;
+				webLink.Visible = publicMembership != null && publicMembership.GetUploadStatus(item as Grouper.Sharing.SharedItem ) == PublicMembership.UploadStatus.Uploaded;
 					
 				bool fIsFolder = item is IBrowseFolder;
 				bool fIsAudioFile = item is SharedAudioFile || item is RemoteAudioFile;
@@ -435,7 +435,7 @@ namespace Grouper.CustomControls
 				return;
 			
 			// Go to the item detail page.
-			if( publicMembership.GetUploadStatus( item as Grouper.Sharing.SharedItem ) != PublicMembership.UploadStatus.Complete )
+			if( publicMembership.GetUploadStatus( item as Grouper.Sharing.SharedItem ) != PublicMembership.UploadStatus.Uploaded )
 				return;
 
 			App.AppInstance.Commands.ShowWebMediaDetailsExternal( item );

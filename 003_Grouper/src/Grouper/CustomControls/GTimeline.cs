@@ -79,7 +79,7 @@ namespace Grouper.CustomControls
 		protected Point restartHover;
 		#endregion
 
-        protected SysImageListProvider lilp = new SysImageListProvider(ThumbnailCreator.ThumbnailImageList);
+        protected SysImageListProvider lilp = new SysImageListProvider(SysImageListSize.extraLargeIcons);
 		protected LocalFileImageProvider lfip = new LocalFileImageProvider();
 
 		#region Drag/Drop handling

@@ -527,7 +527,7 @@ namespace Grouper.CustomControls
 			this.timelineScrollBar.Maximum = 100;
 			this.timelineScrollBar.Minimum = 0;
 			this.timelineScrollBar.Name = "timelineScrollBar";
-			this.timelineScrollBar.Orient = MelleLin.UI.GScroll.Orientation.Horizontal;
+			this.timelineScrollBar.Orient = Grouper.CustomControls.GScroll.Orientation.Horizontal;
 			this.timelineScrollBar.Size = new System.Drawing.Size(659, 13);
 			this.timelineScrollBar.SmallChange = 1;
 			this.timelineScrollBar.TabIndex = 3;
@@ -1042,9 +1042,9 @@ namespace Grouper.CustomControls
 
 			if (bOpenQuickTimeForumNotice)
 			{
-				if (GroovieLib.GVQuickTimeWrapper.IsQuickTime6OrLaterInstalledQuick)
+				if (Grouper.Sharing.Utils.GVQuickTimeWrapper.IsQuickTime6OrLaterInstalledQuick)
 				{
-					if (!GroovieLib.GVQuickTimeWrapper.IsQuickTimeInstalledSlow)
+					if (!Grouper.Sharing.Utils.GVQuickTimeWrapper.IsQuickTimeInstalledSlow)
 					{
 						EWM.MessageBox("QuickTime must be installed to use this clip.  You may download it from www.apple.com!");
 					}

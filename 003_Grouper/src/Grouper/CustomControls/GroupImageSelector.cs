@@ -34,6 +34,24 @@ namespace Grouper.CustomControls
 		}
 
 		/// <summary>
+		/// The choices for the group of an invitation, its picture selected.
+		/// </summary>
+		public void ConfigureFor(InviteInfo info)
+		{
+			ClearItems();
+			AddBrowseAndDefaultImages();
+			if (info == null)
+				return;
+			if (info.GroupImageType == -1)
+			{
+				AddProfileImage(ProfileImage.Create(-1, info.idGroup, info.GroupProfilePath), info);
+				SelectedIndex = Items.Count - 1;
+			}
+			else
+				SelectedIndex = 1 + info.GroupImageType;
+		}
+
+		/// <summary>
 		/// Adds the browse entry and the built-in pictures.
 		/// </summary>
 		public void AddBrowseAndDefaultImages()

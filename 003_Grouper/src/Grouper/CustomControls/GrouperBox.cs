@@ -22,6 +22,8 @@ namespace Grouper.CustomControls
 
 		protected int radius = 6;
 		protected Color outside = Color.Transparent;
+		protected Color outlineColor = Color.Empty;
+		protected float outlineWidth = 1;
 		#endregion
 		#region Public Properties
 		[Category("Grouper")]
@@ -63,6 +65,36 @@ namespace Grouper.CustomControls
 				radius = Math.Max(value,1);
 				this.Invalidate();
 			}
+		}
+		[Category("Grouper")]
+		[Description("Color of the rounded outline; the title text color when not set")]
+		public Color OutlineColor
+		{
+			get{return outlineColor.IsEmpty ? textColor : outlineColor;}
+			set
+			{
+				outlineColor = value;
+				this.Invalidate();
+			}
+		}
+		[Category("Grouper")]
+		[Description("Width of the rounded outline")]
+		[DefaultValue(1F)]
+		public float OutlineWidth
+		{
+			get{return outlineWidth;}
+			set
+			{
+				outlineWidth = value;
+				this.Invalidate();
+			}
+		}
+		[Category("Grouper")]
+		[Description("Color outside of rounded rectangle")]
+		public Color OutsideColor
+		{
+			get{return outside;}
+			set{SetOutside(value);}
 		}
 		[DefaultValue(typeof(System.Drawing.Font), "Arial, 13px, style=Bold")]
 		public override Font Font
@@ -165,7 +197,7 @@ namespace Grouper.CustomControls
 					e.Graphics.FillPath(sb, path);
 				}
 
-				using (Pen pen = new Pen(this.TextColor, 1))
+				using (Pen pen = new Pen(this.OutlineColor, this.OutlineWidth))
 				{
 					e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
 					e.Graphics.CompositingMode = CompositingMode.SourceOver;

@@ -97,6 +97,18 @@ namespace Grouper.CustomControls
 
 
 		#region Component Designer generated code
+		public ListControlEmbellisher()
+		{
+		}
+
+		/// <summary>
+		/// The designer's form: the embellisher is disposed with the form's components.
+		/// </summary>
+		public ListControlEmbellisher(System.ComponentModel.IContainer container)
+		{
+			container.Add(this);
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )

@@ -41,7 +41,7 @@ namespace Grouper.CustomControls
 			ArrayList idListTransfered = new ArrayList();
 			// The update context holds the downloads list for the whole batch rather than
 			// refreshing it once per item.
-			using(App.AppInstance.PrimaryWindow.TransferPanel.Downloads.GetUpdateContext())
+			using(App.AppInstance.PrimaryWindow.View.DownloadPanel.GetUpdateContext())
 			{
 				Cursor old = Cursor.Current;
 				Cursor.Current = Cursors.WaitCursor;
@@ -62,7 +62,7 @@ namespace Grouper.CustomControls
 					}
 					if (toPlay.Count > 0)
 					{
-						App.AppInstance.PrimaryWindow.PlayerControl.AddMusicItems(toPlay, true, true, true);
+						GMediaPlayer.MediaPlayer.AddMusicItems(toPlay, true, true, true);
 					}
 				}
 				finally
@@ -74,7 +74,7 @@ namespace Grouper.CustomControls
 			// setting allows it.
 			if(transfersShown && App.AppInstance.CurrentUserSetting.TransfersSwitch)
 			{
-				BriraRex.Core.App.AppInstance.PrimaryWindow.ShowTransfers(idListTransfered);
+				BriraRex.Core.App.AppInstance.PrimaryWindow.BrowseDownloads(idListTransfered);
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace Grouper.CustomControls
 
 				ArrayList idListTransfered = new ArrayList();
 
-				using(App.AppInstance.PrimaryWindow.TransferPanel.Downloads.GetUpdateContext())
+				using(App.AppInstance.PrimaryWindow.View.DownloadPanel.GetUpdateContext())
 				{
 					Cursor old = Cursor.Current;
 					Cursor.Current = Cursors.WaitCursor;
@@ -134,7 +134,7 @@ namespace Grouper.CustomControls
 				}
 				if(transfersShown && App.AppInstance.CurrentUserSetting.TransfersSwitch)
 				{
-					App.AppInstance.PrimaryWindow.ShowTransfers(idListTransfered);
+					App.AppInstance.PrimaryWindow.BrowseDownloads(idListTransfered);
 				}
 			}
 		}
@@ -177,7 +177,7 @@ namespace Grouper.CustomControls
 						{
 							App.AppInstance.CurrentUserSetting.DefaultDownloadToFolder = folderBrowser.SelectedPath;
 							AndQuery andQuery = new AndQuery();
-							BriraRex.Core.App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(andQuery, folderBrowser.SelectedPath, SearchResultTypes.Download, browseFolder, this);
+							SharePanel.SearchUsingCurrentMembership(andQuery, folderBrowser.SelectedPath, SearchResultTypes.Download, browseFolder, this);
 							searched = true;
 						}
 					}
@@ -265,7 +265,7 @@ namespace Grouper.CustomControls
 			}
 			if(transfersShown && App.AppInstance.CurrentUserSetting.TransfersSwitch)
 			{
-				BriraRex.Core.App.AppInstance.PrimaryWindow.ShowTransfers(idListTransfered);
+				BriraRex.Core.App.AppInstance.PrimaryWindow.BrowseDownloads(idListTransfered);
 			}
 		}
 		private void playClick(object sender, System.EventArgs e)
@@ -289,7 +289,7 @@ namespace Grouper.CustomControls
 			}
 			if (toPlay.Count > 0)
 			{
-				App.AppInstance.PrimaryWindow.PlayerControl.AddMusicItems(toPlay, true, true, true);
+				GMediaPlayer.MediaPlayer.AddMusicItems(toPlay, true, true, true);
 			}
 		}
 
@@ -471,12 +471,12 @@ namespace Grouper.CustomControls
 			// was cancelled.
 			using(this.list.GetUpdateContext())
 			{
-				int nDescriptionColumn = GetColumnFor(ItemProperties.Comment);
+				int nDescriptionColumn = GetColumnFor(ItemProperties.Description);
 				foreach (GItemBrowser gItem in this.list.SelectedItems)
 				{
 					if (gItem != null)
 					{
-						gItem.SubItems[nDescriptionColumn].Text = gItem.GrouperItem.Comment;
+						gItem.SubItems[nDescriptionColumn].Text = gItem.GrouperItem.Description;
 						SetDescriptionImage(gItem);
 					}
 				}
@@ -494,7 +494,7 @@ namespace Grouper.CustomControls
 			{
 				BriraRex.Core.App.AppInstance.PrimaryWindow.ShowBrowser();
 				FavoriteQuery favoriteQuery = new FavoriteQuery(5000);
-				BriraRex.Core.App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(favoriteQuery, "Favorite Files", SearchResultTypes.Browse, null, this);
+				SharePanel.SearchUsingCurrentMembership(favoriteQuery, "Favorite Files", SearchResultTypes.Browse, null, this);
 			}
 		}
 
@@ -504,7 +504,7 @@ namespace Grouper.CustomControls
 			{
 				BriraRex.Core.App.AppInstance.PrimaryWindow.ShowBrowser();
 				DescriptionQuery descriptionQuery = new DescriptionQuery();
-				BriraRex.Core.App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(descriptionQuery, "Files with Descriptions", SearchResultTypes.Browse, null, this);
+				SharePanel.SearchUsingCurrentMembership(descriptionQuery, "Files with Descriptions", SearchResultTypes.Browse, null, this);
 			}
 		}
 
@@ -519,7 +519,7 @@ namespace Grouper.CustomControls
 				if (BriraRex.Core.App.AppInstance != null && BriraRex.Core.App.AppInstance.CurrentUserSetting != null)
 					freshShareTime = BriraRex.Core.App.AppInstance.CurrentUserSetting.FreshShareTime;
 				RecentlySharedQuery recentlyShared = new RecentlySharedQuery(TimeSpan.FromDays((double) freshShareTime));
-				BriraRex.Core.App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(recentlyShared, "Recently Shared Files", SearchResultTypes.Browse, null, this);
+				SharePanel.SearchUsingCurrentMembership(recentlyShared, "Recently Shared Files", SearchResultTypes.Browse, null, this);
 			}
 		}
 
@@ -529,7 +529,7 @@ namespace Grouper.CustomControls
 			{
 				BriraRex.Core.App.AppInstance.PrimaryWindow.ShowBrowser();
 				IsPopularQuery popularQuery = new IsPopularQuery();
-				BriraRex.Core.App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(popularQuery, "Most Popular Files", SearchResultTypes.Browse, null, this);
+				SharePanel.SearchUsingCurrentMembership(popularQuery, "Most Popular Files", SearchResultTypes.Browse, null, this);
 			}
 		}
 
@@ -575,7 +575,7 @@ namespace Grouper.CustomControls
 			{
 				return;
 			}
-			item.IsLAN = dl.IsLAN;
+			item.IsLAN = dl.ConnectionType == Grouper.Network.ConnectionTypes.LAN;
 			item.ProgressValue = dl.PercentDone;
 			// Column 8 holds the download status text; column 0 holds the thumbnail status and
 			// icon.
@@ -596,7 +596,7 @@ namespace Grouper.CustomControls
 			{
 				return;
 			}
-			item.IsLAN = dl.IsLAN;
+			item.IsLAN = dl.ConnectionType == Grouper.Network.ConnectionTypes.LAN;
 			item.ProgressValue = dl.PercentDone;
 			item.SubItems[8].Text = dl.Status;
 			if (dl.IsCompleted)
@@ -636,7 +636,7 @@ namespace Grouper.CustomControls
 			{
 				return;
 			}
-			item.IsLAN = dl.IsLAN;
+			item.IsLAN = dl.ConnectionType == Grouper.Network.ConnectionTypes.LAN;
 			item.ProgressValue = dl.PercentDone;
 			item.SubItems[8].Text = dl.Status;
 			item.SubItems[8].DetailsModeImageIndexes[kSTATUS_D] = kDOWNLOAD_INDEX;
@@ -858,13 +858,13 @@ namespace Grouper.CustomControls
 						compare = string.Compare(i1.SubItems[column].Text, i2.SubItems[column].Text, true);
 						break;
 					case 1: // Downloads
-						compare = gI1.GrouperItem.CompareProperty(gI2.GrouperItem, ItemProperties.AccessCount);
+						compare = gI1.GrouperItem.CompareProperty(gI2.GrouperItem, ItemProperties.Downloads);
 						break;
 					case 3: // Relevance
-						compare = gI1.GrouperItem.CompareProperty(gI2.GrouperItem, ItemProperties.RelevanceScore);
+						compare = gI1.GrouperItem.CompareProperty(gI2.GrouperItem, ItemProperties.Downloads);
 						break;
 					case 2: // Description
-						compare = gI1.GrouperItem.CompareProperty(gI2.GrouperItem, ItemProperties.Comment);
+						compare = gI1.GrouperItem.CompareProperty(gI2.GrouperItem, ItemProperties.Description);
 						break;
 				}
 			}

@@ -6,6 +6,7 @@ using Grouper.Network;
 using Grouper.Sharing;
 using BriraRex.Browsing;
 using BriraRex.Core;
+using Set = Grouper.WebClientUtils.Set;
 
 namespace Grouper.CustomControls
 {
@@ -26,21 +27,21 @@ namespace Grouper.CustomControls
 				}
 				
 				// A non-empty comment is shown first, as Description, ahead of the usual fields.
-				if("" == i.FormatProperty(ItemProperties.Comment))				
+				if("" == i.FormatProperty(ItemProperties.Description))				
 					tti.Text = String.Format("Name: {0} \nOwner: {1} \nGroup: {2} \nCreated On: {3} \nModified On: {4} \nShared On: {5}", 
-						i.Name, i.Owner.Nickname, i.Group.Name, i.FormatProperty(ItemProperties.CreatedTimestamp), i.FormatProperty(ItemProperties.ModifiedTimestamp), i.FormatProperty(ItemProperties.SharedTimestamp));
+						i.Name, i.Owner.Nickname, i.Group.Name, i.FormatProperty(ItemProperties.DateCreated), i.FormatProperty(ItemProperties.DateModified), i.FormatProperty(ItemProperties.DateShared));
 				else 
 				{
 					string strComment;
 
 					//limit comments in tool tip to 32 characters
-					if (i.FormatProperty(ItemProperties.Comment).Length > 32)
-						strComment = i.FormatProperty(ItemProperties.Comment).Substring(0, 32).Insert(32, "...");
+					if (i.FormatProperty(ItemProperties.Description).Length > 32)
+						strComment = i.FormatProperty(ItemProperties.Description).Substring(0, 32).Insert(32, "...");
 					else
-						strComment = i.FormatProperty(ItemProperties.Comment);
+						strComment = i.FormatProperty(ItemProperties.Description);
 
 					tti.Text = String.Format("Description: {3} \n\nName: {0} \nOwner: {1} \nGroup: {2} \nCreated On: {4} \nModified On: {5} \nShared On: {6}", 
-						i.Name, i.Owner.Nickname, i.Group.Name, strComment, i.FormatProperty(ItemProperties.CreatedTimestamp), i.FormatProperty(ItemProperties.ModifiedTimestamp), i.FormatProperty(ItemProperties.SharedTimestamp));
+						i.Name, i.Owner.Nickname, i.Group.Name, strComment, i.FormatProperty(ItemProperties.DateCreated), i.FormatProperty(ItemProperties.DateModified), i.FormatProperty(ItemProperties.DateShared));
 				}
 
 				if (!(i is IBrowseFolder))
@@ -49,10 +50,10 @@ namespace Grouper.CustomControls
 					// This walks every property from TrackName up to Count. It skips the comment
 					// fields and the length fields, because the comment already appears as
 					// Description. Only properties the item reports having are listed.
-					for (int ip = (int)ItemProperties.TrackName; ip < (int)ItemProperties.Count; ++ip)
-						if (ip != (int)ItemProperties.Comment && ip != (int)ItemProperties.HasComment && ip != (int)ItemProperties.HasPicture && ip != (int)ItemProperties.Length && ip != (int)ItemProperties.FormattedLength && i.HasProperty((ItemProperties)ip))
+					for (int ip = (int)ItemProperties.Title; ip < (int)ItemProperties.__COUNT; ++ip)
+						if (ip != (int)ItemProperties.Description && ip != (int)ItemProperties.Description && ip != (int)ItemProperties.Description && ip != (int)ItemProperties.Size && ip != (int)ItemProperties.Size && i.HasProperty((ItemProperties)ip))
 						{
-							if(ip == (int) ItemProperties.SearchScore)							
+							if(ip == (int) ItemProperties.Downloads)							
 								tti.Text += String.Format("\n{0}: {1}", ((ItemProperties)ip).ToString(), i.FormatProperty((ItemProperties)ip));
 							else
 								tti.Text += String.Format("\n{0}: {1}", ((ItemProperties)ip).ToString(), i.FormatProperty((ItemProperties)ip));
@@ -115,7 +116,7 @@ namespace Grouper.CustomControls
                         }
 
                         //present a tooltip saying "click to edit comment"
-                        if (column == 2 && ibrw_item.CanHaveComment)
+                        if (column == 2 && ibrw_item.CanHaveDescription)
                         {
                             BriraRex.Forms.ToolTipInfo tti = new BriraRex.Forms.ToolTipInfo();
                             tti.Text = "Click here to edit description.";
@@ -123,7 +124,7 @@ namespace Grouper.CustomControls
                         }
                     }
 					//present a tooltip saying "click to view comment"
-					if (column == 2 && ibrw_item.CanHaveComment && ibrw_item.HasComment)
+					if (column == 2 && ibrw_item.CanHaveDescription && ibrw_item.HasProperty(ItemProperties.Description))
 					{
 						BriraRex.Forms.ToolTipInfo tti = new BriraRex.Forms.ToolTipInfo();
 						tti.Text = "Click here to view description.";
@@ -567,8 +568,8 @@ namespace Grouper.CustomControls
 		    private void readCommentClick(object sender, System.EventArgs e)
 			{
                 IBrowseItem ibrw = list.SelectedTag as IBrowseItem;
-                if (ibrw != null && ibrw.HasComment)
-                    using (BriraRex.Forms.CommentView dc = new BriraRex.Forms.CommentView(ibrw.Comment))
+                if (ibrw != null && ibrw.HasProperty(ItemProperties.Description))
+                    using (BriraRex.Forms.CommentView dc = new BriraRex.Forms.CommentView(ibrw.Description))
                         UIUtility.Singleton.ShowDialogSmart(dc);
 			}
 
@@ -614,8 +615,8 @@ namespace Grouper.CustomControls
 					{
 						// A recipient must allow both links and email. The current user is never
 						// counted.
-						if (user != App.AppInstance.CurrentUser && ((User.EmailSettingFlags)user.EmailSettings & User.EmailSettingFlags.AllowLink) == User.EmailSettingFlags.AllowLink
-							&& ((User.EmailSettingFlags)user.EmailSettings & User.EmailSettingFlags.AllowEmail) == User.EmailSettingFlags.AllowEmail)
+						if (user != App.AppInstance.CurrentUser && (user.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.CanReceive) == Grouper.WebServiceClientUtils.EmailFlags.CanReceive
+							&& (user.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.GroupAnnounce) == Grouper.WebServiceClientUtils.EmailFlags.GroupAnnounce)
 							return true;
 					}
 
@@ -712,7 +713,7 @@ namespace Grouper.CustomControls
 										g.Text = user.DisplayName;
 										g.TextRegionSize = new System.Drawing.Size(110,kSMALL_SIZE);
 										g.ElementClicked +=new GUIElement.ClickDelegate(sendLinkUserClick);
-										Menu.MenuItem mi = g.GetMenuItem();
+										System.Windows.Forms.MenuItem mi = g.GetMenuItem();
 										menuItems.Add(mi);
 									}
 								}
@@ -736,9 +737,9 @@ namespace Grouper.CustomControls
 					BrowseHistoryFolder bi = new BrowseHistoryFolder(CurrentFolder, lastShowGlog);
 					browseHistory.AddHistory(bi);
 					addHistory = false;
-					App.AppInstance.PrimaryWindow.SharePanel.GroupsFirst = true;
-					GItem gi = App.AppInstance.PrimaryWindow.SharePanel.MembersPanel.list.FindTag(null);
-					App.AppInstance.PrimaryWindow.SharePanel.MembersPanel.list.SelectOne(gi, true);
+					SharePanel.GroupsFirst = true;
+					GItem gi = SharePanel.MembersPanel.list.FindTag(null);
+					SharePanel.MembersPanel.list.SelectOne(gi);
 					// Both flags go back to their previous values once the selection has been
 					// made.
 					this.showGlog = showGlog2;
@@ -820,7 +821,7 @@ namespace Grouper.CustomControls
 						// Each of these music searches asks for 50 items.
 						Sharing.RandomMusicQuery q = new RandomMusicQuery(50);
 								
-						App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(q, "A Random Selection of Music", SearchResultTypes.RandomListen, null, this);
+						SharePanel.SearchUsingCurrentMembership(q, "A Random Selection of Music", SearchResultTypes.RandomListen, null, this);
 					}
 				}
 
@@ -829,7 +830,7 @@ namespace Grouper.CustomControls
 					if (IsSearchValid)
 					{
 						Sharing.PopularMusicQuery q = new PopularMusicQuery(50);
-						App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(q, "Most Popular Music", SearchResultTypes.RandomListen, null, this);
+						SharePanel.SearchUsingCurrentMembership(q, "Most Popular Music", SearchResultTypes.RandomListen, null, this);
 					}
 				}
 
@@ -838,7 +839,7 @@ namespace Grouper.CustomControls
 					if (IsSearchValid)
 					{
 						Sharing.RandomFavoriteMusicQuery q = new RandomFavoriteMusicQuery(50);
-						App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(q, "A Random Selection of Favorite Music", SearchResultTypes.RandomListen, null, this);
+						SharePanel.SearchUsingCurrentMembership(q, "A Random Selection of Favorite Music", SearchResultTypes.RandomListen, null, this);
 					}
 				}
 
@@ -860,7 +861,7 @@ namespace Grouper.CustomControls
 						aq.Add(rs);
 						aq.Add(q);
 						
-						App.AppInstance.PrimaryWindow.SharePanel.SearchUsingCurrentMembership(aq, "Recently Shared Music", SearchResultTypes.RandomListen, null, this);
+						SharePanel.SearchUsingCurrentMembership(aq, "Recently Shared Music", SearchResultTypes.RandomListen, null, this);
 					}
 				}
 
@@ -904,14 +905,14 @@ namespace Grouper.CustomControls
 
 					if (rgItemsForPlayer.Count > 0)
 					{
-						App.AppInstance.PrimaryWindow.PlayerControl.AddMusicItems(rgItemsForPlayer, true, true, false);
+						GMediaPlayer.MediaPlayer.AddMusicItems(rgItemsForPlayer, true, true, false);
 					}
 
 					// The transfers view opens only when a download started and the user's setting
 					// allows it.
 					if (fNeedNotifyTransfers && App.AppInstance.CurrentUserSetting.TransfersSwitch)
 					{
-						App.AppInstance.PrimaryWindow.ShowTransfers(rgIdsForTransfers);
+						App.AppInstance.PrimaryWindow.BrowseDownloads(rgIdsForTransfers);
 					}
 				}
 

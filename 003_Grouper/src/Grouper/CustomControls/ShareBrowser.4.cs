@@ -11,6 +11,7 @@ using BriraRex.Wizards;
 using Grouper.Network;
 using Grouper.Sharing;
 using Group = Grouper.Network.Group;
+using Set = Grouper.WebClientUtils.Set;
 
 namespace Grouper.CustomControls
 {
@@ -32,7 +33,7 @@ namespace Grouper.CustomControls
 
 			// Only the main browser window gets the item commands; other instances get the details
 			// toggle alone.
-			if (this != App.AppInstance.PrimaryWindow.ShareBrowser) 
+			if ((object)this != App.AppInstance.PrimaryWindow.View.ShareBrowser) 
 				return;
  
 			m.MenuItems.Add("-");
@@ -102,7 +103,7 @@ namespace Grouper.CustomControls
 
 			}
 
-			if (columnIndex == GetColumnFor(ItemProperties.Comment))
+			if (columnIndex == GetColumnFor(ItemProperties.Description))
 			{
 				if (list.SelectedItems.Count == 1 && list.ViewMode == GList.ViewModes.Details)
 				{
@@ -112,7 +113,7 @@ namespace Grouper.CustomControls
 					if (f is SharedItem && f.Owner == App.AppInstance.CurrentUser )
 					{
 						// The edit box is capped at 128 characters.
-						new GListEditBox(list, itemIndex, columnIndex, f.Comment, 128, b, new GListEditBox.AcceptDelegate(this.AcceptEdit));
+						new GListEditBox(list, itemIndex, columnIndex, f.Description, 128, b, new GListEditBox.AcceptDelegate(this.AcceptEdit));
 					}
 					else
 						readCommentClick(null, EventArgs.Empty);
@@ -132,7 +133,7 @@ namespace Grouper.CustomControls
 			{
 				// The new text goes to both the model and the visible cell, so the list needs no
 				// full refresh.
-				f.Comment = lvi.SubItems[GetColumnFor(ItemProperties.Comment)].Text = ebox.Text;
+				f.Comment = lvi.SubItems[GetColumnFor(ItemProperties.Description)].Text = ebox.Text;
 				SetDescriptionImage(lvi);
 			}
 		}
@@ -211,7 +212,7 @@ namespace Grouper.CustomControls
 			{
 				if (subImageIndex == kDESC_T)
 				{
-					OnColumnClicked(item, GetColumnFor(ItemProperties.Comment), 0);
+					OnColumnClicked(item, GetColumnFor(ItemProperties.Description), 0);
 				}
 				if (subImageIndex == kSTAR_T)
 				{
@@ -356,7 +357,7 @@ namespace Grouper.CustomControls
 				{
 					qu = App.AppInstance.CurrentUser;
 				}
-				string gURL = GURLHelper.Create((CurrentFolder as SearchResults).Query, qu, qg);
+				string gURL = GURLHelper.Create((CurrentFolder as SearchResults).Query, qu, qg, (CurrentFolder as SearchResults).GUrlResultType);
 				using (GURLViewForm frm = new GURLViewForm(gURL))
 				{
                     UIUtility.Singleton.ShowDialogSmart(frm);
@@ -414,7 +415,7 @@ namespace Grouper.CustomControls
 				foreach (User userItem in storedList)
 				{
 					// we explicitly don't want to send email to ourselves
-					if (userItem != App.AppInstance.CurrentUser && ((userItem.EmailSettings & EmailSetting.EmailOptIn) == EmailSetting.EmailOptIn) && ((userItem.EmailSettings & EmailSetting.DoNotReceiveMessage) == EmailSetting.DoNotReceiveMessage))
+					if (userItem != App.AppInstance.CurrentUser && ((userItem.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.CanReceive) == Grouper.WebServiceClientUtils.EmailFlags.CanReceive) && ((userItem.EmailSettings & Grouper.WebServiceClientUtils.EmailFlags.GroupAnnounce) == Grouper.WebServiceClientUtils.EmailFlags.GroupAnnounce))
 					{                    
 						// build an element with userItem as the tag holder
 						GUIElement userElement = new GUIElement();

@@ -32,14 +32,14 @@ namespace Grouper.CustomControls {
     /// editable items.
     /// </summary>
     private void UpdateColumnVisibilities() {
-      bool[] prop = new bool[(int)ItemProperties.CountItemProperties];
+      bool[] prop = new bool[(int)ItemProperties.__COUNT];
       IBrowseItem i;
       int c;
       ItemProperties prop_id;
       foreach (GItem gi in list.Items) {
         i = gi.Tag as IBrowseItem;
         if (i == null) continue;
-        for (c = 0; c < (int)ItemProperties.CountItemProperties; c++) {
+        for (c = 0; c < (int)ItemProperties.__COUNT; c++) {
           // Once a property is found it stays found, so later items skip its test.
           if (prop[c])
             continue;
@@ -50,7 +50,7 @@ namespace Grouper.CustomControls {
                 prop[c] = true;
               break;
             case ItemProperties.Description:
-              if (i.CanHaveComment)
+              if (i.CanHaveDescription)
                 prop[c] = true;
               break;
             default:
@@ -60,7 +60,7 @@ namespace Grouper.CustomControls {
           }
         }
       }
-      for (c = 0; c < (int)ItemProperties.CountItemProperties; c++) {
+      for (c = 0; c < (int)ItemProperties.__COUNT; c++) {
         int iCol = GetColumnFor(c);
         // The type column is never toggled here, and EnableColumn never touches column 0.
         if (iCol != __iColType)
@@ -108,7 +108,7 @@ namespace Grouper.CustomControls {
     /// </summary>
     private void UpdateMenuItems() {
       contextMenuPanel.BeginUpdate();
-      bool comAppInForeground = App.AppInstance.PrimaryWindow.IsShowingBrowser;
+      bool comAppInForeground = Visible;
       // In glog mode the selection is ignored and counted as zero, which hides the selection-based
       // actions.
       int cSelected = inGlogMode ? 0 : list.SelectedItems.Count;
@@ -130,10 +130,10 @@ namespace Grouper.CustomControls {
           fMutable &= (ibi.Owner == App.AppInstance.CurrentUser);
           // fIsOne ends true only for a single selected item that has a comment; it drives Read
           // Comment.
-          fIsOne &= ibi.HasComment;
+          fIsOne &= ibi.HasProperty(ItemProperties.Description);
           fFavorite &= (ibi.FavoriteRank > 0);
           fCanFav |= ibi.CanHaveFavorite;
-          fCanComment |= ibi.CanHaveComment;
+          fCanComment |= ibi.CanHaveDescription;
           if (ibi is IBrowseFolder) {
             fFolder = true;
             if (ibi is RemoteFolder)
@@ -270,6 +270,13 @@ namespace Grouper.CustomControls {
       // 125 = 0.6.
       float val = (float)list.ImageSize - 75.0f;
       sliderControl.SliderValue = val / 125.0f;
+    }
+
+    /// <summary>
+    /// The share panel this browser sits in; the browser's searches and member lists go through it.
+    /// </summary>
+    private SharePanel SharePanel {
+      get { return Parent as SharePanel; }
     }
 
     private void OnTabSelected() {
@@ -473,9 +480,9 @@ namespace Grouper.CustomControls {
             ShareBrowser.PostMessage(this.Handle, WM_GROUPERDROP, 0, 0);
           }
           #endregion
-        } else if (e.Data.GetDataPresent(typeof(Grouper.NodeExtraCollection))) {
+        } else if (e.Data.GetDataPresent(typeof(NodeExtraCollection))) {
           #region DROP_NODEEXTRA
-          NodeExtraCollection dropped = e.Data.GetData(typeof(Grouper.NodeExtraCollection)) as NodeExtraCollection;
+          NodeExtraCollection dropped = e.Data.GetData(typeof(NodeExtraCollection)) as NodeExtraCollection;
           // Counting is capped at 100, which is all the threshold check below needs.
           int total = MyComputerBrowser.CountFileItemsRecursive(dropped, 100);
           bool msgSent = (total >= 100);
@@ -551,7 +558,7 @@ namespace Grouper.CustomControls {
           sff = new ShareFeedbackForm();
           // The feedback form is owned by the topmost modal form when there is one, so it is not
           // hidden behind an open dialog.
-          Form f = ModalTracker.Singleton.GetTop() == null ? App.AppInstance.PrimaryWindow : ModalTracker.Singleton.GetTop();
+          Form f = ModalTracker.Singleton.GetTop() == null ? App.AppInstance.PrimaryWindow.Form : ModalTracker.Singleton.GetTop();
           f.AddOwnedForm(sff);
           // Centres the form on its owner. Example: an owner at X 100 and 800 wide with a 300-wide
           // form gives X = 100 + 400 - 150 = 350.
@@ -566,7 +573,7 @@ namespace Grouper.CustomControls {
           // state afterwards. If AddFiles throws, the catch skips that restore, so the owner stays
           // disabled and the feedback form stays open.
           f.Enabled = false;		// prevent user from closing the window
-          folder.AddFiles(rgstrFiles, sff);
+          folder.AddFiles(rgstrFiles, sff, null);
           sff.running = false;
           sff.Close();
           f.RemoveOwnedForm(sff);
@@ -574,7 +581,7 @@ namespace Grouper.CustomControls {
           f.Activate();
           f.BringToFront();
         } else {
-          folder.AddFiles(rgstrFiles, new DummyIShareFeedback());
+          folder.AddFiles(rgstrFiles, new DummyIShareFeedback(), null);
         }
       } catch (Exception) {
       }

@@ -82,6 +82,14 @@ namespace Grouper.CustomControls
 		}
 		#endregion
 
+		/// <summary>
+		/// The adding is over: the form may now close without asking.
+		/// </summary>
+		public void EndFeedback()
+		{
+			running = false;
+		}
+
 		public override bool CancelSharing()
 		{
 			return CancelShare;

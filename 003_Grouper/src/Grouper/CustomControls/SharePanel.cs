@@ -741,7 +741,7 @@ namespace Grouper.CustomControls
             // time just below.
             User user = App.AppInstance.CurrentUser;
             if (user != null)
-                AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(user, true, false, false));
+                AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(user, true, false));
 
             App.AppInstance.GroupCreatedEvent += new GroupCreatedEventHandler(AppInstance_GroupCreatedEvent);
             App.AppInstance.InviteManager.InviteAcceptedEvent += new InvitesManager.InviteEventHandler(InviteManager_InviteAcceptedEvent);

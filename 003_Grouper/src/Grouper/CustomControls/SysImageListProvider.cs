@@ -15,6 +15,12 @@ namespace Grouper.CustomControls
 			linkSmall = Resources.Manager.GetBitmap("LinkOverlaySmall.png");
 		}
 
+		public SysImageListProvider(SysImageListSize size)
+			: this()
+		{
+			imageListSize = size;
+		}
+
 		public override void Dispose(bool disposing)
 		{
 			if (link != null)

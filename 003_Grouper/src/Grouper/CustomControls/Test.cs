@@ -27,7 +27,7 @@ namespace Grouper.CustomControls
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ImageList timagelist;
         private System.Windows.Forms.TreeView tree;
-        private BriraRex.Browsing.ShareBrowser browser;
+        private ShareBrowser browser;
         private TestControl tc_tree;
         private TestControl tc_1;
         private TestControl tc_2;
@@ -295,7 +295,7 @@ namespace Grouper.CustomControls
             this.components = new System.ComponentModel.Container();
             this.tree = new System.Windows.Forms.TreeView();
             this.timagelist = new System.Windows.Forms.ImageList(this.components);
-            this.browser = new BriraRex.Browsing.ShareBrowser();
+            this.browser = new ShareBrowser();
             this.tc_tree = new Grouper.CustomControls.TestControl();
             this.tc_1 = new Grouper.CustomControls.TestControl();
             this.tc_view = new Grouper.CustomControls.TestControl();
@@ -637,7 +637,7 @@ namespace Grouper.CustomControls
         public T_CurrentUser( User u )
         {
             this.user = u;
-            this.node.Text = u.UserName;
+            this.node.Text = u.Nickname;
             this.node.ImageIndex = this.node.SelectedImageIndex = Test.kUSER_ONLINE_INDEX;
         }
     }
@@ -693,7 +693,7 @@ namespace Grouper.CustomControls
             group = g;
             user = u;
             
-            this.node.Text = u.Name;
+            this.node.Text = u.Nickname;
             // A member without a host is shown offline.
             this.OnLine = ( user.Host != null && user.Host.IsOnlineIn(g) );
         }

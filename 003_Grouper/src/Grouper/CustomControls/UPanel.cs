@@ -88,7 +88,7 @@ namespace Grouper.CustomControls
 
 			Grouper.Network.User u = BriraRex.Core.App.AppInstance.CurrentUser;
 			if (u != null)
-				AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(u, true, false, false));
+				AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(u, true, false));
 
 			sliderControl.Visible = list.ViewMode == GList.ViewModes.Thumbnail;
 			OnListSelectionChanged();
@@ -367,7 +367,7 @@ namespace Grouper.CustomControls
 
 				// The uploads are copied into a Set before the loop, so the loop does not walk the
 				// live collection while other code may change it.
-				foreach (Grouper.Sharing.UserUpload ul in new Grouper.Network.Set(_uploads.Uploads))
+				foreach (Grouper.Sharing.UserUpload ul in new Grouper.WebClientUtils.Set(_uploads.Uploads))
 					AddUpload(ul);
 
 				clearCompletedElement.Enabled = (list.Items.Count>0);
@@ -729,7 +729,7 @@ namespace Grouper.CustomControls
 				// The bar is inset 6 pixels on each side and is 10 pixels tall, centred in the
 				// row. In a 72-pixel column the bar is 60 pixels wide.
 				Rectangle pr = new Rectangle(r.Left + 6, r.Top + r.Height/2 - 5, r.Width - 12, 10);
-				ShareBrowser.PaintProgress(e, percent, pr, u.IsLAN);
+				ShareBrowser.PaintProgress(e, percent, pr, u.ConnectionType == Grouper.Network.ConnectionTypes.LAN);
 				return true;
 			}
 
@@ -995,7 +995,7 @@ namespace Grouper.CustomControls
 				// In thumbnail view the bar is 8 pixels tall, 1 pixel above the bottom of the
 				// cell, and inset 6 pixels on each side.
 				Rectangle pr = new Rectangle(r.X + 6, r.Bottom - kPROGRESS - 1, r.Width-12, kPROGRESS);
-				ShareBrowser.PaintProgress(e, u.PercentDone, pr, u.IsLAN);
+				ShareBrowser.PaintProgress(e, u.PercentDone, pr, u.ConnectionType == Grouper.Network.ConnectionTypes.LAN);
 			}
 		}
 
@@ -1015,7 +1015,7 @@ namespace Grouper.CustomControls
 			}
 
 			foreach (Grouper.Sharing.UserUpload item in list.SelectedTags)
-				BriraRex.Core.App.AppInstance.PrimaryWindow.ShareBrowser.ActivateItem(item.Item, false, null);
+				BriraRex.Core.App.AppInstance.PrimaryWindow.View.ShareBrowser.ActivateItem(item.Item, false, null);
 		}
 		#endregion
 	}

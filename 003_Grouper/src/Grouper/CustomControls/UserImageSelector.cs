@@ -33,6 +33,26 @@ namespace Grouper.CustomControls
 		}
 
 		/// <summary>
+		/// The choices for the sender of an invitation, the sender's picture selected.
+		/// </summary>
+		public void ConfigureFor(InviteInfo info)
+		{
+			ClearItems();
+			AddBrowseItem();
+			for (int i = 0; i < kBUILTIN_COUNT; i++)
+				AddProfileImage(new UserBuiltinImage(i), i);
+			if (info == null)
+				return;
+			if (info.SenderImageType == -1)
+			{
+				AddProfileImage(ProfileImage.Create(-1, info.SenderId, info.SenderProfilePath), info);
+				SelectedIndex = Items.Count - 1;
+			}
+			else
+				SelectedIndex = 1 + info.SenderImageType;
+		}
+
+		/// <summary>
 		/// Saves the chosen picture as u's picture; false when nothing is chosen or the service
 		/// refuses.
 		/// </summary>

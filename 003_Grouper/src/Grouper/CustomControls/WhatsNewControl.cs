@@ -67,7 +67,7 @@ namespace Grouper.CustomControls
 				UsersService.OpResCode			res = _app.ConnManager.GetGrouperMessage(_app.CurrentUser.ID, out info);
 				if(res != UsersService.OpResCode.Success)
 					return;
-				if(_app.InAppThread)
+				if(!_app.InvokeForm.InvokeRequired)
 					UpdateContents(info);
 				else
 					_app.InvokeForm.Invoke(new UpdateContentsDelegate(UpdateContents), new object[]{info});

@@ -25,7 +25,7 @@ namespace Grouper.CustomControls {
 			GImageIndex lii = mapLargeIcons[ext] as GImageIndex;
 			if (lii != null)
 				return lii;
-			lii = new GImageIndex(ShareBrowser.kLARGE_ICON_PROVIDER, largeIcons.IconIndex(ext));
+			lii = new GImageIndex(kLARGE_ICON_PROVIDER, largeIcons.IconIndex(ext));
 			mapLargeIcons[ext] = lii;
 			return lii;
 		}
@@ -33,17 +33,17 @@ namespace Grouper.CustomControls {
 		protected void SetFavoriteImage(GItemBrowser gitem) {
 			GImageIndex giiRank = null;
 			int nRank = gitem.GrouperItem.FavoriteRank;
-			GImageIndex giiStarBright = ShareBrowser.kSTAR_BRIGHT_INDEX;
+			GImageIndex giiStarBright = kSTAR_BRIGHT_INDEX;
 			GImageIndex giiStarDull = null;
 			if (gitem.GrouperItem.CanHaveFavorite && gitem.GrouperItem.Owner == App.AppInstance.CurrentUser)
-				giiStarDull = ShareBrowser.kSTAR_DULL_INDEX;
+				giiStarDull = kSTAR_DULL_INDEX;
 
 			switch (gitem.GrouperItem.FavoriteRank) {
-				case 1: giiRank = ShareBrowser.kSTAR_LEVEL_1; break;
-				case 2: giiRank = ShareBrowser.kSTAR_LEVEL_2; break;
-				case 3: giiRank = ShareBrowser.kSTAR_LEVEL_3; break;
-				case 4: giiRank = ShareBrowser.kSTAR_LEVEL_4; break;
-				case 5: giiRank = ShareBrowser.kSTAR_LEVEL_5; break;
+				case 1: giiRank = kSTAR_LEVEL_1; break;
+				case 2: giiRank = kSTAR_LEVEL_2; break;
+				case 3: giiRank = kSTAR_LEVEL_3; break;
+				case 4: giiRank = kSTAR_LEVEL_4; break;
+				case 5: giiRank = kSTAR_LEVEL_5; break;
 				// Ranks outside 1 to 5, including 0, show the dull star in thumbnails, or nothing
 				// for items the user cannot rate.
 				default: giiRank = giiStarDull; break;
@@ -53,36 +53,36 @@ namespace Grouper.CustomControls {
 			// show the dull image only for the current user's own items that can be rated;
 			// otherwise they are blank.
 			for (int i = 0; i < 5; i++)
-				gitem.SubItems[1].DetailsModeImageIndexes[ShareBrowser.kSTAR_D+i] = (nRank > i) ? giiStarBright : giiStarDull;
+				gitem.SubItems[1].DetailsModeImageIndexes[kSTAR_D+i] = (nRank > i) ? giiStarBright : giiStarDull;
 
-			gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kSTAR_T] = giiRank;
+			gitem.SubItems[0].ThumbnailsModeImageIndexes[kSTAR_T] = giiRank;
 		}
         protected void SetDescriptionImage(GItemBrowser gitem) {
             GImageIndex giiDescr = null;
             // The owner sees a dull comment icon when there is no comment, as a place to add one.
             // Other users' items show an icon only when a non-empty comment exists.
-            if (gitem.GrouperItem.CanHaveComment && gitem.GrouperItem.Owner == App.AppInstance.CurrentUser) {
-                if (gitem.GrouperItem.HasComment && gitem.GrouperItem.Comment.Length > 0)
-                    giiDescr = ShareBrowser.kDESC_BRIGHT_INDEX;
+            if (gitem.GrouperItem.CanHaveDescription && gitem.GrouperItem.Owner == App.AppInstance.CurrentUser) {
+                if (gitem.GrouperItem.HasProperty(ItemProperties.Description) && gitem.GrouperItem.Description.Length > 0)
+                    giiDescr = kDESC_BRIGHT_INDEX;
                 else
-                    giiDescr = ShareBrowser.kDESC_DULL_INDEX;
+                    giiDescr = kDESC_DULL_INDEX;
             }
             else {
-                if(gitem.GrouperItem.HasComment && gitem.GrouperItem.Comment.Length > 0)
-					giiDescr = ShareBrowser.kDESC_BRIGHT_INDEX;
+                if(gitem.GrouperItem.HasProperty(ItemProperties.Description) && gitem.GrouperItem.Description.Length > 0)
+					giiDescr = kDESC_BRIGHT_INDEX;
             }
 
-            gitem.SubItems[GetColumnFor(ItemProperties.Comment)].DetailsModeImageIndexes[ShareBrowser.kDESC_D] = giiDescr;
-            gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kDESC_T] = giiDescr;
+            gitem.SubItems[GetColumnFor(ItemProperties.Description)].DetailsModeImageIndexes[kDESC_D] = giiDescr;
+            gitem.SubItems[0].ThumbnailsModeImageIndexes[kDESC_T] = giiDescr;
         }
 
 		protected void SetNewImage(GItemBrowser gitem, bool isNew) {
 			GImageIndex giiNew = null;
             // The current user's own items never show the new mark.
             if (gitem.GrouperItem.Owner != App.AppInstance.CurrentUser)
-                giiNew = isNew ? ShareBrowser.kNEW_INDEX : null;
-            gitem.SubItems[0].DetailsModeImageIndexes[ShareBrowser.kNEW_D] = giiNew;
-            gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kNEW_T] = giiNew;
+                giiNew = isNew ? kNEW_INDEX : null;
+            gitem.SubItems[0].DetailsModeImageIndexes[kNEW_D] = giiNew;
+            gitem.SubItems[0].ThumbnailsModeImageIndexes[kNEW_T] = giiNew;
 		}
 
 		private void OnItemFirstPaint(GItem item, GList.ViewModes mode) {
@@ -101,7 +101,7 @@ namespace Grouper.CustomControls {
 				string strPath = (gitem.GrouperItem as SharedFile).LocalPath;
 				int index = lfip.Add(strPath, gitem);
 				if (index != -1)
-					gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_LOCAL_PROVIDER, index);
+					gitem.SubItems[0].ThumbnailsModeImageIndexes[kICON_T] = new GImageIndex(kLARGE_LOCAL_PROVIDER, index);
 			}
 			else if (gitem.GrouperItem is RemoteFile) {
 				// A remote file already downloaded is thumbnailed from the local copy rather than
@@ -111,12 +111,12 @@ namespace Grouper.CustomControls {
 					string strPath = ud.LocalPath;
 					int index = lfip.Add(strPath, gitem);
 					if (index != -1)
-						gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_LOCAL_PROVIDER, index);
+						gitem.SubItems[0].ThumbnailsModeImageIndexes[kICON_T] = new GImageIndex(kLARGE_LOCAL_PROVIDER, index);
 				}
 				else {
 					int index = rfip.Add((Grouper.Network.ItemID)gitem.GrouperItem.ID, gitem.GrouperItem.Name, gitem);
 					if (index != -1)
-						gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_REMOTE_PROVIDER, index);
+						gitem.SubItems[0].ThumbnailsModeImageIndexes[kICON_T] = new GImageIndex(kLARGE_REMOTE_PROVIDER, index);
 				}
 			}
 		}
@@ -133,7 +133,7 @@ namespace Grouper.CustomControls {
 			}
 
 			if (list.Items.Contains(gitem))
-				gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_T] = new GImageIndex(ShareBrowser.kLARGE_REMOTE_PROVIDER, index);
+				gitem.SubItems[0].ThumbnailsModeImageIndexes[kICON_T] = new GImageIndex(kLARGE_REMOTE_PROVIDER, index);
 		}
 
 		void lfip_OnImageReady(int index, object item) {
@@ -145,7 +145,7 @@ namespace Grouper.CustomControls {
 			}
 
 			if (list.Items.Contains(gitem))
-				gitem.SubItems[0].ThumbnailsModeImageIndexes[ShareBrowser.kICON_D] = new GImageIndex(ShareBrowser.kLARGE_LOCAL_PROVIDER, index);
+				gitem.SubItems[0].ThumbnailsModeImageIndexes[kICON_D] = new GImageIndex(kLARGE_LOCAL_PROVIDER, index);
 		}
 
 		public void SetBusy(bool busy) {
@@ -291,8 +291,7 @@ namespace Grouper.CustomControls {
 				fs = new FolderState(list);
 			} else if (!inGlogMode) {
 				using (list.GetUpdateContext()) {
-					list.ImageSize = fs.ImageSize;
-					list.ViewMode = fs.ViewMode;
+					list.SetStateString(fs.StateString, true);	// the saved state holds the image size and view mode
 				}
 				SetSliderFromImageSize();
 			}
@@ -361,13 +360,13 @@ namespace Grouper.CustomControls {
 
 				IBrowseFolder folder = (IBrowseFolder)item;
 
-				if (this == App.AppInstance.PrimaryWindow.ShareBrowser)
+				if ((object)this == App.AppInstance.PrimaryWindow.View.ShareBrowser)
 					App.AppInstance.PrimaryWindow.BrowseFolder(folder);
 				else
 					this.Browse(folder);
 			}
 			else if (item is IMusicItem) {
-				App.AppInstance.PrimaryWindow.PlayerControl.AddMusicItem(item as IMusicItem, true, true, true);
+				GMediaPlayer.MediaPlayer.AddMusicItem(item as IMusicItem, true, true, true);
 			} else if (item is SharedLive365StreamFile) {
 				App.AppInstance.PrimaryWindow.BrowseToLive365("http://portal.example/live365/index.aspx?" + ((SharedLive365StreamFile)item).Command + "&homepage="+((SharedLive365StreamFile)item).Homepage +
 					"&name=" + ((SharedLive365StreamFile)item).Live365Title);
@@ -379,7 +378,7 @@ namespace Grouper.CustomControls {
 
 				if (fOk) {
 					if (fAlwaysShowTransfers || (App.AppInstance.CurrentUser != null && App.AppInstance.CurrentUserSetting.TransfersSwitch))
-						App.AppInstance.PrimaryWindow.ShowTransfers();
+						App.AppInstance.PrimaryWindow.BrowseDownloads();
 					return true;
 				}
 			}
@@ -682,7 +681,7 @@ namespace Grouper.CustomControls {
 					if (c != 1)
 						gitem.SubItems[c].Text = s;
 
-				} else if (ip == ItemProperties.Comment) { // silly, have to use set the field to null
+				} else if (ip == ItemProperties.Description) { // silly, have to use set the field to null
 					// A missing comment must set the text to null explicitly, so a comment removed
 					// since the last update does not linger.
 					gitem.SubItems[GetColumnFor(i)].Text = null;
@@ -690,7 +689,7 @@ namespace Grouper.CustomControls {
 			}
 
 			if (item is Grouper.Sharing.SharedItem ||
-				(item is BriraRex.Browsing.GroupProxy && ((BriraRex.Browsing.GroupProxy)item).Owner.Host == ConnectionMgr.Host )) {
+				(item is BriraRex.Browsing.GroupProxy && ((BriraRex.Browsing.GroupProxy)item).Owner.Host == App.ConnectionMgr.Host )) {
 				gitem.SubItems[8].Text = __strLocal;
                 gitem.SubItems[8].DetailsModeImageIndexes[kSTATUS_D] = kLOCAL_INDEX;
                 gitem.SubItems[0].ThumbnailsModeImageIndexes[kSTATUS_T] = kLOCAL_INDEX;
@@ -727,7 +726,7 @@ namespace Grouper.CustomControls {
 			if (item.Group != null)
 				gitem.SubItems[__iColGroup].Text = item.Group.Name;
 
-			if (item.HasProperty(ItemProperties.Extension)) {
+			if (!(item is IBrowseFolder)) {
 				string s = FileImagesManager.ImagesManager.GetExtension(item.Name);
 				if (s != null) gitem.SubItems[4].Text = s;
 			}

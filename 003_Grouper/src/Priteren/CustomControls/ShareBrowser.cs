@@ -313,7 +313,7 @@ namespace Grouper.CustomControls
             if (App.AppInstance.GetBrandedParameterAsBool("Search"))
             {
                 this.webSearch.OnWebSearchClick += new WebSearchControl.WebSearchClickDelegate(this.webSearch_OnWebSearchClick);
-                this.searchControl.OnTextChangedInSearchBox += new BriraRex.Forms.SearchControl.TextChangedDelegate(this.searchControl_OnTextChangedInSearchBox);
+                this.searchControl.OnTextChangedInSearchBox += new SearchControl.TextChangedDelegate(this.searchControl_OnTextChangedInSearchBox);
                 this.guiWebSearch.MenuItemPictureID = "WebSearchMenuIcon.png";
             }
 
@@ -383,42 +383,42 @@ namespace Grouper.CustomControls
                     int width = 90;
                     int minWidth = -1;
 
-                    switch (it)
+                    switch (it)  // RelativePath, Status, Status2, PrimaryOwner, PrimaryGroup, Rank and MyRank are no longer ItemProperties: their cases stay as comments
                     {
-                        case ItemProperties.RelativePath:
-                            minWidth = 100;
-                            width = 200;
-                            break;
-                        case ItemProperties.Status:
-                            width = 74;
-                            break;
-                        case ItemProperties.Status2:
-                            width = 50;
-                            break;
+                        // case ItemProperties.RelativePath:
+                        //     minWidth = 100;
+                        //     width = 200;
+                        //     break;
+                        // case ItemProperties.Status:
+                        //     width = 74;
+                        //     break;
+                        // case ItemProperties.Status2:
+                        //     width = 50;
+                        //     break;
                         case ItemProperties.Size:
                             width = kLARGE_SIZE;
                             break;
-                        case ItemProperties.PrimaryOwner:
-                            width = 58;
-                            break;
-                        case ItemProperties.PrimaryGroup:
-                            width = 64;
-                            break;
-                        case ItemProperties.Rank:
-                            break;
-                        case ItemProperties.MyRank:
-                            break;
+                        // case ItemProperties.PrimaryOwner:
+                        //     width = 58;
+                        //     break;
+                        // case ItemProperties.PrimaryGroup:
+                        //     width = 64;
+                        //     break;
+                        // case ItemProperties.Rank:
+                        //     break;
+                        // case ItemProperties.MyRank:
+                        //     break;
                         case ItemProperties.DateModified:
                             break;    
                     }
 
                     // Comments, Popularity and Favorite reuse the fixed columns added above
                     // instead of getting a new column. Their map entry points to that fixed index.
-                    if (it == ItemProperties.Comments)
+                    if (it == ItemProperties.Description)
                     {
                         _mapPropToColumn[it] = __iColComment;
                     }
-                    else if (it == ItemProperties.Popularity)
+                    else if (it == ItemProperties.Downloads)
                     {
                         _mapPropToColumn[it] = __iColPopular;
                     }
@@ -450,8 +450,9 @@ namespace Grouper.CustomControls
             // Description and MediaType are looked up through the map because their index depends
             // on which earlier properties were visible. If either were hidden, this line would
             // hide column 0 instead.
-            list.Columns[this.GetColumnFor(ItemProperties.Description)].Visible = false;
-            list.Columns[this.GetColumnFor(ItemProperties.MediaType)].Visible = false;
+            // Now Description is the comment, shown in its fixed column, and MediaType is no ItemProperty: neither is hidden.
+            // list.Columns[this.GetColumnFor(ItemProperties.Description)].Visible = false;
+            // list.Columns[this.GetColumnFor(ItemProperties.MediaType)].Visible = false;
             list.Columns[__iColPath].Visible = false;
             this.list.SortDirection = GList.SortDirections.Up;
             this.list.SortColumn = 0;
@@ -717,7 +718,7 @@ namespace Grouper.CustomControls
                 contextMenuPanel.AddPanel(pnlGlog);
                 contextMenuPanel.AddPanel(pnlListen);
 
-                App.AppInstance.PrimaryWindow.TabSelected += new BriraRex.Forms.Primary.TabSelectedDelegate(this.OnTabSelected);
+                App.AppInstance.PrimaryWindow.View.OnTabSelected += delegate { this.OnTabSelected(); };
                 App.AppInstance.UserProfileChanged += new App.UserProfileChangedHandler(this.UserProfileChanged);
 
                 UpdateViewAreaSize();
@@ -856,7 +857,7 @@ namespace Grouper.CustomControls
                 {
                     User user = App.AppInstance.CurrentUser;
                     if (user != null)
-                        this.AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(user, true, false, false));
+                        this.AppInstance_LocalUserLoginEvent(null, new BriraRex.Core.App.LocalUserLoginEventArgs(user, true, false));
                 }
 
             }

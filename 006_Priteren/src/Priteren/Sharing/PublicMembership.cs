@@ -109,6 +109,15 @@ namespace Grouper.Sharing
             FatalError = 4,
             Unknown = 5,
             Incomplete = 6,
+            // The names the program's screens use for the same states.
+            Queued = New,
+            InProcess = Pending,
+            Success = Uploaded,
+            Complete = Uploaded,
+            GenericFailure = Error,
+            NotAllowed = FatalError,
+            // Waiting for the file to arrive before it is sent; this client's queue never sets it.
+            QueuedDownloading = 7,
         }
 
         public override string DefaultSearchText

@@ -16,7 +16,11 @@ public enum UserIMStatus
     Unknown = 16,
     SessionAborted = 32,
     BeRightBack = 64,
-    TextCleared = 128
+    TextCleared = 128,
+    // The name the chat window uses: the sender emptied the text box.
+    StopTyping = TextCleared,
+    // The sender ignores this user: the message shows nothing.
+    ignoring = 256
 }
 
 } // namespace Priteren.Sharing

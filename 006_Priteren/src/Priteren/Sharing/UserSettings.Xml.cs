@@ -56,6 +56,8 @@ namespace Grouper.Sharing
 				startPageIndex = n;
 			if (XmlUtils.Read(elt, "TimeStampChat", out f))
 				timeStampChat = f;
+			if (XmlUtils.Read(elt, "AskToImportContacts", out f))
+				askToImportContacts = f;
 			if (XmlUtils.Read(elt, "showActivityGraph", out f))
 				showActivityGraph = f;
 			if (XmlUtils.Read(elt, "MyMediaFolders", out str))
@@ -80,6 +82,8 @@ namespace Grouper.Sharing
 				uploadsStateString = str;
 			if (XmlUtils.Read(elt, "DownloadsStateString", out str))
 				downloadsStateString = str;
+			if (XmlUtils.Read(elt, "BrowserStateString", out str))
+				browserStateString = str;
 			if (XmlUtils.Read(elt, "ActivityHistoryListState", out str))
 				activityHistoryListState = str;
 			if (XmlUtils.Read(elt, "AutoPlayLocation", out str))

@@ -242,6 +242,21 @@ namespace Grouper.Sharing
 			}
 		}
 
+		public string BrowserStateString
+		{
+			get 
+			{
+				return browserStateString;
+			}
+			set
+			{
+				if (value == null)
+					browserStateString = string.Empty;
+				else
+					browserStateString = value;
+			}
+		}
+
 		int _nConcurrentAutostartDownloads = 3;
 
 		public int ConcurrentAutostartDownloads
@@ -453,6 +468,12 @@ namespace Grouper.Sharing
 		{
 			get { return timeStampChat; }
 			set { timeStampChat = value; }
+		}
+
+		public bool AskToImportContacts
+		{
+			get { return askToImportContacts; }
+			set { askToImportContacts = value; }
 		}
 
 		public bool ShowActivityGraph
@@ -1024,6 +1045,7 @@ namespace Grouper.Sharing
 			me.SetAttribute("concurrentDownloads", _nConcurrentAutostartDownloads.ToString());
 			me.SetAttribute("StartPageIndex", startPageIndex.ToString());
 			me.SetAttribute("TimeStampChat", timeStampChat.ToString());
+			me.SetAttribute("AskToImportContacts", askToImportContacts.ToString());
 			me.SetAttribute("showActivityGraph", showActivityGraph.ToString());
 			
 			if (this.myMediaFolders != null)
@@ -1041,6 +1063,7 @@ namespace Grouper.Sharing
 
 			me.SetAttribute("UploadsStateString", uploadsStateString);
 			me.SetAttribute("DownloadsStateString", downloadsStateString);
+			me.SetAttribute("BrowserStateString", browserStateString);
             me.SetAttribute("ActivityHistoryListState", activityHistoryListState);
 			me.SetAttribute("AutoPlayLocation", this.autoPlayLocator);
 			// Stored as "X,Y,W,H", for example "10,20,800,600".
@@ -1319,6 +1342,7 @@ namespace Grouper.Sharing
 		protected string uploadsStateString = string.Empty;
         protected string activityHistoryListState = string.Empty;
         protected string downloadsStateString = string.Empty;
+        protected string browserStateString = string.Empty;
 		protected string autoPlayLocator = string.Empty;
 		protected Rectangle mainWindowBounds = Rectangle.Empty;
 		protected bool downloadStructureUpdateQuestionAsked = false;
@@ -1330,6 +1354,7 @@ namespace Grouper.Sharing
 		protected bool searchMyMusic = false;
 		protected int startPageIndex = 0;
 		protected bool timeStampChat = true;
+		protected bool askToImportContacts = true;
 		protected bool showActivityGraph = false;
 		protected string myMediaFolders = null;
 		protected string myGrooviesPath = null;

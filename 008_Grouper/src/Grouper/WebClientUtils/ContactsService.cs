@@ -10,5 +10,16 @@ namespace Grouper.WebClientUtils
 		MsnMessenger = 2,
 		YahooIM = 3,
 		Gmail = 4,
+
+		// The names the program's screens use for the same services.
+		CONTACTS_NONE = Unknown,
+		CONTACTS_OUTLOOK = Outlook,
+		CONTACTS_MSN = MsnMessenger,
+		CONTACTS_YAHOO = YahooIM,
+		CONTACTS_GMAIL = Gmail,
+		MsOutlook = Outlook,
+		Msn = MsnMessenger,
+		Hotmail = MsnMessenger,
+		Yahoo = YahooIM,
 	}
 }

@@ -255,7 +255,7 @@ namespace Grouper.CustomControls.GHTML
             this.axb.Enabled = true;
             this.axb.Font = new System.Drawing.Font("Microsoft Sans Serif", 13F, System.Drawing.GraphicsUnit.Pixel);
             this.axb.Location = new System.Drawing.Point(0, 0);
-            this.axb.OcxState = ((System.Windows.Forms.AxHost.State)(resources.GetObject("axb.OcxState")));
+            // axb.OcxState came from GHtml.resx, which is not among the program's files (the browser stand-in keeps no OCX state).
             this.axb.Size = new System.Drawing.Size(568, 230);
             this.axb.TabIndex = 0;
             this.axb.StatusTextChange += new AxSHDocVw.DWebBrowserEvents2_StatusTextChangeEventHandler(this.OnStatusTextChanged);
