@@ -130,7 +130,7 @@ namespace System.Data.OleDb
 				}
 			}
 
-			SqliteConnection con = new SqliteConnection("Data Source=" + strFile + ";Version=3;");
+			SqliteConnection con = new SqliteConnection("Data Source=" + strFile + ";Version=3;Journal Mode=WAL;");
 			con.Open();
 
 			using (SqliteCommand cmd = con.CreateCommand())

@@ -312,5 +312,25 @@ namespace UsersServiceStub
 			Log.Write("feedback (" + mailbin + ") from " + strName + " <" + strEmail + ">: " + strSubject);
 			return true;
 		}
+
+		/// <summary>
+		/// The site's "what's new" message for a user: the newest message of kind "WhatsNew" in the store
+		/// addressed to everyone (no To) or to the user's id; Unknown when there is none.
+		/// </summary>
+		[SoapOperation]
+		public OpResCode GetPriterenMessage(UserID idUser, out GrouperMessageInfo info)
+		{
+			info = null;
+			if (FindAccount(idUser.Value) == null)
+				return OpResCode.UnrecognizedUser;
+			MessageRecord m = D.Messages.Where(x => x.Kind == "WhatsNew" && (x.To.Count == 0 || x.To.Contains(idUser.Value.ToString())))
+				.OrderByDescending(x => x.Date).FirstOrDefault();
+			if (m == null)
+				return OpResCode.Unknown;
+			info = new GrouperMessageInfo();
+			info.Title = m.Subject;
+			info.Text = m.Text;
+			return OpResCode.OK;
+		}
 	}
 }

@@ -283,6 +283,8 @@ namespace UsersServiceStub
 			a.HostId = aco.IdHost.Value;
 			a.Emails.Add(strEmail);
 			a.EmailVerified = true;
+			// the client's own default mail settings (EmailFlags.Default): group and personal mails on
+			a.EmailSettings = 0xFD;
 			a.Nickname = String.IsNullOrWhiteSpace(aco.Nickname) ? strEmail.Split('@')[0] : aco.Nickname;
 			a.FirstName = aco.FirstName;
 			a.LastName = aco.LastName;

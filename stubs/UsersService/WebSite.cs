@@ -12,6 +12,7 @@
 //   Upload/usv.ashx      a user's video upload (usv-* headers)
 //   brand/...            brand files from the data folder's brand/ folder (the overrides list)
 //   files/...            pictures uploaded through UploadUserFile / UploadGroupFile
+//   images/groupintrinsic/<n>, images/userintrinsic/<n>   the built-in pictures (BuiltinPictures.cs)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +69,12 @@ namespace UsersServiceStub
 					status = PublicMedia(ctx, Path.GetFileNameWithoutExtension(strPath), rgbBody);
 				else if (EndsWith(strPath, "/RefreshItem.ashx"))
 					status = 200;
+				else if (BuiltinPictures.Find(strPath) != null)
+				{
+					rgbOut = BuiltinPictures.Find(strPath);
+					strType = "image/png";
+					status = 200;
+				}
 				else if (iBrand >= 0)
 					status = ServeFile(Path.Combine(_store.DataFolder, "brand"), strPath.Substring(iBrand + 7), out rgbOut, out strType);
 				else if (iFiles >= 0)

@@ -131,6 +131,20 @@ namespace UsersServiceStub.Contract {
     }
 
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://grouper.com/")]
+    public class GrouperMessageInfo {
+
+        public string Title;
+
+        public string Text;
+
+        public string ImageUrl;
+
+        public string Command;
+
+        public string Param1;
+    }
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://grouper.com/")]
     public class AdvancedUserInfo {
 
         public UserID ID;

@@ -117,7 +117,7 @@ namespace Grouper.Tests.Chat
 		}
 
 		/// <summary>
-		/// The text of the open chat window with user idUser (null: no window), once it holds
+		/// The text of the open chat window with user idUser (0: the group's window; null: no window), once it holds
 		/// strText or the time is up.
 		/// </summary>
 		public string WaitConversation(int idUser, string strText, int nTimeout)
@@ -143,7 +143,7 @@ namespace Grouper.Tests.Chat
 			foreach (Form form in Application.OpenForms)
 			{
 				IMForm im = form as IMForm;
-				if (im != null && im.User != null && im.User.ID.Value == idUser)
+				if (im != null && (idUser == 0 ? im.Group != null : im.User != null && im.User.ID.Value == idUser))
 					return im;
 			}
 			return null;
@@ -172,6 +172,19 @@ namespace Grouper.Tests.Chat
 				User user = _app.ConnManager.ConnectionManager.GetUser(new UserID(idUser));
 				_app.Commands.IMUser(user);
 				return _app.IMManager.SendChatRtfText(user, strRtfText);
+			});
+		}
+
+		/// <summary>
+		/// Joins the chat of the user's group as the group node's "Begin Group Chat" does.
+		/// </summary>
+		public void JoinGroupChat()
+		{
+			Run(delegate()
+			{
+				foreach (Group group in _user.Groups)
+					_app.Commands.JoinGroupConversation(group.ID.Value);
+				return null;
 			});
 		}
 

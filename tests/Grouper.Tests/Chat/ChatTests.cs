@@ -96,7 +96,18 @@ namespace Grouper.Tests.Chat
 			Assert.Contains("status=\"1\"", str);
 		}
 
-		[Fact(Skip = "the users-service stand-in starts accounts with no e-mail settings (requests-start.md)")]
+		[Fact]
+		public void GroupMessageShowsInTheGroupsChatWindow()
+		{
+			users.Bob.JoinGroupChat();
+			// to no user: every other host of the group
+			Assert.True(users.Ann.SendXml(0, "<chat status=\"1\">{\\rtf1 hello friends}</chat>"));
+			string str = users.Bob.WaitConversation(0, "hello friends", 15000);
+			Assert.NotNull(str);
+			Assert.Contains("hello friends", str);
+		}
+
+		[Fact]
 		public void GroupMailFromTheEmailFormReachesTheOtherMember()
 		{
 			users.Bob.EmailGroup("Picnic", "Saturday at noon");

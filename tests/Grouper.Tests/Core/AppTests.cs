@@ -56,6 +56,12 @@ namespace Grouper.Tests.Core
 					Assert.NotNull(app.GlobalSettings);
 					Assert.Same(app.SharingManager, App.SharingMgr);
 					Assert.True(Directory.Exists(app.DataFolderPath));
+					Assert.NotNull(app.InviteManager);
+					Assert.NotNull(app.ServerMsgsManager);
+					Assert.Same(app.BrowseManager, App.BrowseMgr);
+					Assert.NotNull(app.BrowseManager);
+					Assert.NotNull(app.IMManager);
+					Assert.Null(app.PrimaryWindow);
 				}
 				finally
 				{

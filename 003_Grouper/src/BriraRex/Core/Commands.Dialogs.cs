@@ -51,7 +51,13 @@ namespace BriraRex.Core
 				"Grouper", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 			if (dr != DialogResult.Yes)
 				return;
-			RunWizard(new TransferHostControl(_app, _app.CurrentEmail, null));
+			// The move needs the password, which only the sign-in page asks for: signing in there
+			// again is refused as hosted elsewhere and the page hands on to TransferHostControl.
+			string strEmail = _app.CurrentEmail;
+			_app.Logoff();
+			LoginControl control = strEmail != null ? new LoginControl(_app, strEmail, "") : new LoginControl(_app);
+			if (RunWizard(control) == DialogResult.OK && _app.PrimaryWindow != null)
+				ShowPrimaryWindowCommand(true);
 		}
 
 		public bool CheckForUpdatesCommand(bool fInteractive, bool fExitOnCancel)
@@ -123,21 +129,22 @@ namespace BriraRex.Core
 
 		public void NewGroupCommand()
 		{
-			NewGroup1Command(true);
+			NewGroup1Command(false);
 		}
 
 		public void NewGroup()
 		{
-			NewGroup1Command(true);
+			NewGroup1Command(false);
 		}
 
 		public void CreateNewGroup()
 		{
-			NewGroup1Command(true);
+			NewGroup1Command(false);
 		}
 
 		/// <summary>
-		/// The create group wizard; returns the group made, or null.
+		/// The create group wizard; returns the group made, or null. fShowClose closes it once the
+		/// group is made; otherwise the group's profile and the invitations follow.
 		/// </summary>
 		public Group NewGroup1Command(bool fShowClose)
 		{
@@ -251,7 +258,8 @@ namespace BriraRex.Core
 			using (EmailForm dlg = new EmailForm())
 			{
 				dlg.EmailUser(user);
-				ShowDialog(dlg);
+				if (ShowDialog(dlg) == DialogResult.OK)
+					dlg.SendEmail();
 			}
 		}
 
@@ -263,7 +271,8 @@ namespace BriraRex.Core
 			using (EmailForm dlg = new EmailForm())
 			{
 				dlg.EmailGroup(group, _app.CurrentUser, EmailForm.GroupCommunicationType.MiniMail);
-				ShowDialog(dlg);
+				if (ShowDialog(dlg) == DialogResult.OK)
+					dlg.SendEmail();
 			}
 		}
 

@@ -206,7 +206,7 @@ namespace Grouper.CustomControls
 			{
 				if ( Text == "" || Text == null ) 
 				{ 
-					if ( DefaultText != ""  )
+					if ( DefaultText != null && DefaultText != "" )
 					{
 						// ignore the event
 						Text = DefaultText;

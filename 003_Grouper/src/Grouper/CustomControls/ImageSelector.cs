@@ -105,8 +105,11 @@ namespace Grouper.CustomControls
 		#region Items
 		public void ClearItems()
 		{
+			// Only a picture from the disk belongs to its item; the built-in and server pictures
+			// are kept by ProfileImage for every selector.
 			foreach (ImageItem i in items)
-				i.Dispose();
+				if (i.ItemType == ImageItem.ImageItemType.Browse)
+					i.Dispose();
 			items.Clear();
 			selectedIndex = -1;
 		}

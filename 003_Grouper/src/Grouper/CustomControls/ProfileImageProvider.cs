@@ -187,6 +187,9 @@ namespace Grouper.CustomControls
 			int w = imageRect.Width;
 
 			g.DrawRectangle(Pens.Gainsboro, imageRect);
+			// libgdiplus draws a later image or text in SourceCopy over the whole clip, not only under
+			// itself as GDI+ does, so the callers' painting gets its blending back.
+			g.CompositingMode = CompositingMode.SourceOver;
 
 			return w;
 		}	

@@ -19,7 +19,7 @@ namespace Grouper.WebClientUtils
 		public event ImportCompleteDelegate ImportCompleteEvent;
 
 		/// <summary>
-		/// Where the web services' address books are read: {0} is the service's name in lower case.
+		/// Where the web services' address books are read: {0} is gmail, yahoo or msn.
 		/// Points at this machine unless the program sets it.
 		/// </summary>
 		public static string AddressBookURL = "http://127.0.0.1/contacts/{0}.csv";

@@ -20,7 +20,9 @@ namespace Grouper.WebClientUtils
 
 		protected override void ReadContacts(Hashtable mapContacts)
 		{
-			string strUrl = string.Format(AddressBookURL, Service.ToString().ToLower());
+			// By value: the enum's names for a service are several.
+			string strService = Service == ContactsService.Gmail ? "gmail" : Service == ContactsService.YahooIM ? "yahoo" : "msn";
+			string strUrl = string.Format(AddressBookURL, strService);
 			HttpWebRequest request = (HttpWebRequest) WebRequest.Create(strUrl);
 			request.Credentials = new NetworkCredential(Email, Password);
 			request.PreAuthenticate = true;

@@ -63,9 +63,17 @@ namespace Grouper.CustomControls.Threading
 				// message first.
 				while ((q.Count == 0) && wait)
 				{
+					// The lock is taken back even when the wait ends in an abort (Mono aborts
+					// background threads at exit), so the lock statement's own release stays valid.
 					Monitor.Exit(this);
-					_evtEnqueue.WaitOne();
-					Monitor.Enter(this);
+					try
+					{
+						_evtEnqueue.WaitOne();
+					}
+					finally
+					{
+						Monitor.Enter(this);
+					}
 				}
 
 				if (q.Count > 0)

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using BriraRex.Core;
+using BriraRex.Wizards;
+using Grouper.CustomControls;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.Tests.Accounts;
+using Grouper.WebServiceClientUtils;
+using Xunit;
+
+namespace Grouper.Tests.Wizards
+{
+	// The wizards on the program started against the users service stand-in, under Xvfb.
+	public class WizardTests : IClassFixture<UsersServiceFixture>, IDisposable
+	{
+		readonly UsersServiceFixture _service;
+		readonly string _dir = Path.Combine(Path.GetTempPath(), "grouper-wizards-" + Guid.NewGuid().ToString("N"));
+		readonly App _app;
+
+		public WizardTests(UsersServiceFixture service)
+		{
+			_service = service;
+			_app = new App(new string[] { "-test", "-data", _dir, "-service", service.Url, "-site", "http://127.0.0.1:1/" });
+			Assert.Equal(0, _app.Start());
+		}
+
+		public void Dispose()
+		{
+			_app.Shutdown();
+			try { Directory.Delete(_dir, true); } catch { }
+		}
+
+		User SignIn(string email)
+		{
+			bool fExists;
+			Assert.Equal(VerifyEmailResCode.OK, _app.ConnManager.VerifyEmailAddress(email, false, out fExists));
+			string hash = HashUtils.GetPasswordHash("secret");
+			AccountCreationInfo info = new AccountCreationInfo { Nickname = "ann", Password = "secret", PwordHash = hash, IdToken = _service.MailedCode(email, "verification") };
+			User user;
+			int nInvites;
+			Assert.Equal(CreateAccountResCode.OK, _app.ConnManager.CreateAccount(info, out user, out nInvites));
+			UserEmailsInfo uei;
+			short nMaxGroups, nMaxMembers;
+			Assert.Equal(LoginValidAccountResCode.OK, _app.ConnManager.LoginAccount(email, hash, out user, out uei, out nMaxGroups, out nMaxMembers));
+			_app.OnLoginSucceeded(user, email, true, false, hash, null);
+			return user;
+		}
+
+		static void Click(WizardWindow wiz, WizardWindow.DialogButtons button)
+		{
+			wiz.FireButtonClickEvent(new WizardWindow.ButtonClickEventArgs(wiz.PageControl, button));
+			Application.DoEvents();
+		}
+
+		static T Find<T>(Control page, string name) where T : Control
+		{
+			return (T) page.Controls.Find(name, true)[0];
+		}
+
+		[Fact]
+		public void CreateGroupPagesComeInOrderAndAnEmptyRequiredFieldKeepsThePage()
+		{
+			User user = SignIn("ann@example.org");
+			using (WizardWindow wiz = new WizardWindow(_app, new CreateGroupControl(_app, user, false)))
+			{
+				wiz.Show();
+				Application.DoEvents();
+				CreateGroupControl create = (CreateGroupControl) wiz.PageControl;
+				// the bundled group picture (the others come from the web site)
+				Find<GroupImageSelector>(create, "groupImageSelector").SelectedIndex = 1;
+
+				// no name: the group is not made and the page stays
+				Click(wiz, WizardWindow.DialogButtons.B2);
+				Assert.Same(create, wiz.PageControl);
+				Assert.Null(create.Group);
+
+				Find<TextBox>(create, "groupName").Text = "Ann's friends";
+				Click(wiz, WizardWindow.DialogButtons.B2);
+				GroupProfileControl profile = Assert.IsType<GroupProfileControl>(wiz.PageControl);
+				Assert.Equal("Ann's friends", create.Group.Name);
+
+				// a listed group needs a category
+				Find<RadioButton>(profile, "listedButton").Checked = true;
+				Click(wiz, WizardWindow.DialogButtons.B3);
+				Assert.Same(profile, wiz.PageControl);
+
+				ComboBox cats = Find<ComboBox>(profile, "cBoxCats");
+				cats.SelectedIndex = 1;
+				Click(wiz, WizardWindow.DialogButtons.B3);
+				Assert.IsType<InviteControl>(wiz.PageControl);
+				Assert.True(create.Group.Listed);
+				Assert.Equal(((GroupCategory) cats.SelectedItem).Id, create.Group.Category);
+			}
+		}
+
+		[Fact]
+		public void NewAccountPageMailsACodeAndTheCodeLeadsToTheAccountDetails()
+		{
+			using (WizardWindow wiz = new WizardWindow(_app, new NewAccount1(_app)))
+			{
+				wiz.Show();
+				Application.DoEvents();
+				NewAccount1 page = (NewAccount1) wiz.PageControl;
+
+				Find<TextBox>(page, "_tboxEmail").Text = "not an address";
+				Click(wiz, WizardWindow.DialogButtons.B2);
+				Assert.False(page.CodeSent);
+
+				Find<TextBox>(page, "_tboxEmail").Text = "bo@example.org";
+				Click(wiz, WizardWindow.DialogButtons.B2);
+				Assert.True(page.CodeSent);
+				Assert.Equal("bo@example.org", ((NewAccountWizardObject) wiz.WizardObject).Email);
+
+				Find<TextBox>(page, "_tboxCode").Text = _service.MailedCode("bo@example.org", "verification").ToString("N");
+				Click(wiz, WizardWindow.DialogButtons.B2);
+				Assert.IsType<NewAccount3>(wiz.PageControl);
+			}
+		}
+	}
+}
