@@ -42,7 +42,7 @@ namespace Shell32
 				if (_strPath == null)
 					return null;
 
-				DirectoryInfo di = Directory.GetParent(_strPath.TrimEnd(Path.DirectorySeparatorChar));
+				DirectoryInfo di = Directory.GetParent(_strPath.Length > 1 ? _strPath.TrimEnd(Path.DirectorySeparatorChar) : _strPath);
 				return di == null ? null : new Folder2(di.FullName, null);
 			}
 		}

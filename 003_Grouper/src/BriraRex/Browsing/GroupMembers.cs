@@ -107,7 +107,7 @@ namespace BriraRex.Browsing
 				
 				if (user.Host == App.ConnectionMgr.Host || user.Host.IsOnlineIn(_group))
 				{
-					App.ConnectionMgr.StartDownload(user.Host, new Router(_group), docSearch, ConnectionManager.DownloadPriority.High);
+					App.ConnectionMgr.StartDownload(user.Host, new Router(_group), (XmlDocument) docSearch.Clone(), ConnectionManager.DownloadPriority.High);
 				}
 			}
 		}

@@ -157,7 +157,7 @@ namespace BriraRex.Core {
 
             // construct response
             MemoryStream ms = new MemoryStream();
-            // The body stream is attached to the response before anything is written. Position is
+            // The body stream is attached to the response after it is written. Position is
             // reset again just before sending so that the whole body is read from the start.
             ms.Position = 0;
 
@@ -165,7 +165,6 @@ namespace BriraRex.Core {
             resp.Headers.AddHeader("Content-Type", "text/xml");
             resp.Headers.AddHeader("Pragma", "no-cache");
             resp.Headers.AddHeader("Expires", "-1");
-            resp.SetBody(ms, false, false, true);
 
             // This starts as true and is cleared only when a data page or this page's stylesheet
             // is produced. A request for err.xsl, or a failed stylesheet fetch, leaves it set, so
@@ -225,6 +224,8 @@ namespace BriraRex.Core {
             // Position must go back to 0 after the writes, or SendPacket would read from the end
             // of the stream and send an empty body.
             ms.Position = 0;
+            // attached once written: SetBody takes the length the stream has then
+            resp.SetBody(ms, false, false, true);
             req.Connection.SendPacket(resp, null);
         }
         #endregion

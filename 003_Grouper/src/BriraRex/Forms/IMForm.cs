@@ -262,13 +262,13 @@ namespace BriraRex.Forms {
     private void AppendRtfMessage(string header, string body) {
       output.AppendTextAsRtf(string.Format("{0} ", header), headerFont, RtfColor.Gray, RtfColor.White);
       output.AppendRtf(body);
-      output.AppendTextAsRtf("\n");
+      output.AppendText("\n");
     }
 
     private void AppendRtfMessage(string header, string body, RtfColor headerColor) {
       output.AppendTextAsRtf(string.Format("{0} ", header), headerFont, headerColor, RtfColor.White);
       output.AppendRtf(body);
-      output.AppendTextAsRtf("\n");
+      output.AppendText("\n");
     }
 
     private void AppendTextMessage(string header, string body) {
@@ -280,7 +280,7 @@ namespace BriraRex.Forms {
       // A newline is added only when the body doesn't already end with one, so each message ends
       // with exactly one newline.
       if (!body.EndsWith("\n")) {
-        output.AppendTextAsRtf("\n");
+        output.AppendText("\n");
       }
     }
 
@@ -292,7 +292,7 @@ namespace BriraRex.Forms {
       output.AppendTextAsRtf(string.Format("{0} ", header), headerFont, RtfColor.Red, RtfColor.White);
       output.AppendText(body);
       if (!body.EndsWith("\n")) {
-        output.AppendTextAsRtf("\n");
+        output.AppendText("\n");
       }
     }
 

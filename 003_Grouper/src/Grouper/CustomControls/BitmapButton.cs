@@ -44,7 +44,6 @@ namespace Grouper.CustomControls
 			SetStyle(ControlStyles.UserPaint, true);
 			SetStyle(ControlStyles.DoubleBuffer, true);
 			SetStyle(ControlStyles.Selectable, true);
-			SetStyle(ControlStyles.StandardClick, true);
 			this.BackColor = Color.Transparent;
 			this.Size = new Size(81, 29);
 			this.ImageAlign = ContentAlignment.MiddleCenter;

@@ -317,6 +317,7 @@ namespace Grouper.CustomControls
 				OnBeforeBrowse(folder);
 			currentFolder = folder;
 			currentPath = path;
+			BuildShortcutDropDown();
 			using (list.GetUpdateContext())
 			{
 				list.Clear();

@@ -47,6 +47,8 @@ namespace Grouper.CustomControls
 			guiNavUp.ElementClicked += new GUIElement.ClickDelegate(OnNavUpClicked);
 			list.ActivateItems += new GList.GList_ActivationDelegate(OnListActivated);
 			list.OnAddContextMenuItems += new GList.GList_AddContextMenuItems(list_OnAddContextMenuItems);
+			if (App.BrowseMgr != null)
+				App.BrowseMgr.RefreshCompleteEvent += OnRefreshComplete;
 		}
 
 		#region Properties
@@ -120,6 +122,27 @@ namespace Grouper.CustomControls
 			}
 			if (OnAfterBrowse != null)
 				OnAfterBrowse(folder);
+		}
+
+		/// <summary>
+		/// A remote folder's listing (or a search's results) came after Browse showed what was
+		/// known: the list shows the folder's children again, on the window's thread.
+		/// </summary>
+		private void OnRefreshComplete(IBrowseFolder folder)
+		{
+			if (folder != currentFolder || !IsHandleCreated)
+				return;
+			BeginInvoke(new MethodInvoker(delegate
+			{
+				if (folder != currentFolder)
+					return;
+				using (list.GetUpdateContext())
+				{
+					list.Clear();
+					foreach (IBrowseItem item in folder.Children)
+						list.Items.Add(MakeItem(item));
+				}
+			}));
 		}
 
 		/// <summary>

@@ -34,6 +34,7 @@ namespace Grouper.CustomControls
 			InitializeComponent();
 			_flow = flow;
 			this.Title = "Invite Members";
+			MaxSize = PreferredSize = new Size(515, 385);
 			messageBox.Text = "Please join my group \"" + (group == null ? "" : group.Name) + "\" on Grouper.";
 		}
 

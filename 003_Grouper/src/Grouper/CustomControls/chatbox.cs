@@ -196,7 +196,7 @@ namespace Grouper.CustomControls
             // Each message ends with a line break, so the next header starts on its own line; one
             // is added only when the text lacks one, which avoids a blank line.
             if(!strText.EndsWith("\n"))
-                AppendTextAsRtf("\n");
+                AppendText("\n");
             ShowLast();
         }
         public void AppendRtfMessage( string header, string body )
@@ -204,14 +204,14 @@ namespace Grouper.CustomControls
             AppendTextAsRtf(header + " ",headerFont,RtfColor.Gray,RtfColor.LightBlue);
             AppendRtf(body);
             // RTF bodies always get a break appended, since their ending is not checked.
-            AppendTextAsRtf("\n");
+            AppendText("\n");
             ShowLast();
         }
         public void AppendRtfMessage( string header, string body,Font font,RtfColor color )
         {
             AppendTextAsRtf(header+" ",font,color,RtfColor.LightBlue);
             AppendRtf(body);
-            AppendTextAsRtf("\n");
+            AppendText("\n");
             ShowLast();
         }
         public void ShowLast()
