@@ -235,7 +235,8 @@ namespace BriraRex.Core
 		public void PasteInviteCodeCommand()
 		{
 			using (PasteInviteCodeForm dlg = new PasteInviteCodeForm())
-				ShowDialog(dlg);
+				if (ShowDialog(dlg) == DialogResult.OK)
+					_app.ServerMsgsManager.ProcServerMessages(_app.CurrentUser);
 		}
 
 		/// <summary>
