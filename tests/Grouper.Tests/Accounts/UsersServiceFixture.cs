@@ -55,6 +55,19 @@ namespace Grouper.Tests.Accounts
 			get { lock (_log) return _log.ToString(); }
 		}
 
+		// Asks the service to verify the address, as a new account's page does, and returns the
+		// code it mailed.
+		public Guid VerificationCode(string email)
+		{
+			bool fExists;
+			using (Grouper.Network.UsersService.UsersService us = new Grouper.Network.UsersService.UsersService())
+			{
+				us.Url = Url;
+				us.VerifyEmailAddress(email, false, out fExists);
+			}
+			return MailedCode(email, "verification");
+		}
+
 		// The last code of the given kind that the stand-in mailed to the address.
 		public Guid MailedCode(string email, string kind)
 		{

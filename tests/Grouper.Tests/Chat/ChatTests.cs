@@ -28,10 +28,10 @@ namespace Grouper.Tests.Chat
 			{
 				Ann = Peer.Create("ann");
 				Ann.Start(Service.Url, Path.Combine(Folder, "ann"), SoapListener.FreePort());
-				AnnID = Ann.CreateAccount("ann@example.org", "HA", Verify("ann@example.org"));
+				AnnID = Ann.CreateAccount("ann@example.org", "HA", Service.VerificationCode("ann@example.org"));
 				Bob = ChatApp.Create("bob");
 				Bob.Start(Service.Url, Path.Combine(Folder, "bob"));
-				BobID = Bob.CreateAccount("bob@example.org", "HB", Verify("bob@example.org"));
+				BobID = Bob.CreateAccount("bob@example.org", "HB", Service.VerificationCode("bob@example.org"));
 
 				Ann.CreateGroupAndInvite("friends", "bob@example.org");
 				Bob.AcceptInvitation(Service.MailedCode("bob@example.org", "Invitation"));
@@ -41,17 +41,6 @@ namespace Grouper.Tests.Chat
 				Dispose();
 				throw;
 			}
-		}
-
-		private Guid Verify(string strEmail)
-		{
-			bool fExists;
-			using (UsersService us = new UsersService())
-			{
-				us.Url = Service.Url;
-				us.VerifyEmailAddress(strEmail, false, out fExists);
-			}
-			return Service.MailedCode(strEmail, "verification");
 		}
 
 		public void Dispose()

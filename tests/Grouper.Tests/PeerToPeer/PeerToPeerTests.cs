@@ -28,10 +28,10 @@ namespace Grouper.Tests.PeerToPeer
 			{
 				Sharer = Peer.Create("host1");
 				Sharer.Start(Service.Url, Path.Combine(Folder, "1"), SoapListener.FreePort());
-				SharerID = Sharer.CreateAccount("ann@example.org", "HA", Verify("ann@example.org"));
+				SharerID = Sharer.CreateAccount("ann@example.org", "HA", Service.VerificationCode("ann@example.org"));
 				Member = Peer.Create("host2");
 				Member.Start(Service.Url, Path.Combine(Folder, "2"), SoapListener.FreePort());
-				MemberID = Member.CreateAccount("bob@example.org", "HB", Verify("bob@example.org"));
+				MemberID = Member.CreateAccount("bob@example.org", "HB", Service.VerificationCode("bob@example.org"));
 
 				Sharer.CreateGroupAndInvite("friends", "bob@example.org");
 				Member.AcceptInvitation(Service.MailedCode("bob@example.org", "Invitation"));
@@ -43,17 +43,6 @@ namespace Grouper.Tests.PeerToPeer
 				Dispose();
 				throw;
 			}
-		}
-
-		private Guid Verify(string strEmail)
-		{
-			bool fExists;
-			using (UsersService us = new UsersService())
-			{
-				us.Url = Service.Url;
-				us.VerifyEmailAddress(strEmail, false, out fExists);
-			}
-			return Service.MailedCode(strEmail, "verification");
 		}
 
 		public void Dispose()
