@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -71,7 +72,8 @@ namespace Grouper.Tests.Chat
 
 		/// <summary>
 		/// Makes the account on this program's host and signs it in, as the new account dialog
-		/// does (ConnectionManagerProxy.CreateAccount, App.OnLoginSucceeded); returns its id.
+		/// does (ConnectionManagerProxy.CreateAccount, LoginAccount, its addresses in the user's settings,
+		/// App.OnLoginSucceeded); returns its id.
 		/// </summary>
 		public int CreateAccount(string strEmail, string strHash, Guid idToken)
 		{
@@ -85,20 +87,64 @@ namespace Grouper.Tests.Chat
 				if (_app.ConnManager.CreateAccount(info, out _user, out nInvites) != CreateAccountResCode.OK)
 					throw new InvalidOperationException("account not made");
 				_strHash = strHash;
+				User loginUser;
+				UserEmailsInfo emails;
+				short nMaxGroups, nMaxMembers;
+				if (_app.ConnManager.LoginAccount(strEmail, strHash, out loginUser, out emails, out nMaxGroups, out nMaxMembers) != LoginValidAccountResCode.OK)
+					throw new InvalidOperationException("account not signed in");
+				_app.SharingManager.GetUserSettings(_user).SetEmailAddresses(emails);
 				_app.OnLoginSucceeded(_user, strEmail, true, false, strHash, null);
 				return _user.ID.Value;
 			});
 		}
 
-		public void AcceptInvitation(Guid idInvite)
+		/// <summary>
+		/// Joins by the mailed code as the user does: Tools > Paste Invite Code, the code typed in
+		/// and Get Invite, then Join on the invitation that it shows; returns the user's groups.
+		/// </summary>
+		public string[] JoinByPastedCode(Guid idInvite)
 		{
-			Run(delegate()
+			return (string[])Run(delegate()
 			{
-				Group group;
-				if (_app.ConnManager.InvitationResponse(idInvite, _user, _strHash, true, out group) != CreateMembershipResCode.OK)
-					throw new InvalidOperationException("invitation not accepted");
-				return null;
+				using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+				{
+					timer.Interval = 100;
+					timer.Tick += delegate
+					{
+						foreach (Form form in Application.OpenForms)
+						{
+							if (form is PasteInviteCodeForm)
+								FindControl<TextBox>(form, null).Text = idInvite.ToString("N");
+							if (form is PasteInviteCodeForm || form is InviteDetailsDialog)
+							{
+								timer.Stop();
+								FindControl<Button>(form, form is PasteInviteCodeForm ? DialogResult.OK : DialogResult.Yes).PerformClick();
+								timer.Start();
+								return;
+							}
+						}
+					};
+					timer.Start();
+					_app.Commands.PasteInviteCodeCommand();
+				}
+				ArrayList names = new ArrayList();
+				foreach (Group group in _user.Groups)
+					names.Add(group.Name);
+				return (string[])names.ToArray(typeof(string));
 			});
+		}
+
+		private static T FindControl<T>(Control parent, DialogResult? dr) where T : Control
+		{
+			foreach (Control control in parent.Controls)
+			{
+				T found = control as T;
+				if (found == null || (dr != null && ((Button)control).DialogResult != dr))
+					found = FindControl<T>(control, dr);
+				if (found != null)
+					return found;
+			}
+			return null;
 		}
 
 		public bool WaitOnline(int idUser, int nTimeout)
