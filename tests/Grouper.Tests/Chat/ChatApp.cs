@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -7,6 +8,7 @@ using BriraRex.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.Sharing;
 
 namespace Grouper.Tests.Chat
 {
@@ -47,6 +49,10 @@ namespace Grouper.Tests.Chat
 					int nExit = _app.Start();
 					if (nExit != 0)
 						throw new InvalidOperationException("App.Start: " + nExit);
+					// downloads beside the data, as the options' downloads page moves them
+					_app.HostSettings.DownloadsPath = Path.Combine(strFolder, "downloads");
+					// the main window, made hidden before the sign-in as the program's start makes it
+					_app.PrimaryWindow = new GrouperMain().gmain;
 				}
 				catch (Exception e)
 				{
@@ -254,6 +260,56 @@ namespace Grouper.Tests.Chat
 				}
 				return null;
 			});
+		}
+
+		/// <summary>
+		/// Browses the member's share in the group in the main window's browser, opens the folder
+		/// and activates the file there, as a double click on each does; returns the path of the
+		/// downloaded file, or null when the time is up.
+		/// </summary>
+		public string DownloadFromMainWindow(int idOwner, string strFolder, string strFile, int nTimeout)
+		{
+			IBrowseItem folder = null, file = null;
+			for (int t = 0; t < nTimeout && file == null; t += 100)
+			{
+				Thread.Sleep(100);
+				file = (IBrowseItem)Run(delegate()
+				{
+					GShareBrowser browser = _app.PrimaryWindow.View.ShareBrowser;
+					if (folder == null)
+					{
+						User owner = _app.ConnManager.ConnectionManager.GetUser(new UserID(idOwner));
+						foreach (Group group in _user.Groups)
+							browser.Browse(App.BrowseMgr.GetMembership(owner, group));
+						folder = FindChild(browser.CurrentFolder, strFolder);
+						if (folder != null)
+							browser.ActivateItem(folder, false, null);
+						return null;
+					}
+					IBrowseItem found = FindChild(browser.CurrentFolder, strFile);
+					if (found != null)
+						browser.ActivateItem(found, false, null);
+					return found;
+				});
+			}
+			string strDownloads = (string)Run(delegate() { return _app.CurrentUserSetting.DownloadsPath; });
+			for (int t = 0; t < nTimeout && file != null; t += 100)
+			{
+				string[] rgFound = Directory.Exists(strDownloads) ? Directory.GetFiles(strDownloads, strFile, SearchOption.AllDirectories) : new string[0];
+				if (rgFound.Length > 0 && new FileInfo(rgFound[0]).Length > 0)
+					return rgFound[0];
+				Thread.Sleep(100);
+			}
+			return null;
+		}
+
+		private static IBrowseItem FindChild(IBrowseFolder folder, string strName)
+		{
+			if (folder != null)
+				foreach (IBrowseItem item in folder.Children)
+					if (item.Name == strName)
+						return item;
+			return null;
 		}
 
 		public void Stop()

@@ -212,7 +212,8 @@ namespace Grouper.CustomControls
 		#region Activation
 		/// <summary>
 		/// Opens a folder in the browser, or activates an item (opens a local one, downloads a
-		/// remote one into strPath or the downloads folder). Returns whether a transfer started.
+		/// remote one into strPath or, without one, the user's downloads folder). Returns whether a
+		/// transfer started.
 		/// </summary>
 		public bool ActivateItem(IBrowseItem item, bool fAlwaysShowTransfers, string strPath)
 		{
@@ -223,8 +224,7 @@ namespace Grouper.CustomControls
 				Browse((IBrowseFolder)item);
 				return false;
 			}
-			string root = strPath == null ? App.DownloadedFilesFolder : strPath;
-			return item.Activate(root, null, true, true) && (fAlwaysShowTransfers || item.Downloadable);
+			return item.Activate(strPath, null, true, false) && (fAlwaysShowTransfers || item.Downloadable);
 		}
 
 		/// <summary>
@@ -240,7 +240,7 @@ namespace Grouper.CustomControls
 				if (item == null && o is ItemLUID)
 					item = membership.FindItem((ItemLUID)o);
 				if (item != null && !(item is IBrowseFolder))
-					item.Activate(App.DownloadedFilesFolder, null, true, true);
+					item.Activate(null, null, true, false);
 			}
 		}
 
