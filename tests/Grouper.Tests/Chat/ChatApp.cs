@@ -106,38 +106,51 @@ namespace Grouper.Tests.Chat
 
 		/// <summary>
 		/// Joins by the mailed code as the user does: Tools > Paste Invite Code, the code typed in
-		/// and Get Invite, then Join on the invitation that it shows; returns the user's groups.
+		/// and Get Invite, then Join on the invitation that it shows (on whichever thread the
+		/// server messages are processed); returns the user's groups once there are any.
 		/// </summary>
-		public string[] JoinByPastedCode(Guid idInvite)
+		public string[] JoinByPastedCode(Guid idInvite, int nTimeout)
 		{
-			return (string[])Run(delegate()
+			ArrayList answered = new ArrayList();
+			System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)Run(delegate()
 			{
-				using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer())
+				System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
+				t.Interval = 100;
+				t.Tick += delegate
 				{
-					timer.Interval = 100;
-					timer.Tick += delegate
-					{
-						foreach (Form form in Application.OpenForms)
+					foreach (Form form in new ArrayList(Application.OpenForms))
+						if ((form is PasteInviteCodeForm || form is InviteDetailsDialog) && !answered.Contains(form))
 						{
-							if (form is PasteInviteCodeForm)
-								FindControl<TextBox>(form, null).Text = idInvite.ToString("N");
-							if (form is PasteInviteCodeForm || form is InviteDetailsDialog)
-							{
-								timer.Stop();
-								FindControl<Button>(form, form is PasteInviteCodeForm ? DialogResult.OK : DialogResult.Yes).PerformClick();
-								timer.Start();
-								return;
-							}
+							answered.Add(form);
+							form.BeginInvoke(new MethodInvoker(delegate() { Answer(form, idInvite); }));
 						}
-					};
-					timer.Start();
-					_app.Commands.PasteInviteCodeCommand();
-				}
-				ArrayList names = new ArrayList();
-				foreach (Group group in _user.Groups)
-					names.Add(group.Name);
-				return (string[])names.ToArray(typeof(string));
+				};
+				t.Start();
+				return t;
 			});
+			Run(delegate() { _app.Commands.PasteInviteCodeCommand(); return null; });
+			string[] rgNames = new string[0];
+			for (int t = 0; t < nTimeout && rgNames.Length == 0; t += 100)
+			{
+				Thread.Sleep(100);
+				rgNames = (string[])Run(delegate()
+				{
+					ArrayList names = new ArrayList();
+					foreach (Group group in _user.Groups)
+						names.Add(group.Name);
+					return (string[])names.ToArray(typeof(string));
+				});
+			}
+			Run(delegate() { timer.Dispose(); return null; });
+			return rgNames;
+		}
+
+		// The code typed in and Get Invite on the paste screen; Join on the invitation.
+		private static void Answer(Form form, Guid idInvite)
+		{
+			if (form is PasteInviteCodeForm)
+				FindControl<TextBox>(form, null).Text = idInvite.ToString("N");
+			FindControl<Button>(form, form is PasteInviteCodeForm ? DialogResult.OK : DialogResult.Yes).PerformClick();
 		}
 
 		private static T FindControl<T>(Control parent, DialogResult? dr) where T : Control

@@ -35,7 +35,7 @@ namespace Grouper.Tests.Chat
 				BobID = Bob.CreateAccount("bob@example.org", "HB", Service.VerificationCode("bob@example.org"));
 
 				Ann.CreateGroupAndInvite("friends", "bob@example.org");
-				BobsGroups = Bob.JoinByPastedCode(Service.MailedCode("bob@example.org", "Invitation"));
+				BobsGroups = Bob.JoinByPastedCode(Service.MailedCode("bob@example.org", "Invitation"), 30000);
 			}
 			catch (Exception)
 			{
@@ -62,7 +62,7 @@ namespace Grouper.Tests.Chat
 		public ChatTests(AnnAndBob users)
 		{
 			this.users = users;
-			Assert.True(users.Bob.WaitOnline(users.AnnID, 15000), "ann is not online for bob");
+			Assert.True(users.Bob.WaitOnline(users.AnnID, 15000), "ann is not online for bob; bob in " + string.Join(",", users.BobsGroups ?? new string[0]));
 			Assert.True(users.Ann.WaitOnline(users.BobID, 15000), "bob is not online for ann");
 		}
 
