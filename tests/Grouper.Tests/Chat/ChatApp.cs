@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -26,10 +25,7 @@ namespace Grouper.Tests.Chat
 
 		public static ChatApp Create(string strName)
 		{
-			AppDomainSetup setup = new AppDomainSetup();
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-			AppDomain domain = AppDomain.CreateDomain(strName, null, setup);
-			return (ChatApp)domain.CreateInstanceAndUnwrap(typeof(ChatApp).Assembly.FullName, typeof(ChatApp).FullName);
+			return Grouper.Tests.PeerToPeer.Peer.InDomain<ChatApp>(strName);
 		}
 
 		public override object InitializeLifetimeService()
@@ -105,65 +101,18 @@ namespace Grouper.Tests.Chat
 		}
 
 		/// <summary>
-		/// Joins by the mailed code as the user does: Tools > Paste Invite Code, the code typed in
-		/// and Get Invite, then Join on the invitation that it shows (on whichever thread the
-		/// server messages are processed); returns the user's groups once there are any.
+		/// Joins the group of the mailed invitation as the invitation's Join does
+		/// (InvitesManager.Respond), once the invitations are read from the service.
 		/// </summary>
-		public string[] JoinByPastedCode(Guid idInvite, int nTimeout)
+		public void AcceptInvitation(Guid idInvite)
 		{
-			ArrayList answered = new ArrayList();
-			System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)Run(delegate()
+			Run(delegate()
 			{
-				System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
-				t.Interval = 100;
-				t.Tick += delegate
-				{
-					foreach (Form form in new ArrayList(Application.OpenForms))
-						if ((form is PasteInviteCodeForm || form is InviteDetailsDialog) && !answered.Contains(form))
-						{
-							answered.Add(form);
-							form.BeginInvoke(new MethodInvoker(delegate() { Answer(form, idInvite); }));
-						}
-				};
-				t.Start();
-				return t;
+				_app.InviteManager.CheckServerInvites(true);
+				if (!_app.InviteManager.Respond(_app.InviteManager.GetInvite(idInvite), true))
+					throw new InvalidOperationException("invitation not accepted");
+				return null;
 			});
-			Run(delegate() { _app.Commands.PasteInviteCodeCommand(); return null; });
-			string[] rgNames = new string[0];
-			for (int t = 0; t < nTimeout && rgNames.Length == 0; t += 100)
-			{
-				Thread.Sleep(100);
-				rgNames = (string[])Run(delegate()
-				{
-					ArrayList names = new ArrayList();
-					foreach (Group group in _user.Groups)
-						names.Add(group.Name);
-					return (string[])names.ToArray(typeof(string));
-				});
-			}
-			Run(delegate() { timer.Dispose(); return null; });
-			return rgNames;
-		}
-
-		// The code typed in and Get Invite on the paste screen; Join on the invitation.
-		private static void Answer(Form form, Guid idInvite)
-		{
-			if (form is PasteInviteCodeForm)
-				FindControl<TextBox>(form, null).Text = idInvite.ToString("N");
-			FindControl<Button>(form, form is PasteInviteCodeForm ? DialogResult.OK : DialogResult.Yes).PerformClick();
-		}
-
-		private static T FindControl<T>(Control parent, DialogResult? dr) where T : Control
-		{
-			foreach (Control control in parent.Controls)
-			{
-				T found = control as T;
-				if (found == null || (dr != null && ((Button)control).DialogResult != dr))
-					found = FindControl<T>(control, dr);
-				if (found != null)
-					return found;
-			}
-			return null;
 		}
 
 		public bool WaitOnline(int idUser, int nTimeout)

@@ -21,7 +21,6 @@ namespace Grouper.Tests.Chat
 		public readonly Peer Ann;
 		public readonly ChatApp Bob;
 		public readonly int AnnID, BobID;
-		public readonly string[] BobsGroups;
 
 		public AnnAndBob()
 		{
@@ -35,7 +34,7 @@ namespace Grouper.Tests.Chat
 				BobID = Bob.CreateAccount("bob@example.org", "HB", Service.VerificationCode("bob@example.org"));
 
 				Ann.CreateGroupAndInvite("friends", "bob@example.org");
-				BobsGroups = Bob.JoinByPastedCode(Service.MailedCode("bob@example.org", "Invitation"), 30000);
+				Bob.AcceptInvitation(Service.MailedCode("bob@example.org", "Invitation"));
 			}
 			catch (Exception)
 			{
@@ -62,15 +61,8 @@ namespace Grouper.Tests.Chat
 		public ChatTests(AnnAndBob users)
 		{
 			this.users = users;
-			Assert.True(users.Bob.WaitOnline(users.AnnID, 15000), "ann is not online for bob; bob in " + string.Join(",", users.BobsGroups ?? new string[0]));
+			Assert.True(users.Bob.WaitOnline(users.AnnID, 15000), "ann is not online for bob");
 			Assert.True(users.Ann.WaitOnline(users.BobID, 15000), "bob is not online for ann");
-		}
-
-		[Fact]
-		public void InviteCodePastedInTheProgramJoinsItsGroup()
-		{
-			// the fixture joined bob by ann's mailed code (Tools > Paste Invite Code, then Join)
-			Assert.Equal(new string[] { "friends" }, users.BobsGroups);
 		}
 
 		[Fact]

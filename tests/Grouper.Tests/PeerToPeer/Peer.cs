@@ -30,10 +30,18 @@ namespace Grouper.Tests.PeerToPeer
 
 		public static Peer Create(string strName)
 		{
+			return InDomain<Peer>(strName);
+		}
+
+		/// <summary>
+		/// A new T in an application domain of its own, named strName.
+		/// </summary>
+		public static T InDomain<T>(string strName) where T : MarshalByRefObject
+		{
 			AppDomainSetup setup = new AppDomainSetup();
 			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
 			AppDomain domain = AppDomain.CreateDomain(strName, null, setup);
-			return (Peer)domain.CreateInstanceAndUnwrap(typeof(Peer).Assembly.FullName, typeof(Peer).FullName);
+			return (T)domain.CreateInstanceAndUnwrap(typeof(T).Assembly.FullName, typeof(T).FullName);
 		}
 
 		public override object InitializeLifetimeService()
@@ -319,7 +327,7 @@ namespace Grouper.Tests.PeerToPeer
 		/// <summary>
 		/// A browsed item or folder of the other host: answers the members a download reads.
 		/// </summary>
-		private sealed class Item : RealProxy
+		internal sealed class Item : RealProxy
 		{
 			private readonly Hashtable _values;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.IO;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using BriraRex.Core;
 using Grouper.CustomControls;
@@ -10,6 +8,7 @@ using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;
 using Grouper.Tests.Network;
+using Grouper.Tests.PeerToPeer;
 using Xunit;
 
 namespace Grouper.Tests.ShareUI
@@ -85,9 +84,9 @@ namespace Grouper.Tests.ShareUI
 					file["Name"] = "photo.jpg";
 					file["Owner"] = bob;
 					file["Group"] = group;
-					file["ParentFolder"] = new Item(typeof(IBrowseFolder), folder).GetTransparentProxy();
+					file["ParentFolder"] = new Peer.Item(typeof(IBrowseFolder), folder).GetTransparentProxy();
 					file["SharedPath"] = "photo.jpg";
-					IBrowseItem item = (IBrowseItem)new Item(typeof(IBrowseItem), file).GetTransparentProxy();
+					IBrowseItem item = (IBrowseItem)new Peer.Item(typeof(IBrowseItem), file).GetTransparentProxy();
 
 					Assert.True(app.CurrentUserSetting.AddDownload(item, 1000, null, null, false));
 					Application.DoEvents();
@@ -116,24 +115,6 @@ namespace Grouper.Tests.ShareUI
 					return list;
 			}
 			return null;
-		}
-
-		// A browsed item of the other host: answers the members a download reads.
-		sealed class Item : RealProxy
-		{
-			readonly Hashtable _values;
-
-			public Item(Type type, Hashtable values) : base(type)
-			{
-				_values = values;
-			}
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				IMethodCallMessage call = (IMethodCallMessage)msg;
-				string strName = call.MethodName.StartsWith("get_") ? call.MethodName.Substring(4) : call.MethodName;
-				return new ReturnMessage(_values[strName], null, 0, call.LogicalCallContext, call);
-			}
 		}
 	}
 }

@@ -240,18 +240,12 @@ namespace BriraRex.Core
 		}
 
 		/// <summary>
-		/// An e-mail verification or invitation code pasted by the user; without one the paste
-		/// screen asks for it.
+		/// The paste screen, which takes an e-mail verification code as well as an invitation's
+		/// (the menu, its one caller, hands no code).
 		/// </summary>
 		public void PasteEmailCodeCommand(string strCode)
 		{
-			if (strCode == null)
-			{
-				PasteInviteCodeCommand();
-				return;
-			}
-			if (_app.ServerMsgsManager.AddServerMsg("t=" + strCode, Guid.Empty) == null)
-				App.StatusText("The code you have pasted is invalid.", PopupFlags.Invites);
+			PasteInviteCodeCommand();
 		}
 
 		public void MiniMailUser(User user)
