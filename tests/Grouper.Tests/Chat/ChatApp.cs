@@ -100,16 +100,12 @@ namespace Grouper.Tests.Chat
 			});
 		}
 
-		/// <summary>
-		/// Joins the group of the mailed invitation as the invitation's Join does
-		/// (InvitesManager.Respond), once the invitations are read from the service.
-		/// </summary>
 		public void AcceptInvitation(Guid idInvite)
 		{
 			Run(delegate()
 			{
-				_app.InviteManager.CheckServerInvites(true);
-				if (!_app.InviteManager.Respond(_app.InviteManager.GetInvite(idInvite), true))
+				Group group;
+				if (_app.ConnManager.InvitationResponse(idInvite, _user, _strHash, true, out group) != CreateMembershipResCode.OK)
 					throw new InvalidOperationException("invitation not accepted");
 				return null;
 			});
