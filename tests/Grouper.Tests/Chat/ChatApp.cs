@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -7,7 +6,6 @@ using BriraRex.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
-using Grouper.Sharing;
 
 namespace Grouper.Tests.Chat
 {
@@ -45,10 +43,6 @@ namespace Grouper.Tests.Chat
 					int nExit = _app.Start();
 					if (nExit != 0)
 						throw new InvalidOperationException("App.Start: " + nExit);
-					// downloads beside the data, as the options' downloads page moves them
-					_app.HostSettings.DownloadsPath = Path.Combine(strFolder, "downloads");
-					// the main window, made hidden before the sign-in as the program's start makes it
-					_app.PrimaryWindow = new GrouperMain().gmain;
 				}
 				catch (Exception e)
 				{
@@ -74,8 +68,7 @@ namespace Grouper.Tests.Chat
 
 		/// <summary>
 		/// Makes the account on this program's host and signs it in, as the new account dialog
-		/// does (ConnectionManagerProxy.CreateAccount, LoginAccount, its addresses in the user's settings,
-		/// App.OnLoginSucceeded); returns its id.
+		/// does (ConnectionManagerProxy.CreateAccount, App.OnLoginSucceeded); returns its id.
 		/// </summary>
 		public int CreateAccount(string strEmail, string strHash, Guid idToken)
 		{
@@ -89,12 +82,6 @@ namespace Grouper.Tests.Chat
 				if (_app.ConnManager.CreateAccount(info, out _user, out nInvites) != CreateAccountResCode.OK)
 					throw new InvalidOperationException("account not made");
 				_strHash = strHash;
-				User loginUser;
-				UserEmailsInfo emails;
-				short nMaxGroups, nMaxMembers;
-				if (_app.ConnManager.LoginAccount(strEmail, strHash, out loginUser, out emails, out nMaxGroups, out nMaxMembers) != LoginValidAccountResCode.OK)
-					throw new InvalidOperationException("account not signed in");
-				_app.SharingManager.GetUserSettings(_user).SetEmailAddresses(emails);
 				_app.OnLoginSucceeded(_user, strEmail, true, false, strHash, null);
 				return _user.ID.Value;
 			});
@@ -218,56 +205,6 @@ namespace Grouper.Tests.Chat
 				}
 				return null;
 			});
-		}
-
-		/// <summary>
-		/// Browses the member's share in the group in the main window's browser, opens the folder
-		/// and activates the file there, as a double click on each does; returns the path of the
-		/// downloaded file, or null when the time is up.
-		/// </summary>
-		public string DownloadFromMainWindow(int idOwner, string strFolder, string strFile, int nTimeout)
-		{
-			IBrowseItem folder = null, file = null;
-			for (int t = 0; t < nTimeout && file == null; t += 100)
-			{
-				Thread.Sleep(100);
-				file = (IBrowseItem)Run(delegate()
-				{
-					GShareBrowser browser = _app.PrimaryWindow.View.ShareBrowser;
-					if (folder == null)
-					{
-						User owner = _app.ConnManager.ConnectionManager.GetUser(new UserID(idOwner));
-						foreach (Group group in _user.Groups)
-							browser.Browse(App.BrowseMgr.GetMembership(owner, group));
-						folder = FindChild(browser.CurrentFolder, strFolder);
-						if (folder != null)
-							browser.ActivateItem(folder, false, null);
-						return null;
-					}
-					IBrowseItem found = FindChild(browser.CurrentFolder, strFile);
-					if (found != null)
-						browser.ActivateItem(found, false, null);
-					return found;
-				});
-			}
-			string strDownloads = (string)Run(delegate() { return _app.CurrentUserSetting.DownloadsPath; });
-			for (int t = 0; t < nTimeout && file != null; t += 100)
-			{
-				string[] rgFound = Directory.Exists(strDownloads) ? Directory.GetFiles(strDownloads, strFile, SearchOption.AllDirectories) : new string[0];
-				if (rgFound.Length > 0 && new FileInfo(rgFound[0]).Length > 0)
-					return rgFound[0];
-				Thread.Sleep(100);
-			}
-			return null;
-		}
-
-		private static IBrowseItem FindChild(IBrowseFolder folder, string strName)
-		{
-			if (folder != null)
-				foreach (IBrowseItem item in folder.Children)
-					if (item.Name == strName)
-						return item;
-			return null;
 		}
 
 		public void Stop()

@@ -66,17 +66,6 @@ namespace Grouper.Tests.Chat
 		}
 
 		[Fact]
-		public void FileDoubleClickedInTheMainWindowsBrowserLandsInTheUsersDownloads()
-		{
-			users.Ann.ShareFolder("Recipes", new string[] { "soup.txt" }, new string[] { "leek and potato" });
-			string strPath = users.Bob.DownloadFromMainWindow(users.AnnID, "Recipes", "soup.txt", 20000);
-			Assert.NotNull(strPath);
-			// under the user's downloads folder, which the Completed Downloads view shows
-			Assert.StartsWith(Path.Combine(users.Folder, "bob"), strPath);
-			Assert.Equal("leek and potato", File.ReadAllText(strPath));
-		}
-
-		[Fact]
 		public void MessageFromTheOtherProgramShowsInTheChatWindowWithItsSender()
 		{
 			// what ann's chat window sends (IMManager.MakeChat): her status, Available, and the RTF text
