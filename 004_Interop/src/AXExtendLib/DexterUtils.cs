@@ -160,7 +160,7 @@ namespace Interop.AXExtendLib
             }
             finally
             {
-                Marshal.ReleaseComObject(det);
+                if (Marshal.IsComObject(det)) Marshal.ReleaseComObject(det);
             }
         }
 
@@ -202,7 +202,7 @@ namespace Interop.AXExtendLib
             }
             finally
             {
-                Marshal.ReleaseComObject(det);
+                if (Marshal.IsComObject(det)) Marshal.ReleaseComObject(det);
             }
         }
 

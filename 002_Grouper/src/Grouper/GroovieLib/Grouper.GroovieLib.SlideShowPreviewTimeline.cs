@@ -782,51 +782,51 @@ namespace Grouper.GroovieLib
             if(mEvent != null)
             {
                 // this interface does not support Add/Remove Event handlers
-                Marshal.ReleaseComObject(mEvent); mEvent = null;
+                if(Marshal.IsComObject(mEvent)) Marshal.ReleaseComObject(mEvent); mEvent = null;
             }
             if(mControl != null)
             {
-                Marshal.ReleaseComObject(mControl);
+                if(Marshal.IsComObject(mControl)) Marshal.ReleaseComObject(mControl);
             }
             mControl = null;
             if(mBasicAudio != null)
             {
-               Marshal.ReleaseComObject(mBasicAudio);
+               if(Marshal.IsComObject(mBasicAudio)) Marshal.ReleaseComObject(mBasicAudio);
             }
             mBasicAudio = null;
             if(mVideoWindow != null) 
             {
-               Marshal.ReleaseComObject(mVideoWindow);
+               if(Marshal.IsComObject(mVideoWindow)) Marshal.ReleaseComObject(mVideoWindow);
             }
             mVideoWindow = null;
             if(mSeekingForDuration != null)
             {
-                Marshal.ReleaseComObject(mSeekingForDuration);
+                if(Marshal.IsComObject(mSeekingForDuration)) Marshal.ReleaseComObject(mSeekingForDuration);
             }
             mSeekingForDuration = null;
             if(mSeekingForPosition != null)
             {
-                Marshal.ReleaseComObject(mSeekingForPosition);
+                if(Marshal.IsComObject(mSeekingForPosition)) Marshal.ReleaseComObject(mSeekingForPosition);
             }
             mSeekingForPosition = null;
             if(mWriterAdvanced2 != null)
             {
-                Marshal.ReleaseComObject(mWriterAdvanced2);
+                if(Marshal.IsComObject(mWriterAdvanced2)) Marshal.ReleaseComObject(mWriterAdvanced2);
             }
             mWriterAdvanced2 = null;
             if(mGraphBuilder != null)
             {
-                Marshal.ReleaseComObject(mGraphBuilder);
+                if(Marshal.IsComObject(mGraphBuilder)) Marshal.ReleaseComObject(mGraphBuilder);
             }
             mGraphBuilder = null;
             if(mFilterGraph != null)
             {
-                Marshal.ReleaseComObject(mFilterGraph);
+                if(Marshal.IsComObject(mFilterGraph)) Marshal.ReleaseComObject(mFilterGraph);
             }
             mFilterGraph = null;
             if(mRenderEngine != null)
             {
-                Marshal.ReleaseComObject(mRenderEngine); mRenderEngine = null;
+                if(Marshal.IsComObject(mRenderEngine)) Marshal.ReleaseComObject(mRenderEngine); mRenderEngine = null;
             }
         }
 

@@ -162,10 +162,10 @@ namespace Grouper.GroovieLib
         mTimeline.ClearAllGroups();
 
       if (null != mTimeline)
-        Marshal.ReleaseComObject(mTimeline);
+        if (Marshal.IsComObject(mTimeline)) Marshal.ReleaseComObject(mTimeline);
       mTimeline = null;
       if (null != mRootVideoGroup)
-        Marshal.ReleaseComObject(mRootVideoGroup);
+        if (Marshal.IsComObject(mRootVideoGroup)) Marshal.ReleaseComObject(mRootVideoGroup);
       mRootVideoGroup = null;
     }
 
@@ -404,7 +404,7 @@ namespace Grouper.GroovieLib
 
         Xml2DexClass scriptWriterCOM = new Xml2DexClass();
         scriptWriterCOM.WriteXML(mTimeline, ref xtl);
-        Marshal.ReleaseComObject(scriptWriterCOM);
+        if (Marshal.IsComObject(scriptWriterCOM)) Marshal.ReleaseComObject(scriptWriterCOM);
 
         return xtl;
       }
@@ -426,7 +426,7 @@ namespace Grouper.GroovieLib
 
       xml2Dex.WriteXMLFile( mTimeline, filename );
 
-      Marshal.ReleaseComObject(xml2Dex);
+      if (Marshal.IsComObject(xml2Dex)) Marshal.ReleaseComObject(xml2Dex);
     }
 
     public SlideShowPreviewTimeline CreateTimelinePreview(Control owner)

@@ -1,0 +1,460 @@
+// Stand-in for quartz.dll's filter graph manager (DirectShow, stubs/DirectShow): no filter runs
+// and no picture or sound is made. It keeps the graph's state (stopped, paused, running), its
+// length (the render engine's timeline, or the length a rendered file's header gives), the stop
+// position and the current position, which moves with the clock while the graph runs; at the stop
+// position WaitForCompletion reports EC_COMPLETE once. The video window's settings are kept.
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+namespace Interop.AXExtendLib
+{
+	public class FilterGraph : IFilterGraph2, IMediaControl, IMediaEvent, IMediaSeeking, IVideoWindow
+	{
+		const int E_ABORT = unchecked((int)0x80004004);
+		const int VFW_E_WRONG_STATE = unchecked((int)0x80040227);
+		const int VFW_E_UNSUPPORTED_STREAM = unchecked((int)0x80040265);
+		static readonly Guid TimeFormatMediaTime = new Guid("7B785574-8C82-11CF-BC0C-00AA00B68C83");
+
+		private object mLock = new object();
+		private FilterState mState = FilterState.Stopped;
+		private long mDuration;
+		private long mStop = -1;
+		private long mPosition;
+		private Stopwatch mRunClock = new Stopwatch();
+		private bool mCompleteReported;
+		private Hashtable mFilters = new Hashtable();
+
+		private WindowStyle mWindowStyle = WindowStyle.WS_OVERLAPPED | WindowStyle.WS_CAPTION | WindowStyle.WS_SYSMENU | WindowStyle.WS_THICKFRAME;
+		private WindowStyleEx mWindowStyleEx;
+		private OABool mAutoShow = OABool.True;
+		private OABool mVisible = OABool.False;
+		private IntPtr mOwner = IntPtr.Zero;
+		private int mLeft, mTop, mWidth, mHeight;
+		private int mBorderColor;
+
+		/// <summary>
+		/// The render engine hands on its timeline's length (100 ns units).
+		/// </summary>
+		internal void SetDuration(long duration)
+		{
+			lock (mLock)
+			{
+				mDuration = duration;
+			}
+		}
+
+		long StopTime
+		{
+			get { return mStop < 0 ? mDuration : Math.Min(mStop, mDuration); }
+		}
+
+		long CurrentPosition
+		{
+			get
+			{
+				if (mState != FilterState.Running)
+				{
+					return mPosition;
+				}
+				return Math.Min(mPosition + mRunClock.Elapsed.Ticks, Math.Max(mPosition, StopTime));
+			}
+		}
+
+		#region IGraphBuilder, IFilterGraph2
+
+		/// <summary>
+		/// The graph's length is the longest stream the file's header tells of.
+		/// </summary>
+		public void RenderFile(string lpcwstrFile, string lpcwstrPlayList)
+		{
+			Interop.QEditLib.IMediaDet det = new Interop.QEditLib.MediaDetClass();
+			det.Filename = lpcwstrFile;
+			if (det.OutputStreams == 0)
+			{
+				throw new COMException("no stream of this file can be rendered", VFW_E_UNSUPPORTED_STREAM);
+			}
+			double length = 0;
+			for (int i = 0; i < det.OutputStreams; i++)
+			{
+				det.CurrentStream = i;
+				length = Math.Max(length, det.StreamLength);
+			}
+			SetDuration((long)(length * 10000000));
+		}
+
+		public void AddFilter(IBaseFilter pFilter, string pName)
+		{
+			mFilters[pName] = pFilter;
+		}
+
+		public void RemoveFilter(IBaseFilter pFilter)
+		{
+			foreach (DictionaryEntry entry in mFilters)
+			{
+				if (entry.Value == pFilter)
+				{
+					mFilters.Remove(entry.Key);
+					return;
+				}
+			}
+		}
+
+		public void FindFilterByName(string pName, out IBaseFilter ppFilter)
+		{
+			ppFilter = (IBaseFilter)mFilters[pName];
+		}
+
+		public void EnumFilters(out IEnumFilters ppEnum) { throw new NotImplementedException(); }
+		public void ConnectDirect(IPin ppinOut, IPin ppinIn, AMMediaType pmt) { throw new NotImplementedException(); }
+		public void Reconnect(IPin ppin) { throw new NotImplementedException(); }
+		public void Disconnect(IPin ppin) { throw new NotImplementedException(); }
+		public void SetDefaultSyncSource() { throw new NotImplementedException(); }
+		public void Connect(IPin ppinOut, IPin ppinIn) { throw new NotImplementedException(); }
+		public void Render(IPin ppinOut) { throw new NotImplementedException(); }
+		public void AddSourceFilter(string lpcwstrFileName, string lpcwstrFilterName, out IBaseFilter ppFilter) { throw new NotImplementedException(); }
+		public void SetLogFile(IntPtr hFile) { throw new NotImplementedException(); }
+		public void Abort() { throw new NotImplementedException(); }
+		public void ShouldOperationContinue() { throw new NotImplementedException(); }
+		public void AddSourceFilterForMoniker(IMoniker pMoniker, IBindCtx pCtx, string lpcwstrFilterName, out IBaseFilter ppFilter) { throw new NotImplementedException(); }
+		public void ReconnectEx(IPin ppin, AMMediaType pmt) { throw new NotImplementedException(); }
+		public void RenderEx(IPin pPinOut, int dwFlags, IntPtr pvContext) { throw new NotImplementedException(); }
+
+		#endregion
+
+		#region IMediaControl
+
+		public void Run()
+		{
+			lock (mLock)
+			{
+				if (mState != FilterState.Running)
+				{
+					mCompleteReported = false;
+					mRunClock.Reset();
+					mRunClock.Start();
+					mState = FilterState.Running;
+				}
+			}
+		}
+
+		public void Pause()
+		{
+			lock (mLock)
+			{
+				mPosition = CurrentPosition;
+				mRunClock.Reset();
+				mState = FilterState.Paused;
+			}
+		}
+
+		public void Stop()
+		{
+			lock (mLock)
+			{
+				mPosition = CurrentPosition;
+				mRunClock.Reset();
+				mState = FilterState.Stopped;
+			}
+		}
+
+		public FilterState GetState(int msTimeout)
+		{
+			return mState;
+		}
+
+		public void RenderFile(string strFilename) { throw new NotImplementedException(); }
+		public void AddSourceFilter(string strFilename, out object ppUnk) { throw new NotImplementedException(); }
+		public object FilterCollection() { throw new NotImplementedException(); }
+		public object RegFilterCollection() { throw new NotImplementedException(); }
+		public void StopWhenReady() { throw new NotImplementedException(); }
+
+		#endregion
+
+		#region IMediaEvent
+
+		/// <summary>
+		/// S_OK and EC_COMPLETE once the running graph reaches its stop position (waiting up to
+		/// msTimeout for it, -1 without limit); E_ABORT when the time runs out first;
+		/// VFW_E_WRONG_STATE when the graph is not running.
+		/// </summary>
+		public uint WaitForCompletion(int msTimeout, out EventCode pEvCode)
+		{
+			pEvCode = 0;
+			long remaining;
+			lock (mLock)
+			{
+				if (mState != FilterState.Running)
+				{
+					return unchecked((uint)VFW_E_WRONG_STATE);
+				}
+				remaining = StopTime - CurrentPosition;
+			}
+			if (remaining > 0)
+			{
+				int toEnd = (int)Math.Min(int.MaxValue, remaining / 10000 + 1);
+				Thread.Sleep(msTimeout < 0 ? toEnd : Math.Min(msTimeout, toEnd));
+			}
+			lock (mLock)
+			{
+				if (mState == FilterState.Running && !mCompleteReported && CurrentPosition >= StopTime)
+				{
+					mCompleteReported = true;
+					pEvCode = EventCode.Complete;
+					return 0;
+				}
+			}
+			return unchecked((uint)E_ABORT);
+		}
+
+		public int GetEventHandle(out IntPtr hEvent) { throw new NotImplementedException(); }
+		public int GetEvent(out EventCode lEventCode, out int lParam1, out int lParam2, int msTimeout) { throw new NotImplementedException(); }
+		public int CancelDefaultHandling(EventCode lEvCode) { throw new NotImplementedException(); }
+		public int RestoreDefaultHandling(EventCode lEvCode) { throw new NotImplementedException(); }
+		public void FreeEventParams(EventCode lEvCode, int lParam1, int lParam2) { throw new NotImplementedException(); }
+
+		#endregion
+
+		#region IMediaSeeking
+
+		public void GetCapabilities(out AMSeekingSeekingCapabilities pCapabilities)
+		{
+			pCapabilities = AMSeekingSeekingCapabilities.CanSeekAbsolute | AMSeekingSeekingCapabilities.CanSeekForwards
+				| AMSeekingSeekingCapabilities.CanSeekBackwards | AMSeekingSeekingCapabilities.CanGetCurrentPos
+				| AMSeekingSeekingCapabilities.CanGetStopPos | AMSeekingSeekingCapabilities.CanGetDuration;
+		}
+
+		public void GetTimeFormat(out Guid pFormat)
+		{
+			pFormat = TimeFormatMediaTime;
+		}
+
+		public void GetDuration(out long pDuration)
+		{
+			pDuration = mDuration;
+		}
+
+		public void GetStopPosition(out long pStop)
+		{
+			pStop = StopTime;
+		}
+
+		public void GetCurrentPosition(out long pCurrent)
+		{
+			lock (mLock)
+			{
+				pCurrent = CurrentPosition;
+			}
+		}
+
+		public void GetPositions(out long pCurrent, out long pStop)
+		{
+			GetCurrentPosition(out pCurrent);
+			pStop = StopTime;
+		}
+
+		/// <summary>
+		/// Absolute or relative positions, each clamped to 0..duration; a running graph goes on
+		/// from the new position.
+		/// </summary>
+		public void SetPositions(ref long pCurrent, AMSeekingSeekingFlags dwCurrentFlags, ref long pStop, AMSeekingSeekingFlags dwStopFlags)
+		{
+			lock (mLock)
+			{
+				long current = CurrentPosition;
+				switch (dwCurrentFlags & AMSeekingSeekingFlags.PositioningBitsMask)
+				{
+				case AMSeekingSeekingFlags.AbsolutePositioning:
+					current = pCurrent;
+					break;
+				case AMSeekingSeekingFlags.RelativePositioning:
+					current += pCurrent;
+					break;
+				}
+				switch (dwStopFlags & AMSeekingSeekingFlags.PositioningBitsMask)
+				{
+				case AMSeekingSeekingFlags.AbsolutePositioning:
+					mStop = Math.Max(0, pStop);
+					break;
+				case AMSeekingSeekingFlags.RelativePositioning:
+					mStop = Math.Max(0, StopTime + pStop);
+					break;
+				}
+				mPosition = Math.Max(0, Math.Min(current, mDuration));
+				mCompleteReported = false;
+				if (mState == FilterState.Running)
+				{
+					mRunClock.Reset();
+					mRunClock.Start();
+				}
+				if ((dwCurrentFlags & AMSeekingSeekingFlags.ReturnTime) != 0)
+				{
+					pCurrent = mPosition;
+				}
+				if ((dwStopFlags & AMSeekingSeekingFlags.ReturnTime) != 0)
+				{
+					pStop = StopTime;
+				}
+			}
+		}
+
+		public void GetRate(out double pdRate)
+		{
+			pdRate = 1.0;
+		}
+
+		public void CheckCapabilities(ref AMSeekingSeekingCapabilities pCapabilities) { throw new NotImplementedException(); }
+		public void IsFormatSupported(Guid pFormat) { throw new NotImplementedException(); }
+		public void QueryPreferredFormat(out Guid pFormat) { throw new NotImplementedException(); }
+		public void IsUsingTimeFormat(Guid pFormat) { throw new NotImplementedException(); }
+		public void SetTimeFormat(Guid pFormat) { throw new NotImplementedException(); }
+		public void ConvertTimeFormat(out long pTarget, Guid pTargetFormat, long Source, Guid pSourceFormat) { throw new NotImplementedException(); }
+		public void GetAvailable(out long pEarliest, out long pLatest) { throw new NotImplementedException(); }
+		public void SetRate(double dRate) { throw new NotImplementedException(); }
+		public void GetPreroll(out long pllPreroll) { throw new NotImplementedException(); }
+
+		#endregion
+
+		#region IVideoWindow
+
+		public int put_WindowStyle(WindowStyle windowStyle)
+		{
+			mWindowStyle = windowStyle;
+			return 0;
+		}
+
+		public int get_WindowStyle(out WindowStyle windowStyle)
+		{
+			windowStyle = mWindowStyle;
+			return 0;
+		}
+
+		public int put_WindowStyleEx(WindowStyleEx windowStyleEx)
+		{
+			mWindowStyleEx = windowStyleEx;
+			return 0;
+		}
+
+		public int get_WindowStyleEx(out WindowStyleEx windowStyleEx)
+		{
+			windowStyleEx = mWindowStyleEx;
+			return 0;
+		}
+
+		public int put_AutoShow(OABool autoShow)
+		{
+			mAutoShow = autoShow;
+			return 0;
+		}
+
+		public int get_AutoShow(out OABool autoShow)
+		{
+			autoShow = mAutoShow;
+			return 0;
+		}
+
+		public int put_Visible(OABool visible)
+		{
+			mVisible = visible;
+			return 0;
+		}
+
+		public int get_Visible(out OABool visible)
+		{
+			visible = mVisible;
+			return 0;
+		}
+
+		public int put_Width(int width)
+		{
+			mWidth = width;
+			return 0;
+		}
+
+		public int get_Width(out int width)
+		{
+			width = mWidth;
+			return 0;
+		}
+
+		public int put_Height(int height)
+		{
+			mHeight = height;
+			return 0;
+		}
+
+		public int get_Height(out int height)
+		{
+			height = mHeight;
+			return 0;
+		}
+
+		public int put_Owner(IntPtr owner)
+		{
+			mOwner = owner;
+			return 0;
+		}
+
+		public int get_Owner(out IntPtr owner)
+		{
+			owner = mOwner;
+			return 0;
+		}
+
+		public int get_BorderColor(out int color)
+		{
+			color = mBorderColor;
+			return 0;
+		}
+
+		public int put_BorderColor(int color)
+		{
+			mBorderColor = color;
+			return 0;
+		}
+
+		public int SetWindowPosition(int left, int top, int width, int height)
+		{
+			mLeft = left;
+			mTop = top;
+			mWidth = width;
+			mHeight = height;
+			return 0;
+		}
+
+		public int GetWindowPosition(out int left, out int top, out int width, out int height)
+		{
+			left = mLeft;
+			top = mTop;
+			width = mWidth;
+			height = mHeight;
+			return 0;
+		}
+
+		public int put_Caption(string caption) { throw new NotImplementedException(); }
+		public int get_Caption(out string caption) { throw new NotImplementedException(); }
+		public int put_WindowState(WindowState windowState) { throw new NotImplementedException(); }
+		public int get_WindowState(out WindowState windowState) { throw new NotImplementedException(); }
+		public int put_BackgroundPalette(OABool backgroundPalette) { throw new NotImplementedException(); }
+		public int get_BackgroundPalette(out OABool backgroundPalette) { throw new NotImplementedException(); }
+		public int put_Left(int left) { throw new NotImplementedException(); }
+		public int get_Left(out int left) { throw new NotImplementedException(); }
+		public int put_Top(int top) { throw new NotImplementedException(); }
+		public int get_Top(out int top) { throw new NotImplementedException(); }
+		public int put_MessageDrain(IntPtr drain) { throw new NotImplementedException(); }
+		public int get_MessageDrain(out IntPtr drain) { throw new NotImplementedException(); }
+		public int get_FullScreenMode(out OABool fullScreenMode) { throw new NotImplementedException(); }
+		public int put_FullScreenMode(OABool fullScreenMode) { throw new NotImplementedException(); }
+		public int SetWindowForeground(OABool focus) { throw new NotImplementedException(); }
+		public int NotifyOwnerMessage(IntPtr hwnd, int msg, int wParam, int lParam) { throw new NotImplementedException(); }
+		public int GetMinIdealImageSize(out int width, out int height) { throw new NotImplementedException(); }
+		public int GetMaxIdealImageSize(out int width, out int height) { throw new NotImplementedException(); }
+		public int GetRestorePosition(out int left, out int top, out int width, out int height) { throw new NotImplementedException(); }
+		public int HideCursor(OABool hideCursor) { throw new NotImplementedException(); }
+		public int IsCursorHidden(out OABool hideCursor) { throw new NotImplementedException(); }
+
+		#endregion
+	}
+}

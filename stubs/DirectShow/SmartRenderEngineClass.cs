@@ -1,0 +1,102 @@
+// Stand-in for qedit.dll's smart render engine (DirectShow Editing Services, stubs/DirectShow):
+// keeps its timeline and makes the filter graph (stubs/DirectShow/FilterGraph.cs) the timeline
+// plays in, which runs as long as the timeline is. It builds no filters, so a group has no output
+// pin and no compressor.
+using System;
+using Interop.AXExtendLib;
+
+namespace Interop.QEditLib
+{
+	public class SmartRenderEngineClass : IRenderEngine, ISmartRenderEngine
+	{
+		const int E_NO_TIMELINE = unchecked((int)0x80040404);
+
+		private IAMTimeline mTimeline;
+		private IGraphBuilder mGraph;
+
+		public IAMTimeline TimelineObject
+		{
+			get { return mTimeline; }
+			set { mTimeline = value; }
+		}
+
+		public IGraphBuilder FilterGraph
+		{
+			get { return mGraph; }
+			set { mGraph = value; }
+		}
+
+		/// <summary>
+		/// Makes the graph (unless one was given) and hands it the timeline's length.
+		/// </summary>
+		public void ConnectFrontEnd()
+		{
+			if (mTimeline == null)
+			{
+				throw new System.Runtime.InteropServices.COMException("the render engine has no timeline", E_NO_TIMELINE);
+			}
+			if (mGraph == null)
+			{
+				mGraph = new Interop.AXExtendLib.FilterGraph();
+			}
+			long duration;
+			mTimeline.GetDuration(out duration);
+			Interop.AXExtendLib.FilterGraph graph = mGraph as Interop.AXExtendLib.FilterGraph;
+			if (graph != null)
+			{
+				graph.SetDuration(duration);
+			}
+		}
+
+		/// <summary>
+		/// The groups' outputs would go to renderers; there are none to add here.
+		/// </summary>
+		public void RenderOutputPins()
+		{
+			if (mGraph == null)
+			{
+				throw new System.Runtime.InteropServices.COMException("the front end is not connected", unchecked((int)0x80040402));
+			}
+		}
+
+		public IPin GetGroupOutputPin(int Group)
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Stops the graph and lets go of it and of the timeline.
+		/// </summary>
+		public void ScrapIt()
+		{
+			IMediaControl control = mGraph as IMediaControl;
+			if (control != null)
+			{
+				control.Stop();
+			}
+			mGraph = null;
+			mTimeline = null;
+		}
+
+		public string GetVendorString
+		{
+			get { return "DirectShow editing stand-in"; }
+		}
+
+		public void SetInterestRange(long Start, long Stop) { throw new NotImplementedException(); }
+		public void SetInterestRange2(double Start, double Stop) { throw new NotImplementedException(); }
+		public void SetRenderRange(long Start, long Stop) { throw new NotImplementedException(); }
+		public void SetRenderRange2(double Start, double Stop) { throw new NotImplementedException(); }
+		public void SetSourceConnectCallback(IGrfCache pCallback) { throw new NotImplementedException(); }
+		public void SetDynamicReconnectLevel(int Level) { throw new NotImplementedException(); }
+		public void DoSmartRecompression() { throw new NotImplementedException(); }
+		public void UseInSmartRecompressionGraph() { throw new NotImplementedException(); }
+		public void SetSourceNameValidation(string FilterString, IMediaLocator pOverride, int Flags) { throw new NotImplementedException(); }
+		public void Commit() { throw new NotImplementedException(); }
+		public void Decommit() { throw new NotImplementedException(); }
+		public int GetCaps(int Index) { throw new NotImplementedException(); }
+		public void SetGroupCompressor(int Group, IBaseFilter pCompressor) { throw new NotImplementedException(); }
+		public void GetGroupCompressor(int Group, ref IBaseFilter pCompressor) { throw new NotImplementedException(); }
+		public void SetFindCompressorCB(IFindCompressorCB pCallback) { throw new NotImplementedException(); }
+	}
+}
