@@ -21,7 +21,9 @@ namespace Grouper.CustomControls
 			patterns = new Regex[parts.Length];
 			for (int i = 0; i < parts.Length; i++)
 			{
-				string p = "^" + Regex.Escape(parts[i].Trim()).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
+				// the picker's own filters list bare extensions (".jpg"), which match any name ending so
+				string part = parts[i].Trim().StartsWith(".") ? "*" + parts[i].Trim() : parts[i].Trim();
+				string p = "^" + Regex.Escape(part).Replace(@"\*", ".*").Replace(@"\?", ".") + "$";
 				patterns[i] = new Regex(p, RegexOptions.IgnoreCase);
 			}
 		}

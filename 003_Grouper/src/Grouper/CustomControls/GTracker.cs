@@ -492,6 +492,10 @@ namespace Grouper.CustomControls
 		{	
 			base.OnPaintBackground(e);
 
+			// The tracker's skin (its zone document and art) is not among the project's files, so
+			// without it only the background is drawn.
+			if(backgroundZones == null)
+				return;
 			Zone leftSide = Zone.FindZone(backgroundZones, "LeftSide");
 			Zone rightSide = Zone.FindZone(backgroundZones, "RightSide");
 			// When the control is narrower than the two fixed end caps, nothing else is drawn.
