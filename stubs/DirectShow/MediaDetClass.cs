@@ -38,7 +38,7 @@ namespace Interop.QEditLib
 				byte[] head;
 				using (FileStream file = File.OpenRead(value))
 				{
-					head = new byte[(int)Math.Min(file.Length, 65536)];
+					head = new byte[(int)Math.Min(file.Length, 262144)];
 					int read = 0;
 					while (read < head.Length)
 					{
