@@ -220,15 +220,13 @@ namespace Grouper.Network
 		}
 
 		/// <summary>
-		/// Reports a past session (started at dateStart, ended at dateEnd) as a stats report.
+		/// Reports a past session (started at dateStart, ended at dateEnd).
 		/// </summary>
 		public void ReportSession(DateTime dateStart, DateTime dateEnd, bool fCrashed)
 		{
-			StatsInfo si = new StatsInfo();
-			si.version = _settings.Version;
 			using (UsersService.UsersService us = GetUsersService())
 			{
-				us.ReportStats(dateStart, fCrashed, si);
+				us.ReportSession(dateStart, dateEnd, fCrashed);
 			}
 		}
 

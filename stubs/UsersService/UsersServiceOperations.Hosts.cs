@@ -146,5 +146,18 @@ namespace UsersServiceStub
 			_store.Save();
 			return OpResCode.OK;
 		}
+
+		[SoapOperation]
+		public OpResCode ReportSession(DateTime dateStart, DateTime dateEnd, bool fCrashed)
+		{
+			SessionRecord s = new SessionRecord();
+			s.Address = RemoteAddress != null ? RemoteAddress.ToString() : null;
+			s.Start = dateStart;
+			s.End = dateEnd;
+			s.Crashed = fCrashed;
+			D.Sessions.Add(s);
+			_store.Save();
+			return OpResCode.OK;
+		}
 	}
 }

@@ -224,8 +224,9 @@ namespace UsersServiceStub
 		public VerifyEmailResCode VerifyEmailAddress(string strEmail, bool fAdditionalEmail, out bool fAccountExists)
 		{
 			fAccountExists = false;
+			// a bad address: the code the proxy has for a request the service refuses
 			if (String.IsNullOrWhiteSpace(strEmail) || !strEmail.Contains("@"))
-				return VerifyEmailResCode.InternalServerError;
+				return VerifyEmailResCode.AbortClient;
 			fAccountExists = FindAccountByEmail(strEmail) != null;
 			EmailTokenRecord t = IssueEmailToken(strEmail);
 			_store.Save();

@@ -13,6 +13,10 @@
 //   brand/...            brand files from the data folder's brand/ folder (the overrides list)
 //   files/...            pictures uploaded through UploadUserFile / UploadGroupFile
 //   images/groupintrinsic/<n>, images/userintrinsic/<n>   the built-in pictures (BuiltinPictures.cs)
+//   settings/..., App/<page>.xsl   files placed in the data folder, else the stand-in's site/ folder (SiteFiles.cs)
+//   App/<page>.ashx      the home pages' data from the store (HomePagesData.cs)
+//   Updates_2.1.2/...    the newest update placed in the data folder's updates/ (Updates.cs)
+//   contacts/<service>.csv   address books placed in the data folder (AddressBooks.cs)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,11 +37,19 @@ namespace UsersServiceStub
 		readonly Store _store;
 		readonly UsersServiceOperations _ops;
 		readonly FileExtensionContentTypeProvider _types = new FileExtensionContentTypeProvider();
+		readonly SiteFiles _siteFiles;
+		readonly HomePagesData _homePages;
+		readonly Updates _updates;
+		readonly AddressBooks _addressBooks;
 
 		public WebSite(Store store, UsersServiceOperations ops)
 		{
 			_store = store;
 			_ops = ops;
+			_siteFiles = new SiteFiles(store);
+			_homePages = new HomePagesData(store);
+			_updates = new Updates(store);
+			_addressBooks = new AddressBooks(store);
 		}
 
 		static bool EndsWith(string strPath, string strTail)
@@ -59,6 +71,10 @@ namespace UsersServiceStub
 			{
 				int iBrand = strPath.IndexOf("/brand/", StringComparison.OrdinalIgnoreCase);
 				int iFiles = strPath.IndexOf("/files/", StringComparison.OrdinalIgnoreCase);
+				int iSettings = strPath.IndexOf("/settings/", StringComparison.OrdinalIgnoreCase);
+				int iApp = strPath.IndexOf("/App/", StringComparison.OrdinalIgnoreCase);
+				int iUpdates = strPath.IndexOf("/" + Updates.Folder, StringComparison.OrdinalIgnoreCase);
+				int iContacts = strPath.IndexOf("/contacts/", StringComparison.OrdinalIgnoreCase);
 				if (EndsWith(strPath, "/tracker/index.ashx"))
 					status = Tracker(ctx, rgbBody, out rgbOut, out strType);
 				else if (EndsWith(strPath, "/Upload/Check.ashx"))
@@ -75,6 +91,16 @@ namespace UsersServiceStub
 					strType = "image/png";
 					status = 200;
 				}
+				else if (iSettings >= 0)
+					status = _siteFiles.Serve(ctx, strPath.Substring(iSettings + 1), out rgbOut, out strType);
+				else if (iApp >= 0 && EndsWith(strPath, ".xsl"))
+					status = _siteFiles.Serve(ctx, strPath.Substring(iApp + 1), out rgbOut, out strType);
+				else if (iApp >= 0 && EndsWith(strPath, ".ashx"))
+					status = _homePages.Serve(ctx, Path.GetFileNameWithoutExtension(strPath), out rgbOut, out strType);
+				else if (iUpdates >= 0)
+					status = _updates.Serve(ctx, strPath.Substring(iUpdates + 1 + Updates.Folder.Length), out rgbOut, out strType);
+				else if (iContacts >= 0)
+					status = _addressBooks.Serve(ctx, strPath.Substring(iContacts + 10), out rgbOut, out strType);
 				else if (iBrand >= 0)
 					status = ServeFile(Path.Combine(_store.DataFolder, "brand"), strPath.Substring(iBrand + 7), out rgbOut, out strType);
 				else if (iFiles >= 0)
@@ -259,7 +285,7 @@ namespace UsersServiceStub
 					doc.XmlResolver = null;
 					try
 					{
-						doc.LoadXml(Encoding.UTF8.GetString(rgbBody));
+						doc.Load(new MemoryStream(rgbBody));
 					}
 					catch (XmlException)
 					{
@@ -299,7 +325,7 @@ namespace UsersServiceStub
 					doc.XmlResolver = null;
 					try
 					{
-						doc.LoadXml(Encoding.UTF8.GetString(rgbBody));
+						doc.Load(new MemoryStream(rgbBody));
 					}
 					catch (XmlException)
 					{

@@ -175,6 +175,7 @@ namespace BriraRex.Core
 			settings.WebSiteHostName = new Uri(PublicSiteURL).Host;
 			settings.Distro = Distro;
 			settings.UsersServiceURL = UsersServiceURL;
+			Grouper.WebClientUtils.ContactsImporter.AddressBookURL = AddressBookURL;
 			settings.BridgeLog = _bridgeLogger;
 
 			_sharingManager = new SharingManager(callback, settings);

@@ -339,6 +339,15 @@ namespace BriraRex.Core
 		}
 
 		/// <summary>
+		/// The web mail and messenger address books' address ({0}: gmail, yahoo or msn), handed to
+		/// the contacts import; by default on the web site.
+		/// </summary>
+		public string AddressBookURL
+		{
+			get { return GetSetting("AddressBookURL", PublicSiteURL + "contacts/{0}.csv"); }
+		}
+
+		/// <summary>
 		/// The port the host listens on for its peers; 0 lets the ConnectionManager choose.
 		/// </summary>
 		public int ServerPort

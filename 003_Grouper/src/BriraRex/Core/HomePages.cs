@@ -66,13 +66,15 @@ namespace BriraRex.Core {
             // generate the default load page for the web client
             HttpWebRequest wr = (HttpWebRequest)System.Net.WebRequest.Create(_strWebDataUrl);
             wr.Timeout = 30000; // 30 secs
-            HttpWebResponse webResp = (HttpWebResponse)wr.GetResponse();
-            // Any non-200 status throws. Callers get an exception instead of loading an error body
-            // as page data.
-            if ((int)webResp.StatusCode != 200) {
-                throw new ApplicationException("status code: " + webResp.StatusCode);
+            // closed once read: each open response holds one of the few connections to the site
+            using (HttpWebResponse webResp = (HttpWebResponse)wr.GetResponse()) {
+                // Any non-200 status throws. Callers get an exception instead of loading an error body
+                // as page data.
+                if ((int)webResp.StatusCode != 200) {
+                    throw new ApplicationException("status code: " + webResp.StatusCode);
+                }
+                xmlDoc.Load(webResp.GetResponseStream());
             }
-            xmlDoc.Load(webResp.GetResponseStream());
 
             // build new xml declaration
             try {
@@ -121,12 +123,13 @@ namespace BriraRex.Core {
             // generate the default load page for the web client
             HttpWebRequest wr = (HttpWebRequest)System.Net.WebRequest.Create(_strXslStyleRealUrl);
             wr.Timeout = 30000; // 30 secs
-            HttpWebResponse webResp = (HttpWebResponse)wr.GetResponse();
-            if ((int)webResp.StatusCode != 200) {
-                throw new ApplicationException("status code: " + webResp.StatusCode);
-            }
+            using (HttpWebResponse webResp = (HttpWebResponse)wr.GetResponse()) {
+                if ((int)webResp.StatusCode != 200) {
+                    throw new ApplicationException("status code: " + webResp.StatusCode);
+                }
 
-            xmlDoc.Load(webResp.GetResponseStream());
+                xmlDoc.Load(webResp.GetResponseStream());
+            }
 
             return xmlDoc;
         }

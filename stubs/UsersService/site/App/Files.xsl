@@ -1,0 +1,22 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Stand-in for the web site's App/Files.xsl: a plain stylesheet of App/Files.ashx (HomePagesData.cs) with the program's <local> part. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+	<xsl:output method="html"/>
+	<xsl:template match="/root">
+		<html><body>
+			<p>Signed in as <xsl:value-of select="local/user/@nickname"/></p>
+			<h1>My Grouper Files</h1>
+			<p><xsl:value-of select="local/stats/@downloads"/> downloading, <xsl:value-of select="local/stats/@uploads"/> uploading, <xsl:value-of select="local/stats/@finished_downloads"/> downloaded</p>
+			<ul><xsl:apply-templates select="files/file"/></ul>
+		</body></html>
+	</xsl:template>
+	<xsl:template match="group">
+		<li><xsl:value-of select="@name"/> (<xsl:value-of select="@members"/> members) <xsl:value-of select="@description"/></li>
+	</xsl:template>
+	<xsl:template match="member|user">
+		<li><xsl:value-of select="@nickname"/><xsl:text> </xsl:text><xsl:value-of select="@quote"/></li>
+	</xsl:template>
+	<xsl:template match="file">
+		<li><xsl:value-of select="@name"/></li>
+	</xsl:template>
+</xsl:stylesheet>
