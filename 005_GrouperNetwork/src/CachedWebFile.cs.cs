@@ -15,7 +15,18 @@ namespace Grouper.Network
         public CachedWebFileAsyncResult(string URL, string localFileName, TimeSpan cacheDuration, AsyncCallback callback, Object state)
             : base(callback, state)
         {
-            BeginRead(URL, localFileName, cacheDuration);
+            // Mono's HttpWebRequest goes on through the caller's SynchronizationContext: begun on
+            // the UI thread, which then waits on this result, the request would wait for the wait.
+            System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                BeginRead(URL, localFileName, cacheDuration);
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            }
         }
         void BeginRead(string URL, string localFileName, TimeSpan cacheDuration)
         {

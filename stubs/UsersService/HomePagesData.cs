@@ -147,6 +147,8 @@ namespace UsersServiceStub
 			elt.SetAttribute("description", g.Description ?? "");
 			elt.SetAttribute("members", D.Memberships.Count(m => m.GroupId == g.Id).ToString());
 			elt.SetAttribute("listed", g.Listed.ToString());
+			elt.SetAttribute("category", g.Category.ToString());
+			elt.SetAttribute("subcategory", g.SubCategory.ToString());
 			elt.SetAttribute("created", g.DateCreated.ToString("yyyy-MM-dd"));
 			return elt;
 		}
