@@ -1,9 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using BriraRex.Core;
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.Tests.Accounts;
 using Grouper.Tests.Network;
+using Grouper.WebClientUtils;
 using Xunit;
 
 namespace Grouper.Tests.Core
@@ -62,6 +69,7 @@ namespace Grouper.Tests.Core
 					Assert.NotNull(app.BrowseManager);
 					Assert.NotNull(app.IMManager);
 					Assert.Null(app.PrimaryWindow);
+					Assert.Equal("http://127.0.0.1:1/contacts/{0}.csv", ContactsImporter.AddressBookURL);
 				}
 				finally
 				{
@@ -102,6 +110,78 @@ namespace Grouper.Tests.Core
 				{
 					app.Shutdown();
 				}
+			}
+		}
+
+		[Fact]
+		public void HomePageIsServedAgainAndAgainFromTheSitesData()
+		{
+			HttpListener site = new HttpListener();
+			int port = SoapListener.FreePort();
+			site.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			site.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext ctx = site.GetContext();
+						byte[] rgb = Encoding.UTF8.GetBytes("<root><local/><note>from the site</note></root>");
+						ctx.Response.ContentLength64 = rgb.Length;
+						ctx.Response.OutputStream.Write(rgb, 0, rgb.Length);
+						ctx.Response.Close();
+					}
+				}
+				catch (Exception)
+				{
+					// the listener was closed
+				}
+			}) { IsBackground = true }.Start();
+			using (SoapListener server = new SoapListener(Answer))
+			{
+				// a port of its own: other programs on this machine may listen on the default one
+				App app = new App(new string[] { "-test", "-data", _dir, "-service", server.Url, "-site", "http://127.0.0.1:" + port + "/" });
+				app.SetSetting("ServerPort", SoapListener.FreePort().ToString());
+				Assert.Equal(0, app.Start());
+				try
+				{
+					User user;
+					UserEmailsInfo uei;
+					short nMaxGroups, nMaxMembers;
+					app.ConnManager.LoginAccount("ann@example.com", "hash", out user, out uei, out nMaxGroups, out nMaxMembers);
+					app.OnLoginSucceeded(user, "ann@example.com", false, true, "hash", null);
+					Pages.HomePages.PurgeAllPages();
+					string url = Pages.HomePages.GetHomePage(user.ID).GetXmlDataFile();
+					for (int i = 0; i < 3; i++)
+						Assert.Contains("from the site", new WebClient().DownloadString(url));
+				}
+				finally
+				{
+					app.SetSetting("ServerPort", null);
+					app.Shutdown();
+					site.Close();
+				}
+			}
+		}
+
+		[Fact]
+		public void SiteCategoriesAreReadFromTheWindowsThread()
+		{
+			using (UsersServiceFixture site = new UsersServiceFixture())
+			{
+				new App(new string[] { "-test", "-data", _dir, "-site", site.Url.Replace("PriterenWebService/UsersService.asmx", "") });
+				string path = Path.Combine(_dir, "categories.xml");
+				GroupCategories cats = null;
+				Thread t = new Thread(() =>
+				{
+					SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+					new CategoryUpdater(path);
+					cats = new GroupCategories(path);
+				});
+				t.Start();
+				t.Join();
+				Assert.Contains("Genealogy", cats.GetSubCats(cats.MainCats.First()).Select(c => c.Name));
 			}
 		}
 

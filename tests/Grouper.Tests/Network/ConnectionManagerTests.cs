@@ -101,6 +101,24 @@ namespace Grouper.Tests.Network
 			SendFromFirstToSecond(new bool[] { false, false, true });
 		}
 
+		[Fact]
+		public void PastSessionIsReportedWithItsEnd()
+		{
+			string asked = null;
+			using (SoapListener server = new SoapListener((action, body) =>
+			{
+				asked = action + body;
+				return "<" + action + "Result>OK</" + action + "Result>";
+			}))
+			{
+				ConnectionManager.Settings settings = new ConnectionManager.Settings();
+				settings.UsersServiceURL = server.Url;
+				new ConnectionManager(new Callback(), settings).ReportSession(new DateTime(2026, 1, 2, 3, 0, 0), new DateTime(2026, 1, 2, 4, 30, 0), true);
+			}
+			Assert.StartsWith("ReportSession", asked);
+			Assert.Contains(">2026-01-02T04:30:00<", asked);
+		}
+
 		private class Callback : IConnectionManagerCallback
 		{
 			public readonly ManualResetEvent HostOnline = new ManualResetEvent(false);
