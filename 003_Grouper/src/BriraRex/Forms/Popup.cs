@@ -56,66 +56,30 @@ namespace BriraRex.Forms
 		}
 
 		/// <summary>
-		/// Starts a new thread and initializes the PopupFormManager object
+		/// Makes the popup window on this thread, the main window's, and initializes the
+		/// PopupFormManager object
 		/// </summary>
 		public void Initialize()
 		{
-			// Create thread
-			Thread t = new Thread(new ThreadStart(PopupFormManager.ThreadProc));
-			// Background thread so it does not keep the process alive; STA is required for Windows
-			// Forms on that thread.
-			t.IsBackground = true;
-			t.ApartmentState = ApartmentState.STA;
-			t.Priority = ThreadPriority.AboveNormal;
-			// Create and associate parameter block
+			// Under Mono the popup has no thread of its own: a second thread running a message loop
+			// reads the X connection the two threads share and takes events the main thread waits
+			// for (XplatUIX11.ScrollWindow waits for its GraphicsExpose), which then hangs.
 			ppb = new PopupParameterBlock();
-			t.Name = ppb.ThreadID = Guid.NewGuid().ToString();
-			ThreadParameterBlock.Add(ppb.ThreadID, ppb);
-			// Start thread
-			t.Start();
-			// Wait for thread to signal us before continuing
-			ppb.AutoResetEvent.WaitOne();
-			ThreadParameterBlock.Remove(ppb.ThreadID);
-
-			// The queue is created only after the popup thread is ready; until then QueuePopup
-			// returns null and PumpQueue does nothing.
-			popupQueue = new System.Collections.ArrayList();
-			idleThread = Thread.CurrentThread;
-			Application.Idle += new EventHandler(this.Application_Idle);
-		}
-
-		/// <summary>
-		/// This is the thread procedure that the popup window will run on
-		/// We run on a separate thread so that we stay awake all the time.
-		/// </summary>
-		static void ThreadProc()
-		{
-			// The parameter block is found through the thread's registration under its name, so
-			// the Add must come before Start and the Remove after the wait.
-			PopupParameterBlock ppb = ThreadParameterBlock.GetParameterBlock() as PopupParameterBlock;
-
-			// Create Popup object and pump message loop
 			ppb.Popup = new Popup();
-			// Forces handle creation on this thread so later Invoke calls marshal to this message
+			// Forces handle creation on this thread so later Invoke calls marshal to its message
 			// loop.
 			ppb.Popup.CreateControl();
 			using ( Graphics gx = Graphics.FromHwnd(ppb.Popup.Handle) )
 				gx.ResetClip();
+			// The first show, which the popup turns into a hide, as Application.Run gave it on the
+			// popup's own thread.
+			ppb.Popup.Show();
 
-			if ( !ppb.Popup.IsHandleCreated )
-				Thread.Sleep(1);
-
-			ppb.AutoResetEvent.Set();
-
-			try
-			{
-				// This thread's message loop runs the popup until it exits; exceptions are
-				// swallowed so a failure does not take down the process.
-				Application.Run(new ApplicationContext(ppb.Popup));
-			}
-			catch(Exception)
-			{
-			}
+			// The queue is created only after the popup is ready; until then QueuePopup returns
+			// null and PumpQueue does nothing.
+			popupQueue = new System.Collections.ArrayList();
+			idleThread = Thread.CurrentThread;
+			Application.Idle += new EventHandler(this.Application_Idle);
 		}
 
 		/// <summary>
@@ -125,8 +89,7 @@ namespace BriraRex.Forms
 		private void Application_Idle(object sender, EventArgs e)
 		{
 			// Windows raises Idle only on the thread that subscribed; Mono raises it on every
-			// thread's loop, and the popup thread must not wait here for the lock that the pumping
-			// thread holds while it Invokes the popup.
+			// thread's loop.
 			if (Thread.CurrentThread != idleThread)
 				return;
 			this.PumpQueue();
@@ -142,7 +105,9 @@ namespace BriraRex.Forms
 				if (popupQueue == null || popupQueue.Count == 0)
 					return;
 
-				if (ppb == null || ppb.Popup == null || ppb.Popup.Visible)
+				// Only the popup's thread starts a popup (a request queued on another thread waits
+				// for its Idle), so no thread holds the lock while it waits on the popup's thread.
+				if (ppb == null || ppb.Popup == null || ppb.Popup.Visible || ppb.Popup.InvokeRequired)
 					return;
 
 				// Scans in priority order and shows the first request whose NotBefore has passed;
@@ -732,8 +697,8 @@ namespace BriraRex.Forms
 		/// </summary>
 		public void CancelPopup()
 		{
-			// Trigger animate out
-			this.Invoke(new Popup.CancelPopupDelegate(this.CancelPopupInternal));
+			// Trigger animate out; not waited for, as the caller holds the manager's lock
+			this.BeginInvoke(new Popup.CancelPopupDelegate(this.CancelPopupInternal));
 		}
 
 		/// <summary>
@@ -834,7 +799,7 @@ namespace BriraRex.Forms
 
 			// SW_SHOWNOACTIVATE displays the popup without taking focus from the window the user
 			// is working in.
-			Popup.ShowWindow(this.Handle, SW_SHOWNOACTIVATE);
+			Win32NameSpace.W32.ShowWindow(this.Handle, SW_SHOWNOACTIVATE);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Windows.Forms;
 
 namespace Win32NameSpace
 {
@@ -125,8 +126,25 @@ namespace Win32NameSpace
 		[DllImport("user32.dll")]
 		public static extern bool SetForegroundWindow(IntPtr hWnd);
 
-		[DllImport("user32.dll")]
-		public static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+		/// <summary>
+		/// user32's ShowWindow for the program's own windows, which under Mono are not native
+		/// windows the Win32 stand-in could show: the window is shown here. Mono's Form gives the
+		/// keyboard focus to each form it shows; for SW_SHOWNOACTIVATE the window is disabled while
+		/// it is shown, so it takes none.
+		/// </summary>
+		public static bool ShowWindow(IntPtr hWnd, int nCmdShow)
+		{
+			Control c = Control.FromHandle(hWnd);
+			if (c == null)
+				return false;
+			bool fWasVisible = c.Visible;
+			bool fEnabled = c.Enabled;
+			if (nCmdShow == SW_SHOWNOACTIVATE)
+				c.Enabled = false;
+			c.Visible = true;
+			c.Enabled = fEnabled;
+			return fWasVisible;
+		}
 
 		[DllImport("user32.dll")]
 		public static extern bool IsWindowVisible(IntPtr hWnd);
