@@ -15,6 +15,7 @@ SIZES = {
 	'EbtnLocal32.png': (32, 32), 'EbtnRemote32.png': (32, 32), 'EbtnRemote32Offline.png': (32, 32),
 	'FrameMainWindow24.png': (24, 24), 'FrameMainWindow24Jalvetra.png': (24, 24),
 	'Avatar100Mem05.png': (100, 100), 'Avatar100Mem06.png': (100, 100),
+	'PUbckgrnd.png': (300, 90),  # the alert's background, drawn whole (PaintSimple) under its 300x90 window
 }
 
 def png(path, w, h):
