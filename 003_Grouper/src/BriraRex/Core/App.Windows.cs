@@ -14,6 +14,7 @@ namespace BriraRex.Core
 	public partial class App
 	{
 		private GMain _primaryWindow = null;
+		private BriraRex.Controls.NotifyIconEx _notifyIcon = null;
 
 		public GMain PrimaryWindow
 		{
@@ -38,6 +39,13 @@ namespace BriraRex.Core
 			GrouperMain main = new GrouperMain();
 			_primaryWindow = main.gmain;
 
+			// The tray icon is there from the start: its menu signs in, shows the main window and
+			// runs the music player.
+			_notifyIcon = new BriraRex.Controls.NotifyIconEx();
+			_notifyIcon.Text = "Grouper";
+			_notifyIcon.Icon = Icon;
+			_notifyIcon.Visible = true;
+
 			bool fLoggedIn = TryAutoLogin();
 			CloseSplash();
 
@@ -48,6 +56,9 @@ namespace BriraRex.Core
 				main.Dispose();
 				return;
 			}
+			// The player takes a playlist given on the command line when it is made.
+			if (_strCmdLinePlaylistFile != null)
+				Commands.ShowMediaPlayer(System.Drawing.Rectangle.Empty);
 
 			if (_fMinimized)
 				main.WindowState = FormWindowState.Minimized;

@@ -219,6 +219,8 @@ namespace BriraRex.Core
 
 			ShutdownManagers();
 
+			if (_notifyIcon != null)
+				_notifyIcon.Dispose();
 			if (_invokeForm != null && !_invokeForm.IsDisposed)
 				_invokeForm.Dispose();
 			Application.ExitThread();

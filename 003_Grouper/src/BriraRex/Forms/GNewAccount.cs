@@ -227,9 +227,9 @@ namespace BriraRex.Forms
             this.grouperBox1.Controls.Add(this.textRegion3);
             this.grouperBox1.Controls.Add(this.textRegion2);
             this.grouperBox1.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel, ((byte)(0)));
-            this.grouperBox1.Location = new System.Drawing.Point(12, 12);
+            this.grouperBox1.Location = new System.Drawing.Point(12, 24);
             this.grouperBox1.Name = "grouperBox1";
-            this.grouperBox1.Size = new System.Drawing.Size(316, 308);
+            this.grouperBox1.Size = new System.Drawing.Size(316, 296);
             this.grouperBox1.TabIndex = 0;
             this.grouperBox1.Text = "Create a New Grouper Account";
             // 

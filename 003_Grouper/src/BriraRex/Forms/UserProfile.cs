@@ -254,7 +254,7 @@ namespace BriraRex.Forms
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
 			base.OnClosing (e);
-			if ( e.Cancel )
+			if ( e.Cancel || DialogResult != DialogResult.OK )
 				return;
 
 			((this.gScrollable1.ManagedControl as FullProfileControl)).OnClosing(e, this.featureCheck.Checked);

@@ -169,6 +169,12 @@ namespace BriraRex.Player
 			App.AppInstance.HostOnlineStatusChangedEvent += new BriraRex.Core.HostOnlineStatusChangedEventHandler( AppInstance_HostOnlineStatusChangedEvent ) ;
 			App.AppInstance.LocalUserLoginEvent += new App.LocalUserLoginEventHandler( app_LocalUserLoginEvent ) ;
 			App.AppInstance.StreamFailureEvent += new App.StreamFailureEventHandler( AppInstance_StreamFailureEvent ) ;
+
+			// A player made after the sign-in takes the signed-in user's playlist at once.
+			if( App.AppInstance.CurrentUser != null )
+			{
+				app_LocalUserLoginEvent( null, new App.LocalUserLoginEventArgs( App.AppInstance.CurrentUser, true, false ) ) ;
+			}
 		}
 		
 		

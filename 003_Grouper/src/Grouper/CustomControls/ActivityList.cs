@@ -260,6 +260,7 @@ namespace Grouper.CustomControls
 					
 					Persist(args.User);
 					OnClearAllItems(this, System.EventArgs.Empty);
+					App.AppInstance.PrimaryWindow.View.ActivityHistoryPanel.Clear();
 					if(App.AppInstance.CurrentUserSetting != null)
 					{
 						App.AppInstance.CurrentUserSetting.ActivityHistoryListState = App.AppInstance.PrimaryWindow.View.ActivityHistoryPanel.GetStateString();

@@ -69,6 +69,8 @@ namespace Grouper.CustomControls
 			guiNavUp.ElementClicked += new GUIElement.ClickDelegate(OnNavUpClicked);
 			list.ActivateItems += new GList.GList_ActivationDelegate(OnListActivated);
 			list.CustomComparer = new FoldersFirstComparer();
+			OnNewQuickItems += new NewQuickItemsDelegate(OnLocationItems);
+			locationDropDown.OnSelectionChanged += new GCombo.OnSelectionChangedDelegate(OnLocationSelected);
 		}
 
 		#region Properties
@@ -405,6 +407,30 @@ namespace Grouper.CustomControls
 			}
 			if (OnNewQuickItems != null)
 				OnNewQuickItems(quick);
+		}
+
+		/// <summary>
+		/// The Look in list holds the quick places, the current folder selected and its path shown;
+		/// picking one browses there.
+		/// </summary>
+		private void OnLocationItems(ArrayList newItems)
+		{
+			locationDropDown.Items.Clear();
+			foreach (GQuickItem qi in newItems)
+			{
+				GItem gi = new GItem(qi.folder.Title, qi);
+				locationDropDown.AddItem(gi);
+				if (string.Compare((qi.folder as Shell32.Folder2).Self.Path, currentPath, true) == 0)
+					locationDropDown.List.SelectItem(gi);
+			}
+			locationDropDown.Text = currentPath;
+		}
+
+		private void OnLocationSelected(GItem item)
+		{
+			GQuickItem qi = item != null ? item.Tag as GQuickItem : null;
+			if (qi != null)
+				BrowseToFolder(qi.folder);
 		}
 
 		private void OnNavUpClicked(object sender, EventArgs e)

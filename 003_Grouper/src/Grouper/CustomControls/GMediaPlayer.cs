@@ -44,6 +44,7 @@ namespace Grouper.CustomControls
          DockPadding.All = 0;
 
          InitializeComponent();
+         pc.Init();
          ShowInTaskbar = true;
          NCM.ShowMinMax = true;
       }

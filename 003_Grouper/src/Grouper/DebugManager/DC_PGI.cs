@@ -31,9 +31,9 @@ namespace Grouper.DebugManager
 
         public string Execute(string[] args)
         {
-            Group grp = App.AppInstance.PrimaryWindow.SharePanel.SelectedGroup;
+            Group grp = App.AppInstance.PrimaryWindow.View.GroupHomePage.GlogViewer.Group;
 
-            // The target group is read from the share panel's current selection, and nothing is
+            // The target group is the one whose home page (glog) was shown last, and nothing is
             // posted without one.
             if (grp == null)
                 return ("No group selected.");
@@ -86,9 +86,9 @@ namespace Grouper.DebugManager
                             App.AppInstance.ConnManager.ServerTime,
                             null);
 
-                        // The item goes through the group members panel's event, the same path a
+                        // The item goes through the glog viewer's new thread path, the same path a
                         // newly created thread takes.
-                        App.AppInstance.PrimaryWindow.SharePanel.Browser.GroupMembersPanel.FireNewGlogThreadCreated(gi);
+                        App.AppInstance.PrimaryWindow.View.GroupHomePage.GlogViewer.FireNewThreadCreated(gi);
 
                         // want to make sure they all get different system times
                         Thread.Sleep(11);
