@@ -24,7 +24,7 @@ namespace Grouper.Tests.Media
 			try { Directory.Delete(_dir, true); } catch { }
 		}
 
-		static T Find<T>(Control parent) where T : Control
+		internal static T Find<T>(Control parent) where T : Control
 		{
 			foreach (Control c in parent.Controls)
 			{
@@ -39,7 +39,7 @@ namespace Grouper.Tests.Media
 
 		// Files dropped on the playlist as Explorer drops them (FileDrop); the list raises its
 		// DragDrop event as WinForms does on a drop.
-		static void Drop(GList list, string[] files)
+		internal static void Drop(GList list, string[] files)
 		{
 			DataObject data = new DataObject(DataFormats.FileDrop, files);
 			DragEventArgs e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);

@@ -67,6 +67,20 @@ namespace Grouper.Tests.Shell
 		}
 
 		[Fact]
+		public void TheLookInListHoldsTheFolderWithItsParentsAndBrowsesToTheOnePicked()
+		{
+			using (GLocalBrowser browser = new GLocalBrowser())
+			{
+				browser.BrowseTo(Path.Combine(_dir, "sub"));
+				GCombo lookIn = (GCombo) browser.Controls[0];
+				int n = lookIn.Items.Count;
+				Assert.Equal("sub", lookIn.Items[n - 1].Text);
+				lookIn.SelectedIndex = n - 2;
+				Assert.Equal(_dir, browser.CurrentPath);
+			}
+		}
+
+		[Fact]
 		public void AShortcutMadeAsTheDownloadsShortcutIsListedAsALinkToItsFolder()
 		{
 			string lnk = Path.Combine(_dir, "Grouper Downloaded Files.lnk");

@@ -337,7 +337,7 @@ namespace BriraRex.Core
 
 		public bool CanPlay()
 		{
-			return GMediaPlayer.Exists && !GMediaPlayer.MediaPlayer.CanPlay();
+			return GMediaPlayer.Exists && GMediaPlayer.MediaPlayer.CanPlay();
 		}
 
 		public bool IsMusicPlaying()
