@@ -410,8 +410,8 @@ namespace Grouper.CustomControls
 		}
 
 		/// <summary>
-		/// The Look in list holds the quick places, the current folder selected and its path shown;
-		/// picking one browses there.
+		/// The Look in list holds the quick places with the current folder selected; picking one
+		/// browses there.
 		/// </summary>
 		private void OnLocationItems(ArrayList newItems)
 		{
@@ -423,7 +423,6 @@ namespace Grouper.CustomControls
 				if (string.Compare((qi.folder as Shell32.Folder2).Self.Path, currentPath, true) == 0)
 					locationDropDown.List.SelectItem(gi);
 			}
-			locationDropDown.Text = currentPath;
 		}
 
 		private void OnLocationSelected(GItem item)
