@@ -81,7 +81,61 @@ namespace BriraRex.Core
 			using (OptionsDialog dlg = new OptionsDialog(_app, _app.CurrentUser, _app.CurrentUserSetting, _app.HostSettings))
 			{
 				dlg.ShowTab(tab);
-				ShowDialog(dlg);
+				if (ShowDialog(dlg) == DialogResult.OK)
+					ApplyOptions(dlg);
+			}
+		}
+
+		/// <summary>
+		/// Keeps what OK closed the options with: each page's changes go to the host's and the
+		/// user's settings (saved), the auto start to the registry, the e-mail settings to the service.
+		/// </summary>
+		private void ApplyOptions(OptionsDialog dlg)
+		{
+			HostSettings hs = dlg.HostSettings;
+			UserSettings us = dlg.UserSettings;
+			if (dlg.OptionsControl.OptionsChanged())
+				dlg.OptionsControl.UpdateUserSettings();
+
+			ConnectionControl cc = dlg.ConnectionControl;
+			if (cc.AutoStartChanged())
+				SetAutoStartOptionCommand(cc.AutoStart);
+			if (cc.UserSettingsChanged())
+			{
+				us.TransfersSwitch = cc.TransfersSwitch;
+				us.TimeStampChat = cc.TimeStampChat;
+				us.ShowDistributedUploads = cc.ShowDistributedUploads;
+				us.SearchMyMusic = cc.SearchMyMusic;
+				us.Persist();
+			}
+			bool fHostChanged = cc.HostSettingsChanged() || dlg.UploadControl.HostSettingsChanged();
+			if (cc.HostSettingsChanged())
+			{
+				hs.PortListen = int.Parse(cc.PortNumber);
+				hs.ReportStats = cc.ReportStats;
+				hs.AutoLogin = cc.AutoLogin;
+				hs.AutoConfigFirewall = cc.AutoConfigXPSP2Firewall;
+			}
+			if (dlg.UploadControl.HostSettingsChanged())
+			{
+				hs.UpstreamConnection = dlg.UploadControl.ConnectionType;
+				hs.UpstreamConnectionSpeed = dlg.UploadControl.ConnectionSpeed();
+				hs.UpstreamConnectionAllocation = dlg.UploadControl.ConnectionAllocation;
+			}
+			if (fHostChanged)
+				hs.Persist();
+			if (dlg.DownloadControl.OptionsChanged())
+			{
+				dlg.DownloadControl.UpdateHostSettings();
+				us.Persist();
+			}
+
+			if (dlg.EmailControl.ProfileChanged())
+			{
+				dlg.EmailControl.UpdateEmailSettings();
+				OpResCode res = _app.ConnManager.UpdateUserProfile(dlg.User, _app.CurrUserPwordHash, dlg.User.GetUserInfo(), _app.CurrentEmail);
+				if (res != OpResCode.OK)
+					App.StatusText("Your e-mail settings could not be saved (" + res + ").", PopupFlags.ProfileChanges);
 			}
 		}
 
@@ -94,10 +148,21 @@ namespace BriraRex.Core
 			dlg.Show();
 		}
 
+		/// <summary>
+		/// The user's feedback, sent to the service's client feedback mail bin.
+		/// </summary>
 		public void FeedbackCommand()
 		{
-			// FeedbackForm is the sharing wait screen's abstract base: feedback goes through the site.
-			BrowseSiteCommand("support/feedback.aspx");
+			using (GFeedbackDialog dlg = new GFeedbackDialog())
+			{
+				if (ShowDialog(dlg) != DialogResult.OK)
+					return;
+				User user = _app.CurrentUser;
+				if (_app.ConnManager.NewFeedback(user.ID, _app.CurrentEmail, user.FirstName + " " + user.LastName, dlg.Subject, dlg.Feedback, TargetMailBin.ClientFeedback))
+					App.StatusText("Thank you: your feedback has been sent.", PopupFlags.DoNotTrack);
+				else
+					App.StatusText("Your feedback could not be sent. Please try again later.", PopupFlags.DoNotTrack);
+			}
 		}
 
 		/// <summary>
@@ -218,16 +283,29 @@ namespace BriraRex.Core
 		public void CheckForInvitesCommand()
 		{
 			_app.InviteManager.CheckServerInvites(false);
+			RunInvitesDialog();
 		}
 
 		/// <summary>
-		/// Shows each pending invitation in turn.
+		/// Shows each pending invitation in turn, then each request to invite someone to a group
+		/// the user leads.
 		/// </summary>
 		public void RunInvitesDialog()
 		{
+			// The housekeeping thread runs it after its check: the screens open on the start thread.
+			if (_app.InvokeForm != null && _app.InvokeForm.InvokeRequired)
+			{
+				_app.InvokeForm.Invoke(new MethodInvoker(RunInvitesDialog));
+				return;
+			}
 			foreach (InviteInfo info in new ArrayList(_app.InviteManager.Invites))
 			{
 				if (!_app.InviteManager.ShowInviteDetails(info))
+					return;
+			}
+			foreach (InviteRequestInfo info in new ArrayList(_app.InviteManager.InviteRequests))
+			{
+				if (!_app.InviteManager.ShowRequestDetails(info))
 					break;
 			}
 		}

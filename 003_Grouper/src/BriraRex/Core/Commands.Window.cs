@@ -31,7 +31,12 @@ namespace BriraRex.Core
 		public void LoginCommand(LoginType type)
 		{
 			if (_app.CurrentUser != null)
+			{
+				// Signed in already: a manual sign-in is a switch to another user.
+				if ((type & LoginType.AttemptManualLogin) != 0)
+					LogoffCommand(true);
 				return;
+			}
 			if ((type & LoginType.AttemptAutoLogin) != 0 && _app.TryAutoLogin())
 			{
 				if (_app.PrimaryWindow != null)

@@ -116,7 +116,7 @@ namespace BriraRex.Forms
         /// </summary>
         public bool ProfileChanged()
         {
-            return (GetFlags() != this._optionsDialog.User.EmailSettings);
+            return (GetFlags() != (this._optionsDialog.User.EmailSettings & ~EmailFlags.Valid));
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace BriraRex.Forms
         /// </summary>
         public void UpdateEmailSettings()
         {
-            this._optionsDialog.User.EmailSettings = GetFlags();
+            this._optionsDialog.User.EmailSettings = GetFlags() | (this._optionsDialog.User.EmailSettings & EmailFlags.Valid);
         }
 
         protected override void Dispose( bool disposing )

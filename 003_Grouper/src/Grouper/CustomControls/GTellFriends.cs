@@ -5,14 +5,15 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using BriraRex.Core;
+using Grouper.Network.UsersService;
 using Grouper.Sharing;
 
 namespace Grouper.CustomControls
 {
 	/// <summary>
 	/// Tells friends about shared public media: lists the items with their links, takes the
-	/// friends' addresses and a note, and opens a new message in the user's mail program. After
-	/// new shares it can be turned off for the future.
+	/// friends' addresses and a note, and has the users service mail them. After new shares it
+	/// can be turned off for the future.
 	/// </summary>
 	public class GTellFriends : GButtonDialog
 	{
@@ -53,16 +54,6 @@ namespace Grouper.CustomControls
 			return sb.ToString();
 		}
 
-		/// <summary>
-		/// The mailto: link that opens the message in the mail program.
-		/// </summary>
-		public string MailtoLink()
-		{
-			return "mailto:" + Uri.EscapeDataString(toBox.Text.Trim()).Replace("%2C", ",").Replace("%40", "@")
-				+ "?subject=" + Uri.EscapeDataString("Have a look at what I share on Grouper")
-				+ "&body=" + Uri.EscapeDataString(messageBox.Text);
-		}
-
 		protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
 		{
 			base.OnClosing(e);
@@ -76,13 +67,25 @@ namespace Grouper.CustomControls
 				e.Cancel = true;
 				return;
 			}
+			ArrayList fileIds = new ArrayList();
+			foreach (object o in items)
+			{
+				if (o is IBrowseItem)
+					fileIds.Add((int) ((IBrowseItem) o).ID.ID);
+			}
+			GroupOpResCode res;
 			try
 			{
-				Process.Start(MailtoLink());
+				res = App.AppInstance.ConnManager.ConnectionManager.TellFriends(App.AppInstance.CurrentUser.ID, App.AppInstance.CurrUserPwordHash,
+					"Have a look at what I share on Grouper", messageBox.Text, toBox.Text.Split(',', ';'), (int[]) fileIds.ToArray(typeof(int)));
 			}
 			catch (Exception)
 			{
-				EWM.ShowWarning("No mail program could be started.", "Tell Your Friends");
+				res = GroupOpResCode.NetworkError;
+			}
+			if (res != GroupOpResCode.OK)
+			{
+				EWM.ShowWarning("Your message could not be sent (" + res + ").", "Tell Your Friends");
 				e.Cancel = true;
 			}
 		}
