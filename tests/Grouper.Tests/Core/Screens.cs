@@ -1,0 +1,217 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Windows.Forms;
+using BriraRex.Core;
+using BriraRex.Forms;
+using Grouper.CustomControls;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+
+namespace Grouper.Tests.Core
+{
+	/// <summary>
+	/// The program (App, as Main starts it) in an application domain of its own, run by the
+	/// main window's commands on the caller's thread; each screen a command opens is answered
+	/// when it shows, as a user would. The domain is given an entry assembly (a program that
+	/// does nothing) because the screens build their pages only outside a designer, which they
+	/// tell by it (GForm.DesignMode).
+	/// </summary>
+	public sealed class Screens : MarshalByRefObject
+	{
+		private App _app;
+		private Hashtable _users = new Hashtable();
+
+		public static Screens Create(string strServiceUrl, string strFolder)
+		{
+			Screens screens = Grouper.Tests.PeerToPeer.Peer.InDomain<Screens>("screens");
+			screens.Start(strServiceUrl, strFolder);
+			return screens;
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		private void Start(string strServiceUrl, string strFolder)
+		{
+			string strHost = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScreensHost.exe");
+			if (!File.Exists(strHost))
+			{
+				AssemblyBuilder ab = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ScreensHost"), AssemblyBuilderAccess.Save, AppDomain.CurrentDomain.BaseDirectory);
+				TypeBuilder tb = ab.DefineDynamicModule("ScreensHost", "ScreensHost.exe").DefineType("Host");
+				MethodBuilder main = tb.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+				main.GetILGenerator().Emit(OpCodes.Ret);
+				tb.CreateType();
+				ab.SetEntryPoint(main);
+				ab.Save("ScreensHost.exe");
+			}
+			AppDomain.CurrentDomain.ExecuteAssembly(strHost);
+			_app = new App(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", "http://127.0.0.1:1/" });
+			if (_app.Start() != 0)
+				throw new InvalidOperationException("App.Start");
+		}
+
+		public void Stop()
+		{
+			_app.Shutdown();
+		}
+
+		/// <summary>
+		/// Makes the account with the mailed code and signs it in, as the new account screen does.
+		/// </summary>
+		public void SignUp(string strEmail, Guid idToken)
+		{
+			AccountCreationInfo info = new AccountCreationInfo();
+			info.Nickname = strEmail.Substring(0, strEmail.IndexOf('@'));
+			info.PwordHash = "H" + strEmail;
+			info.IdToken = idToken;
+			User user;
+			int nInvites;
+			if (_app.ConnManager.CreateAccount(info, out user, out nInvites) != CreateAccountResCode.OK)
+				throw new InvalidOperationException("account not made");
+			_users[strEmail] = user;
+			SignIn(strEmail);
+		}
+
+		public void SignIn(string strEmail)
+		{
+			_app.Logoff();
+			_app.OnLoginSucceeded((User)_users[strEmail], strEmail, false, false, "H" + strEmail, null);
+		}
+
+		public int NewGroup(string strName)
+		{
+			Group group;
+			_app.ConnManager.CreateGroup(_app.CurrentUser, _app.CurrUserPwordHash, strName, "", false, out group);
+			return group.ID.Value;
+		}
+
+		public GroupOpResCode Invite(int idGroup, string strEmail)
+		{
+			return _app.ConnManager.Invite(_app.CurrentUser, _app.CurrUserPwordHash, new GroupID(idGroup), new string[] { strEmail }, "Come along", "Walks");
+		}
+
+		public CreateMembershipResCode Join(Guid idInvite)
+		{
+			Group group;
+			return _app.ConnManager.InvitationResponse(idInvite, _app.CurrentUser, _app.CurrUserPwordHash, true, out group);
+		}
+
+		// Answers the first screen of type T that shows.
+		private static void Answer<T>(Action<T> answer) where T : Form
+		{
+			EventHandler idle = null;
+			idle = delegate
+			{
+				T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+				if (dlg == null)
+					return;
+				Application.Idle -= idle;
+				answer(dlg);
+			};
+			Application.Idle += idle;
+		}
+
+		private static void Check(Control dlg, string strName, bool fChecked)
+		{
+			((CheckBox)dlg.Controls.Find(strName, true)[0]).Checked = fChecked;
+		}
+
+		/// <summary>
+		/// Tools > Options: time stamps off (Advanced), contacts' status alerts on (Alerts), group
+		/// mini-mails off (Email), then OK. Gives the user's settings as the program then holds
+		/// them: the time stamp setting, the saved user.xml, the alert flags, the e-mail flags.
+		/// </summary>
+		public string Options()
+		{
+			Answer<OptionsDialog>(dlg =>
+			{
+				Check(dlg, "timestampCheckbox", false);
+				Check(dlg, "contactsStatusCheckbox", true);
+				Check(dlg, "groupTextCheckbox", false);
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.ShowOptionsCommand();
+			return _app.CurrentUserSetting.TimeStampChat + " " + File.ReadAllText(_app.CurrentUserSetting.SettingsFileName).Contains("TimeStampChat=\"False\"")
+				+ " " + (int)_app.CurrentUserSetting.PopupSettings + " " + (int)_app.CurrentUser.EmailSettings;
+		}
+
+		/// <summary>
+		/// File > Sign in as Another User, cancelled: whether the sign-in screen showed with the
+		/// user signed off.
+		/// </summary>
+		public bool SignInAsAnotherUser()
+		{
+			bool fSignedOff = false;
+			Answer<GLoginDialog>(dlg =>
+			{
+				fSignedOff = _app.CurrentUser == null;
+				dlg.DialogResult = DialogResult.Cancel;
+			});
+			_app.Commands.LoginCommand(LoginType.AttemptManualLogin);
+			return fSignedOff && _app.CurrentUser == null;
+		}
+
+		/// <summary>
+		/// View > Incoming Invitations: the group of the invitation shown (declined there), and
+		/// how many are left.
+		/// </summary>
+		public string IncomingInvitations()
+		{
+			string strShown = null;
+			Answer<InviteDetailsDialog>(dlg =>
+			{
+				strShown = dlg.Controls.Find("groupName", true)[0].Text;
+				dlg.DialogResult = DialogResult.No;
+			});
+			_app.Commands.CheckForInvitesCommand();
+			return strShown + " " + _app.InviteManager.Invites.Count;
+		}
+
+		/// <summary>
+		/// View > Incoming Invitations as a leader: the request shown is accepted; gives how many
+		/// requests are left.
+		/// </summary>
+		public int AcceptInvitationRequests()
+		{
+			Answer<InviteRequestDetailsForm>(dlg => dlg.DialogResult = DialogResult.Yes);
+			_app.Commands.CheckForInvitesCommand();
+			return _app.InviteManager.InviteRequests.Count;
+		}
+
+		/// <summary>
+		/// Help > Feedback with the subject and text given, Send.
+		/// </summary>
+		public void Feedback(string strSubject, string strText)
+		{
+			Answer<GFeedbackDialog>(dlg =>
+			{
+				dlg.Controls.OfType<TextBox>().First().Text = strSubject;
+				dlg.Controls.OfType<TextBox>().Last().Text = strText;
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.FeedbackCommand();
+		}
+
+		/// <summary>
+		/// Tell Your Friends, Send to the addresses given.
+		/// </summary>
+		public DialogResult TellFriends(string strTo)
+		{
+			using (GTellFriends dlg = new GTellFriends(new ArrayList(), false))
+			{
+				Answer<GTellFriends>(d =>
+				{
+					d.Controls.OfType<TextBox>().First().Text = strTo;
+					d.DialogResult = DialogResult.OK;
+				});
+				return dlg.ShowDialog();
+			}
+		}
+	}
+}
