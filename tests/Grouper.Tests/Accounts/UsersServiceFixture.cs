@@ -69,10 +69,16 @@ namespace Grouper.Tests.Accounts
 		}
 
 		// The last code of the given kind that the stand-in mailed to the address.
+		// The output is read as it comes, so the mail may land just after the call returned.
 		public Guid MailedCode(string email, string kind)
 		{
-			MatchCollection mails = Regex.Matches(Log, "MAIL to <" + Regex.Escape(email) + ">[^\n]*\n(?:    [^\n]*\n)*?    [^\n]*" + kind + " code: ([0-9a-f]{32})");
-			return new Guid(mails[mails.Count - 1].Groups[1].Value);
+			for (int i = 0; ; i++)
+			{
+				MatchCollection mails = Regex.Matches(Log, "MAIL to <" + Regex.Escape(email) + ">[^\n]*\n(?:    [^\n]*\n)*?    [^\n]*" + kind + " code: ([0-9a-f]{32})");
+				if (mails.Count > 0 || i == 50)
+					return new Guid(mails[mails.Count - 1].Groups[1].Value);
+				Thread.Sleep(100);
+			}
 		}
 
 		public void Dispose()
