@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Grouper.CustomControls;
@@ -80,6 +81,33 @@ namespace Grouper.Tests.Shell
 			Assert.True(item.IsLink);
 			Assert.Equal(Path.Combine(_dir, "sub"), item.Target);
 			Assert.NotNull(item.TargetFolder);
+		}
+
+		[Fact]
+		public void ThePickersPlacesDrawTheDesktopWithItsIcon()
+		{
+			// the picker's share browser needs the program's managers
+			using (Grouper.Tests.Network.SoapListener server = new Grouper.Tests.Network.SoapListener((a, b) => a == "CreateHost2"
+				? "<CreateHost2Result>OK</CreateHost2Result><idHost><HostID>5</HostID></idHost><strKey>k</strKey>" : "<" + a + "Result>OK</" + a + "Result>"))
+			{
+				BriraRex.Core.App app = new BriraRex.Core.App(new string[] { "-test", "-data", _dir, "-service", server.Url, "-site", "http://127.0.0.1:1/" });
+				Assert.Equal(0, app.Start());
+				try
+				{
+					using (GFilePicker picker = new GFilePicker())
+					using (Bitmap bmp = new Bitmap(picker.Width, picker.Height))
+					{
+						// the Desktop, drawn with the picker's icon provider
+						Control places = picker.Controls["quickList"];
+						Assert.NotEmpty(((GList) places).Items);
+						places.DrawToBitmap(bmp, new Rectangle(Point.Empty, places.Size));
+					}
+				}
+				finally
+				{
+					app.Shutdown();
+				}
+			}
 		}
 	}
 }

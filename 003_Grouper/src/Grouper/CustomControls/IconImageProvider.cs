@@ -20,6 +20,13 @@ namespace Grouper.CustomControls
 		public Size						IconSize {get{return iconSize;} set{iconSize = value;}}
 		protected Size					iconSize;
 
+		public IconImageProvider()
+		{
+			idToIcon	= new Hashtable();
+			idToIcon[Icons.Desktop_Small]	= UIUtility.Singleton.GetShellIcon(34, false);
+			idToIcon[Icons.Desktop_Large]	= UIUtility.Singleton.GetShellIcon(34, true);
+		}
+
 		/// <summary>
 		/// Centres the icon vertically in r and places it by h; an alignment other than Near,
 		/// Center or Far leaves ir empty and draws at the origin.
