@@ -90,7 +90,12 @@ namespace Grouper.CustomControls
       protected IAsyncResult DoAsyncDownload(AsyncCallback callback, string strURL, object state)
       {
          ImageAsyncResult objSimp = new ImageAsyncResult(callback, strURL, state);
-         ThreadPool.QueueUserWorkItem(new WaitCallback(AsyncDownload), objSimp);
+         // On a thread of its own: the download blocks its thread until the answer comes, and the
+         // socket completions it waits for (and every connection's packets) run on pool threads,
+         // so the two dozen pictures of a chat window held all the network up for seconds.
+         Thread thread = new Thread(new ParameterizedThreadStart(AsyncDownload));
+         thread.IsBackground = true;
+         thread.Start(objSimp);
          return objSimp;
       }
 
