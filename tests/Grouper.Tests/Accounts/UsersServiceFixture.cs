@@ -68,10 +68,13 @@ namespace Grouper.Tests.Accounts
 			return MailedCode(email, "verification");
 		}
 
-		// The last code of the given kind that the stand-in mailed to the address.
+		// The last code of the given kind that the stand-in mailed to the address. Its output is
+		// read as it comes, so the mail may show a moment after the service has answered.
 		public Guid MailedCode(string email, string kind)
 		{
-			MatchCollection mails = Regex.Matches(Log, "MAIL to <" + Regex.Escape(email) + ">[^\n]*\n(?:    [^\n]*\n)*?    [^\n]*" + kind + " code: ([0-9a-f]{32})");
+			MatchCollection mails = null;
+			for (int t = 0; t < 10000 && (mails = Regex.Matches(Log, "MAIL to <" + Regex.Escape(email) + ">[^\n]*\n(?:    [^\n]*\n)*?    [^\n]*" + kind + " code: ([0-9a-f]{32})")).Count == 0; t += 100)
+				Thread.Sleep(100);
 			return new Guid(mails[mails.Count - 1].Groups[1].Value);
 		}
 
