@@ -99,8 +99,8 @@ namespace UsersServiceStub
 
 		static string EmailHash(AccountRecord a)
 		{
-			string strEmail = (DefaultEmail(a) ?? "").Trim().ToLowerInvariant();
-			return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(strEmail))).ToLowerInvariant();
+			// as the client's HashUtils.GetEmailHash, which keys its e-mail contacts
+			return Convert.ToBase64String(MD5.HashData(Encoding.Unicode.GetBytes(DefaultEmail(a) ?? "")));
 		}
 
 		UserInfo ToUserInfo(AccountRecord a)

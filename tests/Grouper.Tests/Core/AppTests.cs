@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using BriraRex.Core;
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.Sharing;
 using Grouper.Tests.Accounts;
 using Grouper.Tests.Network;
 using Grouper.WebClientUtils;
@@ -182,6 +183,33 @@ namespace Grouper.Tests.Core
 				t.Start();
 				t.Join();
 				Assert.Contains("Genealogy", cats.GetSubCats(cats.MainCats.First()).Select(c => c.Name));
+			}
+		}
+
+		[Fact]
+		public void AccountJustCreatedIsKeyedAsItsEmailContact()
+		{
+			using (UsersServiceFixture service = new UsersServiceFixture())
+			{
+				App app = new App(new string[] { "-test", "-data", _dir, "-service", service.Url, "-site", "http://127.0.0.1:1/" });
+				app.SetSetting("ServerPort", SoapListener.FreePort().ToString());
+				Assert.Equal(0, app.Start());
+				try
+				{
+					User user;
+					int nInvites;
+					Assert.Equal(CreateAccountResCode.OK, app.ConnManager.CreateAccount(new AccountCreationInfo { Nickname = "ann", PwordHash = "HA", IdToken = service.VerificationCode("ann@example.org") }, out user, out nInvites));
+					// a group member who was an address book entry replaces it, as Contacts.Add does
+					Contacts contacts = new Contacts(null);
+					contacts.Add("ann@example.org", "ann");
+					Assert.True(contacts.Add(user));
+					Assert.Equal(1, contacts.Count);
+				}
+				finally
+				{
+					app.SetSetting("ServerPort", null);
+					app.Shutdown();
+				}
 			}
 		}
 

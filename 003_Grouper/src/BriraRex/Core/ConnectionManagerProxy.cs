@@ -6,6 +6,7 @@ using System.Xml;
 
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.WebServiceClientUtils;
 
 namespace BriraRex.Core
 {
@@ -143,6 +144,7 @@ namespace BriraRex.Core
 				uin.Nickname = ui.Nickname;
 				uin.FirstName = ui.FirstName;
 				uin.LastName = ui.LastName;
+				uin.EmailHash = HashUtils.GetEmailHash(ui.UserName);
 				uin.Gender = ui.Gender;
 				uin.Age = ui.Age;
 				uin.EmailList = ui.EmailList;
