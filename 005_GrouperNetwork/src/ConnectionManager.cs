@@ -498,12 +498,13 @@ namespace Grouper.Network
 		}
 
 		/// <summary>
-		/// The group, read from the service if this host does not know it yet.
+		/// The group, read from the service (also when this host knows it: another local user of
+		/// this host may just have joined it).
 		/// </summary>
 		public Group GetGroupLayout(GroupID id)
 		{
 			Group group = GetGroup(id);
-			if (group == null && LoadLayout(new GroupID[] { id }))
+			if (LoadLayout(new GroupID[] { id }))
 			{
 				group = GetGroup(id);
 				// a group just joined is connected like the groups of a sign-in
