@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using BriraRex.Controls;
@@ -148,6 +149,38 @@ namespace Grouper.Tests.Core
 
 				// the console's PGI posts to the group whose glog is shown, and to none without one
 				Assert.Equal("No group selected.", Grouper.DebugManager.DebugManager.Singleton.Execute("PGI"));
+				_app.PrimaryWindow = null;
+			}
+		}
+
+		[Fact]
+		public void FolderSharedIntoTheShownMembershipShowsInTheMainWindowsListAtOnce()
+		{
+			using (GrouperMain main = new GrouperMain())
+			{
+				_app.PrimaryWindow = main.gmain;
+				User user = NewAccount("share@example.com");
+				Group group;
+				Assert.Equal(CreateGroupResCode.OK, _app.ConnManager.CreateGroup(user, _hash, "Recipes of share", "", false, out group));
+				_app.Logoff();
+				user = SignIn("share@example.com");
+				group = user.Groups.Cast<Group>().First();
+				GShareBrowser browser = main.gmain.View.ShareBrowser;
+				main.Show();
+				Application.DoEvents();
+				main.gmain.BrowseGroupUserFolder(group, user, null);
+				string dir = Path.Combine(_dir, "Soups");
+				Directory.CreateDirectory(dir);
+				File.WriteAllText(Path.Combine(dir, "leek.txt"), "leek and potato");
+				// what the toolbar's Share Files does with the folder ticked in the picker
+				Assert.True(UIUtility.Singleton.ShareFiles(new System.Collections.ArrayList { dir }, browser.CurrentFolder as Grouper.Sharing.SharedFolder, true, null, null));
+				// the list is shown again on the window's thread, when its queue is run
+				for (int i = 0; i < 50 && !browser.List.Items.Cast<GItem>().Any(gi => gi.Text == "Soups"); i++)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(100);
+				}
+				Assert.Contains(browser.List.Items.Cast<GItem>(), gi => gi.Text == "Soups");
 				_app.PrimaryWindow = null;
 			}
 		}

@@ -48,7 +48,10 @@ namespace Grouper.CustomControls
 			list.ActivateItems += new GList.GList_ActivationDelegate(OnListActivated);
 			list.OnAddContextMenuItems += new GList.GList_AddContextMenuItems(list_OnAddContextMenuItems);
 			if (App.BrowseMgr != null)
+			{
 				App.BrowseMgr.RefreshCompleteEvent += OnRefreshComplete;
+				App.BrowseMgr.UpdateFolderEvent += delegate(IBrowseFolder folder, bool fSort) { OnRefreshComplete(folder); };
+			}
 		}
 
 		#region Properties
@@ -126,7 +129,8 @@ namespace Grouper.CustomControls
 
 		/// <summary>
 		/// A remote folder's listing (or a search's results) came after Browse showed what was
-		/// known: the list shows the folder's children again, on the window's thread.
+		/// known, or the folder changed (files shared into it): the list shows the folder's
+		/// children again, on the window's thread.
 		/// </summary>
 		private void OnRefreshComplete(IBrowseFolder folder)
 		{
