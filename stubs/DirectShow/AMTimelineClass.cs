@@ -9,29 +9,28 @@ namespace Interop.QEditLib
 	public class AMTimelineClass : IAMTimeline
 	{
 		private ArrayList mGroups = new ArrayList();
-		private double mDefaultFPS = 15.0;
 
 		public void CreateEmptyNode(out IAMTimelineObj ppObj, TIMELINE_MAJOR_TYPE Type)
 		{
 			switch (Type)
 			{
 			case TIMELINE_MAJOR_TYPE.TIMELINE_MAJOR_TYPE_GROUP:
-				ppObj = new AMTimelineGroup(this);
+				ppObj = new AMTimelineGroup();
 				break;
 			case TIMELINE_MAJOR_TYPE.TIMELINE_MAJOR_TYPE_COMPOSITE:
-				ppObj = new AMTimelineComp(this, Type);
+				ppObj = new AMTimelineComp();
 				break;
 			case TIMELINE_MAJOR_TYPE.TIMELINE_MAJOR_TYPE_TRACK:
-				ppObj = new AMTimelineTrack(this);
+				ppObj = new AMTimelineTrack();
 				break;
 			case TIMELINE_MAJOR_TYPE.TIMELINE_MAJOR_TYPE_SOURCE:
-				ppObj = new AMTimelineSrc(this);
+				ppObj = new AMTimelineSrc();
 				break;
 			case TIMELINE_MAJOR_TYPE.TIMELINE_MAJOR_TYPE_TRANSITION:
-				ppObj = new AMTimelineTrans(this);
+				ppObj = new AMTimelineTrans();
 				break;
 			case TIMELINE_MAJOR_TYPE.TIMELINE_MAJOR_TYPE_EFFECT:
-				ppObj = new AMTimelineObj(this, Type);
+				ppObj = new AMTimelineObj();
 				break;
 			default:
 				throw new ArgumentException("unknown timeline object type", "Type");
@@ -45,12 +44,6 @@ namespace Interop.QEditLib
 				throw new ArgumentException("not a group", "pGroup");
 			}
 			mGroups.Add(pGroup);
-			((AMTimelineGroup)pGroup).SetTimeline(this);
-		}
-
-		public void RemGroupFromList(IAMTimelineObj pGroup)
-		{
-			mGroups.Remove(pGroup);
 		}
 
 		public void GetGroup(out IAMTimelineObj ppGroup, int WhichGroup)
@@ -89,16 +82,6 @@ namespace Interop.QEditLib
 			}
 		}
 
-		public void SetDefaultFPS(double FPS)
-		{
-			mDefaultFPS = FPS;
-		}
-
-		public void GetDefaultFPS(out double pFPS)
-		{
-			pFPS = mDefaultFPS;
-		}
-
 		/// <summary>
 		/// The groups in order, for the XML writer (Xml2DexClass).
 		/// </summary>
@@ -107,6 +90,9 @@ namespace Interop.QEditLib
 			get { return mGroups; }
 		}
 
+		public void RemGroupFromList(IAMTimelineObj pGroup) { throw new NotImplementedException(); }
+		public void SetDefaultFPS(double FPS) { throw new NotImplementedException(); }
+		public void GetDefaultFPS(out double pFPS) { throw new NotImplementedException(); }
 		public void GetInsertMode(out int pMode) { throw new NotImplementedException(); }
 		public void SetInsertMode(int Mode) { throw new NotImplementedException(); }
 		public void EnableTransitions(int fEnabled) { throw new NotImplementedException(); }

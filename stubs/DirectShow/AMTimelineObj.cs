@@ -1,6 +1,6 @@
 // Stand-in for a qedit.dll timeline node (DirectShow Editing Services, stubs/DirectShow): keeps
-// its type, start and stop (100 ns units), property setter, sub-object class id, user name and
-// the timeline it was made by. Effects are plain nodes; the other types derive from it.
+// its start and stop (100 ns units), property setter, sub-object class id and user name, and the
+// effects and transitions put on it. Effects are plain nodes; the other types derive from it.
 using System;
 using System.Collections;
 
@@ -8,28 +8,11 @@ namespace Interop.QEditLib
 {
 	public class AMTimelineObj : IAMTimelineObj
 	{
-		private AMTimelineClass mTimeline;
-		private TIMELINE_MAJOR_TYPE mType;
-		protected long mStart;
-		protected long mStop;
+		private long mStart;
+		private long mStop;
 		private IPropertySetter mPropertySetter;
-		private object mSubObject;
 		private Guid mSubObjectGuid = Guid.Empty;
 		private string mUserName = "";
-		private int mUserID;
-		private int mMuted;
-		private int mLocked;
-
-		internal AMTimelineObj(AMTimelineClass timeline, TIMELINE_MAJOR_TYPE type)
-		{
-			mTimeline = timeline;
-			mType = type;
-		}
-
-		/// <summary>
-		/// The node that holds this one (a composition, track, source or group), or null.
-		/// </summary>
-		internal AMTimelineObj Parent;
 
 		/// <summary>
 		/// Effects and transitions put on this node, in priority order (sources, tracks and
@@ -41,35 +24,49 @@ namespace Interop.QEditLib
 		/// <summary>
 		/// Priority -1 (or past the end) appends.
 		/// </summary>
-		internal static void InsertAt(ArrayList list, AMTimelineObj parent, IAMTimelineObj child, int priority)
+		internal static void InsertAt(ArrayList list, IAMTimelineObj child, int priority)
 		{
 			if (priority < 0 || priority > list.Count)
 			{
 				priority = list.Count;
 			}
 			list.Insert(priority, child);
-			((AMTimelineObj)child).Parent = parent;
 		}
 
 		/// <summary>
-		/// Transitions are kept in order of their start.
+		/// Sources and transitions are kept in order of their start.
 		/// </summary>
-		internal void AddTransition(IAMTimelineObj trans)
+		internal static void InsertByStart(ArrayList list, IAMTimelineObj child)
 		{
 			long start, stop;
-			trans.GetStartStop(out start, out stop);
+			child.GetStartStop(out start, out stop);
 			int at = 0;
-			while (at < Transitions.Count)
+			while (at < list.Count)
 			{
 				long otherStart, otherStop;
-				((IAMTimelineObj)Transitions[at]).GetStartStop(out otherStart, out otherStop);
+				((IAMTimelineObj)list[at]).GetStartStop(out otherStart, out otherStop);
 				if (otherStart > start)
 				{
 					break;
 				}
 				at++;
 			}
-			InsertAt(Transitions, this, trans, at);
+			list.Insert(at, child);
+		}
+
+		/// <summary>
+		/// A track or composition starts at 0 and ends where the last of its children ends.
+		/// </summary>
+		internal static void GetSpan(ArrayList children, out long pStart, out long pStop)
+		{
+			pStart = 0;
+			pStop = 0;
+			foreach (IAMTimelineObj child in children)
+			{
+				long start, stop;
+				child.GetStartStop(out start, out stop);
+				pStop = Math.Max(pStop, stop);
+			}
 		}
 
 		public virtual void GetStartStop(out long pStart, out long pStop)
@@ -78,23 +75,10 @@ namespace Interop.QEditLib
 			pStop = mStop;
 		}
 
-		public void GetStartStop2(out double pStart, out double pStop)
-		{
-			long start, stop;
-			GetStartStop(out start, out stop);
-			pStart = (double)start / 10000000;
-			pStop = (double)stop / 10000000;
-		}
-
 		public void SetStartStop(long Start, long Stop)
 		{
 			mStart = Start;
 			mStop = Stop;
-		}
-
-		public void SetStartStop2(double Start, double Stop)
-		{
-			SetStartStop((long)(Start * 10000000), (long)(Stop * 10000000));
 		}
 
 		public IPropertySetter PropertySetter
@@ -103,49 +87,14 @@ namespace Interop.QEditLib
 			set { mPropertySetter = value; }
 		}
 
-		public void GetSubObject(out object ppVal)
-		{
-			ppVal = mSubObject;
-		}
-
-		public void SetSubObject(object newVal)
-		{
-			mSubObject = newVal;
-		}
-
 		public void SetSubObjectGUID(Guid newVal)
 		{
 			mSubObjectGuid = newVal;
 		}
 
-		public void SetSubObjectGUIDB(string newVal)
-		{
-			mSubObjectGuid = new Guid(newVal);
-		}
-
 		public void GetSubObjectGUID(out Guid pVal)
 		{
 			pVal = mSubObjectGuid;
-		}
-
-		public void GetSubObjectGUIDB(out string pVal)
-		{
-			pVal = mSubObjectGuid.ToString("B").ToUpper();
-		}
-
-		public void GetTimelineType(out TIMELINE_MAJOR_TYPE pVal)
-		{
-			pVal = mType;
-		}
-
-		public void GetUserID(out int pVal)
-		{
-			pVal = mUserID;
-		}
-
-		public void SetUserID(int newVal)
-		{
-			mUserID = newVal;
 		}
 
 		public void GetUserName(out string pVal)
@@ -158,41 +107,44 @@ namespace Interop.QEditLib
 			mUserName = newVal == null ? "" : newVal;
 		}
 
-		public void GetMuted(out int pVal)
+		/// <summary>
+		/// IAMTimelineEffectable (sources, tracks, compositions) and IAMTimelineTransable (tracks,
+		/// compositions).
+		/// </summary>
+		public void EffectInsBefore(IAMTimelineObj pFX, int priority)
 		{
-			pVal = mMuted;
+			InsertAt(Effects, pFX, priority);
 		}
 
-		public void SetMuted(int newVal)
+		public void TransAdd(IAMTimelineObj pTrans)
 		{
-			mMuted = newVal;
+			InsertByStart(Transitions, pTrans);
 		}
 
-		public void GetLocked(out int pVal)
-		{
-			pVal = mLocked;
-		}
+		public void EffectGetCount(out int pCount) { throw new NotImplementedException(); }
+		public void GetEffect(out IAMTimelineObj ppFx, int Which) { throw new NotImplementedException(); }
+		public void EffectSwapPriorities(int PriorityA, int PriorityB) { throw new NotImplementedException(); }
+		public void TransGetCount(out int pCount) { throw new NotImplementedException(); }
+		public void GetNextTrans(out IAMTimelineObj ppTrans, ref long pInOut) { throw new NotImplementedException(); }
+		public void GetNextTrans2(out IAMTimelineObj ppTrans, ref double pInOut) { throw new NotImplementedException(); }
+		public void GetTransAtTime(out IAMTimelineObj ppObj, long Time, int SearchDirection) { throw new NotImplementedException(); }
+		public void GetTransAtTime2(out IAMTimelineObj ppObj, double Time, int SearchDirection) { throw new NotImplementedException(); }
 
-		public void SetLocked(int newVal)
-		{
-			mLocked = newVal;
-		}
-
-		public void GetTimelineNoRef(out IAMTimeline ppResult)
-		{
-			ppResult = mTimeline;
-		}
-
-		public void GetGroupIBelongTo(out IAMTimelineGroup ppGroup)
-		{
-			AMTimelineObj node = this;
-			while (node != null && !(node is AMTimelineGroup))
-			{
-				node = node.Parent;
-			}
-			ppGroup = (AMTimelineGroup)node;
-		}
-
+		public void GetStartStop2(out double pStart, out double pStop) { throw new NotImplementedException(); }
+		public void SetStartStop2(double Start, double Stop) { throw new NotImplementedException(); }
+		public void GetSubObject(out object ppVal) { throw new NotImplementedException(); }
+		public void SetSubObject(object newVal) { throw new NotImplementedException(); }
+		public void SetSubObjectGUIDB(string newVal) { throw new NotImplementedException(); }
+		public void GetSubObjectGUIDB(out string pVal) { throw new NotImplementedException(); }
+		public void GetTimelineType(out TIMELINE_MAJOR_TYPE pVal) { throw new NotImplementedException(); }
+		public void GetUserID(out int pVal) { throw new NotImplementedException(); }
+		public void SetUserID(int newVal) { throw new NotImplementedException(); }
+		public void GetMuted(out int pVal) { throw new NotImplementedException(); }
+		public void SetMuted(int newVal) { throw new NotImplementedException(); }
+		public void GetLocked(out int pVal) { throw new NotImplementedException(); }
+		public void SetLocked(int newVal) { throw new NotImplementedException(); }
+		public void GetTimelineNoRef(out IAMTimeline ppResult) { throw new NotImplementedException(); }
+		public void GetGroupIBelongTo(out IAMTimelineGroup ppGroup) { throw new NotImplementedException(); }
 		public void FixTimes(ref long pStart, ref long pStop) { throw new NotImplementedException(); }
 		public void FixTimes2(ref double pStart, ref double pStop) { throw new NotImplementedException(); }
 		public void GetSubObjectLoaded(out int pVal) { throw new NotImplementedException(); }

@@ -10,20 +10,9 @@ namespace Interop.QEditLib
 	{
 		internal ArrayList Sources = new ArrayList();
 
-		internal AMTimelineTrack(AMTimelineClass timeline) : base(timeline, TIMELINE_MAJOR_TYPE.TIMELINE_MAJOR_TYPE_TRACK)
-		{
-		}
-
 		public override void GetStartStop(out long pStart, out long pStop)
 		{
-			pStart = 0;
-			pStop = 0;
-			foreach (IAMTimelineObj source in Sources)
-			{
-				long start, stop;
-				source.GetStartStop(out start, out stop);
-				pStop = Math.Max(pStop, stop);
-			}
+			GetSpan(Sources, out pStart, out pStop);
 		}
 
 		public void SrcAdd(IAMTimelineObj pSource)
@@ -32,76 +21,12 @@ namespace Interop.QEditLib
 			{
 				throw new ArgumentException("not a source", "pSource");
 			}
-			long start, stop;
-			pSource.GetStartStop(out start, out stop);
-			int at = 0;
-			while (at < Sources.Count)
-			{
-				long otherStart, otherStop;
-				((IAMTimelineObj)Sources[at]).GetStartStop(out otherStart, out otherStop);
-				if (otherStart > start)
-				{
-					break;
-				}
-				at++;
-			}
-			InsertAt(Sources, this, pSource, at);
+			InsertByStart(Sources, pSource);
 		}
 
-		public void GetSourcesCount(out int pVal)
-		{
-			pVal = Sources.Count;
-		}
-
-		public void AreYouBlank(out int pVal)
-		{
-			pVal = Sources.Count == 0 ? 1 : 0;
-		}
-
-		/// <summary>
-		/// The next source starting at or after pInOut; pInOut moves to its stop.
-		/// </summary>
-		public void GetNextSrc(out IAMTimelineObj ppSrc, ref long pInOut)
-		{
-			ppSrc = null;
-			foreach (IAMTimelineObj source in Sources)
-			{
-				long start, stop;
-				source.GetStartStop(out start, out stop);
-				if (start >= pInOut)
-				{
-					ppSrc = source;
-					pInOut = stop;
-					return;
-				}
-			}
-		}
-
-		public void TransAdd(IAMTimelineObj pTrans)
-		{
-			AddTransition(pTrans);
-		}
-
-		public void TransGetCount(out int pCount)
-		{
-			pCount = Transitions.Count;
-		}
-
-		public void EffectInsBefore(IAMTimelineObj pFX, int priority)
-		{
-			InsertAt(Effects, this, pFX, priority);
-		}
-
-		public void EffectGetCount(out int pCount)
-		{
-			pCount = Effects.Count;
-		}
-
-		public void GetEffect(out IAMTimelineObj ppFx, int Which)
-		{
-			ppFx = (IAMTimelineObj)Effects[Which];
-		}
-
+		public void GetSourcesCount(out int pVal) { throw new NotImplementedException(); }
+		public void AreYouBlank(out int pVal) { throw new NotImplementedException(); }
+		public void GetNextSrc(out IAMTimelineObj ppSrc, ref long pInOut) { throw new NotImplementedException(); }
 		public void GetNextSrc2(out IAMTimelineObj ppSrc, ref double pInOut) { throw new NotImplementedException(); }
 		public void MoveEverythingBy(long Start, long MoveBy) { throw new NotImplementedException(); }
 		public void MoveEverythingBy2(double Start, double MoveBy) { throw new NotImplementedException(); }
@@ -112,10 +37,5 @@ namespace Interop.QEditLib
 		public void ZeroBetween(long rtStart, long rtEnd) { throw new NotImplementedException(); }
 		public void ZeroBetween2(double rtStart, double rtEnd) { throw new NotImplementedException(); }
 		public void GetNextSrcEx(IAMTimelineObj pLast, out IAMTimelineObj ppNext) { throw new NotImplementedException(); }
-		public void GetNextTrans(out IAMTimelineObj ppTrans, ref long pInOut) { throw new NotImplementedException(); }
-		public void GetNextTrans2(out IAMTimelineObj ppTrans, ref double pInOut) { throw new NotImplementedException(); }
-		public void GetTransAtTime(out IAMTimelineObj ppObj, long Time, int SearchDirection) { throw new NotImplementedException(); }
-		public void GetTransAtTime2(out IAMTimelineObj ppObj, double Time, int SearchDirection) { throw new NotImplementedException(); }
-		public void EffectSwapPriorities(int PriorityA, int PriorityB) { throw new NotImplementedException(); }
 	}
 }

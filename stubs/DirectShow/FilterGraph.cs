@@ -2,9 +2,8 @@
 // and no picture or sound is made. It keeps the graph's state (stopped, paused, running), its
 // length (the render engine's timeline, or the length a rendered file's header gives), the stop
 // position and the current position, which moves with the clock while the graph runs; at the stop
-// position WaitForCompletion reports EC_COMPLETE once. The video window's settings are kept.
+// position WaitForCompletion reports EC_COMPLETE once. The video window keeps only its style.
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -16,7 +15,6 @@ namespace Interop.AXExtendLib
 		const int E_ABORT = unchecked((int)0x80004004);
 		const int VFW_E_WRONG_STATE = unchecked((int)0x80040227);
 		const int VFW_E_UNSUPPORTED_STREAM = unchecked((int)0x80040265);
-		static readonly Guid TimeFormatMediaTime = new Guid("7B785574-8C82-11CF-BC0C-00AA00B68C83");
 
 		private object mLock = new object();
 		private FilterState mState = FilterState.Stopped;
@@ -25,15 +23,8 @@ namespace Interop.AXExtendLib
 		private long mPosition;
 		private Stopwatch mRunClock = new Stopwatch();
 		private bool mCompleteReported;
-		private Hashtable mFilters = new Hashtable();
 
 		private WindowStyle mWindowStyle = WindowStyle.WS_OVERLAPPED | WindowStyle.WS_CAPTION | WindowStyle.WS_SYSMENU | WindowStyle.WS_THICKFRAME;
-		private WindowStyleEx mWindowStyleEx;
-		private OABool mAutoShow = OABool.True;
-		private OABool mVisible = OABool.False;
-		private IntPtr mOwner = IntPtr.Zero;
-		private int mLeft, mTop, mWidth, mHeight;
-		private int mBorderColor;
 
 		/// <summary>
 		/// The render engine hands on its timeline's length (100 ns units).
@@ -85,28 +76,15 @@ namespace Interop.AXExtendLib
 			SetDuration((long)(length * 10000000));
 		}
 
+		/// <summary>
+		/// No filter runs here, so none is kept.
+		/// </summary>
 		public void AddFilter(IBaseFilter pFilter, string pName)
 		{
-			mFilters[pName] = pFilter;
 		}
 
-		public void RemoveFilter(IBaseFilter pFilter)
-		{
-			foreach (DictionaryEntry entry in mFilters)
-			{
-				if (entry.Value == pFilter)
-				{
-					mFilters.Remove(entry.Key);
-					return;
-				}
-			}
-		}
-
-		public void FindFilterByName(string pName, out IBaseFilter ppFilter)
-		{
-			ppFilter = (IBaseFilter)mFilters[pName];
-		}
-
+		public void RemoveFilter(IBaseFilter pFilter) { throw new NotImplementedException(); }
+		public void FindFilterByName(string pName, out IBaseFilter ppFilter) { throw new NotImplementedException(); }
 		public void EnumFilters(out IEnumFilters ppEnum) { throw new NotImplementedException(); }
 		public void ConnectDirect(IPin ppinOut, IPin ppinIn, AMMediaType pmt) { throw new NotImplementedException(); }
 		public void Reconnect(IPin ppin) { throw new NotImplementedException(); }
@@ -219,26 +197,9 @@ namespace Interop.AXExtendLib
 
 		#region IMediaSeeking
 
-		public void GetCapabilities(out AMSeekingSeekingCapabilities pCapabilities)
-		{
-			pCapabilities = AMSeekingSeekingCapabilities.CanSeekAbsolute | AMSeekingSeekingCapabilities.CanSeekForwards
-				| AMSeekingSeekingCapabilities.CanSeekBackwards | AMSeekingSeekingCapabilities.CanGetCurrentPos
-				| AMSeekingSeekingCapabilities.CanGetStopPos | AMSeekingSeekingCapabilities.CanGetDuration;
-		}
-
-		public void GetTimeFormat(out Guid pFormat)
-		{
-			pFormat = TimeFormatMediaTime;
-		}
-
 		public void GetDuration(out long pDuration)
 		{
 			pDuration = mDuration;
-		}
-
-		public void GetStopPosition(out long pStop)
-		{
-			pStop = StopTime;
 		}
 
 		public void GetCurrentPosition(out long pCurrent)
@@ -247,12 +208,6 @@ namespace Interop.AXExtendLib
 			{
 				pCurrent = CurrentPosition;
 			}
-		}
-
-		public void GetPositions(out long pCurrent, out long pStop)
-		{
-			GetCurrentPosition(out pCurrent);
-			pStop = StopTime;
 		}
 
 		/// <summary>
@@ -300,11 +255,11 @@ namespace Interop.AXExtendLib
 			}
 		}
 
-		public void GetRate(out double pdRate)
-		{
-			pdRate = 1.0;
-		}
-
+		public void GetCapabilities(out AMSeekingSeekingCapabilities pCapabilities) { throw new NotImplementedException(); }
+		public void GetTimeFormat(out Guid pFormat) { throw new NotImplementedException(); }
+		public void GetStopPosition(out long pStop) { throw new NotImplementedException(); }
+		public void GetPositions(out long pCurrent, out long pStop) { throw new NotImplementedException(); }
+		public void GetRate(out double pdRate) { throw new NotImplementedException(); }
 		public void CheckCapabilities(ref AMSeekingSeekingCapabilities pCapabilities) { throw new NotImplementedException(); }
 		public void IsFormatSupported(Guid pFormat) { throw new NotImplementedException(); }
 		public void QueryPreferredFormat(out Guid pFormat) { throw new NotImplementedException(); }
@@ -331,108 +286,26 @@ namespace Interop.AXExtendLib
 			return 0;
 		}
 
-		public int put_WindowStyleEx(WindowStyleEx windowStyleEx)
-		{
-			mWindowStyleEx = windowStyleEx;
-			return 0;
-		}
+		/// <summary>
+		/// There is no window: its other settings are taken (S_OK) and not kept.
+		/// </summary>
+		public int put_AutoShow(OABool autoShow) { return 0; }
+		public int put_Visible(OABool visible) { return 0; }
+		public int put_Width(int width) { return 0; }
+		public int put_Height(int height) { return 0; }
+		public int put_Owner(IntPtr owner) { return 0; }
+		public int put_BorderColor(int color) { return 0; }
+		public int SetWindowPosition(int left, int top, int width, int height) { return 0; }
 
-		public int get_WindowStyleEx(out WindowStyleEx windowStyleEx)
-		{
-			windowStyleEx = mWindowStyleEx;
-			return 0;
-		}
-
-		public int put_AutoShow(OABool autoShow)
-		{
-			mAutoShow = autoShow;
-			return 0;
-		}
-
-		public int get_AutoShow(out OABool autoShow)
-		{
-			autoShow = mAutoShow;
-			return 0;
-		}
-
-		public int put_Visible(OABool visible)
-		{
-			mVisible = visible;
-			return 0;
-		}
-
-		public int get_Visible(out OABool visible)
-		{
-			visible = mVisible;
-			return 0;
-		}
-
-		public int put_Width(int width)
-		{
-			mWidth = width;
-			return 0;
-		}
-
-		public int get_Width(out int width)
-		{
-			width = mWidth;
-			return 0;
-		}
-
-		public int put_Height(int height)
-		{
-			mHeight = height;
-			return 0;
-		}
-
-		public int get_Height(out int height)
-		{
-			height = mHeight;
-			return 0;
-		}
-
-		public int put_Owner(IntPtr owner)
-		{
-			mOwner = owner;
-			return 0;
-		}
-
-		public int get_Owner(out IntPtr owner)
-		{
-			owner = mOwner;
-			return 0;
-		}
-
-		public int get_BorderColor(out int color)
-		{
-			color = mBorderColor;
-			return 0;
-		}
-
-		public int put_BorderColor(int color)
-		{
-			mBorderColor = color;
-			return 0;
-		}
-
-		public int SetWindowPosition(int left, int top, int width, int height)
-		{
-			mLeft = left;
-			mTop = top;
-			mWidth = width;
-			mHeight = height;
-			return 0;
-		}
-
-		public int GetWindowPosition(out int left, out int top, out int width, out int height)
-		{
-			left = mLeft;
-			top = mTop;
-			width = mWidth;
-			height = mHeight;
-			return 0;
-		}
-
+		public int put_WindowStyleEx(WindowStyleEx windowStyleEx) { throw new NotImplementedException(); }
+		public int get_WindowStyleEx(out WindowStyleEx windowStyleEx) { throw new NotImplementedException(); }
+		public int get_AutoShow(out OABool autoShow) { throw new NotImplementedException(); }
+		public int get_Visible(out OABool visible) { throw new NotImplementedException(); }
+		public int get_Width(out int width) { throw new NotImplementedException(); }
+		public int get_Height(out int height) { throw new NotImplementedException(); }
+		public int get_Owner(out IntPtr owner) { throw new NotImplementedException(); }
+		public int get_BorderColor(out int color) { throw new NotImplementedException(); }
+		public int GetWindowPosition(out int left, out int top, out int width, out int height) { throw new NotImplementedException(); }
 		public int put_Caption(string caption) { throw new NotImplementedException(); }
 		public int get_Caption(out string caption) { throw new NotImplementedException(); }
 		public int put_WindowState(WindowState windowState) { throw new NotImplementedException(); }

@@ -88,7 +88,7 @@ namespace Interop.QEditLib
 
 		public string StreamTypeB
 		{
-			get { return mStreamType.ToString("B").ToUpper(); }
+			get { throw new NotImplementedException(); }
 		}
 
 		public double StreamLength
@@ -98,7 +98,7 @@ namespace Interop.QEditLib
 
 		public double FrameRate
 		{
-			get { return 0.0; }
+			get { throw new NotImplementedException(); }
 		}
 
 		/// <summary>

@@ -28,12 +28,6 @@ namespace Interop.QEditLib
 			mValues.Add(values);
 		}
 
-		public void ClearProps()
-		{
-			mParams.Clear();
-			mValues.Clear();
-		}
-
 		/// <summary>
 		/// The parameters (DEXTER_PARAM) and, at the same index, their values (DEXTER_VALUE[]).
 		/// </summary>
@@ -47,6 +41,7 @@ namespace Interop.QEditLib
 			get { return mValues; }
 		}
 
+		public void ClearProps() { throw new NotImplementedException(); }
 		public void LoadXML(object pxml) { throw new NotImplementedException(); }
 		public void PrintXML(out sbyte pszXML, int cbXML, out int pcbPrinted, int indent) { throw new NotImplementedException(); }
 		public void CloneProps(out IPropertySetter ppSetter, long rtStart, long rtStop) { throw new NotImplementedException(); }

@@ -80,7 +80,7 @@ namespace Interop.QEditLib
 
 		public string GetVendorString
 		{
-			get { return "DirectShow editing stand-in"; }
+			get { throw new NotImplementedException(); }
 		}
 
 		public void SetInterestRange(long Start, long Stop) { throw new NotImplementedException(); }
