@@ -122,6 +122,9 @@ namespace Grouper.Network
             }
             catch (Exception e)
             {
+                // a failed request's reply (404 and the like) holds its connection until closed
+                if (e is WebException && ((WebException) e).Response != null)
+                    ((WebException) e).Response.Close();
                 HandleException(e);
             }
         }
@@ -156,6 +159,9 @@ namespace Grouper.Network
             }
             catch (Exception e)
             {
+                // a failed request's reply (404 and the like) holds its connection until closed
+                if (e is WebException && ((WebException) e).Response != null)
+                    ((WebException) e).Response.Close();
                 HandleException(e);
             }
         }

@@ -163,6 +163,9 @@ namespace UsersServiceStub
 			if (res != GroupOpResCode.OK)
 				return res;
 			D.Memberships.Remove(FindMembership(g.Id, a.Id));
+			AccountRecord creator = FindAccount(g.CreatorId);
+			if (creator != null && creator.Id != a.Id)
+				Log.Mail(DefaultEmail(creator), a.Nickname + " left " + g.Name, strReason);
 			if (MemberCount(g.Id) == 0)
 				g.Deleted = true;
 			else if (!D.Memberships.Any(m => m.GroupId == g.Id && m.IsLeader))

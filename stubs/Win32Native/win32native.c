@@ -543,3 +543,32 @@ EXPORT BOOL SetFolderPermissions(const uint16_t *folder)
 	free(path);
 	return f;
 }
+
+/* ---- shell32: the shell namespace (ThumbnailCreator.GetThumbnailFromShell) ------------------ */
+
+/* The shell's task allocator: an IMalloc COM object over malloc/free, one for the process. There
+ * is no shell namespace here: SHGetDesktopFolder fails, and the caller then gives no thumbnail. */
+typedef struct IMallocImpl { const void *const *vtbl; } IMallocImpl;
+
+static int32_t malloc_QueryInterface(IMallocImpl *self, const void *riid, void **ppv) { *ppv = self; return 0; }
+static UINT malloc_AddRef(IMallocImpl *self) { return 1; }
+static UINT malloc_Release(IMallocImpl *self) { return 1; }
+static void *malloc_Alloc(IMallocImpl *self, int32_t cb) { return malloc(cb > 0 ? (size_t)cb : 1); }
+static void *malloc_Realloc(IMallocImpl *self, void *pv, int32_t cb) { return realloc(pv, cb > 0 ? (size_t)cb : 1); }
+static void malloc_Free(IMallocImpl *self, void *pv) { free(pv); }
+static int32_t malloc_GetSize(IMallocImpl *self, void *pv) { return -1; }
+static int32_t malloc_DidAlloc(IMallocImpl *self, void *pv) { return -1; }
+static void malloc_HeapMinimize(IMallocImpl *self) { }
+
+static const void *const malloc_vtbl[] = {
+	(void *)malloc_QueryInterface, (void *)malloc_AddRef, (void *)malloc_Release,
+	(void *)malloc_Alloc, (void *)malloc_Realloc, (void *)malloc_Free,
+	(void *)malloc_GetSize, (void *)malloc_DidAlloc, (void *)malloc_HeapMinimize
+};
+static IMallocImpl shell_malloc = { malloc_vtbl };
+
+#define E_FAIL ((int32_t)0x80004005)
+
+EXPORT int32_t SHGetMalloc(void **ppMalloc) { *ppMalloc = &shell_malloc; return 0; }
+EXPORT int32_t SHGetDesktopFolder(void **ppshf) { *ppshf = NULL; return E_FAIL; }
+EXPORT BOOL SHGetPathFromIDList(void *pidl, char *pszPath) { if (pszPath != NULL) pszPath[0] = 0; return FALSE; }

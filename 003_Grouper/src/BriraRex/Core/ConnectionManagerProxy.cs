@@ -501,7 +501,10 @@ namespace BriraRex.Core
 			try
 			{
 				using (UsersService us = _cm.GetUsersService())
-					return us.SetGroupImageType(user.ID, strPwordHash, group.ID, nImageType) == OpResCode.OK;
+					if (us.SetGroupImageType(user.ID, strPwordHash, group.ID, nImageType) != OpResCode.OK)
+						return false;
+				group.ImageType = nImageType;
+				return true;
 			}
 			catch (Exception excp)
 			{

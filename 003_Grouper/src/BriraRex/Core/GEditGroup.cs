@@ -89,7 +89,7 @@ namespace BriraRex.Core
             foreach (GItem i in categoryList.Items)
                 if( (i.Tag as GroupCategory).Id == _info.Category )
                 {
-                    i.Selected = true;
+                    categoryList.SelectedIndex = i.Index;
                     break;
                 }
 

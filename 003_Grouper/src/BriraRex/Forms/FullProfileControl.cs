@@ -946,6 +946,16 @@ namespace BriraRex.Forms
 
 		private void OnCachePurged(IAsyncResult ar) 
 		{
+			// the reply is closed, or its connection stays taken and later calls to the site wait
+			try
+			{
+				((HttpWebRequest) ar.AsyncState).EndGetResponse(ar).Close();
+			}
+			catch (WebException e)
+			{
+				if (e.Response != null)
+					e.Response.Close();
+			}
 		} 
 
 

@@ -1291,6 +1291,7 @@ namespace Grouper.CustomControls
 				App.AppInstance.InviteManager.InviteAcceptedEvent += new InvitesManager.InviteEventHandler(InviteManager_InviteAcceptedEvent);
 				App.AppInstance.UserStatusChangedEvent +=new UserStatusChangedEventHandler(UserStatusChangedEvent);
 				App.AppInstance.GroupLeaderChanged +=new App.GroupLeaderChangedHandler(AppInstance_GroupLeaderChanged);
+				App.AppInstance.GroupProfileChanged += new App.GroupProfileChangedHandler(AppInstance_GroupProfileChanged);
                 App.AppInstance.HostOnlineStatusChangedEvent += new HostOnlineStatusChangedEventHandler(HostOnlineStatusChangedEvent);
                 App.AppInstance.IMManager.OnGroupChatMessage += new IMManager.GroupChatMessage(IMManager_OnGroupChatMessage);
                 App.AppInstance.IMManager.OnJoinedGroupConversation += new IMManager.JoinedGroupConversation(IMManager_OnJoinedGroupConversation);
@@ -1341,6 +1342,7 @@ namespace Grouper.CustomControls
 				App.AppInstance.GroupCreatedEvent -= new GroupCreatedEventHandler(GroupCreatedEvent);
 				App.AppInstance.GroupDeletedEvent -= new GroupDeletedEventHandler(GroupDeletedEvent);
 				App.AppInstance.UserLeaveGroupEvent -= new UserLeaveGroupEventHandler(UserLeaveGroupEvent);
+				App.AppInstance.GroupProfileChanged -= new App.GroupProfileChangedHandler(AppInstance_GroupProfileChanged);
 				App.AppInstance.UserStatusChangedEvent -= new UserStatusChangedEventHandler(UserStatusChangedEvent);
 				App.AppInstance.InviteManager.InviteAcceptedEvent -= new InvitesManager.InviteEventHandler(InviteManager_InviteAcceptedEvent);
 				App.AppInstance.HostOnlineStatusChangedEvent -= new HostOnlineStatusChangedEventHandler(HostOnlineStatusChangedEvent);
@@ -1988,6 +1990,14 @@ namespace Grouper.CustomControls
 				this.pilp.AddUser(App.AppInstance.CurrentUser);
 			}
 		}
+
+        private void AppInstance_GroupProfileChanged(object sender, Group group, XmlDocument docChanges)
+        {
+            if (gpn == null) return;
+            GroupNode gn = gpn.FindGroupNode(group);
+            if (gn != null)
+                UpdateGroupNode(gn, true);
+        }
 
         private void AppInstance_GroupLeaderChanged(object sender, Group group, XmlDocument docChanges)
         {

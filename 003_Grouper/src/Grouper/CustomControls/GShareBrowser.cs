@@ -157,7 +157,10 @@ namespace Grouper.CustomControls
 
 		protected GItem MakeItem(IBrowseItem item)
 		{
-			GItem gi = new GItem(item.Name, item);
+			// the rows are GItemBrowser, as the pickers and drag targets that read GrouperItem take them
+			GItemBrowser gi = new GItemBrowser();
+			gi.Text = item.Name;
+			gi.Tag = gi.GrouperItem = item;
 			gi.SubItems[kOWNER].Text = item.Owner == null ? "" : item.Owner.DisplayName;
 			bool folder = item is IBrowseFolder;
 			if (!folder && item.HasProperty(ItemProperties.Size))
@@ -211,8 +214,8 @@ namespace Grouper.CustomControls
 
 		#region Activation
 		/// <summary>
-		/// Opens a folder in the browser, or activates an item (opens a local one, downloads a
-		/// remote one into strPath or, without one, the user's downloads folder). Returns whether a
+		/// Opens a folder in the browser, gives a song to the player, or activates an item (opens a
+		/// local one, downloads a remote one into strPath or, without one, the user's downloads folder). Returns whether a
 		/// transfer started.
 		/// </summary>
 		public bool ActivateItem(IBrowseItem item, bool fAlwaysShowTransfers, string strPath)
@@ -222,6 +225,12 @@ namespace Grouper.CustomControls
 			if (item is IBrowseFolder)
 			{
 				Browse((IBrowseFolder)item);
+				return false;
+			}
+			// a song goes to the player, which plays it from its owner
+			if (item is IMusicItem)
+			{
+				GMediaPlayer.MediaPlayer.AddMusicItem(item as IMusicItem, true, true, true);
 				return false;
 			}
 			return item.Activate(strPath, null, true, false) && (fAlwaysShowTransfers || item.Downloadable);
