@@ -136,11 +136,12 @@ namespace Grouper.Network
             {
                 WebResponse response = wr.EndGetResponse(ar);
                 string s = response.Headers["Last-Modified"];
+                // closed before the date is read: a reply without one must not keep its connection
+                response.Close();
                 DateTime lastModified = DateTime.Parse(s).ToUniversalTime();
                 DateTime writeTime = File.GetLastWriteTime(_localFileName).ToUniversalTime();
 
                 TimeSpan age = new TimeSpan(DateTime.UtcNow.Ticks - writeTime.Ticks);
-                response.Close();
 
 
                 // do we need to update the file?

@@ -22,8 +22,9 @@ namespace Grouper.Network
 			Host host = GetHost(idSourceHost);
 			Group group = GetGroup(idGroup);
 
-			// a host or member this host has not heard of yet: ask the service
-			if ((host == null || group == null || (idUser.IsValid && GetUser(idUser) == null)) && idGroup.IsValid)
+			// a host or member this host has not heard of yet, or one that just joined the group: ask
+			// the service
+			if ((host == null || group == null || !host.IsMemberOf(group) || (idUser.IsValid && GetUser(idUser) == null)) && idGroup.IsValid)
 			{
 				LoadLayout(new GroupID[] { idGroup });
 				host = GetHost(idSourceHost);
@@ -113,8 +114,36 @@ namespace Grouper.Network
 					continue;
 
 				user.DeleteMembership(group);
+				// a host left with no member is no longer in the group: its next join is news
+				if (user.Host != null && user.Host != _host && !user.Host.IsMemberOf(group))
+					user.Host.SetOnlineIn(group, false);
 				if (_cmc != null)
 					_cmc.OnUserLeaveGroup(user, group);
+			}
+		}
+
+		/// <summary>
+		/// Members were made leaders of the group or no longer are: &lt;... &gt;&lt;user id="..."/&gt;...
+		/// The screens hear of it as of their hosts' state in the group, which redraws the members.
+		/// </summary>
+		internal void HandleChangeMembershipLeaders(Host hostSource, Group group, XmlDocument doc, bool fLeader)
+		{
+			if (group == null || doc == null || doc.DocumentElement == null)
+				return;
+
+			foreach (XmlElement elt in doc.DocumentElement.SelectNodes("//user"))
+			{
+				UserID idUser;
+				if (!XmlUtils.Read(elt, "id", out idUser))
+					continue;
+
+				User user = GetUser(idUser);
+				if (user == null || !user.IsMemberOf(group))
+					continue;
+
+				user.ChangeMembershipLeader(group, fLeader);
+				if (_cmc != null && user.Host != null)
+					_cmc.OnHostOnlineStatusChange(user.Host, group, user.Host.IsOnlineIn(group));
 			}
 		}
 

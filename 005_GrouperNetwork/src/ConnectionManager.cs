@@ -600,6 +600,9 @@ namespace Grouper.Network
 
 			lock (this)
 			{
+				// the other hosts too: a join again connects to them anew
+				foreach (Host host in new ArrayList(group.Hosts))
+					host.SetOnlineIn(group, false);
 				foreach (User user in new ArrayList(group.Users))
 					user.DeleteMembership(group);
 				_mapGroups.Remove(group.ID);
@@ -609,6 +612,51 @@ namespace Grouper.Network
 
 			if (_cmc != null)
 				_cmc.OnGroupConnectionChange(group, false);
+		}
+
+		/// <summary>
+		/// Members left the group or were removed from it: the other online hosts of the group are
+		/// told (RemoveMembers), and this host takes the change as they do.
+		/// </summary>
+		public void RemoveMembers(Group group, ICollection users)
+		{
+			XmlDocument doc = CreateUsersDocument(users);
+			foreach (Host host in GetOtherOnlineHosts(group))
+			{
+				OutgoingRequests.RemoveMembers packet = new OutgoingRequests.RemoveMembers();
+				packet.SetBody(doc, false, false);
+				SendPacket(packet, host, new Router(group));
+			}
+			HandleRemoveMembers(_host, group, doc);
+		}
+
+		/// <summary>
+		/// The creator deleted the group: the other online hosts of the group are told
+		/// (DeleteGroupNotification), and it is dropped here.
+		/// </summary>
+		public void DeleteGroup(Group group, User creator)
+		{
+			foreach (Host host in GetOtherOnlineHosts(group))
+				SendPacket(new OutgoingRequests.DeleteGroupNotification(creator), host, new Router(group));
+			RemoveGroup(group);
+		}
+
+		/// <summary>
+		/// Members were made leaders of the group (or no longer are): the other online hosts of the
+		/// group are told (ChangeMembershipLeaders), and the memberships here change.
+		/// </summary>
+		public void ChangeMembershipLeaders(Group group, ICollection users, bool fLeader)
+		{
+			XmlDocument doc = CreateUsersDocument(users);
+			foreach (Host host in GetOtherOnlineHosts(group))
+			{
+				OutgoingRequests.ChangeMembershipLeaders packet = new OutgoingRequests.ChangeMembershipLeaders(fLeader);
+				packet.SetBody(doc, false, false);
+				SendPacket(packet, host, new Router(group));
+			}
+			foreach (User user in users)
+				if (user.IsMemberOf(group))
+					user.ChangeMembershipLeader(group, fLeader);
 		}
 
 		/// <summary>
@@ -815,6 +863,18 @@ namespace Grouper.Network
 				foreach (User user in _host.GetOnlineUsers(group))
 					eltUsers.AppendChild(user.CreateIDElement(doc, "user"));
 			}
+			return doc;
+		}
+
+		/// <summary>
+		/// The users: &lt;users&gt;&lt;user id="..."/&gt;...&lt;/users&gt;
+		/// </summary>
+		private static XmlDocument CreateUsersDocument(ICollection users)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.AppendChild(doc.CreateElement("users"));
+			foreach (User user in users)
+				doc.DocumentElement.AppendChild(user.CreateIDElement(doc, "user"));
 			return doc;
 		}
 

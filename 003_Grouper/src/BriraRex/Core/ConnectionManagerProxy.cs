@@ -433,7 +433,7 @@ namespace BriraRex.Core
 				return GroupOpResCode.NetworkError;
 			}
 			if (res == GroupOpResCode.OK)
-				_cm.RemoveGroup(group);
+				_cm.DeleteGroup(group, user);
 			return res;
 		}
 
@@ -452,7 +452,10 @@ namespace BriraRex.Core
 				return GroupOpResCode.NetworkError;
 			}
 			if (res == GroupOpResCode.OK)
+			{
+				_cm.RemoveMembers(group, new User[] { user });
 				_cm.RemoveGroup(group);
+			}
 			return res;
 		}
 
@@ -463,10 +466,11 @@ namespace BriraRex.Core
 			foreach (User member in members)
 				rgIds[i++] = member.ID;
 
+			GroupOpResCode res;
 			try
 			{
 				using (UsersService us = _cm.GetUsersService())
-					return us.RemoveMembers(group.ID, user.ID, strPwordHash, rgIds, strReason);
+					res = us.RemoveMembers(group.ID, user.ID, strPwordHash, rgIds, strReason);
 			}
 			catch (Exception excp)
 			{
@@ -474,6 +478,9 @@ namespace BriraRex.Core
 					throw;
 				return GroupOpResCode.NetworkError;
 			}
+			if (res == GroupOpResCode.OK)
+				_cm.RemoveMembers(group, members);
+			return res;
 		}
 
 		public GroupOpResCode ChangeMembershipLeaders(Group group, User user, string strPwordHash, ICollection members, bool fLeader)
@@ -483,10 +490,11 @@ namespace BriraRex.Core
 			foreach (User member in members)
 				rgIds[i++] = member.ID;
 
+			GroupOpResCode res;
 			try
 			{
 				using (UsersService us = _cm.GetUsersService())
-					return us.ChangeMembershipLeaders(group.ID, user.ID, strPwordHash, rgIds, fLeader);
+					res = us.ChangeMembershipLeaders(group.ID, user.ID, strPwordHash, rgIds, fLeader);
 			}
 			catch (Exception excp)
 			{
@@ -494,6 +502,9 @@ namespace BriraRex.Core
 					throw;
 				return GroupOpResCode.NetworkError;
 			}
+			if (res == GroupOpResCode.OK)
+				_cm.ChangeMembershipLeaders(group, members, fLeader);
+			return res;
 		}
 
 		public bool SetGroupImageType(User user, string strPwordHash, Group group, int nImageType)

@@ -115,6 +115,9 @@ namespace Grouper.CustomControls
          }
          catch (Exception ex)
          {
+            // a failed request's reply holds its connection until closed
+            if (ex is WebException && ((WebException) ex).Response != null)
+               ((WebException) ex).Response.Close();
             // Errors go to the result instead of escaping, so EndGetImage rethrows them on the
             // caller's side.
             image.HandleException(ex);
