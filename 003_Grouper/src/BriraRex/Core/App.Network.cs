@@ -421,26 +421,44 @@ namespace BriraRex.Core
 				GroupConnectionChangeEvent(this, group, fConnected);
 		}
 
+		/// <summary>
+		/// The network's news about members and groups reaches the screens on their own thread:
+		/// the tree and its images are changed only there.
+		/// </summary>
+		private void OnScreens(MethodInvoker f)
+		{
+			if (_invokeForm != null && _invokeForm.InvokeRequired)
+				_invokeForm.BeginInvoke(f);
+			else
+				f();
+		}
+
 		public void OnHostOnlineStatusChange(Host host, Group group, bool fOnline)
 		{
-			if (HostOnlineStatusChangedEvent != null)
-				HostOnlineStatusChangedEvent(this, host, group, fOnline);
+			OnScreens(delegate
+			{
+				if (HostOnlineStatusChangedEvent != null)
+					HostOnlineStatusChangedEvent(this, host, group, fOnline);
+			});
 		}
 
 		public void OnUserOnlineStatusChange(User user, Group group, bool fLogin)
 		{
-			if (UserStatusChangedEvent != null)
-				UserStatusChangedEvent(this, user, group, fLogin);
+			OnScreens(delegate
+			{
+				if (UserStatusChangedEvent != null)
+					UserStatusChangedEvent(this, user, group, fLogin);
+			});
 		}
 
 		public void OnUserLeaveGroup(User user, Group group)
 		{
-			FireUserLeaveGroupEvent(user, group);
+			OnScreens(delegate { FireUserLeaveGroupEvent(user, group); });
 		}
 
 		public void OnGroupDeleted(Group group)
 		{
-			FireGroupDeletedEvent(group);
+			OnScreens(delegate { FireGroupDeletedEvent(group); });
 		}
 
 		/// <summary>

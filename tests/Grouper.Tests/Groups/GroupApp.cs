@@ -1,0 +1,275 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using BriraRex.Core;
+using BriraRex.Forms;
+using Grouper.CustomControls;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+
+namespace Grouper.Tests.Groups
+{
+	/// <summary>
+	/// The program itself (App, as Main starts it, its main window made) in an application domain
+	/// of its own, its screens' thread running a message loop; the test reaches it by names and
+	/// ids, and every call runs on that thread, as the screens' own calls do.
+	/// </summary>
+	public sealed class GroupApp : MarshalByRefObject
+	{
+		private App _app;
+		private Thread _thread;
+		private User _user;
+		private string _strHash;
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Starts the program listening on nPort (its ServerPort setting, set for the start only:
+		/// both programs read the one registry of this process's user).
+		/// </summary>
+		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
+		{
+			ManualResetEvent started = new ManualResetEvent(false);
+			Exception error = null;
+			_thread = new Thread(delegate()
+			{
+				try
+				{
+					_app = new App(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl });
+					_app.SetSetting("ServerPort", nPort.ToString());
+					int nExit = _app.Start();
+					_app.SetSetting("ServerPort", null);
+					if (nExit != 0)
+						throw new InvalidOperationException("App.Start failed");
+					// the main window, made hidden before the sign-in as App.RunWindows makes it
+					PopupFormManager.Singleton.Initialize();
+					_app.PrimaryWindow = new GrouperMain().gmain;
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+				started.Set();
+				if (error == null)
+					Application.Run();
+			});
+			_thread.SetApartmentState(ApartmentState.STA);
+			_thread.IsBackground = true;
+			_thread.Start();
+			started.WaitOne(60000);
+			if (error != null)
+				throw new InvalidOperationException(error.ToString());
+		}
+
+		private object Run(Func<object> f)
+		{
+			return _app.InvokeForm.Invoke(f);
+		}
+
+		private Group Group(string strName)
+		{
+			foreach (Group group in _user.Groups)
+				if (group.Name == strName)
+					return group;
+			return null;
+		}
+
+		/// <summary>
+		/// Makes the account and signs it in, as the new account dialog does; returns its id.
+		/// </summary>
+		public int CreateAccount(string strEmail, string strHash, Guid idToken)
+		{
+			return (int)Run(delegate()
+			{
+				AccountCreationInfo info = new AccountCreationInfo();
+				info.Nickname = strEmail.Substring(0, strEmail.IndexOf('@'));
+				info.PwordHash = strHash;
+				info.IdToken = idToken;
+				int nInvites;
+				if (_app.ConnManager.CreateAccount(info, out _user, out nInvites) != CreateAccountResCode.OK)
+					throw new InvalidOperationException("account not made");
+				_strHash = strHash;
+				_app.OnLoginSucceeded(_user, strEmail, true, false, strHash, null);
+				return _user.ID.Value;
+			});
+		}
+
+		/// <summary>
+		/// Makes a group (Hobbies / Music, built-in picture 5), as the new group wizard does.
+		/// </summary>
+		public void CreateGroup(string strName)
+		{
+			Run(delegate()
+			{
+				Group group;
+				if (_app.ConnManager.CreateGroup(_user, _strHash, strName, "a club", true, out group) != CreateGroupResCode.OK)
+					throw new InvalidOperationException("group not made");
+				GroupInfo gi = group.GetGroupInfo();
+				gi.Category = 3;
+				gi.SubCategory = 301;
+				_app.Commands.UpdateGroupProfile(group, gi);
+				_app.ConnManager.SetGroupImageType(_user, _strHash, group, 5);
+				_app.FireGroupCreatedEvent(group);
+				return null;
+			});
+		}
+
+		public void Invite(string strGroup, string strEmail)
+		{
+			Run(delegate()
+			{
+				return _app.ConnManager.Invite(_user, _strHash, Group(strGroup).ID, new string[] { strEmail }, "", "join us");
+			});
+		}
+
+		public void AcceptInvitation(Guid idInvite)
+		{
+			Run(delegate()
+			{
+				Group group;
+				if (_app.ConnManager.InvitationResponse(idInvite, _user, _strHash, true, out group) != CreateMembershipResCode.OK)
+					throw new InvalidOperationException("invitation not accepted");
+				return null;
+			});
+		}
+
+		/// <summary>
+		/// The group's node in the main window's Private Groups, as the tree shows it: "name: member
+		/// member ..." (by name), a leader's name followed by "+"; "" without one.
+		/// </summary>
+		public string Tree(string strGroup)
+		{
+			return (string)Run(delegate()
+			{
+				StringBuilder sb = new StringBuilder();
+				foreach (GNode node in FindTree(_app.PrimaryWindow).Nodes)
+				{
+					if (!(node is GroupsProxyNode))
+						continue;
+					foreach (GNode n in node.Children)
+					{
+						GroupNode gn = n as GroupNode;
+						if (gn == null || gn.Text != strGroup)
+							continue;
+						gn.Expanded = true;
+						ArrayList names = new ArrayList();
+						foreach (GNode c in gn.Children)
+						{
+							MemberNode mn = c as MemberNode;
+							if (mn != null)
+								names.Add(" " + mn.User.Nickname + (mn.User.IsLeaderOf(gn.Group) ? "+" : ""));
+						}
+						names.Sort();
+						sb.Append(gn.Text + ":" + String.Concat(names.ToArray()));
+					}
+				}
+				return sb.ToString();
+			});
+		}
+
+		private static GTree FindTree(Control parent)
+		{
+			foreach (Control control in parent.Controls)
+			{
+				GTree tree = control as GTree ?? FindTree(control);
+				if (tree != null)
+					return tree;
+			}
+			return null;
+		}
+
+		public string WaitTree(string strGroup, string strExpected, int nTimeout)
+		{
+			string str = null;
+			for (int t = 0; t < nTimeout && (str = Tree(strGroup)) != strExpected; t += 200)
+				Thread.Sleep(200);
+			return str;
+		}
+
+		/// <summary>
+		/// What the screens do after their dialogs: leave (LeaveGroupCommand), remove a member
+		/// (RemoveControl), delete (DeleteGroupCommand), make all members leaders (GEditGroup).
+		/// </summary>
+		public void Change(string strGroup, string strWhat, int idUser)
+		{
+			Run(delegate()
+			{
+				Group group = Group(strGroup);
+				if (strWhat == "leave" && _app.ConnManager.LeaveGroup(group, _user, _strHash, "moving on") == GroupOpResCode.OK)
+					_app.FireUserLeaveGroupEvent(_user, group);
+				if (strWhat == "remove")
+					_app.ConnManager.RemoveMembers(group, _user, _strHash, new User[] { _app.ConnManager.GetUser(new UserID(idUser)) }, "bye");
+				if (strWhat == "delete" && _app.ConnManager.DeleteGroup(_user, _strHash, group, "done") == GroupOpResCode.OK)
+					_app.FireGroupDeletedEvent(group);
+				if (strWhat == "leaders")
+					_app.Commands.ChangeMembershipLeaders(group, true);
+				return null;
+			});
+		}
+
+		/// <summary>
+		/// Opens Edit Group Profile, types the new name and presses Update; returns the group's
+		/// name, category, sub-category and picture as the program then holds them.
+		/// </summary>
+		public string EditGroup(string strGroup, string strNewName)
+		{
+			return (string)Run(delegate()
+			{
+				Group group = Group(strGroup);
+				using (GEditGroup form = new GEditGroup(group))
+				{
+					form.Show();
+					form.Controls.Find("groupName", true)[0].Text = strNewName;
+					form.DialogResult = DialogResult.OK;
+					form.Close();
+				}
+				return group.Name + " " + group.Category + " " + group.SubCategory + " " + group.ImageType;
+			});
+		}
+
+		/// <summary>
+		/// Saves the profile (My Profile, OK) nTimes, then reads it again from the service;
+		/// returns whether that read came back within 20 seconds.
+		/// </summary>
+		public bool SaveProfile(int nTimes)
+		{
+			Run(delegate()
+			{
+				for (int i = 0; i < nTimes; i++)
+				{
+					UserProfile form = new UserProfile();
+					form.Show();
+					Application.DoEvents();
+					form.DialogResult = DialogResult.OK;
+					form.Close();
+				}
+				return null;
+			});
+			Thread read = new Thread(delegate()
+			{
+				AdvancedUserInfo aui;
+				_app.ConnManager.GetAdvancedUserProfile(_user, _strHash, out aui);
+			});
+			read.Start();
+			return read.Join(20000);
+		}
+
+		public void Stop()
+		{
+			if (_app == null)
+				return;
+			_app.InvokeForm.BeginInvoke(new MethodInvoker(delegate()
+			{
+				_app.Shutdown();
+				Application.ExitThread();
+			}));
+			_thread.Join(30000);
+		}
+	}
+}
