@@ -40,7 +40,11 @@ namespace Grouper.Tests.Groups
 
 		public void Join(string strGroup)
 		{
+			int nCodes = Service.Log.Split(new string[] { "Invitation code" }, StringSplitOptions.None).Length;
 			Alice.Invite(strGroup, "bob@example.org");
+			// the stand-in's output comes a moment later: the new invitation's code, not the last one
+			for (int t = 0; t < 10000 && Service.Log.Split(new string[] { "Invitation code" }, StringSplitOptions.None).Length == nCodes; t += 100)
+				System.Threading.Thread.Sleep(100);
 			Bob.AcceptInvitation(Service.MailedCode("bob@example.org", "Invitation"));
 		}
 
