@@ -133,6 +133,9 @@ namespace Grouper.Network
             }
             catch (Exception e)
             {
+                // a failed request's reply (404 and the like) holds its connection until closed
+                if (e is WebException && ((WebException) e).Response != null)
+                    ((WebException) e).Response.Close();
                 HandleException(e);
             }
         }
@@ -144,11 +147,12 @@ namespace Grouper.Network
             {
                 WebResponse response = wr.EndGetResponse(ar);
                 string s = response.Headers["Last-Modified"];
+                // closed before the date is read: a reply without one must not keep its connection
+                response.Close();
                 DateTime lastModified = DateTime.Parse(s).ToUniversalTime();
                 DateTime writeTime = File.GetLastWriteTime(_localFileName).ToUniversalTime();
 
                 TimeSpan age = new TimeSpan(DateTime.UtcNow.Ticks - writeTime.Ticks);
-                response.Close();
 
 
                 // do we need to update the file?
@@ -167,6 +171,9 @@ namespace Grouper.Network
             }
             catch (Exception e)
             {
+                // a failed request's reply (404 and the like) holds its connection until closed
+                if (e is WebException && ((WebException) e).Response != null)
+                    ((WebException) e).Response.Close();
                 HandleException(e);
             }
         }

@@ -435,7 +435,7 @@ namespace BriraRex.Core
 				return GroupOpResCode.NetworkError;
 			}
 			if (res == GroupOpResCode.OK)
-				_cm.RemoveGroup(group);
+				_cm.DeleteGroup(group, user);
 			return res;
 		}
 
@@ -454,7 +454,10 @@ namespace BriraRex.Core
 				return GroupOpResCode.NetworkError;
 			}
 			if (res == GroupOpResCode.OK)
+			{
+				_cm.RemoveMembers(group, new User[] { user });
 				_cm.RemoveGroup(group);
+			}
 			return res;
 		}
 
@@ -465,10 +468,11 @@ namespace BriraRex.Core
 			foreach (User member in members)
 				rgIds[i++] = member.ID;
 
+			GroupOpResCode res;
 			try
 			{
 				using (UsersService us = _cm.GetUsersService())
-					return us.RemoveMembers(group.ID, user.ID, strPwordHash, rgIds, strReason);
+					res = us.RemoveMembers(group.ID, user.ID, strPwordHash, rgIds, strReason);
 			}
 			catch (Exception excp)
 			{
@@ -476,6 +480,9 @@ namespace BriraRex.Core
 					throw;
 				return GroupOpResCode.NetworkError;
 			}
+			if (res == GroupOpResCode.OK)
+				_cm.RemoveMembers(group, members);
+			return res;
 		}
 
 		public GroupOpResCode ChangeMembershipLeaders(Group group, User user, string strPwordHash, ICollection members, bool fLeader)
@@ -485,10 +492,11 @@ namespace BriraRex.Core
 			foreach (User member in members)
 				rgIds[i++] = member.ID;
 
+			GroupOpResCode res;
 			try
 			{
 				using (UsersService us = _cm.GetUsersService())
-					return us.ChangeMembershipLeaders(group.ID, user.ID, strPwordHash, rgIds, fLeader);
+					res = us.ChangeMembershipLeaders(group.ID, user.ID, strPwordHash, rgIds, fLeader);
 			}
 			catch (Exception excp)
 			{
@@ -496,6 +504,9 @@ namespace BriraRex.Core
 					throw;
 				return GroupOpResCode.NetworkError;
 			}
+			if (res == GroupOpResCode.OK)
+				_cm.ChangeMembershipLeaders(group, members, fLeader);
+			return res;
 		}
 
 		public bool SetGroupImageType(User user, string strPwordHash, Group group, int nImageType)
@@ -503,7 +514,10 @@ namespace BriraRex.Core
 			try
 			{
 				using (UsersService us = _cm.GetUsersService())
-					return us.SetGroupImageType(user.ID, strPwordHash, group.ID, nImageType) == OpResCode.OK;
+					if (us.SetGroupImageType(user.ID, strPwordHash, group.ID, nImageType) != OpResCode.OK)
+						return false;
+				group.ImageType = nImageType;
+				return true;
 			}
 			catch (Exception excp)
 			{
