@@ -154,6 +154,10 @@ namespace Grouper.CustomControls
 				this.tree.ItemHeight-2);
 			pilp.OnGroupImageChanged += new ProfileImageProvider.GroupImageChangedDelegate(OnGroupImageChanged);
 			pilp.OnUserImageChanged += new ProfileImageProvider.UserImageChangedDelegate(OnUserImageChanged);
+			// The main window is made hidden before the sign-in; the handle is made now, since without it
+			// InvokeRequired is false and these handlers, called on the profile cache's timer thread,
+			// would walk the tree and show views there while this thread does too.
+			CreateHandle();
 			// The returned indexes kPILP, kRIP and kSILP choose a provider when GImageIndex values
 			// are built for nodes.
 			this.kPILP = this.tree.ImageProviders.Add(pilp);
