@@ -140,6 +140,26 @@ namespace Grouper.Tests.Groups
 		}
 
 		/// <summary>
+		/// The rows the glog's Add Items picker (SharePicker) shows for the group: its members.
+		/// </summary>
+		public string PickerRows(string strGroup)
+		{
+			return (string)Run(delegate()
+			{
+				using (SharePicker picker = new SharePicker())
+				{
+					picker.Group = Group(strGroup);
+					GShareBrowser browser = (GShareBrowser)picker.Controls.Find("browser", true)[0];
+					ArrayList names = new ArrayList();
+					foreach (GItem item in browser.List.Items)
+						names.Add(item.Text);
+					names.Sort();
+					return string.Join(" ", (string[])names.ToArray(typeof(string)));
+				}
+			});
+		}
+
+		/// <summary>
 		/// The group's node in the main window's Private Groups, as the tree shows it: "name: member
 		/// member ..." (by name), a leader's name followed by "+"; "" without one.
 		/// </summary>

@@ -97,6 +97,15 @@ namespace Grouper.Tests.Groups
 		}
 
 		[Fact]
+		public void TheGlogPickerListsTheGroupsMembers()
+		{
+			users.Alice.CreateGroup("Pickers");
+			users.Join("Pickers");
+			Assert.Equal("Pickers: alice+ bob", users.Bob.WaitTree("Pickers", "Pickers: alice+ bob", 15000));
+			Assert.Equal("alice bob", users.Bob.PickerRows("Pickers"));
+		}
+
+		[Fact]
 		public void ProfileSavesLeaveTheServiceReachable()
 		{
 			Assert.True(users.Alice.SaveProfile(3));

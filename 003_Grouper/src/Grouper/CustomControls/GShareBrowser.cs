@@ -172,8 +172,10 @@ namespace Grouper.CustomControls
 				gi.SubItems[kSIZE].Text = item.FormatProperty(ItemProperties.Size);
 				gi.SubItems[kSIZE].Tag = item.GetProperty(ItemProperties.Size);
 			}
-			gi.SubItems[kDATE].Text = item.DateShared == DateTime.MinValue ? "" : item.DateShared.ToString("g");
-			gi.SubItems[kDATE].Tag = item.DateShared;
+			// a remote item listed without its date has none to cast
+			DateTime date = item is BriraRex.Browsing.RemoteFile && !item.HasProperty(ItemProperties.DateShared) ? DateTime.MinValue : item.DateShared;
+			gi.SubItems[kDATE].Text = date == DateTime.MinValue ? "" : date.ToString("g");
+			gi.SubItems[kDATE].Tag = date;
 			return gi;
 		}
 
