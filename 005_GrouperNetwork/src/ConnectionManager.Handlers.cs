@@ -100,19 +100,8 @@ namespace Grouper.Network
 		/// </summary>
 		internal void HandleRemoveMembers(Host hostSource, Group group, XmlDocument doc)
 		{
-			if (group == null || doc == null || doc.DocumentElement == null)
-				return;
-
-			foreach (XmlElement elt in doc.DocumentElement.SelectNodes("//user"))
+			foreach (User user in MembersNamedIn(group, doc))
 			{
-				UserID idUser;
-				if (!XmlUtils.Read(elt, "id", out idUser))
-					continue;
-
-				User user = GetUser(idUser);
-				if (user == null || !user.IsMemberOf(group))
-					continue;
-
 				user.DeleteMembership(group);
 				// a host left with no member is no longer in the group: its next join is news
 				if (user.Host != null && user.Host != _host && !user.Host.IsMemberOf(group))
@@ -123,24 +112,31 @@ namespace Grouper.Network
 		}
 
 		/// <summary>
+		/// The members of the group that the document names: &lt;... &gt;&lt;user id="..."/&gt;...
+		/// </summary>
+		private ArrayList MembersNamedIn(Group group, XmlDocument doc)
+		{
+			ArrayList users = new ArrayList();
+			if (group == null || doc == null || doc.DocumentElement == null)
+				return users;
+			foreach (XmlElement elt in doc.DocumentElement.SelectNodes("//user"))
+			{
+				UserID idUser;
+				User user = XmlUtils.Read(elt, "id", out idUser) ? GetUser(idUser) : null;
+				if (user != null && user.IsMemberOf(group) && !users.Contains(user))
+					users.Add(user);
+			}
+			return users;
+		}
+
+		/// <summary>
 		/// Members were made leaders of the group or no longer are: &lt;... &gt;&lt;user id="..."/&gt;...
 		/// The screens hear of it as of their hosts' state in the group, which redraws the members.
 		/// </summary>
 		internal void HandleChangeMembershipLeaders(Host hostSource, Group group, XmlDocument doc, bool fLeader)
 		{
-			if (group == null || doc == null || doc.DocumentElement == null)
-				return;
-
-			foreach (XmlElement elt in doc.DocumentElement.SelectNodes("//user"))
+			foreach (User user in MembersNamedIn(group, doc))
 			{
-				UserID idUser;
-				if (!XmlUtils.Read(elt, "id", out idUser))
-					continue;
-
-				User user = GetUser(idUser);
-				if (user == null || !user.IsMemberOf(group))
-					continue;
-
 				user.ChangeMembershipLeader(group, fLeader);
 				if (_cmc != null && user.Host != null)
 					_cmc.OnHostOnlineStatusChange(user.Host, group, user.Host.IsOnlineIn(group));

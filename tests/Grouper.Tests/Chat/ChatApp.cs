@@ -6,96 +6,23 @@ using BriraRex.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.Tests.PeerToPeer;
 
 namespace Grouper.Tests.Chat
 {
 	/// <summary>
-	/// The program itself (App, as Main starts it) in an application domain of its own, its
-	/// screens' thread running a message loop; the test reaches it by ids and strings, and every
-	/// call runs on that thread, as the screens' own calls do.
+	/// The whole program with its chat manager and windows (ProgramApp).
 	/// </summary>
-	public sealed class ChatApp : MarshalByRefObject
+	public sealed class ChatApp : ProgramApp
 	{
-		private App _app;
-		private Thread _thread;
-		private User _user;
-		private string _strHash;
-
 		public static ChatApp Create(string strName)
 		{
-			return Grouper.Tests.PeerToPeer.Peer.InDomain<ChatApp>(strName);
-		}
-
-		public override object InitializeLifetimeService()
-		{
-			return null;
+			return Peer.InDomain<ChatApp>(strName);
 		}
 
 		public void Start(string strServiceUrl, string strFolder)
 		{
-			ManualResetEvent started = new ManualResetEvent(false);
-			Exception error = null;
-			_thread = new Thread(delegate()
-			{
-				try
-				{
-					_app = new App(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", "http://127.0.0.1:1/" });
-					int nExit = _app.Start();
-					if (nExit != 0)
-						throw new InvalidOperationException("App.Start: " + nExit);
-				}
-				catch (Exception e)
-				{
-					error = e;
-					started.Set();
-					return;
-				}
-				started.Set();
-				Application.Run();
-			});
-			_thread.SetApartmentState(ApartmentState.STA);
-			_thread.IsBackground = true;
-			_thread.Start();
-			started.WaitOne(60000);
-			if (error != null)
-				throw new InvalidOperationException(error.ToString());
-		}
-
-		private object Run(Func<object> f)
-		{
-			return _app.InvokeForm.Invoke(f);
-		}
-
-		/// <summary>
-		/// Makes the account on this program's host and signs it in, as the new account dialog
-		/// does (ConnectionManagerProxy.CreateAccount, App.OnLoginSucceeded); returns its id.
-		/// </summary>
-		public int CreateAccount(string strEmail, string strHash, Guid idToken)
-		{
-			return (int)Run(delegate()
-			{
-				AccountCreationInfo info = new AccountCreationInfo();
-				info.Nickname = strEmail.Substring(0, strEmail.IndexOf('@'));
-				info.PwordHash = strHash;
-				info.IdToken = idToken;
-				int nInvites;
-				if (_app.ConnManager.CreateAccount(info, out _user, out nInvites) != CreateAccountResCode.OK)
-					throw new InvalidOperationException("account not made");
-				_strHash = strHash;
-				_app.OnLoginSucceeded(_user, strEmail, true, false, strHash, null);
-				return _user.ID.Value;
-			});
-		}
-
-		public void AcceptInvitation(Guid idInvite)
-		{
-			Run(delegate()
-			{
-				Group group;
-				if (_app.ConnManager.InvitationResponse(idInvite, _user, _strHash, true, out group) != CreateMembershipResCode.OK)
-					throw new InvalidOperationException("invitation not accepted");
-				return null;
-			});
+			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", "http://127.0.0.1:1/" }, 0, false);
 		}
 
 		public bool WaitOnline(int idUser, int nTimeout)
@@ -205,18 +132,6 @@ namespace Grouper.Tests.Chat
 				}
 				return null;
 			});
-		}
-
-		public void Stop()
-		{
-			if (_app == null)
-				return;
-			_app.InvokeForm.BeginInvoke(new MethodInvoker(delegate()
-			{
-				_app.Shutdown();
-				Application.ExitThread();
-			}));
-			_thread.Join(30000);
 		}
 	}
 }

@@ -9,67 +9,18 @@ using BriraRex.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.Tests.PeerToPeer;
 
 namespace Grouper.Tests.Groups
 {
 	/// <summary>
-	/// The program itself (App, as Main starts it, its main window made) in an application domain
-	/// of its own, its screens' thread running a message loop; the test reaches it by names and
-	/// ids, and every call runs on that thread, as the screens' own calls do.
+	/// The whole program with its main window (ProgramApp).
 	/// </summary>
-	public sealed class GroupApp : MarshalByRefObject
+	public sealed class GroupApp : ProgramApp
 	{
-		private App _app;
-		private Thread _thread;
-		private User _user;
-		private string _strHash;
-
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		/// <summary>
-		/// Starts the program listening on nPort (its ServerPort setting, set for the start only:
-		/// both programs read the one registry of this process's user).
-		/// </summary>
 		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
 		{
-			ManualResetEvent started = new ManualResetEvent(false);
-			Exception error = null;
-			_thread = new Thread(delegate()
-			{
-				try
-				{
-					_app = new App(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl });
-					_app.SetSetting("ServerPort", nPort.ToString());
-					int nExit = _app.Start();
-					_app.SetSetting("ServerPort", null);
-					if (nExit != 0)
-						throw new InvalidOperationException("App.Start failed");
-					// the main window, made hidden before the sign-in as App.RunWindows makes it
-					PopupFormManager.Singleton.Initialize();
-					_app.PrimaryWindow = new GrouperMain().gmain;
-				}
-				catch (Exception e)
-				{
-					error = e;
-				}
-				started.Set();
-				if (error == null)
-					Application.Run();
-			});
-			_thread.SetApartmentState(ApartmentState.STA);
-			_thread.IsBackground = true;
-			_thread.Start();
-			started.WaitOne(60000);
-			if (error != null)
-				throw new InvalidOperationException(error.ToString());
-		}
-
-		private object Run(Func<object> f)
-		{
-			return _app.InvokeForm.Invoke(f);
+			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
 		}
 
 		private Group Group(string strName)
@@ -78,26 +29,6 @@ namespace Grouper.Tests.Groups
 				if (group.Name == strName)
 					return group;
 			return null;
-		}
-
-		/// <summary>
-		/// Makes the account and signs it in, as the new account dialog does; returns its id.
-		/// </summary>
-		public int CreateAccount(string strEmail, string strHash, Guid idToken)
-		{
-			return (int)Run(delegate()
-			{
-				AccountCreationInfo info = new AccountCreationInfo();
-				info.Nickname = strEmail.Substring(0, strEmail.IndexOf('@'));
-				info.PwordHash = strHash;
-				info.IdToken = idToken;
-				int nInvites;
-				if (_app.ConnManager.CreateAccount(info, out _user, out nInvites) != CreateAccountResCode.OK)
-					throw new InvalidOperationException("account not made");
-				_strHash = strHash;
-				_app.OnLoginSucceeded(_user, strEmail, true, false, strHash, null);
-				return _user.ID.Value;
-			});
 		}
 
 		/// <summary>
@@ -125,17 +56,6 @@ namespace Grouper.Tests.Groups
 			Run(delegate()
 			{
 				return _app.ConnManager.Invite(_user, _strHash, Group(strGroup).ID, new string[] { strEmail }, "", "join us");
-			});
-		}
-
-		public void AcceptInvitation(Guid idInvite)
-		{
-			Run(delegate()
-			{
-				Group group;
-				if (_app.ConnManager.InvitationResponse(idInvite, _user, _strHash, true, out group) != CreateMembershipResCode.OK)
-					throw new InvalidOperationException("invitation not accepted");
-				return null;
 			});
 		}
 
@@ -278,18 +198,6 @@ namespace Grouper.Tests.Groups
 			});
 			read.Start();
 			return read.Join(20000);
-		}
-
-		public void Stop()
-		{
-			if (_app == null)
-				return;
-			_app.InvokeForm.BeginInvoke(new MethodInvoker(delegate()
-			{
-				_app.Shutdown();
-				Application.ExitThread();
-			}));
-			_thread.Join(30000);
 		}
 	}
 }

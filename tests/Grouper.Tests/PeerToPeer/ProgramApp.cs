@@ -1,0 +1,121 @@
+using System;
+using System.Threading;
+using System.Windows.Forms;
+using BriraRex.Core;
+using BriraRex.Forms;
+using Grouper.CustomControls;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+
+namespace Grouper.Tests.PeerToPeer
+{
+	/// <summary>
+	/// The program itself (App, as Main starts it) in an application domain of its own, its
+	/// screens' thread running a message loop; the test reaches it by ids and strings, and every
+	/// call runs on that thread, as the screens' own calls do.
+	/// </summary>
+	public abstract class ProgramApp : MarshalByRefObject
+	{
+		protected App _app;
+		protected Thread _thread;
+		protected User _user;
+		protected string _strHash;
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Starts the program with its command line; nPort (0: the default) is its ServerPort setting,
+		/// set for the start only (the programs read the one registry of this process's user);
+		/// fMainWindow makes the main window, hidden before the sign-in as App.RunWindows makes it.
+		/// </summary>
+		protected void Start(string[] args, int nPort, bool fMainWindow)
+		{
+			ManualResetEvent started = new ManualResetEvent(false);
+			Exception error = null;
+			_thread = new Thread(delegate()
+			{
+				try
+				{
+					_app = new App(args);
+					if (nPort != 0)
+						_app.SetSetting("ServerPort", nPort.ToString());
+					int nExit = _app.Start();
+					if (nPort != 0)
+						_app.SetSetting("ServerPort", null);
+					if (nExit != 0)
+						throw new InvalidOperationException("App.Start: " + nExit);
+					if (fMainWindow)
+					{
+						PopupFormManager.Singleton.Initialize();
+						_app.PrimaryWindow = new GrouperMain().gmain;
+					}
+				}
+				catch (Exception e)
+				{
+					error = e;
+				}
+				started.Set();
+				if (error == null)
+					Application.Run();
+			});
+			_thread.SetApartmentState(ApartmentState.STA);
+			_thread.IsBackground = true;
+			_thread.Start();
+			started.WaitOne(60000);
+			if (error != null)
+				throw new InvalidOperationException(error.ToString());
+		}
+
+		protected object Run(Func<object> f)
+		{
+			return _app.InvokeForm.Invoke(f);
+		}
+
+		/// <summary>
+		/// Makes the account on this program's host and signs it in, as the new account dialog
+		/// does (ConnectionManagerProxy.CreateAccount, App.OnLoginSucceeded); returns its id.
+		/// </summary>
+		public int CreateAccount(string strEmail, string strHash, Guid idToken)
+		{
+			return (int)Run(delegate()
+			{
+				AccountCreationInfo info = new AccountCreationInfo();
+				info.Nickname = strEmail.Substring(0, strEmail.IndexOf('@'));
+				info.PwordHash = strHash;
+				info.IdToken = idToken;
+				int nInvites;
+				if (_app.ConnManager.CreateAccount(info, out _user, out nInvites) != CreateAccountResCode.OK)
+					throw new InvalidOperationException("account not made");
+				_strHash = strHash;
+				_app.OnLoginSucceeded(_user, strEmail, true, false, strHash, null);
+				return _user.ID.Value;
+			});
+		}
+
+		public void AcceptInvitation(Guid idInvite)
+		{
+			Run(delegate()
+			{
+				Group group;
+				if (_app.ConnManager.InvitationResponse(idInvite, _user, _strHash, true, out group) != CreateMembershipResCode.OK)
+					throw new InvalidOperationException("invitation not accepted");
+				return null;
+			});
+		}
+
+		public void Stop()
+		{
+			if (_app == null)
+				return;
+			_app.InvokeForm.BeginInvoke(new MethodInvoker(delegate()
+			{
+				_app.Shutdown();
+				Application.ExitThread();
+			}));
+			_thread.Join(30000);
+		}
+	}
+}
