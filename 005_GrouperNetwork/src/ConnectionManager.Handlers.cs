@@ -106,6 +106,11 @@ namespace Grouper.Network
 				// a host left with no member is no longer in the group: its next join is news
 				if (user.Host != null && user.Host != _host && !user.Host.IsMemberOf(group))
 					user.Host.SetOnlineIn(group, false);
+				// this host's last member was removed: it is out of the group, as when it leaves, so a
+				// join again connects to the other hosts anew
+				if (user.Host == _host && !_host.IsMemberOf(group))
+					foreach (Host host in new ArrayList(group.Hosts))
+						host.SetOnlineIn(group, false);
 				if (_cmc != null)
 					_cmc.OnUserLeaveGroup(user, group);
 			}
@@ -170,6 +175,13 @@ namespace Grouper.Network
 
 		internal void HandleXmlMessage(Host hostSource, Group group, User userFrom, User userTo, XmlDocument doc)
 		{
+			// a group's or member's new profile (group-change, user-change) is taken here; the screens
+			// hear of it when it changed something (a member's change comes once a common group)
+			XmlElement elt = doc != null ? doc.DocumentElement : null;
+			if (elt != null && elt.Name == "group-change" && (group == null || !group.ChangeProperties(elt)))
+				return;
+			if (elt != null && elt.Name == "user-change" && (userFrom == null || !userFrom.ChangeProperties(elt)))
+				return;
 			if (_cmc != null)
 				_cmc.OnXmlMesasge(userFrom, userTo, group, doc);
 		}
@@ -230,11 +242,10 @@ namespace Grouper.Network
 			{
 				HandleHomepageRequestDelegate del = HandleHomepageRequest;
 				if (del != null)
-				{
 					del(req);
-					return;
-				}
-				req.Connection.SendPacket(new HttpResponse(404, "Not Found"), null);
+				// no page took it: no page subscribed, or none of them is this path's
+				if (!req.Handled)
+					req.Connection.SendPacket(new HttpResponse(404, "Not Found"), null);
 				return;
 			}
 

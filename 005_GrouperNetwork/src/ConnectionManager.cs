@@ -659,6 +659,31 @@ namespace Grouper.Network
 		}
 
 		/// <summary>
+		/// The group's new profile, saved at the service: the group takes it, and the other online
+		/// hosts of the group are told what changed (an XML message, group-change).
+		/// </summary>
+		public void ChangeGroupProfile(User user, Group group, GroupInfo gi)
+		{
+			XmlDocument doc = group.GetChanges(gi);
+			group.UpdateProfile(gi);
+			if (doc != null)
+				SendXml(user, null, group, doc);
+		}
+
+		/// <summary>
+		/// The user's new profile, saved at the service: the user takes it, and the other online
+		/// hosts of the user's groups are told what changed (an XML message, user-change).
+		/// </summary>
+		public void ChangeUserProfile(User user, UserInfoNew ui)
+		{
+			XmlDocument doc = user.GetProfileChanges(ui);
+			user.UpdateProfile(ui);
+			if (doc != null)
+				foreach (Group group in new ArrayList(user.Groups))
+					SendXml(user, null, group, doc);
+		}
+
+		/// <summary>
 		/// Reads the layout of groups (all groups of this host's users for an empty list) from the
 		/// service and merges it into the hosts, users and groups known here.
 		/// </summary>

@@ -103,7 +103,7 @@ namespace Grouper.Tests.Groups
 						{
 							MemberNode mn = c as MemberNode;
 							if (mn != null)
-								names.Add(" " + mn.User.Nickname + (mn.User.IsLeaderOf(gn.Group) ? "+" : ""));
+								names.Add(" " + mn.FText.Text + (mn.User.IsLeaderOf(gn.Group) ? "+" : ""));
 						}
 						names.Sort();
 						sb.Append(gn.Text + ":" + String.Concat(names.ToArray()));
@@ -154,10 +154,40 @@ namespace Grouper.Tests.Groups
 		}
 
 		/// <summary>
-		/// Opens Edit Group Profile, types the new name and presses Update; returns the group's
-		/// name, category, sub-category and picture as the program then holds them.
+		/// Types the new nickname in My Profile and presses OK.
 		/// </summary>
-		public string EditGroup(string strGroup, string strNewName)
+		public void ChangeNickname(string strNickname)
+		{
+			Run(delegate()
+			{
+				UserProfile form = new UserProfile();
+				form.Show();
+				Application.DoEvents();
+				form.Controls.Find("nicknameTextbox", true)[0].Text = strNickname;
+				form.DialogResult = DialogResult.OK;
+				form.Close();
+				return null;
+			});
+		}
+
+		/// <summary>
+		/// Opens the user's home page, as its node does; returns the port the pages are served on.
+		/// </summary>
+		public int OpenHomePage()
+		{
+			return (int)Run(delegate()
+			{
+				Pages.HomePages.GetHomePage(_user.ID);
+				return _app.ConnManager.BoundPort;
+			});
+		}
+
+		/// <summary>
+		/// Opens Edit Group Profile, types the new name (picks category nCategory, if given) and
+		/// presses Update; returns the group's name, category, sub-category and picture as the
+		/// program then holds them. Without a new name it returns the name and category shown.
+		/// </summary>
+		public string EditGroup(string strGroup, string strNewName, short nCategory = 0)
 		{
 			return (string)Run(delegate()
 			{
@@ -165,6 +195,12 @@ namespace Grouper.Tests.Groups
 				using (GEditGroup form = new GEditGroup(group))
 				{
 					form.Show();
+					GCombo categories = (GCombo)form.Controls.Find("categoryList", true)[0];
+					if (strNewName == null)
+						return form.Controls.Find("groupName", true)[0].Text + " " + ((GroupCategory)categories.SelectedTag).Id;
+					foreach (GItem item in categories.Items)
+						if (((GroupCategory)item.Tag).Id == nCategory)
+							categories.SelectedIndex = item.Index;
 					form.Controls.Find("groupName", true)[0].Text = strNewName;
 					form.DialogResult = DialogResult.OK;
 					form.Close();

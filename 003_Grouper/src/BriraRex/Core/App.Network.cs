@@ -7,6 +7,7 @@ using System.Xml;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;
+using Grouper.Sharing.Utils;
 
 namespace BriraRex.Core
 {
@@ -463,11 +464,16 @@ namespace BriraRex.Core
 		}
 
 		/// <summary>
-		/// A folder change notice ("modified") goes to the folder listeners; every message goes to
-		/// the XML message listeners (browsing, chat).
+		/// A folder change notice ("modified") goes to the folder listeners, a group's or member's
+		/// new profile (taken by the network) to the screens; every message goes to the XML message
+		/// listeners (browsing, chat).
 		/// </summary>
 		public void OnXmlMesasge(User userFrom, User userTo, Group group, XmlDocument doc)
 		{
+			if (doc != null && doc.DocumentElement != null && doc.DocumentElement.Name == Consts.ElemGroupChange)
+				OnScreens(delegate { FireGroupProfileChanged(group, doc); });
+			if (doc != null && doc.DocumentElement != null && doc.DocumentElement.Name == Consts.ElemUserChange)
+				OnScreens(delegate { FireUserProfileChanged(userFrom, doc); });
 			if (doc != null && doc.DocumentElement != null && doc.DocumentElement.Name == "modified")
 			{
 				if (FolderModifiedEvent != null)

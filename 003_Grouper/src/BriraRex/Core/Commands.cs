@@ -212,8 +212,8 @@ namespace BriraRex.Core
 		}
 
 		/// <summary>
-		/// Sends the group's new profile; on success the group takes it and the screens hear of
-		/// it.
+		/// Sends the group's new profile; on success the group takes it, its other online members'
+		/// programs are told, and the screens hear of it.
 		/// </summary>
 		public bool UpdateGroupProfile(Group group, GroupInfo gi)
 		{
@@ -223,7 +223,7 @@ namespace BriraRex.Core
 				App.StatusText("The group profile of " + group.Name + " could not be saved (" + res + ").", PopupFlags.ProfileChanges);
 				return false;
 			}
-			group.UpdateProfile(gi);
+			_app.ConnManager.ConnectionManager.ChangeGroupProfile(_app.CurrentUser, group, gi);
 			_app.FireGroupProfileChanged(group, null);
 			return true;
 		}

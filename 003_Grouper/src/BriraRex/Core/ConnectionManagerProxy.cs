@@ -239,8 +239,8 @@ namespace BriraRex.Core
 		}
 
 		/// <summary>
-		/// Sends the new profile; on success the local user object takes it and the screens hear of
-		/// it through UserProfileChanged.
+		/// Sends the new profile; on success the local user object takes it, the other online members
+		/// of its groups are told, and the screens hear of it through UserProfileChanged.
 		/// </summary>
 		public OpResCode UpdateUserProfile(User user, string strPwordHash, UserInfoNew ui, string strEmail)
 		{
@@ -258,7 +258,7 @@ namespace BriraRex.Core
 			}
 			if (res == OpResCode.OK)
 			{
-				user.UpdateProfile(ui);
+				_cm.ChangeUserProfile(user, ui);
 				App.AppInstance.FireUserProfileChanged(user, null);
 			}
 			return res;
@@ -516,7 +516,10 @@ namespace BriraRex.Core
 				using (UsersService us = _cm.GetUsersService())
 					if (us.SetGroupImageType(user.ID, strPwordHash, group.ID, nImageType) != OpResCode.OK)
 						return false;
-				group.ImageType = nImageType;
+				// the group's other online members' programs hear of the new picture too
+				GroupInfo gi = group.GetGroupInfo();
+				gi.ImageType = nImageType;
+				_cm.ChangeGroupProfile(user, group, gi);
 				return true;
 			}
 			catch (Exception excp)

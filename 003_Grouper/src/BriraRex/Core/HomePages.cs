@@ -149,6 +149,7 @@ namespace BriraRex.Core {
 				 !req.Cmd.Path.ToLower().EndsWith( "err.xsl" ) ){
                 return;
             }
+            req.Handled = true;
 
             // With no logged-in user settings, nothing is sent. CreateDoc and the subclasses read
             // CurrentUserSetting and would fail without it.

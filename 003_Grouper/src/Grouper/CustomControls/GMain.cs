@@ -1296,6 +1296,7 @@ namespace Grouper.CustomControls
 				App.AppInstance.UserStatusChangedEvent +=new UserStatusChangedEventHandler(UserStatusChangedEvent);
 				App.AppInstance.GroupLeaderChanged +=new App.GroupLeaderChangedHandler(AppInstance_GroupLeaderChanged);
 				App.AppInstance.GroupProfileChanged += new App.GroupProfileChangedHandler(AppInstance_GroupProfileChanged);
+				App.AppInstance.UserProfileChanged += new App.UserProfileChangedHandler(AppInstance_UserProfileChanged);
                 App.AppInstance.HostOnlineStatusChangedEvent += new HostOnlineStatusChangedEventHandler(HostOnlineStatusChangedEvent);
                 App.AppInstance.IMManager.OnGroupChatMessage += new IMManager.GroupChatMessage(IMManager_OnGroupChatMessage);
                 App.AppInstance.IMManager.OnJoinedGroupConversation += new IMManager.JoinedGroupConversation(IMManager_OnJoinedGroupConversation);
@@ -1347,6 +1348,7 @@ namespace Grouper.CustomControls
 				App.AppInstance.GroupDeletedEvent -= new GroupDeletedEventHandler(GroupDeletedEvent);
 				App.AppInstance.UserLeaveGroupEvent -= new UserLeaveGroupEventHandler(UserLeaveGroupEvent);
 				App.AppInstance.GroupProfileChanged -= new App.GroupProfileChangedHandler(AppInstance_GroupProfileChanged);
+				App.AppInstance.UserProfileChanged -= new App.UserProfileChangedHandler(AppInstance_UserProfileChanged);
 				App.AppInstance.UserStatusChangedEvent -= new UserStatusChangedEventHandler(UserStatusChangedEvent);
 				App.AppInstance.InviteManager.InviteAcceptedEvent -= new InvitesManager.InviteEventHandler(InviteManager_InviteAcceptedEvent);
 				App.AppInstance.HostOnlineStatusChangedEvent -= new HostOnlineStatusChangedEventHandler(HostOnlineStatusChangedEvent);
@@ -1795,7 +1797,8 @@ namespace Grouper.CustomControls
 			n.Children.Clear();
 			Group g = ((n as GroupNode).Group);
 			
-			foreach(User u in g.Users)
+			// a copy: the network's threads change the members meanwhile
+			foreach(User u in new ArrayList(g.Users))
 			{
 				MemberNode gun = new MemberNode(g,u);
 				this.UpdateMemberNode(gun);
@@ -2001,6 +2004,14 @@ namespace Grouper.CustomControls
             GroupNode gn = gpn.FindGroupNode(group);
             if (gn != null)
                 UpdateGroupNode(gn, true);
+        }
+
+        /// <summary>
+        /// The member's nodes show the new name at once (the picture when it has loaded).
+        /// </summary>
+        private void AppInstance_UserProfileChanged(object sender, User user, XmlDocument docChanges)
+        {
+            OnUserImageChanged(user);
         }
 
         private void AppInstance_GroupLeaderChanged(object sender, Group group, XmlDocument docChanges)
