@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Grouper.CustomControls;
 using Xunit;
@@ -27,6 +28,40 @@ namespace Grouper.Tests.CustomControls
 
 				first.Close();
 				Assert.Null(GDialog.GetCurrentThreadGDialog());
+			}
+		}
+
+		[Fact]
+		public void TheCaptionKeepsItsRoomAboveDockedAndPlacedChildrenAndItsCloseBoxCloses()
+		{
+			// laid out as the designer writes a dialog: a box docked at the top, a label placed from
+			// the top, and GButtonDialog's buttons docked at the bottom
+			using (GButtonDialog dlg = new GButtonDialog())
+			{
+				Panel box = new Panel();
+				box.Dock = DockStyle.Top;
+				box.Height = 100;
+				Label label = new Label();
+				label.Location = new Point(12, 12);
+				dlg.Controls.Add(label);
+				dlg.Controls.Add(box);
+				dlg.Controls.SetChildIndex(box, 0);
+				int designed = dlg.ClientSize.Height;
+				dlg.Show();
+
+				Rectangle caption = dlg.NCM.CaptionRect;
+				foreach (Control c in dlg.Controls)
+					Assert.False(c.Bounds.IntersectsWith(caption), c.GetType().Name + " at " + c.Bounds + " covers the caption");
+				Assert.Equal(NonClientManager.kCAPTION_HEIGHT, box.Top);
+				Assert.Equal(12 + NonClientManager.kCAPTION_HEIGHT, label.Top);
+				Assert.Equal(designed + NonClientManager.kCAPTION_HEIGHT, dlg.ClientSize.Height);
+
+				// the close box sits right of the part of the caption that drags the form
+				MouseEventArgs close = new MouseEventArgs(MouseButtons.Left, 1, dlg.NCM.DragRect.Right + 9, NonClientManager.kCAPTION_HEIGHT / 2, 0);
+				Assert.Null(dlg.GetChildAtPoint(close.Location));
+				dlg.NCM.MouseDown(close);
+				dlg.NCM.MouseUp(close);
+				Assert.False(dlg.Visible);
 			}
 		}
 	}

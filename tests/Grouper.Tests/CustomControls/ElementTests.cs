@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Grouper.CustomControls;
 using Xunit;
@@ -73,6 +74,29 @@ namespace Grouper.Tests.CustomControls
 				box.Text = "";
 				Assert.Equal("", box.Text);
 				Assert.Equal("Search Grouper", box.InnerTextBox.Text);
+			}
+		}
+
+		[Fact]
+		public void AButtonPictureMadeInOneStateIsDrawnWhole()
+		{
+			// as Getting Started makes its three choice buttons
+			Bitmap picture = UIUtility.Singleton.MakeButtonImage(UIPalette.Singleton.kCAPTION_FONT_BOLD, "Create a group",
+				Color.White, Color.FromArgb(255, 199, 124), Color.FromArgb(204, 203, 207), Color.White, Color.FromArgb(28, 49, 92), 5);
+			Assert.True(picture.Height >= 32);
+			using (BitmapButton button = new BitmapButton())
+			using (Bitmap drawn = new Bitmap(picture.Width, picture.Height))
+			{
+				button.SetPicture(picture);
+				button.AutoSize();
+				Assert.Equal(picture.Size, button.Size);
+
+				using (Graphics g = Graphics.FromImage(drawn))
+					button.Draw(new PaintEventArgs(g, new Rectangle(Point.Empty, drawn.Size)));
+				// the bottom of the face, below the caption, is the picture's own bottom
+				Color want = picture.GetPixel(picture.Width / 2, picture.Height - 3);
+				Color got = drawn.GetPixel(picture.Width / 2, picture.Height - 3);
+				Assert.True(Math.Abs(want.R - got.R) + Math.Abs(want.G - got.G) + Math.Abs(want.B - got.B) < 24, want + " drawn as " + got);
 			}
 		}
 	}

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Grouper.CustomControls;
 using Xunit;
@@ -58,6 +59,45 @@ namespace Grouper.Tests.CustomControls
 				l.ClearSelections();
 				l.SelectOne();
 				Assert.Same(l.Items[0], l.SingleSelectedItem());
+			}
+		}
+
+		// A drop-down list opened as the arrow or Alt+Down opens it.
+		private class DroppedCombo : GCombo
+		{
+			public void DropDown()
+			{
+				RunDropDown();
+			}
+		}
+
+		[Fact]
+		public void OneClickInTheDropDownListChoosesTheEntryAndClosesTheList()
+		{
+			using (Form f = new Form())
+			{
+				DroppedCombo combo = new DroppedCombo();
+				combo.Mode = GCombo.Modes.DropDownList;
+				combo.Size = new Size(200, 22);
+				f.Controls.Add(combo);
+				foreach (string s in new string[] { "Family", "Friends", "Hobbies" })
+					combo.AddItem(s);
+				f.Show();
+
+				combo.DropDown();
+				GList list = combo.List;
+				Form dropDown = list.FindForm();
+				Assert.True(dropDown.Visible);
+
+				// the mouse goes down and up on the second entry, as GList gets a click from the window
+				Rectangle r = list.GetItemRect(list.Items[1]);
+				foreach (string name in new string[] { "OnMouseDown", "OnMouseUp" })
+					typeof(GList).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic)
+						.Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, 1, r.X + 4, r.Y + r.Height / 2, 0) });
+
+				Assert.Equal("Friends", combo.Text);
+				Assert.Equal(1, combo.SelectedIndex);
+				Assert.False(dropDown.Visible);
 			}
 		}
 	}

@@ -216,7 +216,7 @@ namespace BriraRex.Forms
 			this.grouperBox1.Controls.Add(this.autostartCheckbox);
 			this.grouperBox1.Controls.Add(this.trRoutable);
 			this.grouperBox1.Dock = System.Windows.Forms.DockStyle.Fill;
-			this.grouperBox1.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.grouperBox1.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.grouperBox1.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.grouperBox1.Location = new System.Drawing.Point(0, 0);
 			this.grouperBox1.Name = "grouperBox1";
@@ -229,7 +229,7 @@ namespace BriraRex.Forms
 			this.listenCheckbox.BackColor = System.Drawing.Color.White;
 			this.listenCheckbox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.listenCheckbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.listenCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.listenCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.listenCheckbox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.listenCheckbox.Location = new System.Drawing.Point(13, 219);
 			this.listenCheckbox.Name = "listenCheckbox";
@@ -243,7 +243,7 @@ namespace BriraRex.Forms
 			this.linkRoutable.ActiveLinkColor = System.Drawing.Color.FromArgb(((System.Byte)(233)), ((System.Byte)(170)), ((System.Byte)(97)));
 			this.linkRoutable.BackColor = System.Drawing.Color.Transparent;
 			this.linkRoutable.DisabledLinkColor = System.Drawing.Color.DimGray;
-			this.linkRoutable.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.linkRoutable.Font = new System.Drawing.Font("Arial", 12F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.linkRoutable.LinkColor = System.Drawing.Color.FromArgb(((System.Byte)(94)), ((System.Byte)(121)), ((System.Byte)(226)));
 			this.linkRoutable.Location = new System.Drawing.Point(10, 395);
 			this.linkRoutable.Name = "linkRoutable";
@@ -259,7 +259,7 @@ namespace BriraRex.Forms
 			this.showDistributedUploadsCheckbox.BackColor = System.Drawing.Color.White;
 			this.showDistributedUploadsCheckbox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.showDistributedUploadsCheckbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.showDistributedUploadsCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.showDistributedUploadsCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.showDistributedUploadsCheckbox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.showDistributedUploadsCheckbox.Location = new System.Drawing.Point(13, 196);
 			this.showDistributedUploadsCheckbox.Name = "showDistributedUploadsCheckbox";
@@ -273,7 +273,7 @@ namespace BriraRex.Forms
 			this.reportingCheckbox.BackColor = System.Drawing.Color.White;
 			this.reportingCheckbox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.reportingCheckbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.reportingCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.reportingCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.reportingCheckbox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.reportingCheckbox.Location = new System.Drawing.Point(13, 174);
 			this.reportingCheckbox.Name = "reportingCheckbox";
@@ -287,7 +287,7 @@ namespace BriraRex.Forms
 			this.firewallCheckbox.BackColor = System.Drawing.Color.White;
 			this.firewallCheckbox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.firewallCheckbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.firewallCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.firewallCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.firewallCheckbox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.firewallCheckbox.Location = new System.Drawing.Point(13, 152);
 			this.firewallCheckbox.Name = "firewallCheckbox";
@@ -298,11 +298,11 @@ namespace BriraRex.Forms
 			// 
 			// textRegion1
 			// 
-			this.textRegion1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
+			this.textRegion1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
 			this.textRegion1.BackColor = System.Drawing.Color.Transparent;
 			this.textRegion1.Enabled = false;
-			this.textRegion1.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.textRegion1.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.textRegion1.HAlign = System.Drawing.StringAlignment.Near;
 			this.textRegion1.HoverFont = null;
 			this.textRegion1.ImageBorder = 2;
@@ -321,7 +321,7 @@ namespace BriraRex.Forms
 			this.timestampCheckbox.BackColor = System.Drawing.Color.White;
 			this.timestampCheckbox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.timestampCheckbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.timestampCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.timestampCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.timestampCheckbox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.timestampCheckbox.Location = new System.Drawing.Point(13, 131);
 			this.timestampCheckbox.Name = "timestampCheckbox";
@@ -335,7 +335,7 @@ namespace BriraRex.Forms
 			this.autoSignInCheckbox.BackColor = System.Drawing.Color.White;
 			this.autoSignInCheckbox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.autoSignInCheckbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.autoSignInCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.autoSignInCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.autoSignInCheckbox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.autoSignInCheckbox.Location = new System.Drawing.Point(13, 109);
 			this.autoSignInCheckbox.Name = "autoSignInCheckbox";
@@ -349,7 +349,7 @@ namespace BriraRex.Forms
 			this.switchCheckBox.BackColor = System.Drawing.Color.White;
 			this.switchCheckBox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.switchCheckBox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.switchCheckBox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.switchCheckBox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.switchCheckBox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.switchCheckBox.Location = new System.Drawing.Point(13, 87);
 			this.switchCheckBox.Name = "switchCheckBox";
@@ -363,7 +363,7 @@ namespace BriraRex.Forms
 			this.portText.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
 			this.portText.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-			this.portText.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.portText.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.portText.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.portText.Location = new System.Drawing.Point(150, 317);
 			this.portText.MaxLength = 6;
@@ -386,7 +386,7 @@ namespace BriraRex.Forms
             | System.Windows.Forms.AnchorStyles.Right)));
 			this.label1.AutoSize = true;
 			this.label1.BackColor = System.Drawing.Color.Transparent;
-			this.label1.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.label1.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.label1.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.label1.Location = new System.Drawing.Point(11, 319);
 			this.label1.Name = "label1";
@@ -399,7 +399,7 @@ namespace BriraRex.Forms
 			this.autostartCheckbox.BackColor = System.Drawing.Color.White;
 			this.autostartCheckbox.CheckAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.autostartCheckbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.autostartCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.autostartCheckbox.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.autostartCheckbox.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(28)), ((System.Byte)(49)), ((System.Byte)(92)));
 			this.autostartCheckbox.Location = new System.Drawing.Point(13, 65);
 			this.autostartCheckbox.Name = "autostartCheckbox";
@@ -414,7 +414,7 @@ namespace BriraRex.Forms
             | System.Windows.Forms.AnchorStyles.Right)));
 			this.trRoutable.BackColor = System.Drawing.Color.Transparent;
 			this.trRoutable.Enabled = false;
-			this.trRoutable.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
+			this.trRoutable.Font = new System.Drawing.Font("Arial", 13F, System.Drawing.FontStyle.Italic, System.Drawing.GraphicsUnit.Pixel, ((System.Byte)(0)));
 			this.trRoutable.HAlign = System.Drawing.StringAlignment.Near;
 			this.trRoutable.HoverFont = null;
 			this.trRoutable.ImageBorder = 2;

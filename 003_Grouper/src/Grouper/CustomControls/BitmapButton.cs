@@ -22,6 +22,8 @@ namespace Grouper.CustomControls
 
 		protected Image picture;
 		protected string pictureID;
+		// the picture was made by code in one state, not loaded as four stacked states
+		protected bool oneState = false;
 		protected string tooltipText = "";
 
 		public event EventHandler UserClicked;
@@ -57,6 +59,7 @@ namespace Grouper.CustomControls
 			set
 			{
 				pictureID = value;
+				oneState = false;
 				Image i = null;
 				if (value != null && value.Length > 0)
 				{
@@ -83,6 +86,7 @@ namespace Grouper.CustomControls
 		public void SetPicture(Image i)
 		{
 			pictureID = null;
+			oneState = true;
 			SetPictureInternal(i);
 		}
 
@@ -206,7 +210,7 @@ namespace Grouper.CustomControls
 			if (picture != null)
 			{
 				w = picture.Width;
-				h = picture.Height >= kSTATES * kMIN_STATE ? picture.Height / kSTATES : picture.Height;
+				h = StateHeight();
 			}
 			if (Text != null && Text.Length > 0)
 			{
@@ -224,6 +228,15 @@ namespace Grouper.CustomControls
 		}
 
 		#region Painting
+		/// <summary>
+		/// The height of one state of the picture: a picture made in one state (SetPicture), or one
+		/// too short to hold four states of at least kMIN_STATE pixels, is one state.
+		/// </summary>
+		protected int StateHeight()
+		{
+			return !oneState && picture.Height >= kSTATES * kMIN_STATE ? picture.Height / kSTATES : picture.Height;
+		}
+
 		/// <summary>
 		/// The state row of the picture that stands for the current state.
 		/// </summary>
@@ -261,8 +274,7 @@ namespace Grouper.CustomControls
 			g.CompositingMode = CompositingMode.SourceOver;
 			if (picture != null)
 			{
-				// a picture too short to hold four states of at least kMIN_STATE pixels is one state
-				int stateHeight = picture.Height >= kSTATES * kMIN_STATE ? picture.Height / kSTATES : picture.Height;
+				int stateHeight = StateHeight();
 				int state = Math.Min(StateIndex(), picture.Height / stateHeight - 1);
 				Rectangle src = new Rectangle(0, state * stateHeight, picture.Width, stateHeight);
 				DrawStretched(g, picture, src, client, capInset);

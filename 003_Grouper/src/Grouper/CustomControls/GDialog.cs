@@ -31,6 +31,8 @@ namespace Grouper.CustomControls
 			ncm = new NonClientManager(this);
 			ShowInTaskbar = false;
 			KeyPreview = true;
+			// The caption is painted in the client area: room for it is kept above the children.
+			DockPadding.Top = NonClientManager.kCAPTION_HEIGHT;
 		}
 
 		/// <summary>
@@ -73,6 +75,13 @@ namespace Grouper.CustomControls
 		protected override void OnLoad(EventArgs e)
 		{
 			Register();
+			// As below a caption of its own: the form grows by the room kept for the caption (none
+			// where a window sets DockPadding to 0) and the children placed from the top move down by it.
+			int room = DockPadding.Top;
+			foreach (Control c in Controls)
+				if (c.Dock == DockStyle.None && (c.Anchor & AnchorStyles.Top) != 0)
+					c.SetBounds(c.Left, c.Top + room, c.Width, (c.Anchor & AnchorStyles.Bottom) != 0 ? c.Height - room : c.Height);
+			Height += room;
 			base.OnLoad(e);
 		}
 

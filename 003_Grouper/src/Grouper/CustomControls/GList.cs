@@ -386,7 +386,8 @@ namespace Grouper.CustomControls
 		}
 
 		/// <summary>
-		/// Drop-down behaviour: the item under the mouse is selected as the mouse moves.
+		/// Drop-down behaviour: the item under the mouse is selected as the mouse moves, and a
+		/// click on an item activates it.
 		/// </summary>
 		[Category("Grouper")]
 		public bool ComboSelect
@@ -1667,6 +1668,12 @@ namespace Grouper.CustomControls
 				int column = ColumnAt(e.X);
 				if (item == mouseDownItem && column >= 0)
 					OnColumnClicked(item.Index, column, column);
+			}
+			if (comboSelect && e.Button == MouseButtons.Left && mouseDownItem != null && ItemAt(p) == mouseDownItem)
+			{
+				mouseDownItem = null;
+				FireActivate();
+				return;
 			}
 			mouseDownItem = null;
 		}

@@ -68,6 +68,8 @@ namespace Grouper.Sharing
 				showItemTooltips = f;
 			if (XmlUtils.Read(elt, "showdistributeduploads", out f))
 				showDistributedUploads = f;
+			if (XmlUtils.Read(elt, "searchmymusic", out f))
+				searchMyMusic = f;
 			if (XmlUtils.Read(elt, "FreshShareTime", out n))
 				freshShareTime = n;
 

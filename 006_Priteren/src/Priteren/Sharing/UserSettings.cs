@@ -1056,6 +1056,7 @@ namespace Grouper.Sharing
 			
 			me.SetAttribute("showitemtooltips", showItemTooltips.ToString());
 			me.SetAttribute("showdistributeduploads", showDistributedUploads.ToString());
+			me.SetAttribute("searchmymusic", searchMyMusic.ToString());
 			me.SetAttribute("FreshShareTime", this.freshShareTime.ToString());
 			me.SetAttribute("imColor", XmlUtils.ColorToString(this.imColor));
             if (imFont != null)
