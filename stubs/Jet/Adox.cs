@@ -39,7 +39,7 @@ namespace ADOX
 
 			// SQLite writes the file when the first page is written; the catalog writes its schema
 			// version so that the file exists from here on.
-			SqliteConnection con = JetConnectionString.OpenSqlite(strFile, false);
+			SqliteConnection con = JetConnectionString.OpenSqlite(strFile, false, false);
 			using (SqliteCommand cmd = con.CreateCommand())
 			{
 				cmd.CommandText = "PRAGMA user_version = 1";
@@ -62,7 +62,7 @@ namespace ADOX
 				}
 
 				if (value is string)
-					_con = new Connection(JetConnectionString.OpenSqlite(JetConnectionString.DataSource((string) value), true));
+					_con = new Connection(JetConnectionString.OpenSqlite(JetConnectionString.DataSource((string) value), true, false));
 				else
 					_con = value as Connection;
 			}

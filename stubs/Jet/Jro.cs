@@ -16,7 +16,7 @@ namespace JRO
 			if (System.IO.File.Exists(strDest))
 				throw new InvalidOperationException("Database already exists: " + strDest);
 
-			using (SqliteConnection con = JetConnectionString.OpenSqlite(strSource, true))
+			using (SqliteConnection con = JetConnectionString.OpenSqlite(strSource, true, false))
 			{
 				using (SqliteCommand cmd = con.CreateCommand())
 				{

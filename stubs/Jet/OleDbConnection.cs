@@ -47,7 +47,7 @@ namespace System.Data.OleDb
 
 			try
 			{
-				_con = JetConnectionString.OpenSqlite(DataSource, true);
+				_con = JetConnectionString.OpenSqlite(DataSource, true, JetConnectionString.ReadOnly(ConnectionString));
 			}
 			catch (SqliteException e)
 			{
@@ -113,7 +113,20 @@ namespace System.Data.OleDb
 			return null;
 		}
 
-		public static SqliteConnection OpenSqlite(string strFile, bool fMustExist)
+		/// <summary>
+		/// Whether the connection string's Mode is Read (alone or with a Share mode): the database
+		/// is only read.
+		/// </summary>
+		public static bool ReadOnly(string strConnection)
+		{
+			return Text.RegularExpressions.Regex.IsMatch(strConnection, @"(^|;)\s*Mode\s*=([^;]*\|)?\s*Read\s*(\||;|$)", Text.RegularExpressions.RegexOptions.IgnoreCase);
+		}
+
+		/// <summary>
+		/// A database opened to be read only is left as it is: not switched to WAL (which rewrites
+		/// its header and leaves -wal and -shm files beside it).
+		/// </summary>
+		public static SqliteConnection OpenSqlite(string strFile, bool fMustExist, bool fReadOnly)
 		{
 			if (string.IsNullOrEmpty(strFile))
 				throw new ArgumentException("The connection string names no Data Source.");
@@ -130,7 +143,7 @@ namespace System.Data.OleDb
 				}
 			}
 
-			SqliteConnection con = new SqliteConnection("Data Source=" + strFile + ";Version=3;Journal Mode=WAL;");
+			SqliteConnection con = new SqliteConnection("Data Source=" + strFile + ";Version=3;" + (fReadOnly ? "Read Only=True;" : "Journal Mode=WAL;"));
 			con.Open();
 
 			using (SqliteCommand cmd = con.CreateCommand())

@@ -68,6 +68,8 @@ namespace Grouper.Tests.Media
 				"INSERT INTO ImageTable VALUES ('Dog', 0, '" + dog + "');" +
 				"INSERT INTO ImageTable VALUES ('Gone', 7, '" + gone + "');");
 
+			byte[] rgbAlbum = File.ReadAllBytes(album);
+
 			ArrayList items = Importer.Read(album);
 
 			// the picture whose file is missing is left out
@@ -79,6 +81,11 @@ namespace Grouper.Tests.Media
 			Assert.Equal(dog, second.path);
 			Assert.Equal("Dog", second.title);
 			Assert.Equal("", second.longTitle);
+
+			// the album is only read: imported twice, it is left as it was, with nothing beside it
+			Assert.Equal(2, Importer.Read(album).Count);
+			Assert.Equal(rgbAlbum, File.ReadAllBytes(album));
+			Assert.Equal(new string[] { album }, Directory.GetFiles(_dir, "album.psa*"));
 		}
 
 		[Fact]

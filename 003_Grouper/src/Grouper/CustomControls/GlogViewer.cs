@@ -746,7 +746,7 @@ namespace Grouper.CustomControls
                 // thread.
                 ImageLoaderMessage d = new ImageLoaderMessage(1, f.LocalPath, System.Guid.NewGuid());
                 d.ImageType = ImageLoaderMessage.ImageTypes.LocalSharedFile;
-                d.Tag = f;
+                d.Tag = ip;
                 d.ReturnQueue = this.GetThreadMessageQueue();
                 ImageLoader.GetImageLoader().GetThreadMessageQueue().Enqueue(d);
             }

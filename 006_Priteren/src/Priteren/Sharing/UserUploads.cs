@@ -490,6 +490,10 @@ namespace Grouper.Sharing
       }
 
       _parent.HostSettings.OnUploadStopped(ul);
+
+      // The views follow the upload's end here: a small upload can end without a last update.
+      if (UploadClosingEvent != null)
+        UploadClosingEvent(ul);
     }
   }
 }

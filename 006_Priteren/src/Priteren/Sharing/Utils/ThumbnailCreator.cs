@@ -377,9 +377,10 @@ namespace Grouper.Sharing.Utils
 					
 					Point size = GetThumbSize( img.Width, img.Height, width, height, false ) ;
 					
-					// Thumbnails requested at 128 pixels or less in both bounds use 16 bits per
-					// pixel. Larger requests use 32.
-					PixelFormat pf = PixelFormat.Format16bppRgb565 ;
+					// Thumbnails requested at 128 pixels or less in both bounds use 24 bits per
+					// pixel (libgdiplus, Mono's GDI+, can't draw into 16-bit bitmaps: every picture
+					// then fell through to the shell and had no thumbnail). Larger requests use 32.
+					PixelFormat pf = PixelFormat.Format24bppRgb ;
 					
 					if ( width > 128 || height > 128 )
 					{

@@ -1,0 +1,184 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using BriraRex.Glog;
+using Grouper.CustomControls;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.Sharing;
+using Grouper.Tests.Accounts;
+using Grouper.Tests.Network;
+using Grouper.Tests.PeerToPeer;
+using Xunit;
+
+namespace Grouper.Tests.Sharing
+{
+	/// <summary>
+	/// The whole program with its main window (ProgramApp) and the group's glog as its home page
+	/// shows it (GlogViewer).
+	/// </summary>
+	public sealed class GlogApp : ProgramApp
+	{
+		private Form _form;
+		private GlogViewer _viewer;
+
+		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
+		{
+			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
+		}
+
+		private Group Group(string strName)
+		{
+			foreach (Group group in _user.Groups)
+				if (group.Name == strName)
+					return group;
+			return null;
+		}
+
+		public void CreateGroup(string strName, string strEmail)
+		{
+			Run(delegate()
+			{
+				Group group;
+				if (_app.ConnManager.CreateGroup(_user, _strHash, strName, "a club", true, out group) != CreateGroupResCode.OK)
+					throw new InvalidOperationException("group not made");
+				_app.FireGroupCreatedEvent(group);
+				return _app.ConnManager.Invite(_user, _strHash, group.ID, new string[] { strEmail }, "", "join us");
+			});
+		}
+
+		/// <summary>
+		/// Shares the folder into the group and posts an entry with its picture, as the glog's New
+		/// Entry with Add Items does (GlogViewer.FireNewThreadCreated).
+		/// </summary>
+		public void PostPicture(string strGroup, string strFolder, string strTitle)
+		{
+			Run(delegate()
+			{
+				Group group = Group(strGroup);
+				Membership mship = _app.SharingManager.GetMembership(_user, group);
+				mship.AddFiles(new string[] { strFolder }, null, new ArrayList());
+				SharedFile file = null;
+				foreach (SharedItem folder in mship.Children)
+					if (folder.Name == Path.GetFileName(strFolder))
+						foreach (SharedItem item in ((ContainerItem)folder).Children)
+							file = item as SharedFile;
+				GlogItem gi = new GlogItem(_user, "look", strTitle, DateTime.Now, null);
+				ItemReference ir = new ItemReference();
+				ir.item = file;
+				gi.sharedItems.Add(ir);
+				Viewer(group).FireNewThreadCreated(gi);
+				return null;
+			});
+		}
+
+		private GlogViewer Viewer(Group group)
+		{
+			if (_viewer == null)
+			{
+				_form = new Form();
+				_form.Size = new Size(900, 900);
+				_viewer = new GlogViewer();
+				_viewer.Dock = DockStyle.Fill;
+				_form.Controls.Add(_viewer);
+				_form.Show();
+			}
+			_viewer.Group = group;
+			return _viewer;
+		}
+
+		/// <summary>
+		/// The glog's entries with pictures as the viewer shows them, after painting it: "title:picture"
+		/// where the viewer has the picture's thumbnail, "title:none" where not; sorted by title.
+		/// </summary>
+		public string Thumbnails(string strGroup)
+		{
+			return (string)Run(delegate()
+			{
+				Group group = Group(strGroup);
+				GlogViewer viewer = Viewer(group);
+				viewer.Refresh();
+				ArrayList rows = new ArrayList();
+				foreach (SharedItem si in _app.SharingManager.GetMembership(_user, group).Glog.Children)
+				{
+					GlogEntry entry = si as GlogEntry;
+					if (entry != null)
+						foreach (SharedItem child in entry.Children)
+							if (child is SharedItemReference)
+								rows.Add(entry.Name + ":" + (viewer.GetThumbnail((SharedItemReference)child) != null ? "picture" : "none"));
+				}
+				rows.Sort();
+				return string.Join(" ", (string[])rows.ToArray(typeof(string)));
+			});
+		}
+
+		public string WaitThumbnails(string strGroup, string strExpected, int nTimeout)
+		{
+			string str = null;
+			for (int t = 0; t < nTimeout && (str = Thumbnails(strGroup)) != strExpected; t += 300)
+				Thread.Sleep(300);
+			return str;
+		}
+	}
+
+	public class GlogThumbnailTests : IDisposable
+	{
+		readonly string _folder = Path.Combine(Path.GetTempPath(), "glogthumbs-" + Guid.NewGuid().ToString("N"));
+		readonly UsersServiceFixture _service = new UsersServiceFixture();
+		GlogApp _ann, _bob;
+
+		public void Dispose()
+		{
+			if (_bob != null)
+				try { _bob.Stop(); } catch (Exception) { }
+			if (_ann != null)
+				try { _ann.Stop(); } catch (Exception) { }
+			_service.Dispose();
+			try { Directory.Delete(_folder, true); } catch (Exception) { }
+		}
+
+		string Pictures(string strName, Color color)
+		{
+			string strDir = Path.Combine(_folder, strName + "-pictures");
+			Directory.CreateDirectory(strDir);
+			using (Bitmap bmp = new Bitmap(200, 150))
+			{
+				using (Graphics g = Graphics.FromImage(bmp))
+					g.Clear(color);
+				bmp.Save(Path.Combine(strDir, strName + ".png"), ImageFormat.Png);
+			}
+			return strDir;
+		}
+
+		/// <summary>
+		/// ann and bob, in one group, each post an entry with a picture of their own: both glogs
+		/// show both pictures' thumbnails, the own one made from the file, the other member's
+		/// fetched from that member's program.
+		/// </summary>
+		[Fact]
+		public void GlogShowsTheThumbnailsOfLocalAndRemotePictures()
+		{
+			string strSite = _service.Url.Substring(0, _service.Url.IndexOf("/PriterenWebService/") + 1);
+			_ann = Peer.InDomain<GlogApp>("ann");
+			_ann.Start(_service.Url, strSite, Path.Combine(_folder, "ann"), SoapListener.FreePort());
+			_ann.CreateAccount("ann@example.org", "HA", _service.VerificationCode("ann@example.org"));
+			_bob = Peer.InDomain<GlogApp>("bob");
+			_bob.Start(_service.Url, strSite, Path.Combine(_folder, "bob"), SoapListener.FreePort());
+			_bob.CreateAccount("bob@example.org", "HB", _service.VerificationCode("bob@example.org"));
+			_ann.CreateGroup("Photos", "bob@example.org");
+			for (int t = 0; t < 10000 && !_service.Log.Contains("Invitation code"); t += 100)
+				Thread.Sleep(100);
+			_bob.AcceptInvitation(_service.MailedCode("bob@example.org", "Invitation"));
+
+			_ann.PostPicture("Photos", Pictures("ann", Color.Red), "ann's");
+			_bob.PostPicture("Photos", Pictures("bob", Color.Blue), "bob's");
+
+			Assert.Equal("ann's:picture bob's:picture", _ann.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
+			Assert.Equal("ann's:picture bob's:picture", _bob.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
+		}
+	}
+}
