@@ -1086,10 +1086,19 @@ namespace Grouper.Network
 			if (con != null && con.IsConnected)
 				return con;
 
-			if (host == null || host == _host)
+			if (host == null)
 				return null;
 
-			con = ConnectLAN(host);
+			// this host's own requests (searches, downloads and streams of its own users' files) go
+			// to its own port on this machine, as a LAN host's do, and are answered there
+			if (host == _host)
+			{
+				con = new HttpLanConnection(this, host.Name);
+				if (!con.Connect(new IPEndPoint(IPAddress.Loopback, _nBoundPort), _cmsConnectTimeout))
+					return null;
+			}
+			else
+				con = ConnectLAN(host);
 			if (con == null)
 			{
 				if (host.EndPoint == null)

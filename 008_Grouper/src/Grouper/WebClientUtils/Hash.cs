@@ -5,7 +5,8 @@ namespace Grouper.WebClientUtils
 {
 	/// <summary>
 	/// A SHA-1 value of a hash tree node. Its text form is Base64 (28 characters), the form the
-	/// sharing database and the GURLs carry.
+	/// sharing database, the GURLs and the hash files' names carry, with '-' and '_' for Base64's
+	/// '+' and '/' (RFC 4648's URL and file name safe alphabet).
 	/// </summary>
 	public class Hash
 	{
@@ -24,7 +25,7 @@ namespace Grouper.WebClientUtils
 			_rgbData = (byte[])rgbData.Clone();
 		}
 
-		public Hash(string strHash) : this(Convert.FromBase64String(strHash))
+		public Hash(string strHash) : this(Convert.FromBase64String(strHash.Replace('-', '+').Replace('_', '/')))
 		{
 		}
 
@@ -69,7 +70,7 @@ namespace Grouper.WebClientUtils
 
 		public override string ToString()
 		{
-			return Convert.ToBase64String(_rgbData);
+			return Convert.ToBase64String(_rgbData).Replace('+', '-').Replace('/', '_');
 		}
 	}
 }
