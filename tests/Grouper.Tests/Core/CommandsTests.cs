@@ -1,7 +1,11 @@
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using BriraRex.Core;
+using Grouper.CustomControls;
+using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Tests.Accounts;
 using Grouper.WebServiceClientUtils;
@@ -78,6 +82,162 @@ namespace Grouper.Tests.Core
 		{
 			SignUp("bo@switch.example");
 			Assert.True(_screens.SignInAsAnotherUser());
+		}
+
+		// File > New Account with bob's address, signed in as ann: Yes to signing in to bob's
+		// account opens the sign-in screen for bob's address.
+		[Fact]
+		public void NewAccountWithAnAddressInUseOpensTheSignInForThatAddress()
+		{
+			SignUp("bob@taken.org");
+			SignUp("ann@taken.org");
+			Assert.Equal("bob@taken.org", _screens.NewAccountInUse("bob@taken.org"));
+		}
+
+		// The program started with a playlist on its command line, signed in by its saved sign-in:
+		// the player opens in front of the main window.
+		[Fact]
+		public void PlaylistOnTheCommandLineOpensThePlayerInFront()
+		{
+			string strFolder = _dir + "-start";
+			string strPlaylist = strFolder + ".gpls";
+			File.WriteAllText(strPlaylist, "<playlist></playlist>");
+			try
+			{
+				ProgramStart first = Grouper.Tests.PeerToPeer.Peer.InDomain<ProgramStart>("first start");
+				first.SignUpAutomatically(_service.Url, strFolder, "cy@start.example", _service.VerificationCode("cy@start.example"));
+				ProgramStart second = Grouper.Tests.PeerToPeer.Peer.InDomain<ProgramStart>("playlist start");
+				Assert.Equal("player in front", second.RunWithPlaylist(_service.Url, strFolder, strPlaylist));
+			}
+			finally
+			{
+				try { Directory.Delete(strFolder, true); File.Delete(strPlaylist); } catch { }
+			}
+		}
+
+		/// <summary>
+		/// The program in an application domain of its own, from Main's App.Run, as Screens starts it.
+		/// </summary>
+		public sealed class ProgramStart : MarshalByRefObject
+		{
+			App _app;
+
+			public override object InitializeLifetimeService()
+			{
+				return null;
+			}
+
+			/// <summary>
+			/// Makes the account and signs it in with "Automatically sign me into Grouper".
+			/// </summary>
+			public void SignUpAutomatically(string strServiceUrl, string strFolder, string strEmail, Guid idToken)
+			{
+				AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScreensHost.exe"));
+				App app = new App(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", "http://127.0.0.1:1/" });
+				if (app.Start() != 0)
+					throw new InvalidOperationException("App.Start");
+				AccountCreationInfo info = new AccountCreationInfo();
+				info.Nickname = strEmail.Substring(0, strEmail.IndexOf('@'));
+				info.PwordHash = "H" + strEmail;
+				info.IdToken = idToken;
+				User user;
+				int nInvites;
+				if (app.ConnManager.CreateAccount(info, out user, out nInvites) != CreateAccountResCode.OK)
+					throw new InvalidOperationException("account not made");
+				app.OnLoginSucceeded(user, strEmail, true, true, "H" + strEmail, null);
+				app.Shutdown();
+			}
+
+			/// <summary>
+			/// Runs the program with the playlist on its command line until the player and the
+			/// main window show; tells which of them the X server stacks in front.
+			/// </summary>
+			public string RunWithPlaylist(string strServiceUrl, string strFolder, string strPlaylist)
+			{
+				AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ScreensHost.exe"));
+				System.Threading.Thread thread = new System.Threading.Thread(delegate()
+				{
+					_app = new App(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", "http://127.0.0.1:1/", strPlaylist });
+					_app.Run();
+				});
+				thread.SetApartmentState(System.Threading.ApartmentState.STA);
+				thread.IsBackground = true;
+				thread.Start();
+				string strResult = "not shown";
+				IntPtr[] rgHandles = null;
+				for (DateTime end = DateTime.Now.AddSeconds(120); DateTime.Now < end && rgHandles == null; Thread.Sleep(200))
+				{
+					if (_app == null || _app.InvokeForm == null || !_app.InvokeForm.IsHandleCreated)
+						continue;
+					rgHandles = (IntPtr[]) _app.InvokeForm.Invoke(new Func<IntPtr[]>(delegate()
+					{
+						if (!GMediaPlayer.Exists || !GMediaPlayer.MediaPlayer.Visible || _app.PrimaryWindow == null || !_app.PrimaryWindow.Form.Visible)
+							return null;
+						return new IntPtr[] { GMediaPlayer.MediaPlayer.Handle, _app.PrimaryWindow.Form.Handle };
+					}));
+				}
+				// the X server may take a moment to map both
+				for (DateTime end = DateTime.Now.AddSeconds(10); rgHandles != null && DateTime.Now < end; Thread.Sleep(200))
+				{
+					int nPlayer = StackIndex(rgHandles[0]), nMain = StackIndex(rgHandles[1]);
+					strResult = nPlayer > nMain && nMain >= 0 ? "player in front" : "main window in front";
+					if (nPlayer > nMain && nMain >= 0)
+						break;
+				}
+				if (_app != null && _app.InvokeForm != null)
+					_app.InvokeForm.BeginInvoke(new MethodInvoker(delegate() { _app.Commands.ShutDownCommand(false); }));
+				thread.Join(30000);
+				return strResult;
+			}
+
+			[DllImport("libX11")]
+			static extern IntPtr XOpenDisplay(IntPtr name);
+			[DllImport("libX11")]
+			static extern int XCloseDisplay(IntPtr display);
+			[DllImport("libX11")]
+			static extern IntPtr XDefaultRootWindow(IntPtr display);
+			[DllImport("libX11")]
+			static extern int XQueryTree(IntPtr display, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out int nChildren);
+			[DllImport("libX11")]
+			static extern int XFree(IntPtr data);
+
+			static IntPtr[] Children(IntPtr display, IntPtr w, out IntPtr parent)
+			{
+				IntPtr root, children;
+				int n;
+				XQueryTree(display, w, out root, out parent, out children, out n);
+				IntPtr[] rg = new IntPtr[n];
+				if (n > 0)
+				{
+					Marshal.Copy(children, rg, 0, n);
+					XFree(children);
+				}
+				return rg;
+			}
+
+			/// <summary>
+			/// Where the top-level window that holds w stands among the screen's windows,
+			/// bottom first (XQueryTree's order).
+			/// </summary>
+			static int StackIndex(IntPtr w)
+			{
+				IntPtr display = XOpenDisplay(IntPtr.Zero);
+				try
+				{
+					IntPtr root = XDefaultRootWindow(display), parent;
+					Children(display, w, out parent);
+					while (parent != root && parent != IntPtr.Zero)
+					{
+						w = parent;
+						Children(display, w, out parent);
+					}
+					return Array.IndexOf(Children(display, root, out parent), w);
+				}
+				finally
+				{
+					XCloseDisplay(display);
+				}
+			}
 		}
 
 		[Fact]

@@ -158,6 +158,45 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// File > New Account with an address in use, Yes to signing in to it: the address the
+		/// sign-in screen then shows (cancelled there), or null when none shows.
+		/// </summary>
+		public string NewAccountInUse(string strEmail)
+		{
+			string strShown = null;
+			Answer<GNewAccount>(dlg =>
+			{
+				dlg.Email = strEmail;
+				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
+				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Answer<Form>(box => box.DialogResult = DialogResult.Yes, "Email Address In Use");
+				Answer<GLoginDialog>(login =>
+				{
+					strShown = login.Email;
+					login.DialogResult = DialogResult.Cancel;
+				});
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.NewAccountCommand();
+			return strShown;
+		}
+
+		// Answers the first screen of type T with the caption given that shows.
+		private static void Answer<T>(Action<T> answer, string strCaption) where T : Form
+		{
+			EventHandler idle = null;
+			idle = delegate
+			{
+				T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Text == strCaption);
+				if (dlg == null)
+					return;
+				Application.Idle -= idle;
+				answer(dlg);
+			};
+			Application.Idle += idle;
+		}
+
+		/// <summary>
 		/// View > Incoming Invitations: the group of the invitation shown (declined there), and
 		/// how many are left.
 		/// </summary>

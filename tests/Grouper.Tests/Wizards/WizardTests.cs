@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
+using BriraRex.Forms;
 using BriraRex.Wizards;
 using Grouper.CustomControls;
 using Grouper.Network;
@@ -93,6 +95,55 @@ namespace Grouper.Tests.Wizards
 				Assert.True(create.Group.Listed);
 				Assert.Equal(((GroupCategory) cats.SelectedItem).Id, create.Group.Category);
 			}
+		}
+
+		// Create New Member, Create with an empty e-mail, then a bad one: each time the e-mail
+		// check's balloon, and the screen stays; then Cancel.
+		[Fact]
+		public void CreateNewMemberWithAnEmptyOrBadEmailShowsTheEmailCheckAndStays()
+		{
+			string strShown = "";
+			DialogResult dr = DialogResult.None;
+			// on a thread of its own, whose message loop no earlier Application.ExitThread has ended
+			Thread thread = new Thread(delegate()
+			{
+				using (GNewAccount dlg = new GNewAccount(null))
+				{
+					string[] rgEmails = { "", "not an address" };
+					int nStep = 0;
+					EventHandler idle = delegate
+					{
+						// any other screen (the verification of an address taken as good) is cancelled
+						foreach (Form f in Application.OpenForms)
+							if (f != dlg && f.Visible && f.Modal)
+								f.DialogResult = DialogResult.Cancel;
+						if (!dlg.Visible)
+							return;
+						if (nStep < rgEmails.Length)
+						{
+							dlg.Email = rgEmails[nStep++];
+							Find<Control>(dlg, "_tboxPassword").Text = "secret1";
+							Find<Control>(dlg, "_tboxRepassword").Text = "secret1";
+							dlg.DialogResult = DialogResult.OK;
+							foreach (Form f in Application.OpenForms)
+								if (f is VBalloon && f.Visible)
+									strShown += ((VBalloon) f).balloonTitle.Text + "|";
+							strShown += dlg.Visible + "|";
+							VBalloon.HideAllBalloons();
+						}
+						else
+							dlg.DialogResult = DialogResult.Cancel;
+					};
+					Application.Idle += idle;
+					dr = dlg.ShowDialog();
+					Application.Idle -= idle;
+				}
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(120000));
+			Assert.Equal(DialogResult.Cancel, dr);
+			Assert.Equal("Invalid Email Address|True|Invalid Email Address|True|", strShown);
 		}
 
 		[Fact]

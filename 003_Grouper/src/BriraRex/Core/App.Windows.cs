@@ -56,9 +56,10 @@ namespace BriraRex.Core
 				main.Dispose();
 				return;
 			}
-			// The player takes a playlist given on the command line when it is made.
+			// The player takes a playlist given on the command line when it is made; it opens
+			// from the message loop, once the main window shows, so that it is in front.
 			if (_strCmdLinePlaylistFile != null)
-				Commands.ShowMediaPlayer(System.Drawing.Rectangle.Empty);
+				_invokeForm.BeginInvoke(new MethodInvoker(delegate { Commands.ShowMediaPlayer(System.Drawing.Rectangle.Empty); }));
 
 			if (_fMinimized)
 				main.WindowState = FormWindowState.Minimized;

@@ -33,12 +33,31 @@ namespace BriraRex.Core
 		}
 
 		/// <summary>
-		/// The new account screen; it signs the new account in when it is made.
+		/// The new account screen; it signs the new account in when it is made. Signing in to
+		/// an address in use (or "Sign in as Existing User") opens the sign-in screen for that
+		/// address, as it comes back from the sign-in screen's own "Create a New Account".
 		/// </summary>
 		public void NewAccountCommand(string strEmail)
 		{
+			if (ShowNewAccount(ref strEmail) != GNewAccount.ResultLogin)
+				return;
+			_app.Logoff();
+			LoginCommand(LoginType.AttemptManualLogin, strEmail);
+			if (_app.CurrentUser == null)
+				HidePrimaryWindow();
+		}
+
+		/// <summary>
+		/// The new account screen; strEmail becomes the address it ends with.
+		/// </summary>
+		private DialogResult ShowNewAccount(ref string strEmail)
+		{
 			using (GNewAccount dlg = new GNewAccount(strEmail))
-				ShowDialog(dlg);
+			{
+				DialogResult dr = ShowDialog(dlg);
+				strEmail = dlg.Email;
+				return dr;
+			}
 		}
 
 		/// <summary>
@@ -60,9 +79,19 @@ namespace BriraRex.Core
 				ShowPrimaryWindowCommand(true);
 		}
 
+		/// <summary>
+		/// Updates when the site has a build newer than this one: asked for (fInteractive) or
+		/// forced. Asked for with nothing new, says so; on the timer, does nothing.
+		/// </summary>
 		public bool CheckForUpdatesCommand(bool fInteractive, bool fExitOnCancel)
 		{
-			return UpdatesManager.StartUpdate(fInteractive, fExitOnCancel);
+			bool fForced;
+			int nVersion;
+			if (UpdatesManager.UpdateAvailable(out fForced, out nVersion) && (fInteractive || fForced))
+				return UpdatesManager.StartUpdate(fInteractive, fExitOnCancel);
+			if (fInteractive)
+				EWM.MessageBox("You have the latest version of Grouper.", "Grouper Updater", MessageBoxButtons.OK, MessageBoxIcon.Information);
+			return false;
 		}
 
 		public void ShowAboutCommand()

@@ -30,6 +30,14 @@ namespace BriraRex.Core
 		/// </summary>
 		public void LoginCommand(LoginType type)
 		{
+			LoginCommand(type, null);
+		}
+
+		/// <summary>
+		/// Signs in as LoginCommand(type) does; the sign-in screen opens with strEmail.
+		/// </summary>
+		public void LoginCommand(LoginType type, string strEmail)
+		{
 			if (_app.CurrentUser != null)
 			{
 				// Signed in already: a manual sign-in is a switch to another user.
@@ -46,7 +54,6 @@ namespace BriraRex.Core
 			if ((type & LoginType.AttemptManualLogin) == 0)
 				return;
 
-			string strEmail = null;
 			while (_app.CurrentUser == null)
 			{
 				DialogResult dr;
@@ -58,7 +65,7 @@ namespace BriraRex.Core
 
 				if (dr == GLoginDialog.ResultNewAccount)
 				{
-					NewAccountCommand(strEmail);
+					ShowNewAccount(ref strEmail);
 				}
 				else if (dr == GLoginDialog.ResultLogin || dr == GLoginDialog.ResultTransfer)
 				{

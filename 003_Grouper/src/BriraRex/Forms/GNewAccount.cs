@@ -459,11 +459,12 @@ namespace BriraRex.Forms
 				return;
 			}
 
-			// Base handlers run before the password and server checks, so they can veto the close
-			// without any network call.
+			// Base handlers and the validators (nickname, e-mail, both passwords) run before the
+			// password and server checks, so they can veto the close without any network call.
 			base.OnClosing(e);
-			if (e.Cancel)
+			if (e.Cancel || Validator.AllValid(this, true) != null)
 			{
+				e.Cancel = true;
 				return;
 			}
 
