@@ -99,6 +99,8 @@ namespace BriraRex.Core
                 wrHead.Method = "HEAD";
                 WebResponse wrespHead = wrHead.GetResponse();
                 string strLastModifiedDate = wrespHead.Headers["Last-Modified"];
+                // Closed, so the connection is free for the update's downloads.
+                wrespHead.Close();
 
                 XmlDocument patchedMani;
 
@@ -155,6 +157,7 @@ namespace BriraRex.Core
             XmlDocument doc = new XmlDocument();
             doc.Load(wresp.GetResponseStream());
             string strLastModifiedDate = wresp.Headers["Last-Modified"];
+            wresp.Close();
             DateTime timeRemote = DateTime.Parse(strLastModifiedDate).ToUniversalTime();
             doc.DocumentElement.SetAttribute("generated", timeRemote.ToString("s"));
             return doc;
