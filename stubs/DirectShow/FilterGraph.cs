@@ -2,8 +2,10 @@
 // and no picture or sound is made. It keeps the graph's state (stopped, paused, running), its
 // length (the render engine's timeline, or the length a rendered file's header gives), the stop
 // position and the current position, which moves with the clock while the graph runs; at the stop
-// position WaitForCompletion reports EC_COMPLETE once. The video window keeps only its style.
+// position WaitForCompletion reports EC_COMPLETE once, after stopping the filters added to the
+// graph (the graph's end). It connects the stand-in's pins. The video window keeps only its style.
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -23,6 +25,7 @@ namespace Interop.AXExtendLib
 		private long mPosition;
 		private Stopwatch mRunClock = new Stopwatch();
 		private bool mCompleteReported;
+		private ArrayList mFilters = new ArrayList();
 
 		private WindowStyle mWindowStyle = WindowStyle.WS_OVERLAPPED | WindowStyle.WS_CAPTION | WindowStyle.WS_SYSMENU | WindowStyle.WS_THICKFRAME;
 
@@ -77,10 +80,25 @@ namespace Interop.AXExtendLib
 		}
 
 		/// <summary>
-		/// No filter runs here, so none is kept.
+		/// The filter is kept, to be stopped at the graph's end.
 		/// </summary>
 		public void AddFilter(IBaseFilter pFilter, string pName)
 		{
+			lock (mLock)
+			{
+				mFilters.Add(pFilter);
+			}
+		}
+
+		/// <summary>
+		/// An output pin to an input pin, each of the stand-in's (Pin).
+		/// </summary>
+		public void Connect(IPin ppinOut, IPin ppinIn)
+		{
+			Pin output = (Pin)ppinOut;
+			Pin input = (Pin)ppinIn;
+			output.ConnectTo(input);
+			input.ConnectTo(output);
 		}
 
 		public void RemoveFilter(IBaseFilter pFilter) { throw new NotImplementedException(); }
@@ -90,7 +108,6 @@ namespace Interop.AXExtendLib
 		public void Reconnect(IPin ppin) { throw new NotImplementedException(); }
 		public void Disconnect(IPin ppin) { throw new NotImplementedException(); }
 		public void SetDefaultSyncSource() { throw new NotImplementedException(); }
-		public void Connect(IPin ppinOut, IPin ppinIn) { throw new NotImplementedException(); }
 		public void Render(IPin ppinOut) { throw new NotImplementedException(); }
 		public void AddSourceFilter(string lpcwstrFileName, string lpcwstrFilterName, out IBaseFilter ppFilter) { throw new NotImplementedException(); }
 		public void SetLogFile(IntPtr hFile) { throw new NotImplementedException(); }
@@ -155,7 +172,7 @@ namespace Interop.AXExtendLib
 
 		/// <summary>
 		/// S_OK and EC_COMPLETE once the running graph reaches its stop position (waiting up to
-		/// msTimeout for it, -1 without limit); E_ABORT when the time runs out first;
+		/// msTimeout for it, -1 without limit), its filters stopped first; E_ABORT when the time runs out first;
 		/// VFW_E_WRONG_STATE when the graph is not running.
 		/// </summary>
 		public uint WaitForCompletion(int msTimeout, out EventCode pEvCode)
@@ -175,16 +192,22 @@ namespace Interop.AXExtendLib
 				int toEnd = (int)Math.Min(int.MaxValue, remaining / 10000 + 1);
 				Thread.Sleep(msTimeout < 0 ? toEnd : Math.Min(msTimeout, toEnd));
 			}
+			IBaseFilter[] filters;
 			lock (mLock)
 			{
-				if (mState == FilterState.Running && !mCompleteReported && CurrentPosition >= StopTime)
+				if (mState != FilterState.Running || mCompleteReported || CurrentPosition < StopTime)
 				{
-					mCompleteReported = true;
-					pEvCode = EventCode.Complete;
-					return 0;
+					return unchecked((uint)E_ABORT);
 				}
+				mCompleteReported = true;
+				filters = (IBaseFilter[])mFilters.ToArray(typeof(IBaseFilter));
 			}
-			return unchecked((uint)E_ABORT);
+			foreach (IBaseFilter filter in filters)
+			{
+				filter.Stop();
+			}
+			pEvCode = EventCode.Complete;
+			return 0;
 		}
 
 		public int GetEventHandle(out IntPtr hEvent) { throw new NotImplementedException(); }

@@ -1,7 +1,9 @@
 // Stand-in for qedit.dll's media detector (DirectShow Editing Services, stubs/DirectShow): gives
 // what a file's own header plainly says. A picture (BMP, PNG, GIF, JPEG) is one video stream of
 // length 0 with its width and height; a WAV file is one audio stream whose length is its data over
-// its byte rate. Any other file has no streams here. It decodes nothing and grabs no frames.
+// its byte rate; an AVI file has the streams its header lists (strh: video or audio, each as long as
+// its frames over their rate) and the picture size of its main header (avih). Any other file has no
+// streams here. It decodes nothing: a frame grab is a blank picture of the size asked for.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -23,6 +25,8 @@ namespace Interop.QEditLib
 		private int mWidth;
 		private int mHeight;
 		private byte[] mWaveFormat;
+		private Guid[] mAviTypes;
+		private double[] mAviLengths;
 
 		public string Filename
 		{
@@ -35,6 +39,7 @@ namespace Interop.QEditLib
 				mStreamType = Guid.Empty;
 				mStreamLength = 0;
 				mWaveFormat = null;
+				mAviTypes = null;
 				byte[] head;
 				using (FileStream file = File.OpenRead(value))
 				{
@@ -60,6 +65,11 @@ namespace Interop.QEditLib
 					mStreams = 1;
 					mStreamType = MEDIATYPE.Audio;
 				}
+				else if (ReadAvi(head))
+				{
+					mStreams = mAviTypes.Length;
+					CurrentStream = 0;
+				}
 			}
 		}
 
@@ -78,6 +88,11 @@ namespace Interop.QEditLib
 					throw new ArgumentOutOfRangeException("value");
 				}
 				mCurrentStream = value;
+				if (mAviTypes != null)
+				{
+					mStreamType = mAviTypes[value];
+					mStreamLength = mAviLengths[value];
+				}
 			}
 		}
 
@@ -203,6 +218,86 @@ namespace Interop.QEditLib
 			return false;
 		}
 
+		/// <summary>
+		/// RIFF AVI: the picture size of avih, and a stream a strh (type vids or auds, dwScale,
+		/// dwRate and dwLength), in the hdrl list.
+		/// </summary>
+		bool ReadAvi(byte[] h)
+		{
+			if (h.Length < 24 || Encoding.ASCII.GetString(h, 0, 4) != "RIFF" || Encoding.ASCII.GetString(h, 8, 4) != "AVI ")
+			{
+				return false;
+			}
+			System.Collections.ArrayList types = new System.Collections.ArrayList();
+			System.Collections.ArrayList lengths = new System.Collections.ArrayList();
+			int at = 12;
+			while (at + 8 <= h.Length)
+			{
+				string id = Encoding.ASCII.GetString(h, at, 4);
+				int size = BitConverter.ToInt32(h, at + 4);
+				if (id == "LIST" && at + 12 <= h.Length)
+				{
+					string list = Encoding.ASCII.GetString(h, at + 8, 4);
+					if (list == "movi")
+					{
+						break;
+					}
+					// into the hdrl and strl lists
+					at += 12;
+					continue;
+				}
+				if (id == "avih" && at + 8 + 40 <= h.Length)
+				{
+					mWidth = BitConverter.ToInt32(h, at + 8 + 32);
+					mHeight = BitConverter.ToInt32(h, at + 8 + 36);
+				}
+				else if (id == "strh" && at + 8 + 36 <= h.Length)
+				{
+					string type = Encoding.ASCII.GetString(h, at + 8, 4);
+					uint scale = BitConverter.ToUInt32(h, at + 8 + 20);
+					uint rate = BitConverter.ToUInt32(h, at + 8 + 24);
+					uint length = BitConverter.ToUInt32(h, at + 8 + 32);
+					if ((type == "vids" || type == "auds") && rate > 0)
+					{
+						types.Add(type == "vids" ? MEDIATYPE.Video : MEDIATYPE.Audio);
+						lengths.Add((double)length * scale / rate);
+					}
+				}
+				at += 8 + size + (size & 1);
+			}
+			if (types.Count == 0)
+			{
+				return false;
+			}
+			mAviTypes = (Guid[])types.ToArray(typeof(Guid));
+			mAviLengths = (double[])lengths.ToArray(typeof(double));
+			return true;
+		}
+
+		/// <summary>
+		/// A blank (black) 24-bit picture of the size asked for: its BITMAPINFOHEADER and rows;
+		/// with no buffer, its size.
+		/// </summary>
+		public void GetBitmapBits(double StreamTime, ref int pBufferSize, byte[] pBuffer, int Width, int Height)
+		{
+			int header = Marshal.SizeOf(typeof(BITMAPINFOHEADER));
+			int size = header + ((Width * 3 + 3) & ~3) * Height;
+			if (pBuffer != null)
+			{
+				BITMAPINFOHEADER bih = new BITMAPINFOHEADER();
+				bih.biSize = header;
+				bih.biWidth = Width;
+				bih.biHeight = Height;
+				bih.biPlanes = 1;
+				bih.biBitCount = 24;
+				IntPtr at = Marshal.AllocCoTaskMem(header);
+				Marshal.StructureToPtr(bih, at, false);
+				Marshal.Copy(at, pBuffer, 0, header);
+				Marshal.FreeCoTaskMem(at);
+			}
+			pBufferSize = size;
+		}
+
 		static int BigEndian(byte[] h, int at, int count)
 		{
 			int value = 0;
@@ -224,7 +319,6 @@ namespace Interop.QEditLib
 			get { throw new NotImplementedException(); }
 		}
 
-		public void GetBitmapBits(double StreamTime, ref int pBufferSize, byte[] pBuffer, int Width, int Height) { throw new NotImplementedException(); }
 		public void WriteBitmapBits(double StreamTime, int Width, int Height, string Filename) { throw new NotImplementedException(); }
 		public void EnterBitmapGrabMode(double SeekTime) { throw new NotImplementedException(); }
 	}

@@ -1,8 +1,10 @@
 // Stand-in for qedit.dll's smart render engine (DirectShow Editing Services, stubs/DirectShow):
 // keeps its timeline and makes the filter graph (stubs/DirectShow/FilterGraph.cs) the timeline
-// plays in, which runs as long as the timeline is. It builds no filters, so a group has no output
-// pin and no compressor.
+// plays in, which runs as long as the timeline is. It builds no filters: a group has one output pin
+// of its major type (video or audio), which tells the files its sources play, in order of their
+// start, and no compressor.
 using System;
+using System.Collections;
 using Interop.AXExtendLib;
 
 namespace Interop.QEditLib
@@ -13,6 +15,7 @@ namespace Interop.QEditLib
 
 		private IAMTimeline mTimeline;
 		private IGraphBuilder mGraph;
+		private Pin[] mPins = new Pin[0];
 
 		public IAMTimeline TimelineObject
 		{
@@ -27,7 +30,8 @@ namespace Interop.QEditLib
 		}
 
 		/// <summary>
-		/// Makes the graph (unless one was given) and hands it the timeline's length.
+		/// Makes the graph (unless one was given) and the groups' output pins, and hands the graph
+		/// the timeline's length.
 		/// </summary>
 		public void ConnectFrontEnd()
 		{
@@ -46,6 +50,39 @@ namespace Interop.QEditLib
 			{
 				graph.SetDuration(duration);
 			}
+			ArrayList groups = ((AMTimelineClass)mTimeline).Groups;
+			mPins = new Pin[groups.Count];
+			for (int g = 0; g < groups.Count; g++)
+			{
+				ArrayList sources = new ArrayList();
+				AddSources((AMTimelineComp)groups[g], sources);
+				string[] files = new string[sources.Count];
+				for (int i = 0; i < files.Length; i++)
+				{
+					((AMTimelineSrc)sources[i]).GetMediaName(out files[i]);
+				}
+				mPins[g] = new Pin(null, PinDirection.Output, ((AMTimelineGroup)groups[g]).MajorType);
+				mPins[g].Files = files;
+			}
+		}
+
+		/// <summary>
+		/// The sources of a composition's tracks and compositions, in order of their start.
+		/// </summary>
+		static void AddSources(AMTimelineComp composition, ArrayList sources)
+		{
+			foreach (IAMTimelineObj node in composition.VTracks)
+			{
+				if (node is AMTimelineComp)
+				{
+					AddSources((AMTimelineComp)node, sources);
+					continue;
+				}
+				foreach (IAMTimelineObj source in ((AMTimelineTrack)node).Sources)
+				{
+					AMTimelineObj.InsertByStart(sources, source);
+				}
+			}
 		}
 
 		/// <summary>
@@ -61,7 +98,7 @@ namespace Interop.QEditLib
 
 		public IPin GetGroupOutputPin(int Group)
 		{
-			return null;
+			return mPins[Group];
 		}
 
 		/// <summary>

@@ -626,8 +626,8 @@ namespace Grouper.GroovieLib
                             // The sleeper and its input pin are released here after being added
                             // and connected; its output pin stays referenced as the next upstream
                             // pin.
-                            if(sleeper != null) { Marshal.ReleaseComObject(sleeper); } sleeper = null;
-                            if(sleeperInPin != null) { Marshal.ReleaseComObject(sleeperInPin); } sleeperInPin = null;
+                            if(sleeper != null) { if(Marshal.IsComObject(sleeper)) Marshal.ReleaseComObject(sleeper); } sleeper = null;
+                            if(sleeperInPin != null) { if(Marshal.IsComObject(sleeperInPin)) Marshal.ReleaseComObject(sleeperInPin); } sleeperInPin = null;
                             lastPinBeforeRenderer = sleeperOutPin;
                         }
                         
@@ -672,10 +672,10 @@ namespace Grouper.GroovieLib
                             {
                                 filterGraph.Connect(lastPinBeforeRenderer, writerInPin);
                             }
-                            if(smartTee != null) { Marshal.ReleaseComObject(smartTee); }    smartTee = null;
-                            if(pin != null) { Marshal.ReleaseComObject(pin); }    pin = null;
-                            if(p1 != null) { Marshal.ReleaseComObject(p1); }    p1 = null;
-                            if(p3 != null) { Marshal.ReleaseComObject(p3); }    p3 = null;
+                            if(smartTee != null) { if(Marshal.IsComObject(smartTee)) Marshal.ReleaseComObject(smartTee); }    smartTee = null;
+                            if(pin != null) { if(Marshal.IsComObject(pin)) Marshal.ReleaseComObject(pin); }    pin = null;
+                            if(p1 != null) { if(Marshal.IsComObject(p1)) Marshal.ReleaseComObject(p1); }    p1 = null;
+                            if(p3 != null) { if(Marshal.IsComObject(p3)) Marshal.ReleaseComObject(p3); }    p3 = null;
                         }
                     }
                 }
@@ -690,10 +690,10 @@ namespace Grouper.GroovieLib
                     if(writerInPin != null)
                     {
                         filterGraph.Connect(outPin, writerInPin);
-                        Marshal.ReleaseComObject(writerInPin); writerInPin = null;
+                        if(Marshal.IsComObject(writerInPin)) Marshal.ReleaseComObject(writerInPin); writerInPin = null;
                     }
                 }
-                if(outPin != null) { Marshal.ReleaseComObject(outPin); } outPin = null;
+                if(outPin != null) { if(Marshal.IsComObject(outPin)) Marshal.ReleaseComObject(outPin); } outPin = null;
             }
         }
 
@@ -732,7 +732,7 @@ namespace Grouper.GroovieLib
                         byte val = 1;
                         mWriterAdvanced2.SetInputSetting(i, "DeinterlaceMode", WMT_ATTR_DATATYPE.WMT_TYPE_DWORD, ref val, 4);
                     }
-                    Marshal.ReleaseComObject(inProps);
+                    if(Marshal.IsComObject(inProps)) Marshal.ReleaseComObject(inProps);
                 }
             }
 
@@ -743,7 +743,7 @@ namespace Grouper.GroovieLib
             }
 
             ConnectDexterTo(asfWriter, timelineGroupCount, addVideoSleeper, previewVideo);
-            if(asfWriter != null) { Marshal.ReleaseComObject(asfWriter); } asfWriter = null;
+            if(asfWriter != null) { if(Marshal.IsComObject(asfWriter)) Marshal.ReleaseComObject(asfWriter); } asfWriter = null;
         }
         #endregion
 

@@ -54,14 +54,11 @@ namespace Grouper.MediaLib
 
 		/// <summary>
 		/// The pass-through video filter that sleeps between frames to limit the CPU load of a
-		/// render; see VideoEncoder3ivx.
+		/// render. Its class id is not known to this build: the DirectShow stand-in's filter
+		/// (stubs/DirectShow) passes its input through.
 		/// </summary>
-		public class SleepytimeTrans
+		public class SleepytimeTrans : Interop.AXExtendLib.SleeperFilter
 		{
-			public SleepytimeTrans()
-			{
-				throw new COMException("The sleeping video transform filter is not registered.", REGDB_E_CLASSNOTREG);
-			}
 		}
 
 		/// <summary>

@@ -187,7 +187,7 @@ namespace Grouper.CustomControls
 			}
 
 			request								        = new ImageRequest();
-			request.filename					        = filename;
+			request.filename					        = _filename;
 			request.item						        = item;
 			request.maxImageSize				        = maxImageSize;
 
@@ -341,9 +341,9 @@ namespace Grouper.CustomControls
 
 						if (img != null)
 						{
-							// Same hash as AddInternal because request.filename is already
-							// lower-cased there.
-							int index			    =request.filename.GetHashCode();
+							// Same hash as AddInternal, of the lower-cased path; the file is opened
+							// by the path given.
+							int index			    =request.filename.ToLower().GetHashCode();
 
 							lock (table)
 							{
@@ -354,7 +354,7 @@ namespace Grouper.CustomControls
 								// matching the lookup limit in AddInternal.
 								if(img.Width <= 160 && img.Height <= 160)
 								{
-									App.AppInstance.LocalImageCache.Add(request.filename, img);
+									App.AppInstance.LocalImageCache.Add(request.filename.ToLower(), img);
 								}
 							}
 

@@ -75,13 +75,16 @@ namespace Grouper.Sharing.Transcoder
 				IWMReaderAdvanced2 ra2 = (IWMReaderAdvanced2) reader;
 				
 				_wrapper = new StreamWrapper(_streamIn);
+				// OnStatus, on the reader's thread, clears _evtStart when it sets it, which may be
+				// before the wait below begins.
+				AutoResetEvent evtStart = _evtStart;
 				ra2.OpenStream(
 					_wrapper, // IStream interface
 					this, // IWMReaderCallback interface
 					IntPtr.Zero);
 
 				// wait until opened
-				_evtStart.WaitOne();
+				evtStart.WaitOne();
 				if (!_fOpened)
 				{
 					return;

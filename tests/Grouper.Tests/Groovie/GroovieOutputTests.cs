@@ -1,0 +1,168 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Grouper.GroovieLib;
+using Xunit;
+
+namespace Grouper.Tests.Groovie
+{
+	public class GroovieOutputTests
+	{
+		[Fact]
+		public void CreateWritesTheGroovieAndCancelWritesNothing()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			SlideShowManager show = new SlideShowManager("medium", null);
+			try
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					string picture = Path.Combine(folder, "picture" + i + ".png");
+					using (Bitmap b = new Bitmap(640, 480))
+					{
+						b.Save(picture, ImageFormat.Png);
+					}
+					Assert.True(show.InsertSourceMedia(i, picture));
+				}
+				// one second of 8 kHz 8-bit mono
+				string music = Path.Combine(folder, "music.wav");
+				using (BinaryWriter w = new BinaryWriter(File.Create(music)))
+				{
+					w.Write("RIFF".ToCharArray()); w.Write(36 + 8000); w.Write("WAVEfmt ".ToCharArray());
+					w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+					w.Write("data".ToCharArray()); w.Write(8000); w.Write(new byte[8000]);
+				}
+				show.SoundtrackFilename = music;
+				show.KBDuration = 1.0;
+				show.TransitionDuration = 0.25;
+				show.Title = "BlueDay";
+				show.Author = "me";
+				show.Description = "three pictures";
+				show.RebuildTimeline(true);
+				ManualResetEvent done = new ManualResetEvent(false);
+				show.RenderComplete += delegate { done.Set(); };
+
+				// cancelled half way: no file, and the preview plays again
+				string cancelled = Path.Combine(folder, "Cancelled.wmv");
+				show.CreateOutputBegin(cancelled, true);
+				Thread.Sleep(1000);
+				show.CancelRenderOutputMedia();
+				Thread.Sleep(2500);
+				Assert.False(done.WaitOne(0));
+				Assert.False(File.Exists(cancelled));
+				Assert.Equal(2.5, show.Preview.Duration, 3);
+				show.Preview.Play();
+				Assert.True(show.Preview.IsPlaying);
+				show.Preview.Stop();
+
+				string groovie = Path.Combine(folder, "BlueDay.wmv");
+				show.CreateOutputBegin(groovie, true);
+				Assert.True(done.WaitOne(20000));
+				// the metadata, then what the timeline played: the soundtrack and the three
+				// pictures (made 320x240 bitmaps by the slide show)
+				byte[] written = File.ReadAllBytes(groovie);
+				byte[] title = Encoding.UTF8.GetBytes("Title: BlueDay\r\n");
+				Assert.Equal(title, Slice(written, 0, title.Length));
+				Assert.True(IndexOf(written, File.ReadAllBytes(music), 0) > 0);
+				Assert.True(written.Length > 3 * 320 * 240 * 3);
+			}
+			finally
+			{
+				show.Dispose();
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void AVideoSharedPubliclyGetsItsPreviewAndThumbnail()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			// Windows always sets TEMP
+			if (Environment.GetEnvironmentVariable("TEMP") == null)
+			{
+				Environment.SetEnvironmentVariable("TEMP", Path.GetTempPath());
+			}
+			string preview = null;
+			try
+			{
+				// an AVI's header: 320x240, 30 frames at 15 fps, and 2 s of 8 kHz sound
+				string video = Path.Combine(folder, "holiday.avi");
+				using (BinaryWriter w = new BinaryWriter(File.Create(video)))
+				{
+					w.Write("RIFF".ToCharArray()); w.Write(4 + 8 + 4 + 8 + 56 + 2 * (12 + 8 + 56) + 12 + 1000); w.Write("AVI ".ToCharArray());
+					w.Write("LIST".ToCharArray()); w.Write(4 + 8 + 56 + 2 * (12 + 8 + 56)); w.Write("hdrl".ToCharArray());
+					w.Write("avih".ToCharArray()); w.Write(56);
+					w.Write(66666); w.Write(0); w.Write(0); w.Write(0); w.Write(30); w.Write(0); w.Write(2); w.Write(0); w.Write(320); w.Write(240); w.Write(new byte[16]);
+					foreach (string type in new string[] { "vids", "auds" })
+					{
+						w.Write("LIST".ToCharArray()); w.Write(4 + 8 + 56); w.Write("strl".ToCharArray());
+						w.Write("strh".ToCharArray()); w.Write(56); w.Write(type.ToCharArray()); w.Write(new byte[16]);
+						w.Write(1); w.Write(type == "vids" ? 15 : 8000); w.Write(0); w.Write(type == "vids" ? 30 : 16000); w.Write(new byte[20]);
+					}
+					w.Write("LIST".ToCharArray()); w.Write(4 + 1000); w.Write("movi".ToCharArray()); w.Write(new byte[1000]);
+				}
+				string profile;
+				using (StreamReader r = new StreamReader(typeof(Grouper.Sharing.Transcoder.Cache).Assembly.GetManifestResourceStream("Priteren.Sharing.Transcoder.Preview.prx")))
+				{
+					profile = r.ReadToEnd();
+				}
+				string watermark = GroovieUtils.CreateTempBmpFromBitmapResource("Branding.bmp", false, "VP_CreditsWatermark.png");
+
+				// as the public share's preview is made (PublicMembership.PreviewCreator)
+				SlideShowPreviewTimeline timeline = GroovieUtils.CreateTranscoder(video, new Size(320, 240), 1200, profile, watermark, out preview, true);
+				ManualResetEvent done = new ManualResetEvent(false);
+				timeline.TranscodeDone += delegate { done.Set(); };
+				timeline.SetMetadata("Title", "holiday");
+				timeline.Play();
+				Assert.True(done.WaitOne(20000));
+				timeline.Dispose();
+				byte[] written = File.ReadAllBytes(preview);
+				byte[] title = Encoding.UTF8.GetBytes("Title: holiday\r\n");
+				Assert.Equal(title, Slice(written, 0, title.Length));
+				Assert.True(IndexOf(written, File.ReadAllBytes(video), 0) > 0);
+
+				using (Bitmap thumbnail = Grouper.Sharing.Utils.ThumbnailCreator.GetThumbnail(video, 128, 96))
+				{
+					Assert.Equal(new Size(128, 96), thumbnail.Size);
+				}
+			}
+			finally
+			{
+				if (preview != null)
+				{
+					File.Delete(preview);
+				}
+				Directory.Delete(folder, true);
+			}
+		}
+
+		static byte[] Slice(byte[] bytes, int start, int length)
+		{
+			byte[] slice = new byte[length];
+			Array.Copy(bytes, start, slice, 0, length);
+			return slice;
+		}
+
+		static int IndexOf(byte[] bytes, byte[] part, int from)
+		{
+			for (int i = from; i + part.Length <= bytes.Length; i++)
+			{
+				int j = 0;
+				while (j < part.Length && bytes[i + j] == part[j])
+				{
+					j++;
+				}
+				if (j == part.Length)
+				{
+					return i;
+				}
+			}
+			return -1;
+		}
+	}
+}
