@@ -141,6 +141,35 @@ namespace Grouper.Tests.Groovie
 			}
 		}
 
+		[Fact]
+		public void ATimelinePictureWithCapitalsInItsPathGetsItsThumbnail()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "Groovie " + Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			// as GVideoEditor's timeline asks for it, larger than the shared thumbnail cache takes
+			Grouper.CustomControls.LocalFileImageProvider provider = new Grouper.CustomControls.LocalFileImageProvider();
+			provider.MaxImageSize = 200;
+			try
+			{
+				string picture = Path.Combine(folder, "Beach.PNG");
+				using (Bitmap b = new Bitmap(640, 480))
+				{
+					b.Save(picture, ImageFormat.Png);
+				}
+				ManualResetEvent ready = new ManualResetEvent(false);
+				int readyIndex = 0;
+				provider.OnImageReady += delegate(int index, object item) { readyIndex = index; ready.Set(); };
+				provider.Add(picture, null);
+				Assert.True(ready.WaitOne(10000));
+				Assert.Equal(readyIndex, provider.Add(picture, null));
+			}
+			finally
+			{
+				provider.Dispose();
+				Directory.Delete(folder, true);
+			}
+		}
+
 		static byte[] Slice(byte[] bytes, int start, int length)
 		{
 			byte[] slice = new byte[length];
