@@ -16,13 +16,25 @@ namespace Grouper.Tests.ShareUI
 	// Outgoing Files (the main window's uploads panel) follows what the signed-in user's uploads report.
 	public class UploadViewTests : IDisposable
 	{
-		const string G = " xmlns=\"http://grouper.com/\"";
 		readonly string _dir = Path.Combine(Path.GetTempPath(), "grouper-ulpanel-" + Guid.NewGuid().ToString("N"));
 
 		public void Dispose()
 		{
 			try { Directory.Delete(_dir, true); } catch { }
 		}
+
+		[Fact]
+		public void FinishedSmallUploadShowsAsComplete()
+		{
+			// the program in a domain of its own: the sharing database and its tables are one a domain
+			UploadPanelRun run = Grouper.Tests.PeerToPeer.Peer.InDomain<UploadPanelRun>("uploads");
+			Assert.Equal("Complete 100%", run.FinishedSmallUploadRow(_dir));
+		}
+	}
+
+	public class UploadPanelRun : MarshalByRefObject
+	{
+		const string G = " xmlns=\"http://grouper.com/\"";
 
 		// ann (user 11) on this host (5) and bob (user 12) on host 6, both in group 7.
 		string Answer(string action, string body)
@@ -48,12 +60,12 @@ namespace Grouper.Tests.ShareUI
 			}
 		}
 
-		[Fact]
-		public void FinishedSmallUploadShowsAsComplete()
+		/// <summary>The Status and Progress columns of the upload's row in a new uploads panel.</summary>
+		public string FinishedSmallUploadRow(string strDir)
 		{
 			using (SoapListener server = new SoapListener(Answer))
 			{
-				App app = new App(new string[] { "-test", "-data", _dir, "-service", server.Url, "-site", "http://127.0.0.1:1/" });
+				App app = new App(new string[] { "-test", "-data", strDir, "-service", server.Url, "-site", "http://127.0.0.1:1/" });
 				Assert.Equal(0, app.Start());
 				Form form = new Form();
 				try
@@ -77,7 +89,7 @@ namespace Grouper.Tests.ShareUI
 					// as OutgoingPacket sends it.
 					User bob = app.ConnManager.GetUser(new UserID(12));
 					Group group = app.ConnManager.GetGroup(new GroupID(7));
-					string strShared = Path.Combine(_dir, "Shared");
+					string strShared = Path.Combine(strDir, "Shared");
 					Directory.CreateDirectory(strShared);
 					File.WriteAllText(Path.Combine(strShared, "small.txt"), "small file");
 					Membership mship = app.CurrentUserSetting.GetMembership(group);
@@ -105,9 +117,7 @@ namespace Grouper.Tests.ShareUI
 						row = list.FindTag(up);
 						System.Threading.Thread.Sleep(50);
 					}
-					Assert.NotNull(row);
-					Assert.Equal("Complete", row.SubItems[1].Text);	// the Status column
-					Assert.Equal("100%", row.SubItems[2].Text);	// the Progress column
+					return row == null ? "no row" : row.SubItems[1].Text + " " + row.SubItems[2].Text;
 				}
 				finally
 				{

@@ -18,6 +18,8 @@ namespace Grouper.CustomControls
 		public GenericForm()
 		{
 			InitializeComponent();
+			// its header (captionPanel, closeButton) stands for the caption: no room is kept above it
+			DockPadding.All = 0;
 		}
 
 		private void InitializeComponent()
