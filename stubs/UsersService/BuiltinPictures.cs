@@ -1,5 +1,6 @@
 // Stand-in for the users web service: the web site's built-in pictures that the program loads by number
-// (images/groupintrinsic/<n>, images/userintrinsic/<n>, n = 0..11, the count of its picture choosers).
+// (images/groupintrinsic/<n>, images/userintrinsic/<n>, n = 0..11, the count of its picture choosers), and
+// that the home pages link (App/ProfileImages/GroupIntrinsic_<n>.png, UserIntrinsic_<n>.png, Profiles.cs).
 // Plain stand-in art: a 48x48 PNG of one shade a number, groups bluish, users greenish.
 using System;
 using System.IO;
@@ -16,25 +17,21 @@ namespace UsersServiceStub
 		static uint[] _crcTable;
 
 		/// <summary>
-		/// The picture named by the tail of a path such as ".../images/groupintrinsic/5"; null when the
-		/// path names none.
+		/// The picture named by the tail of a path such as ".../images/groupintrinsic/5" or
+		/// ".../App/ProfileImages/GroupIntrinsic_5.png"; null when the path names none.
 		/// </summary>
 		public static byte[] Find(string strPath)
 		{
 			bool fGroup;
-			int iKind = strPath.IndexOf("/images/groupintrinsic/", StringComparison.OrdinalIgnoreCase);
+			int iKind = After(strPath, "/images/groupintrinsic/", "/App/ProfileImages/GroupIntrinsic_");
 			if (iKind >= 0)
-			{
 				fGroup = true;
-				iKind += "/images/groupintrinsic/".Length;
-			}
 			else
 			{
-				iKind = strPath.IndexOf("/images/userintrinsic/", StringComparison.OrdinalIgnoreCase);
+				iKind = After(strPath, "/images/userintrinsic/", "/App/ProfileImages/UserIntrinsic_");
 				if (iKind < 0)
 					return null;
 				fGroup = false;
-				iKind += "/images/userintrinsic/".Length;
 			}
 			string strNumber = Path.GetFileNameWithoutExtension(strPath.Substring(iKind));
 			int n;
@@ -42,6 +39,20 @@ namespace UsersServiceStub
 				return null;
 			int shade = 120 + n * 10;
 			return Png(fGroup ? (byte) (shade / 2) : (byte) (shade / 3), fGroup ? (byte) (shade * 2 / 3) : (byte) shade, fGroup ? (byte) shade : (byte) (shade / 2));
+		}
+
+		/// <summary>
+		/// Where the path goes on after the first of the two heads it holds; -1 when it holds neither.
+		/// </summary>
+		static int After(string strPath, string strHead, string strOtherHead)
+		{
+			foreach (string str in new string[] { strHead, strOtherHead })
+			{
+				int i = strPath.IndexOf(str, StringComparison.OrdinalIgnoreCase);
+				if (i >= 0)
+					return i + str.Length;
+			}
+			return -1;
 		}
 
 		static byte[] Png(byte r, byte g, byte b)

@@ -24,7 +24,6 @@ namespace UsersServiceStub
 		public bool Listed { get; set; }
 		public int Gender { get; set; }
 		public byte Age { get; set; }
-		public string ProfilePath { get; set; }
 		public int ImageType { get; set; }
 		public string PersonalQuote { get; set; }
 		public int EmailSettings { get; set; }
@@ -54,7 +53,6 @@ namespace UsersServiceStub
 		public string Name { get; set; }
 		public string Description { get; set; }
 		public string Key { get; set; }
-		public string ProfilePath { get; set; }
 		public int ImageType { get; set; }
 		public bool Listed { get; set; }
 		public string RequestQuestion { get; set; }

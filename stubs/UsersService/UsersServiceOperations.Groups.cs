@@ -2,6 +2,7 @@
 // members, leave, delete, group picture) with the checks a real server makes.
 using System;
 using System.Linq;
+using Grouper.WebServiceClientUtils;
 using UsersServiceStub.Contract;
 
 namespace UsersServiceStub
@@ -209,10 +210,8 @@ namespace UsersServiceStub
 				return OpResCode.UnrecognizedUser;
 			if (res != GroupOpResCode.OK)
 				return OpResCode.UnahuthorizedUser;
-			string strPath = SaveUploadedFile("group", g.Id, strFileName, rgb);
-			if (strPath == null)
+			if (SaveUploadedFile(Profiles.GetGroupProfilePath(g.Id), strFileName, rgb) == null)
 				return OpResCode.InternalServerError;
-			g.ProfilePath = strPath;
 			g.DateModified = DateTime.UtcNow;
 			_store.Save();
 			return OpResCode.OK;

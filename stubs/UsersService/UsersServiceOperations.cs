@@ -11,6 +11,7 @@ using System.Net;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using Grouper.WebServiceClientUtils;
 using UsersServiceStub.Contract;
 
 namespace UsersServiceStub
@@ -115,7 +116,7 @@ namespace UsersServiceStub
 			ui.Gender = (Gender)a.Gender;
 			ui.Age = a.Age;
 			ui.EmailList = a.EmailList;
-			ui.ProfilePath = a.ProfilePath;
+			ui.ProfilePath = ProfilePath(Profiles.GetUserProfilePath(a.Id));
 			ui.ImageType = a.ImageType;
 			ui.Listed = a.Listed;
 			ui.PersonalQuote = a.PersonalQuote;
@@ -136,7 +137,7 @@ namespace UsersServiceStub
 			ui.Gender = (Gender)a.Gender;
 			ui.Age = a.Age;
 			ui.EmailList = a.EmailList;
-			ui.ProfilePath = a.ProfilePath;
+			ui.ProfilePath = ProfilePath(Profiles.GetUserProfilePath(a.Id));
 			ui.ImageType = a.ImageType;
 			ui.Listed = a.Listed;
 			ui.PersonalQuote = a.PersonalQuote;
@@ -162,7 +163,7 @@ namespace UsersServiceStub
 			gi.Name = g.Name;
 			gi.Description = g.Description;
 			gi.Key = g.Key;
-			gi.ProfilePath = g.ProfilePath;
+			gi.ProfilePath = ProfilePath(Profiles.GetGroupProfilePath(g.Id));
 			gi.ImageType = g.ImageType;
 			gi.Listed = g.Listed;
 			gi.RequestQuestion = g.RequestQuestion;
@@ -516,13 +517,28 @@ namespace UsersServiceStub
 			return OpResCode.OK;
 		}
 
-		string SaveUploadedFile(string strKind, int id, string strFileName, byte[] rgb)
+		/// <summary>
+		/// The profile path the program keeps (ProfilePath): the site's profile folder of the user
+		/// or group (Profiles.GetUserProfilePath, GetGroupProfilePath: "profiles/users/ab/cd/efg/")
+		/// without "profiles/" and the last "/", as the program asks PublicSiteURL + "profiles/" +
+		/// ProfilePath + "/avatar.jpg".
+		/// </summary>
+		static string ProfilePath(string strFolder)
+		{
+			return strFolder.Substring("profiles/".Length).TrimEnd('/');
+		}
+
+		/// <summary>
+		/// Keeps an uploaded file in the profile folder strFolder (Profiles.GetUserProfilePath,
+		/// GetGroupProfilePath) of the data folder, where the web site serves it.
+		/// </summary>
+		string SaveUploadedFile(string strFolder, string strFileName, byte[] rgb)
 		{
 			string strName = Path.GetFileName(strFileName ?? "");
 			if (strName.Length == 0 || strName == "." || strName == "..")
 				return null;
-			string strRelative = "files/" + strKind + "/" + id + "/" + strName;
-			string strPath = Path.Combine(_store.DataFolder, "files", strKind, id.ToString(), strName);
+			string strRelative = strFolder + strName;
+			string strPath = Path.Combine(_store.DataFolder, strRelative);
 			Directory.CreateDirectory(Path.GetDirectoryName(strPath));
 			File.WriteAllBytes(strPath, rgb ?? new byte[0]);
 			Log.Write("stored " + strRelative + " (" + (rgb == null ? 0 : rgb.Length) + " bytes)");
@@ -537,11 +553,8 @@ namespace UsersServiceStub
 				return OpResCode.UnrecognizedUser;
 			if (!PasswordOk(a, strPasswordHash))
 				return OpResCode.UnahuthorizedUser;
-			string strPath = SaveUploadedFile("user", a.Id, strFileName, rgb);
-			if (strPath == null)
+			if (SaveUploadedFile(Profiles.GetUserProfilePath(a.Id), strFileName, rgb) == null)
 				return OpResCode.InternalServerError;
-			a.ProfilePath = strPath;
-			_store.Save();
 			return OpResCode.OK;
 		}
 

@@ -11,8 +11,10 @@
 //   Upload/Check.ashx?u=&f= (base 36 ids)  200 when that file was published, 404 when not
 //   Upload/usv.ashx      a user's video upload (usv-* headers)
 //   brand/...            brand files from the data folder's brand/ folder (the overrides list)
-//   files/...            pictures uploaded through UploadUserFile / UploadGroupFile
-//   images/groupintrinsic/<n>, images/userintrinsic/<n>   the built-in pictures (BuiltinPictures.cs)
+//   profiles/...         pictures uploaded through UploadUserFile / UploadGroupFile, in the profile
+//                        folders the program names (profiles/users/<hash>/avatar.jpg, Profiles.cs)
+//   images/groupintrinsic/<n>, images/userintrinsic/<n>, App/ProfileImages/GroupIntrinsic_<n>.png,
+//   App/ProfileImages/UserIntrinsic_<n>.png   the built-in pictures (BuiltinPictures.cs)
 //   settings/..., App/<page>.xsl   files placed in the data folder, else the stand-in's site/ folder (SiteFiles.cs)
 //   App/<page>.ashx      the home pages' data from the store (HomePagesData.cs)
 //   Updates_2.1.2/...    the newest update placed in the data folder's updates/ (Updates.cs)
@@ -70,7 +72,7 @@ namespace UsersServiceStub
 			lock (_ops)
 			{
 				int iBrand = strPath.IndexOf("/brand/", StringComparison.OrdinalIgnoreCase);
-				int iFiles = strPath.IndexOf("/files/", StringComparison.OrdinalIgnoreCase);
+				int iProfiles = strPath.IndexOf("/profiles/", StringComparison.OrdinalIgnoreCase);
 				int iSettings = strPath.IndexOf("/settings/", StringComparison.OrdinalIgnoreCase);
 				int iApp = strPath.IndexOf("/App/", StringComparison.OrdinalIgnoreCase);
 				int iUpdates = strPath.IndexOf("/" + Updates.Folder, StringComparison.OrdinalIgnoreCase);
@@ -103,8 +105,8 @@ namespace UsersServiceStub
 					status = _addressBooks.Serve(ctx, strPath.Substring(iContacts + 10), out rgbOut, out strType);
 				else if (iBrand >= 0)
 					status = ServeFile(Path.Combine(_store.DataFolder, "brand"), strPath.Substring(iBrand + 7), out rgbOut, out strType);
-				else if (iFiles >= 0)
-					status = ServeFile(Path.Combine(_store.DataFolder, "files"), strPath.Substring(iFiles + 7), out rgbOut, out strType);
+				else if (iProfiles >= 0)
+					status = ServeFile(Path.Combine(_store.DataFolder, "profiles"), strPath.Substring(iProfiles + 10), out rgbOut, out strType);
 			}
 			Log.Write("HTTP " + ctx.Request.Method + " " + strPath + ctx.Request.QueryString + " -> " + status);
 			ctx.Response.StatusCode = status;

@@ -304,7 +304,10 @@ namespace BriraRex.Core
 			try
 			{
 				using (UsersService us = _cm.GetUsersService())
-					return us.SetUserImageType(user.ID, strPwordHash, nImageType) == OpResCode.OK;
+					if (us.SetUserImageType(user.ID, strPwordHash, nImageType) != OpResCode.OK)
+						return false;
+				user.ImageType = nImageType;
+				return true;
 			}
 			catch (Exception excp)
 			{

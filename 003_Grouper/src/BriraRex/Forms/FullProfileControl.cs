@@ -939,7 +939,19 @@ namespace BriraRex.Forms
 			req.AllowWriteStreamBuffering = false;
 
 			// The cache refresh runs asynchronously, and closing does not wait for its response.
-			req.BeginGetResponse(new AsyncCallback(OnCachePurged), req);
+			// Begun outside the window's SynchronizationContext: Mono's HttpWebRequest goes on
+			// through it, whose posts go to the thread of the program's first window (the splash,
+			// gone by now), so OnCachePurged never ran and the reply held its connection.
+			System.Threading.SynchronizationContext context = System.Threading.SynchronizationContext.Current;
+			System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+			try
+			{
+				req.BeginGetResponse(new AsyncCallback(OnCachePurged), req);
+			}
+			finally
+			{
+				System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+			}
 
 			
 		}
