@@ -149,6 +149,19 @@ namespace Grouper.Tests.Accounts
 		}
 
 		/// <summary>
+		/// The picture the main window's header (MainUser) shows, as the colour of its middle.
+		/// </summary>
+		public Color HeaderPicture()
+		{
+			return (Color)Run(delegate()
+			{
+				ImageItem item = ((ImageSelector)_app.PrimaryWindow.Controls.Find("userImageSelector", true)[0]).SelectedItem;
+				using (Bitmap bitmap = new Bitmap(item.ProfileImage.GetImage()))
+					return bitmap.GetPixel(bitmap.Width / 2, bitmap.Height / 2);
+			});
+		}
+
+		/// <summary>
 		/// The address of the user's picture on the home page (My Home's profileimg) as the program
 		/// serves that page.
 		/// </summary>
@@ -227,8 +240,9 @@ namespace Grouper.Tests.Accounts
 		{
 			Assert.Equal(200, Status(_program.Ann.HomePagePicture()));
 			_program.Ann.ChoosePictures(Color.FromArgb(220, 30, 30), Color.FromArgb(30, 30, 220));
-			Color user = _program.Ann.ShownPicture(false), group = _program.Ann.ShownPicture(true);
+			Color user = _program.Ann.ShownPicture(false), group = _program.Ann.ShownPicture(true), header = _program.Ann.HeaderPicture();
 			Assert.True(user.R > 180 && user.B < 80, "user " + user);
+			Assert.True(header.R > 180 && header.B < 80, "header " + header);
 			Assert.True(group.B > 180 && group.R < 80, "group " + group);
 			string strPicture = _program.Ann.HomePagePicture();
 			Assert.EndsWith("/avatar.jpg", strPicture);

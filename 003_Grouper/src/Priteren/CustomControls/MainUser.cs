@@ -425,6 +425,8 @@ namespace Grouper.CustomControls {
 			if (user == App.AppInstance.CurrentUser) {
 				this.nickNameTextRegion.Text = App.AppInstance.CurrentUser.Nickname;
 				this.nickNameTextRegion.TooltipText = App.AppInstance.CurrentUserSetting.Email;
+				// the picture too, when Edit my Profile chose another
+				this.userImageSelector.ConfigureFor(user);
 			}
 		}
 	}
