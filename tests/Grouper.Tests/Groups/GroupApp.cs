@@ -192,9 +192,8 @@ namespace Grouper.Tests.Groups
 			return (string)Run(delegate()
 			{
 				Group group = Group(strGroup);
-				using (GEditGroup form = new GEditGroup(group))
+				using (GEditGroup form = ShowEditGroup(group))
 				{
-					form.Show();
 					GCombo categories = (GCombo)form.Controls.Find("categoryList", true)[0];
 					if (strNewName == null)
 						return form.Controls.Find("groupName", true)[0].Text + " " + ((GroupCategory)categories.SelectedTag).Id;
@@ -207,6 +206,43 @@ namespace Grouper.Tests.Groups
 				}
 				return group.Name + " " + group.Category + " " + group.SubCategory + " " + group.ImageType;
 			});
+		}
+
+		/// <summary>
+		/// Opens Edit Group Profile, sets the text of one of its boxes (groupName, groupDescription)
+		/// and presses Update; returns whether the dialog stayed open, then the group's name and
+		/// description as the program then holds them.
+		/// </summary>
+		public string EditGroupText(string strGroup, string strBox, string strText)
+		{
+			return (string)Run(delegate()
+			{
+				Group group = Group(strGroup);
+				using (GEditGroup form = ShowEditGroup(group))
+				{
+					form.Controls.Find(strBox, true)[0].Text = strText;
+					form.DialogResult = DialogResult.OK;
+					form.Close();
+					return form.Visible + " " + group.Name + "|" + group.Description;
+				}
+			});
+		}
+
+		/// <summary>
+		/// Shows Edit Group Profile and waits (15 seconds at most) for the group's picture, which
+		/// Update checks too: a built-in picture not among the resources comes from the site.
+		/// </summary>
+		private static GEditGroup ShowEditGroup(Group group)
+		{
+			GEditGroup form = new GEditGroup(group);
+			form.Show();
+			ImageSelector picture = (ImageSelector)form.Controls.Find("groupImageSelector", true)[0];
+			for (int t = 0; t < 15000 && !picture.IsImageSelected; t += 50)
+			{
+				Application.DoEvents();
+				Thread.Sleep(50);
+			}
+			return form;
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ namespace Grouper.Tests.Groups
 {
 	/// <summary>
 	/// Two whole programs (AliceAndBob): a member removed and invited again, group and member
-	/// profiles changed, a page nobody opened.
+	/// profiles changed, a blank group name or description refused, a page nobody opened.
 	/// </summary>
 	public class GroupChangeTests : IClassFixture<AliceAndBob>
 	{
@@ -46,6 +46,14 @@ namespace Grouper.Tests.Groups
 			Assert.Equal("Sculptors: alicia+ bob", users.Bob.WaitTree("Sculptors", "Sculptors: alicia+ bob", 15000));
 			users.Alice.ChangeNickname("alice");
 			Assert.Equal("Sculptors: alice+ bob", users.Bob.WaitTree("Sculptors", "Sculptors: alice+ bob", 15000));
+		}
+
+		[Fact]
+		public void EditGroupProfileRefusesABlankNameOrDescription()
+		{
+			// Update leaves the dialog open (its validators' balloon) and the group as it was
+			Assert.Equal("True Hiking Club|a club", users.Alice.EditGroupText("Hiking Club", "groupName", ""));
+			Assert.Equal("True Hiking Club|a club", users.Alice.EditGroupText("Hiking Club", "groupDescription", ""));
 		}
 
 		[Fact]

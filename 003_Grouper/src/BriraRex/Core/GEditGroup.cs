@@ -659,9 +659,13 @@ namespace BriraRex.Core
                 groupDescription.Text = " ";
             
             base.OnClosing (e);
-            // The base class may cancel the close; nothing is checked or saved then.
-            if( e.Cancel )
+            // The base class may cancel the close, and an Update is refused when a validator (name,
+            // description, picture) fails; nothing is checked or saved then. Cancel still closes.
+            if( e.Cancel || (this.DialogResult == DialogResult.OK && Validator.AllValid(this, true) != null) )
+            {
+                e.Cancel = true;
                 return;
+            }
             
             // Another group led by this user must not share the new name. The match is exact and
             // case-sensitive, and the group being edited is skipped.
