@@ -89,11 +89,14 @@ public class Group {
 		if (user == null)
 			return;
 
-		_setUsers.Add(user);
+		// under the lock that the screens copy the members under
+		lock (_setUsers)
+			_setUsers.Add(user);
 	}
 
 	internal void RemoveUser(User user) {
-		_setUsers.Remove(user);
+		lock (_setUsers)
+			_setUsers.Remove(user);
 	}
 
 	public void Dump(StringBuilder sb) {

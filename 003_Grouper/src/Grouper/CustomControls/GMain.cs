@@ -1797,8 +1797,11 @@ namespace Grouper.CustomControls
 			n.Children.Clear();
 			Group g = ((n as GroupNode).Group);
 			
-			// a copy: the network's threads change the members meanwhile
-			foreach(User u in new ArrayList(g.Users))
+			// a copy, taken under the lock the network's threads change the members under
+			ArrayList users;
+			lock (g.Users)
+				users = new ArrayList(g.Users);
+			foreach(User u in users)
 			{
 				MemberNode gun = new MemberNode(g,u);
 				this.UpdateMemberNode(gun);
