@@ -30,6 +30,15 @@ namespace Grouper.Tests.ShareUI
 			UploadPanelRun run = Grouper.Tests.PeerToPeer.Peer.InDomain<UploadPanelRun>("uploads");
 			Assert.Equal("Complete 100%", run.FinishedSmallUploadRow(_dir));
 		}
+
+		// An upload that stops moving (its reader waits): the row's rate is refreshed as time passes.
+		[Fact]
+		public void StalledUploadsRateIsRefreshed()
+		{
+			UploadPanelRun run = Grouper.Tests.PeerToPeer.Peer.InDomain<UploadPanelRun>("stalled upload");
+			string[] rgRates = run.StalledUploadRates(_dir);
+			Assert.NotEqual(rgRates[0], rgRates[1]);
+		}
 	}
 
 	public class UploadPanelRun : MarshalByRefObject
@@ -60,8 +69,11 @@ namespace Grouper.Tests.ShareUI
 			}
 		}
 
-		/// <summary>The Status and Progress columns of the upload's row in a new uploads panel.</summary>
-		public string FinishedSmallUploadRow(string strDir)
+		/// <summary>
+		/// The program signed in as ann, with a new uploads panel and ann's shared file strName
+		/// (rgb): what f gives of the panel's list, the file, ann and bob.
+		/// </summary>
+		T WithPanel<T>(string strDir, string strName, byte[] rgb, Func<App, GList, SharedFile, User, User, T> f)
 		{
 			using (SoapListener server = new SoapListener(Answer))
 			{
@@ -75,7 +87,6 @@ namespace Grouper.Tests.ShareUI
 					panel.Dock = DockStyle.Fill;
 					form.Controls.Add(panel);
 					form.Show();
-					GList list = FindList(panel);
 
 					User ann;
 					UserEmailsInfo uei;
@@ -84,40 +95,15 @@ namespace Grouper.Tests.ShareUI
 					app.OnLoginSucceeded(ann, "ann@example.com", false, true, "hash", null);
 					Application.DoEvents();
 
-					// ann's shared small file, asked for by bob: its hash tree, then the file, on one
-					// upload as SharingManager adds them for his download's requests, each body sent
-					// as OutgoingPacket sends it.
 					User bob = app.ConnManager.GetUser(new UserID(12));
 					Group group = app.ConnManager.GetGroup(new GroupID(7));
 					string strShared = Path.Combine(strDir, "Shared");
 					Directory.CreateDirectory(strShared);
-					File.WriteAllText(Path.Combine(strShared, "small.txt"), "small file");
+					File.WriteAllBytes(Path.Combine(strShared, strName), rgb);
 					Membership mship = app.CurrentUserSetting.GetMembership(group);
 					mship.AddFiles(new string[] { strShared }, null, new ArrayList());
-					SharedFile file = (SharedFile)Child((SharedFolder)Child(mship, "Shared"), "small.txt");
-					byte[] rgb = File.ReadAllBytes(file.LocalPath);
-
-					Guid idTransfer = Guid.NewGuid();
-					UserP2PUpload up = null;
-					foreach (string strResource in new string[] { "hash-tree", "file" })
-					{
-						byte[] rgbBody = strResource == "file" ? rgb : new byte[37];
-						up = app.SharingManager.GetUploads(ann).AddP2PUpload(idTransfer, file, bob,
-							new MemoryStream(rgbBody), ConnectionTypes.LAN, null, strResource, new Range(0, rgbBody.Length - 1));
-						AsyncStreamCopier copier = new AsyncStreamCopier(up.Stream, new MemoryStream(), "body out");
-						copier.EndCopy(copier.BeginCopy(null, null));
-						copier.Close();
-					}
-					Assert.True(up.IsCompleted);
-
-					GItem row = null;
-					for (int t = 0; t < 10000 && (row == null || row.SubItems[1].Text != "Complete"); t += 50)
-					{
-						Application.DoEvents();
-						row = list.FindTag(up);
-						System.Threading.Thread.Sleep(50);
-					}
-					return row == null ? "no row" : row.SubItems[1].Text + " " + row.SubItems[2].Text;
+					SharedFile file = (SharedFile)Child((SharedFolder)Child(mship, "Shared"), strName);
+					return f(app, FindList(panel), file, ann, bob);
 				}
 				finally
 				{
@@ -125,6 +111,68 @@ namespace Grouper.Tests.ShareUI
 					app.Shutdown();
 				}
 			}
+		}
+
+		/// <summary>The Status and Progress columns of the upload's row in a new uploads panel.</summary>
+		public string FinishedSmallUploadRow(string strDir)
+		{
+			return WithPanel(strDir, "small.txt", System.Text.Encoding.ASCII.GetBytes("small file"), (app, list, file, ann, bob) =>
+			{
+				// ann's shared small file, asked for by bob: its hash tree, then the file, on one
+				// upload as SharingManager adds them for his download's requests, each body sent
+				// as OutgoingPacket sends it.
+				byte[] rgb = File.ReadAllBytes(file.LocalPath);
+				Guid idTransfer = Guid.NewGuid();
+				UserP2PUpload up = null;
+				foreach (string strResource in new string[] { "hash-tree", "file" })
+				{
+					byte[] rgbBody = strResource == "file" ? rgb : new byte[37];
+					up = app.SharingManager.GetUploads(ann).AddP2PUpload(idTransfer, file, bob,
+						new MemoryStream(rgbBody), ConnectionTypes.LAN, null, strResource, new Range(0, rgbBody.Length - 1));
+					AsyncStreamCopier copier = new AsyncStreamCopier(up.Stream, new MemoryStream(), "body out");
+					copier.EndCopy(copier.BeginCopy(null, null));
+					copier.Close();
+				}
+				Assert.True(up.IsCompleted);
+
+				GItem row = null;
+				for (int t = 0; t < 10000 && (row == null || row.SubItems[1].Text != "Complete"); t += 50)
+				{
+					Application.DoEvents();
+					row = list.FindTag(up);
+					System.Threading.Thread.Sleep(50);
+				}
+				return row == null ? "no row" : row.SubItems[1].Text + " " + row.SubItems[2].Text;
+			});
+		}
+
+		/// <summary>The Rate column of a stalled upload's row when it shows, then up to 10 seconds on.</summary>
+		public string[] StalledUploadRates(string strDir)
+		{
+			return WithPanel(strDir, "big.bin", new byte[256 * 1024], (app, list, file, ann, bob) =>
+			{
+				// bob's download reads the first 64 KB of the file, then reads no more
+				UserP2PUpload up = app.SharingManager.GetUploads(ann).AddP2PUpload(Guid.NewGuid(), file, bob,
+					new MemoryStream(File.ReadAllBytes(file.LocalPath)), ConnectionTypes.LAN, null, "file", new Range(0, 256 * 1024 - 1));
+				byte[] rgb = new byte[64 * 1024];
+				up.Stream.EndRead(up.Stream.BeginRead(rgb, 0, rgb.Length, null, null));
+
+				GItem row = null;
+				for (int t = 0; t < 10000 && row == null; t += 50)
+				{
+					Application.DoEvents();
+					row = list.FindTag(up);
+					System.Threading.Thread.Sleep(50);
+				}
+				Assert.NotNull(row);
+				string strFirst = row.SubItems[3].Text;
+				for (int t = 0; t < 10000 && row.SubItems[3].Text == strFirst; t += 50)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(50);
+				}
+				return new string[] { strFirst, row.SubItems[3].Text };
+			});
 		}
 
 		static SharedItem Child(ContainerItem folder, string strName)

@@ -53,9 +53,10 @@ namespace Grouper.Sharing
       _parent = parent;
 
       TimerCallback callback = new TimerCallback(this.OnUpdateTimer);
-      // Dispatches nothing at first: a due time and period of -1 keep the timer disabled until
-      // StartTimer arms it.
+      // Made disabled (a due time and period of -1), then armed by StartTimer; each tick re-arms
+      // it, so the uploads' views are refreshed every second.
       _updateTimer = new Timer(callback, null, -1, -1);
+      StartTimer();
     }
     
     Timer _updateTimer;
