@@ -660,11 +660,12 @@ namespace Grouper.Network
 
 		/// <summary>
 		/// The group's new profile, saved at the service: the group takes it, and the other online
-		/// hosts of the group are told what changed (an XML message, group-change).
+		/// hosts of the group are told what changed (an XML message, group-change; server-image for
+		/// a picture uploaded anew, fServerImage).
 		/// </summary>
-		public void ChangeGroupProfile(User user, Group group, GroupInfo gi)
+		public void ChangeGroupProfile(User user, Group group, GroupInfo gi, bool fServerImage)
 		{
-			XmlDocument doc = group.GetChanges(gi);
+			XmlDocument doc = WithServerImage(group.GetChanges(gi), "group-change", fServerImage);
 			group.UpdateProfile(gi);
 			if (doc != null)
 				SendXml(user, null, group, doc);
@@ -672,15 +673,33 @@ namespace Grouper.Network
 
 		/// <summary>
 		/// The user's new profile, saved at the service: the user takes it, and the other online
-		/// hosts of the user's groups are told what changed (an XML message, user-change).
+		/// hosts of the user's groups are told what changed (an XML message, user-change;
+		/// server-image for a picture uploaded anew, fServerImage).
 		/// </summary>
-		public void ChangeUserProfile(User user, UserInfoNew ui)
+		public void ChangeUserProfile(User user, UserInfoNew ui, bool fServerImage)
 		{
-			XmlDocument doc = user.GetProfileChanges(ui);
+			XmlDocument doc = WithServerImage(user.GetProfileChanges(ui), "user-change", fServerImage);
 			user.UpdateProfile(ui);
 			if (doc != null)
 				foreach (Group group in new ArrayList(user.Groups))
 					SendXml(user, null, group, doc);
+		}
+
+		/// <summary>
+		/// A picture uploaded anew keeps its type and address: the changes (strName, made when there
+		/// are none) carry server-image, so the others fetch the picture again.
+		/// </summary>
+		private static XmlDocument WithServerImage(XmlDocument doc, string strName, bool fServerImage)
+		{
+			if (!fServerImage)
+				return doc;
+			if (doc == null)
+			{
+				doc = new XmlDocument();
+				doc.AppendChild(doc.CreateElement(strName));
+			}
+			doc.DocumentElement.SetAttribute("server-image", "true");
+			return doc;
 		}
 
 		/// <summary>

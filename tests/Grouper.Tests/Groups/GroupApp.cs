@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -243,6 +244,67 @@ namespace Grouper.Tests.Groups
 				Thread.Sleep(50);
 			}
 			return form;
+		}
+
+		/// <summary>
+		/// A picture of one colour from the disk (Browse...) chosen in Edit my Profile (saved as
+		/// soon as chosen), or with strGroup in its Edit Group Profile (saved on Update), then OK.
+		/// </summary>
+		public void ChoosePicture(string strGroup, Color color)
+		{
+			Run(delegate()
+			{
+				Bitmap bitmap = new Bitmap(50, 50);
+				using (Graphics g = Graphics.FromImage(bitmap))
+					g.Clear(color);
+				using (Form form = strGroup == null ? (Form)new UserProfile() : ShowEditGroup(Group(strGroup)))
+				{
+					form.Show();
+					ImageSelector selector = (ImageSelector)form.Controls.Find(strGroup == null ? "userImageSelector" : "groupImageSelector", true)[0];
+					selector.Items[0].Image = bitmap;
+					selector.SelectedIndex = 0;
+					if (strGroup == null)
+						((UserImageSelector)selector).PersistImage(_user);
+					form.DialogResult = DialogResult.OK;
+					form.Close();
+				}
+				return null;
+			});
+		}
+
+		/// <summary>
+		/// Waits (nTimeout ms at most) for the group's picture in its Edit Group Profile (strMember
+		/// null), or the picture of its member's node in the main window's tree, to show colour (its
+		/// middle); returns colour, else the colour last shown.
+		/// </summary>
+		public Color WaitPicture(string strGroup, string strMember, Color color, int nTimeout)
+		{
+			Color shown = Color.Empty;
+			for (int t = 0; t < nTimeout && Math.Abs(shown.R - color.R) + Math.Abs(shown.G - color.G) + Math.Abs(shown.B - color.B) > 60; t += 200)
+			{
+				Thread.Sleep(200);
+				shown = (Color)Run(delegate()
+				{
+					Image image = null;
+					if (strMember == null)
+						using (GEditGroup form = ShowEditGroup(Group(strGroup)))
+						using (Bitmap bitmap = new Bitmap(((ImageSelector)form.Controls.Find("groupImageSelector", true)[0]).SelectedItem.ProfileImage.GetImage()))
+							return bitmap.GetPixel(bitmap.Width / 2, bitmap.Height / 2);
+					GTree tree = FindTree(_app.PrimaryWindow);
+					foreach (GNode node in tree.Nodes)
+						foreach (GNode n in node.Children)
+							if (node is GroupsProxyNode && n.Text == strGroup)
+							{
+								n.Expanded = true;
+								foreach (GNode c in n.Children)
+									if (c is MemberNode && ((MemberNode)c).FText.Text == strMember)
+										image = tree.ImageProviders[c.ImageIndexes[0].ImageProviderIndex].GetImage(c.ImageIndexes[0].ImageIndex, RotateFlipType.RotateNoneFlipNone);
+							}
+					using (Bitmap bitmap = new Bitmap(image))
+						return bitmap.GetPixel(bitmap.Width / 2, bitmap.Height / 2);
+				});
+			}
+			return Math.Abs(shown.R - color.R) + Math.Abs(shown.G - color.G) + Math.Abs(shown.B - color.B) > 60 ? shown : color;
 		}
 
 		/// <summary>

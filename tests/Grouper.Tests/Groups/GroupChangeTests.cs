@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Net;
 using Xunit;
 
@@ -46,6 +47,23 @@ namespace Grouper.Tests.Groups
 			Assert.Equal("Sculptors: alicia+ bob", users.Bob.WaitTree("Sculptors", "Sculptors: alicia+ bob", 15000));
 			users.Alice.ChangeNickname("alice");
 			Assert.Equal("Sculptors: alice+ bob", users.Bob.WaitTree("Sculptors", "Sculptors: alice+ bob", 15000));
+		}
+
+		[Fact]
+		public void NewPicturesReachTheOtherMembersScreens()
+		{
+			users.Alice.CreateGroup("Potters");
+			users.Join("Potters");
+			Assert.Equal("Potters: alice+ bob", users.Bob.WaitTree("Potters", "Potters: alice+ bob", 15000));
+			// a picture from the disk, then another of the same type (uploaded too): alice's node in
+			// bob's tree, and the group's Edit Group Profile
+			foreach (Color color in new Color[] { Color.FromArgb(220, 30, 30), Color.FromArgb(30, 30, 220) })
+			{
+				users.Alice.ChoosePicture(null, color);
+				users.Alice.ChoosePicture("Potters", color);
+				Assert.Equal(color, users.Bob.WaitPicture("Potters", "alice", color, 15000));
+				Assert.Equal(color, users.Bob.WaitPicture("Potters", null, color, 15000));
+			}
 		}
 
 		[Fact]

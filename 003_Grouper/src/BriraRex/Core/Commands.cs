@@ -223,7 +223,7 @@ namespace BriraRex.Core
 				App.StatusText("The group profile of " + group.Name + " could not be saved (" + res + ").", PopupFlags.ProfileChanges);
 				return false;
 			}
-			_app.ConnManager.ConnectionManager.ChangeGroupProfile(_app.CurrentUser, group, gi);
+			_app.ConnManager.ConnectionManager.ChangeGroupProfile(_app.CurrentUser, group, gi, false);
 			_app.FireGroupProfileChanged(group, null);
 			return true;
 		}

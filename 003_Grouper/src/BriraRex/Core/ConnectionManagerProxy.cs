@@ -258,7 +258,7 @@ namespace BriraRex.Core
 			}
 			if (res == OpResCode.OK)
 			{
-				_cm.ChangeUserProfile(user, ui);
+				_cm.ChangeUserProfile(user, ui, false);
 				App.AppInstance.FireUserProfileChanged(user, null);
 			}
 			return res;
@@ -306,7 +306,11 @@ namespace BriraRex.Core
 				using (UsersService us = _cm.GetUsersService())
 					if (us.SetUserImageType(user.ID, strPwordHash, nImageType) != OpResCode.OK)
 						return false;
-				user.ImageType = nImageType;
+				// the other online members of the user's groups hear of the new picture too (-1:
+				// uploaded anew, to be fetched again)
+				UserInfoNew ui = user.GetUserInfo();
+				ui.ImageType = nImageType;
+				_cm.ChangeUserProfile(user, ui, nImageType == -1);
 				return true;
 			}
 			catch (Exception excp)
@@ -519,10 +523,11 @@ namespace BriraRex.Core
 				using (UsersService us = _cm.GetUsersService())
 					if (us.SetGroupImageType(user.ID, strPwordHash, group.ID, nImageType) != OpResCode.OK)
 						return false;
-				// the group's other online members' programs hear of the new picture too
+				// the group's other online members' programs hear of the new picture too (-1: uploaded
+				// anew, to be fetched again)
 				GroupInfo gi = group.GetGroupInfo();
 				gi.ImageType = nImageType;
-				_cm.ChangeGroupProfile(user, group, gi);
+				_cm.ChangeGroupProfile(user, group, gi, nImageType == -1);
 				return true;
 			}
 			catch (Exception excp)

@@ -116,6 +116,8 @@ namespace BriraRex.ProfileCache
 		}
 		private void GroupProfileChanged(object sender, Group group, XmlDocument docChanges)
 		{
+			// a picture uploaded anew keeps its address: it is fetched again, not taken from memory
+			GroupServerImage.ClearCache(group.ID.Value);
 			// Only pictures already in the cache are reloaded when a profile changes. The reload
 			// is reported through OnUserImageUpdated or OnGroupImageUpdated.
 			if(imageHash.ContainsKey(group))
@@ -139,6 +141,7 @@ namespace BriraRex.ProfileCache
 		}
 		private void UserProfileChanged(object sender, User user, XmlDocument docChanges)
 		{
+			UserServerImage.ClearCache(user.ID.Value);
 			if(imageHash.ContainsKey(user))
 			{
 				ImageLoaderMessage m_image = new ImageLoaderMessage(1);

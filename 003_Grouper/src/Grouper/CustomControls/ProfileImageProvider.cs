@@ -69,6 +69,15 @@ namespace Grouper.CustomControls
 		protected Hashtable table = new Hashtable();
 		
 		protected Image shadowImage = null;
+
+		/// <summary>
+		/// A picture the cache loads again (a profile changed) replaces the one shown.
+		/// </summary>
+		public ProfileImageProvider()
+		{
+			ProfileCache.Singleton.OnGroupImageUpdated += new ProfileCache.GroupImageUpdatedDelegate(OnGroupImageUpdated);
+			ProfileCache.Singleton.OnUserImageUpdated += new ProfileCache.UserImageUpdatedDelegate(OnUserImageUpdated);
+		}
 		
 		/// <summary>
 		/// Returns the key at once; if the picture isn't cached yet a request is sent and
