@@ -590,7 +590,8 @@ namespace Grouper.GroovieLib {
 
 				g.SmoothingMode=System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
-				StringFormat sf=StringFormat.GenericDefault;
+				// A copy: the generic default is the one every format-less DrawString uses.
+				StringFormat sf=(StringFormat)StringFormat.GenericDefault.Clone();
 				sf.Alignment=StringAlignment.Center;
 				sf.LineAlignment=StringAlignment.Center;
 
