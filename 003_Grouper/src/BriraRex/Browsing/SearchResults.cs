@@ -125,7 +125,7 @@ namespace BriraRex.Browsing
 			int nLag;
 
 			lock(this) {
-				_mapChildren[(ItemLID)file.ID] = file;
+				_mapChildren[file.ID] = file;
 				// Counts down once per added result; when it goes below zero the folder view is
 				// refreshed and the counter reset, so the view updates on the 1st result and then
 				// on every 11th (UPDATE_LAG + 1) after that.
@@ -154,7 +154,7 @@ namespace BriraRex.Browsing
 		public bool BeginRefresh() { return false; }
 		public bool OnStopBrowsing() { _fStopped = true; return false; }
 		public void Stop() { _fStopped = true; }
-		public bool HasChild(ItemLID id) { return _mapChildren.ContainsKey(id); }
+		public bool HasChild(ItemLID id) { lock (this) foreach (ItemUID uid in _mapChildren.Keys) if ((ItemLID)uid == id) return true; return false; }
 		
 		protected Hashtable _mapChildren = new Hashtable();
 

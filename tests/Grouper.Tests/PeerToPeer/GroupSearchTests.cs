@@ -1,0 +1,142 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Threading;
+using BriraRex.Browsing;
+using Grouper.Network;
+using Grouper.Network.UsersService;
+using Grouper.Sharing;
+using Grouper.Tests.Accounts;
+using Grouper.Tests.Network;
+using Xunit;
+
+namespace Grouper.Tests.PeerToPeer
+{
+	/// <summary>
+	/// The whole program (ProgramApp) searching its group as the search bar does: the results
+	/// folder (BrowseManager.CreateSearchResults) filled by every member's host (GroupMembers.StartSearch).
+	/// </summary>
+	public sealed class SearchApp : ProgramApp
+	{
+		private IBrowseFolder _results;
+
+		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
+		{
+			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, false);
+		}
+
+		private Group Group(string strName)
+		{
+			foreach (Group group in _user.Groups)
+				if (group.Name == strName)
+					return group;
+			return null;
+		}
+
+		public void CreateGroup(string strName, string strEmail)
+		{
+			Run(delegate()
+			{
+				Group group;
+				if (_app.ConnManager.CreateGroup(_user, _strHash, strName, "a club", true, out group) != CreateGroupResCode.OK)
+					throw new InvalidOperationException("group not made");
+				_app.FireGroupCreatedEvent(group);
+				return _app.ConnManager.Invite(_user, _strHash, group.ID, new string[] { strEmail }, "", "join us");
+			});
+		}
+
+		public void ShareFolder(string strGroup, string strFolder)
+		{
+			Run(delegate()
+			{
+				_app.SharingManager.GetMembership(_user, Group(strGroup)).AddFiles(new string[] { strFolder }, null, new ArrayList());
+				return null;
+			});
+		}
+
+		public void Search(string strGroup, string strText)
+		{
+			Run(delegate()
+			{
+				ISearchResults results = _app.BrowseManager.CreateSearchResults(BaseQuery.BuildQuery(strText, (MediaType)null), strText, null, null, SearchResultTypes.Browse, null);
+				_app.BrowseManager.GetGroupMembers(Group(strGroup)).StartSearch(results);
+				_results = (IBrowseFolder)results;
+				return null;
+			});
+		}
+
+		/// <summary>
+		/// The results' names, sorted, as the results folder holds them.
+		/// </summary>
+		public string Results()
+		{
+			return (string)Run(delegate()
+			{
+				ArrayList names = new ArrayList();
+				lock (_results)
+					foreach (IBrowseItem item in _results.Children)
+						names.Add(item.Name);
+				names.Sort();
+				return string.Join(" ", (string[])names.ToArray(typeof(string)));
+			});
+		}
+	}
+
+	public class GroupSearchTests : IDisposable
+	{
+		readonly string _folder = Path.Combine(Path.GetTempPath(), "groupsearch-" + Guid.NewGuid().ToString("N"));
+		readonly UsersServiceFixture _service = new UsersServiceFixture();
+		SearchApp _ann, _bob;
+
+		public void Dispose()
+		{
+			if (_bob != null)
+				try { _bob.Stop(); } catch (Exception) { }
+			if (_ann != null)
+				try { _ann.Stop(); } catch (Exception) { }
+			_service.Dispose();
+			try { Directory.Delete(_folder, true); } catch (Exception) { }
+		}
+
+		string Files(string strName)
+		{
+			string strDir = Path.Combine(_folder, strName + "-files");
+			Directory.CreateDirectory(strDir);
+			for (int i = 1; i <= 3; i++)
+				File.WriteAllText(Path.Combine(strDir, strName + i + ".dat"), strName + " " + i);
+			return strDir;
+		}
+
+		/// <summary>
+		/// ann and bob share folders made alike, so their files have the same ids on each host:
+		/// ann's group search lists the files of both.
+		/// </summary>
+		[Fact]
+		public void GroupSearchListsEveryMembersFiles()
+		{
+			string strSite = _service.Url.Substring(0, _service.Url.IndexOf("/PriterenWebService/") + 1);
+			_ann = Peer.InDomain<SearchApp>("ann");
+			_ann.Start(_service.Url, strSite, Path.Combine(_folder, "ann"), SoapListener.FreePort());
+			_ann.CreateAccount("ann@example.org", "HA", _service.VerificationCode("ann@example.org"));
+			_bob = Peer.InDomain<SearchApp>("bob");
+			_bob.Start(_service.Url, strSite, Path.Combine(_folder, "bob"), SoapListener.FreePort());
+			_bob.CreateAccount("bob@example.org", "HB", _service.VerificationCode("bob@example.org"));
+			_ann.CreateGroup("Club", "bob@example.org");
+			for (int t = 0; t < 10000 && !_service.Log.Contains("Invitation code"); t += 100)
+				Thread.Sleep(100);
+			_bob.AcceptInvitation(_service.MailedCode("bob@example.org", "Invitation"));
+			_ann.ShareFolder("Club", Files("ann"));
+			_bob.ShareFolder("Club", Files("bob"));
+
+			string strExpected = "ann1.dat ann2.dat ann3.dat bob1.dat bob2.dat bob3.dat";
+			string str = null;
+			for (int n = 0; n < 10 && str != strExpected; n++)
+			{
+				_ann.Search("Club", "dat");
+				for (int t = 0; t < 3000 && (str = _ann.Results()) != strExpected; t += 300)
+					Thread.Sleep(300);
+			}
+			Assert.Equal(strExpected, str);
+		}
+	}
+}
