@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace Interop.WMFSDK
 {
-	public class WMReader : IWMReader, IWMReaderAdvanced2, IWMProfile, IWMHeaderInfo
+	public class WMReader : WMProfile, IWMReader, IWMReaderAdvanced2, IWMHeaderInfo
 	{
 		const int kChunk = 0x10000;
 		static readonly Guid kAudio = new Guid("73647561-0000-0010-8000-00AA00389B71");
@@ -19,6 +19,14 @@ namespace Interop.WMFSDK
 		private IntPtr mContext;
 		private WMStreamConfig mOutput = new WMStreamConfig(kAudio, "Audio");
 		private ManualResetEvent mStopped = new ManualResetEvent(false);
+
+		/// <summary>
+		/// As a profile (IWMProfile), the reader is its one output.
+		/// </summary>
+		public WMReader() : base(0)
+		{
+			Streams.Add(mOutput);
+		}
 
 		public void OpenStream(IStream pStream, IWMReaderCallback pCallback, IntPtr pvContext)
 		{
@@ -82,16 +90,6 @@ namespace Interop.WMFSDK
 			return mOutput;
 		}
 
-		public uint StreamCount
-		{
-			get { return 1; }
-		}
-
-		public IWMStreamConfig GetStream(uint dwStreamIndex)
-		{
-			return mOutput;
-		}
-
 		public uint GetAttributeCount(ushort wStreamNum)
 		{
 			return 0;
@@ -147,22 +145,6 @@ namespace Interop.WMFSDK
 		public void SetLogClientID(bool fLogClientID) { throw new NotImplementedException(); }
 		public void GetLogClientID(out bool pfLogClientID) { throw new NotImplementedException(); }
 		public void StopBuffering() { throw new NotImplementedException(); }
-		public uint Version { get { throw new NotImplementedException(); } }
-		public void GetName(char[] pwszName, ref uint pcchName) { throw new NotImplementedException(); }
-		public void SetName(string pwszName) { throw new NotImplementedException(); }
-		public void GetDescription(char[] pwszDescription, ref uint pcchDescription) { throw new NotImplementedException(); }
-		public void SetDescription(string pwszDescription) { throw new NotImplementedException(); }
-		public IWMStreamConfig GetStreamByNumber(ushort wStreamNum) { throw new NotImplementedException(); }
-		public void RemoveStream(IWMStreamConfig pConfig) { throw new NotImplementedException(); }
-		public void RemoveStreamByNumber(ushort wStreamNum) { throw new NotImplementedException(); }
-		public void AddStream(IWMStreamConfig pConfig) { throw new NotImplementedException(); }
-		public void ReconfigStream(IWMStreamConfig pConfig) { throw new NotImplementedException(); }
-		public IWMStreamConfig CreateNewStream(ref Guid guidStreamType) { throw new NotImplementedException(); }
-		public uint MutualExclusionCount { get { throw new NotImplementedException(); } }
-		public IWMMutualExclusion GetMutualExclusion(uint dwMEIndex) { throw new NotImplementedException(); }
-		public void RemoveMutualExclusion(IWMMutualExclusion pME) { throw new NotImplementedException(); }
-		public void AddMutualExclusion(IWMMutualExclusion pME) { throw new NotImplementedException(); }
-		public IWMMutualExclusion CreateNewMutualExclusion() { throw new NotImplementedException(); }
 		public void GetAttributeByIndex(ushort wIndex, ref ushort pwStreamNum, char[] pwszName, ref ushort pcchNameLen, out WMT_ATTR_DATATYPE pType, byte[] pValue, ref ushort pcbLength) { throw new NotImplementedException(); }
 		public void GetAttributeByName(ref ushort pwStreamNum, string pszName, out WMT_ATTR_DATATYPE pType, byte[] pValue, ref ushort pcbLength) { throw new NotImplementedException(); }
 		public void SetAttribute(ushort wStreamNum, string pszName, WMT_ATTR_DATATYPE Type, byte[] pValue, ushort cbLength) { throw new NotImplementedException(); }

@@ -18,26 +18,7 @@ namespace Grouper.Tests.Groovie
 			SlideShowManager show = new SlideShowManager("medium", null);
 			try
 			{
-				for (int i = 0; i < 3; i++)
-				{
-					string picture = Path.Combine(folder, "picture" + i + ".png");
-					using (Bitmap b = new Bitmap(640, 480))
-					{
-						b.Save(picture, ImageFormat.Png);
-					}
-					Assert.True(show.InsertSourceMedia(i, picture));
-				}
-				// one second of 8 kHz 8-bit mono
-				string music = Path.Combine(folder, "music.wav");
-				using (BinaryWriter w = new BinaryWriter(File.Create(music)))
-				{
-					w.Write("RIFF".ToCharArray()); w.Write(36 + 8000); w.Write("WAVEfmt ".ToCharArray());
-					w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-					w.Write("data".ToCharArray()); w.Write(8000); w.Write(new byte[8000]);
-				}
-				show.SoundtrackFilename = music;
-				show.KBDuration = 1.0;
-				show.TransitionDuration = 0.25;
+				AddPicturesAndMusic(show, folder);
 				show.RebuildTimeline(true);
 
 				// three 1 s pictures, each overlapping the next by 0.25 s
@@ -66,6 +47,35 @@ namespace Grouper.Tests.Groovie
 				show.Dispose();
 				Directory.Delete(folder, true);
 			}
+		}
+
+		/// <summary>
+		/// Three 640x480 pictures of 1 s, overlapping by 0.25 s, and a soundtrack of one second of
+		/// 8 kHz 8-bit mono (music.wav in folder), as the editor adds them; the soundtrack's path.
+		/// </summary>
+		internal static string AddPicturesAndMusic(SlideShowManager show, string folder)
+		{
+			for (int i = 0; i < 3; i++)
+			{
+				string picture = Path.Combine(folder, "picture" + i + ".png");
+				using (Bitmap b = new Bitmap(640, 480))
+				{
+					b.Save(picture, ImageFormat.Png);
+				}
+				Assert.True(show.InsertSourceMedia(i, picture));
+			}
+			// one second of 8 kHz 8-bit mono
+			string music = Path.Combine(folder, "music.wav");
+			using (BinaryWriter w = new BinaryWriter(File.Create(music)))
+			{
+				w.Write("RIFF".ToCharArray()); w.Write(36 + 8000); w.Write("WAVEfmt ".ToCharArray());
+				w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+				w.Write("data".ToCharArray()); w.Write(8000); w.Write(new byte[8000]);
+			}
+			show.SoundtrackFilename = music;
+			show.KBDuration = 1.0;
+			show.TransitionDuration = 0.25;
+			return music;
 		}
 	}
 }

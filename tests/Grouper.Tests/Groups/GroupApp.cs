@@ -24,14 +24,6 @@ namespace Grouper.Tests.Groups
 			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
 		}
 
-		private Group Group(string strName)
-		{
-			foreach (Group group in _user.Groups)
-				if (group.Name == strName)
-					return group;
-			return null;
-		}
-
 		/// <summary>
 		/// Makes a group (Hobbies / Music, built-in picture 5), as the new group wizard does.
 		/// </summary>

@@ -25,26 +25,6 @@ namespace Grouper.Tests.PeerToPeer
 			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, false);
 		}
 
-		private Group Group(string strName)
-		{
-			foreach (Group group in _user.Groups)
-				if (group.Name == strName)
-					return group;
-			return null;
-		}
-
-		public void CreateGroup(string strName, string strEmail)
-		{
-			Run(delegate()
-			{
-				Group group;
-				if (_app.ConnManager.CreateGroup(_user, _strHash, strName, "a club", true, out group) != CreateGroupResCode.OK)
-					throw new InvalidOperationException("group not made");
-				_app.FireGroupCreatedEvent(group);
-				return _app.ConnManager.Invite(_user, _strHash, group.ID, new string[] { strEmail }, "", "join us");
-			});
-		}
-
 		public void ShareFolder(string strGroup, string strFolder)
 		{
 			Run(delegate()

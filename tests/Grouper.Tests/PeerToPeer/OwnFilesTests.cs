@@ -14,37 +14,15 @@ namespace Grouper.Tests.PeerToPeer
 	/// Two hosts of one group (ann's and bob's, as TwoHosts makes them); ann shares songs whose
 	/// root hashes' plain Base64 text holds a '/' or a '+'.
 	/// </summary>
-	public sealed class OwnFiles : IDisposable
+	public sealed class OwnFiles : TwoHosts
 	{
-		public readonly string Folder = Path.Combine(Path.GetTempPath(), "ownfiles-" + Guid.NewGuid().ToString("N"));
-		public readonly UsersServiceFixture Service = new UsersServiceFixture();
-		public readonly Peer Sharer, Member;
-		public readonly int SharerID, MemberID, SharerPort;
-		public readonly string[] Names, Contents;
+		public string[] Names, Contents;
 
-		public OwnFiles()
+		protected override void Share()
 		{
-			try
-			{
-				Directory.CreateDirectory(Folder);
-				Contents = new string[] { Find('/'), Find('+') };
-				Names = new string[] { "slash.mp3", "plus.mp3" };
-				SharerPort = SoapListener.FreePort();
-				Sharer = Peer.Create("own1");
-				Sharer.Start(Service.Url, Path.Combine(Folder, "1"), SharerPort);
-				SharerID = Sharer.CreateAccount("ann@example.org", "HA", Service.VerificationCode("ann@example.org"));
-				Member = Peer.Create("own2");
-				Member.Start(Service.Url, Path.Combine(Folder, "2"), SoapListener.FreePort());
-				MemberID = Member.CreateAccount("bob@example.org", "HB", Service.VerificationCode("bob@example.org"));
-				Sharer.CreateGroupAndInvite("friends", "bob@example.org");
-				Member.AcceptInvitation(Service.MailedCode("bob@example.org", "Invitation"));
-				Sharer.ShareFolder("Songs", Names, Contents);
-			}
-			catch (Exception)
-			{
-				Dispose();
-				throw;
-			}
+			Contents = new string[] { Find('/'), Find('+') };
+			Names = new string[] { "slash.mp3", "plus.mp3" };
+			Sharer.ShareFolder("Songs", Names, Contents);
 		}
 
 		/// <summary>
@@ -62,16 +40,6 @@ namespace Grouper.Tests.PeerToPeer
 				if (Convert.ToBase64String(tree.RootHash.Data).IndexOf(c) >= 0)
 					return str;
 			}
-		}
-
-		public void Dispose()
-		{
-			if (Member != null)
-				try { Member.Stop(); } catch (Exception) { }
-			if (Sharer != null)
-				try { Sharer.Stop(); } catch (Exception) { }
-			Service.Dispose();
-			try { Directory.Delete(Folder, true); } catch (Exception) { }
 		}
 	}
 

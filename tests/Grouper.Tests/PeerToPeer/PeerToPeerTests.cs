@@ -14,12 +14,12 @@ namespace Grouper.Tests.PeerToPeer
 	/// folder and port, against the users web service stand-in: ann (host 1) makes a group,
 	/// invites bob (host 2), and shares a folder; bob browses, downloads, searches and chats.
 	/// </summary>
-	public sealed class TwoHosts : IDisposable
+	public class TwoHosts : IDisposable
 	{
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "p2p-" + Guid.NewGuid().ToString("N"));
 		public readonly UsersServiceFixture Service = new UsersServiceFixture();
 		public readonly Peer Sharer, Member;
-		public readonly int SharerID, MemberID;
+		public readonly int SharerID, MemberID, SharerPort = SoapListener.FreePort();
 		public readonly string Photo = "photo bytes \u00e9\u0001" + new string('x', 300000);
 
 		public TwoHosts()
@@ -27,7 +27,7 @@ namespace Grouper.Tests.PeerToPeer
 			try
 			{
 				Sharer = Peer.Create("host1");
-				Sharer.Start(Service.Url, Path.Combine(Folder, "1"), SoapListener.FreePort());
+				Sharer.Start(Service.Url, Path.Combine(Folder, "1"), SharerPort);
 				SharerID = Sharer.CreateAccount("ann@example.org", "HA", Service.VerificationCode("ann@example.org"));
 				Member = Peer.Create("host2");
 				Member.Start(Service.Url, Path.Combine(Folder, "2"), SoapListener.FreePort());
@@ -35,7 +35,7 @@ namespace Grouper.Tests.PeerToPeer
 
 				Sharer.CreateGroupAndInvite("friends", "bob@example.org");
 				Member.AcceptInvitation(Service.MailedCode("bob@example.org", "Invitation"));
-				Sharer.ShareFolder("Trip", new string[] { "photo.jpg", "notes.txt" }, new string[] { Photo, "notes" });
+				Share();
 			}
 			catch (Exception)
 			{
@@ -43,6 +43,14 @@ namespace Grouper.Tests.PeerToPeer
 				Dispose();
 				throw;
 			}
+		}
+
+		/// <summary>
+		/// What the sharer shares into the group once both are in it.
+		/// </summary>
+		protected virtual void Share()
+		{
+			Sharer.ShareFolder("Trip", new string[] { "photo.jpg", "notes.txt" }, new string[] { Photo, "notes" });
 		}
 
 		public void Dispose()

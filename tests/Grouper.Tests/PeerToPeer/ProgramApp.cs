@@ -95,6 +95,32 @@ namespace Grouper.Tests.PeerToPeer
 			});
 		}
 
+		/// <summary>
+		/// The signed-in user's group of that name; null without one.
+		/// </summary>
+		protected Group Group(string strName)
+		{
+			foreach (Group group in _user.Groups)
+				if (group.Name == strName)
+					return group;
+			return null;
+		}
+
+		/// <summary>
+		/// Makes a group, as the new group wizard does, and invites strEmail to it.
+		/// </summary>
+		public void CreateGroup(string strName, string strEmail)
+		{
+			Run(delegate()
+			{
+				Group group;
+				if (_app.ConnManager.CreateGroup(_user, _strHash, strName, "a club", true, out group) != CreateGroupResCode.OK)
+					throw new InvalidOperationException("group not made");
+				_app.FireGroupCreatedEvent(group);
+				return _app.ConnManager.Invite(_user, _strHash, group.ID, new string[] { strEmail }, "", "join us");
+			});
+		}
+
 		public void AcceptInvitation(Guid idInvite)
 		{
 			Run(delegate()

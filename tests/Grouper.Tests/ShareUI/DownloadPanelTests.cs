@@ -24,8 +24,9 @@ namespace Grouper.Tests.ShareUI
 			try { Directory.Delete(_dir, true); } catch { }
 		}
 
-		// ann (user 11) on this host (5) and bob (user 12) on host 6, both in group 7.
-		string Answer(string action, string body)
+		// ann (user 11) on this host (5) and bob (user 12) on host 6, both in group 7 (also the
+		// uploads panel's service).
+		internal static string Answer(string action, string body)
 		{
 			switch (action)
 			{

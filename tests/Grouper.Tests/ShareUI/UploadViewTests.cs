@@ -43,39 +43,13 @@ namespace Grouper.Tests.ShareUI
 
 	public class UploadPanelRun : MarshalByRefObject
 	{
-		const string G = " xmlns=\"http://grouper.com/\"";
-
-		// ann (user 11) on this host (5) and bob (user 12) on host 6, both in group 7.
-		string Answer(string action, string body)
-		{
-			switch (action)
-			{
-				case "CreateHost2": return "<CreateHost2Result>OK</CreateHost2Result><idHost><HostID>5</HostID></idHost><strKey>key5</strKey>";
-				case "ConnectHost3": return "<ConnectHost3Result>OK</ConnectHost3Result>";
-				case "GetGroupLayoutNE":
-					return "<GetGroupLayoutNEResult>OK</GetGroupLayoutNEResult><gl>"
-						+ "<rgHostInfos" + G + "><HostInfo><ID><HostID>5</HostID></ID><IsRoutable>true</IsRoutable><IPAddress>127.0.0.1</IPAddress><Port>1</Port></HostInfo>"
-						+ "<HostInfo><ID><HostID>6</HostID></ID><IsRoutable>true</IsRoutable><IPAddress>127.0.0.1</IPAddress><Port>1</Port></HostInfo></rgHostInfos>"
-						+ "<rgUserInfos" + G + "><UserInfoNew><ID><UserID>11</UserID></ID><HostID><HostID>5</HostID></HostID><Nickname>ann</Nickname></UserInfoNew>"
-						+ "<UserInfoNew><ID><UserID>12</UserID></ID><HostID><HostID>6</HostID></HostID><Nickname>bob</Nickname></UserInfoNew></rgUserInfos>"
-						+ "<rgGroupInfos" + G + "><GroupInfo><ID><GroupID>7</GroupID></ID><CreatorID><UserID>11</UserID></CreatorID>"
-						+ "<Name>friends</Name><Key>" + Convert.ToBase64String(new byte[32]) + "</Key></GroupInfo></rgGroupInfos>"
-						+ "<rgGroupMemberships" + G + "><GroupMembership><UserID><UserID>11</UserID></UserID><GroupID><GroupID>7</GroupID></GroupID></GroupMembership>"
-						+ "<GroupMembership><UserID><UserID>12</UserID></UserID><GroupID><GroupID>7</GroupID></GroupID></GroupMembership></rgGroupMemberships></gl>";
-				case "LoginValidAccount":
-					return "<LoginValidAccountResult>OK</LoginValidAccountResult><ui><ID" + G + "><UserID>11</UserID></ID><HostID" + G + "><HostID>5</HostID></HostID>"
-						+ "<Nickname" + G + ">ann</Nickname></ui><nMaxGroups>10</nMaxGroups><nMaxMembers>20</nMaxMembers>";
-				default: return "<" + action + "Result>OK</" + action + "Result>";
-			}
-		}
-
 		/// <summary>
 		/// The program signed in as ann, with a new uploads panel and ann's shared file strName
 		/// (rgb): what f gives of the panel's list, the file, ann and bob.
 		/// </summary>
 		T WithPanel<T>(string strDir, string strName, byte[] rgb, Func<App, GList, SharedFile, User, User, T> f)
 		{
-			using (SoapListener server = new SoapListener(Answer))
+			using (SoapListener server = new SoapListener(DownloadPanelTests.Answer))
 			{
 				App app = new App(new string[] { "-test", "-data", strDir, "-service", server.Url, "-site", "http://127.0.0.1:1/" });
 				Assert.Equal(0, app.Start());

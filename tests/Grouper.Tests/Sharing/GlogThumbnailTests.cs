@@ -31,26 +31,6 @@ namespace Grouper.Tests.Sharing
 			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
 		}
 
-		private Group Group(string strName)
-		{
-			foreach (Group group in _user.Groups)
-				if (group.Name == strName)
-					return group;
-			return null;
-		}
-
-		public void CreateGroup(string strName, string strEmail)
-		{
-			Run(delegate()
-			{
-				Group group;
-				if (_app.ConnManager.CreateGroup(_user, _strHash, strName, "a club", true, out group) != CreateGroupResCode.OK)
-					throw new InvalidOperationException("group not made");
-				_app.FireGroupCreatedEvent(group);
-				return _app.ConnManager.Invite(_user, _strHash, group.ID, new string[] { strEmail }, "", "join us");
-			});
-		}
-
 		/// <summary>
 		/// Shares the folder into the group and posts an entry with its picture, as the glog's New
 		/// Entry with Add Items does (GlogViewer.FireNewThreadCreated).
