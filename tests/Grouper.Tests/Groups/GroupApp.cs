@@ -19,11 +19,6 @@ namespace Grouper.Tests.Groups
 	/// </summary>
 	public sealed class GroupApp : ProgramApp
 	{
-		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
-		{
-			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
-		}
-
 		/// <summary>
 		/// Makes a group (Hobbies / Music, built-in picture 5), as the new group wizard does.
 		/// </summary>

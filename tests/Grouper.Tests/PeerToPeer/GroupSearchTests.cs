@@ -20,11 +20,6 @@ namespace Grouper.Tests.PeerToPeer
 	{
 		private IBrowseFolder _results;
 
-		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
-		{
-			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, false);
-		}
-
 		public void ShareFolder(string strGroup, string strFolder)
 		{
 			Run(delegate()
@@ -94,17 +89,7 @@ namespace Grouper.Tests.PeerToPeer
 		[Fact]
 		public void GroupSearchListsEveryMembersFiles()
 		{
-			string strSite = _service.Url.Substring(0, _service.Url.IndexOf("/PriterenWebService/") + 1);
-			_ann = Peer.InDomain<SearchApp>("ann");
-			_ann.Start(_service.Url, strSite, Path.Combine(_folder, "ann"), SoapListener.FreePort());
-			_ann.CreateAccount("ann@example.org", "HA", _service.VerificationCode("ann@example.org"));
-			_bob = Peer.InDomain<SearchApp>("bob");
-			_bob.Start(_service.Url, strSite, Path.Combine(_folder, "bob"), SoapListener.FreePort());
-			_bob.CreateAccount("bob@example.org", "HB", _service.VerificationCode("bob@example.org"));
-			_ann.CreateGroup("Club", "bob@example.org");
-			for (int t = 0; t < 10000 && !_service.Log.Contains("Invitation code"); t += 100)
-				Thread.Sleep(100);
-			_bob.AcceptInvitation(_service.MailedCode("bob@example.org", "Invitation"));
+			ProgramApp.StartInOneGroup(_service, _folder, "Club", ref _ann, ref _bob);
 			_ann.ShareFolder("Club", Files("ann"));
 			_bob.ShareFolder("Club", Files("bob"));
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -6,6 +7,8 @@ using BriraRex.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
+using Grouper.Tests.Accounts;
+using Grouper.Tests.Network;
 
 namespace Grouper.Tests.PeerToPeer
 {
@@ -24,6 +27,34 @@ namespace Grouper.Tests.PeerToPeer
 		public override object InitializeLifetimeService()
 		{
 			return null;
+		}
+
+		/// <summary>
+		/// Starts the program with its main window against the service and site given, over strFolder.
+		/// </summary>
+		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
+		{
+			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
+		}
+
+		/// <summary>
+		/// ann's and bob's programs, each in a domain of its own, signed up on the stand-in; ann makes
+		/// the group strGroup and invites bob, who joins. Each is set as soon as it runs, so that the
+		/// caller stops what was started.
+		/// </summary>
+		public static void StartInOneGroup<T>(UsersServiceFixture service, string strFolder, string strGroup, ref T ann, ref T bob) where T : ProgramApp
+		{
+			string strSite = service.Url.Substring(0, service.Url.IndexOf("/PriterenWebService/") + 1);
+			ann = Peer.InDomain<T>("ann");
+			ann.Start(service.Url, strSite, Path.Combine(strFolder, "ann"), SoapListener.FreePort());
+			ann.CreateAccount("ann@example.org", "HA", service.VerificationCode("ann@example.org"));
+			bob = Peer.InDomain<T>("bob");
+			bob.Start(service.Url, strSite, Path.Combine(strFolder, "bob"), SoapListener.FreePort());
+			bob.CreateAccount("bob@example.org", "HB", service.VerificationCode("bob@example.org"));
+			ann.CreateGroup(strGroup, "bob@example.org");
+			for (int t = 0; t < 10000 && !service.Log.Contains("Invitation code"); t += 100)
+				Thread.Sleep(100);
+			bob.AcceptInvitation(service.MailedCode("bob@example.org", "Invitation"));
 		}
 
 		/// <summary>

@@ -26,11 +26,6 @@ namespace Grouper.Tests.Sharing
 		private Form _form;
 		private GlogViewer _viewer;
 
-		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
-		{
-			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
-		}
-
 		/// <summary>
 		/// Shares the folder into the group and posts an entry with its picture, as the glog's New
 		/// Entry with Add Items does (GlogViewer.FireNewThreadCreated).
@@ -142,17 +137,7 @@ namespace Grouper.Tests.Sharing
 		[Fact]
 		public void GlogShowsTheThumbnailsOfLocalAndRemotePictures()
 		{
-			string strSite = _service.Url.Substring(0, _service.Url.IndexOf("/PriterenWebService/") + 1);
-			_ann = Peer.InDomain<GlogApp>("ann");
-			_ann.Start(_service.Url, strSite, Path.Combine(_folder, "ann"), SoapListener.FreePort());
-			_ann.CreateAccount("ann@example.org", "HA", _service.VerificationCode("ann@example.org"));
-			_bob = Peer.InDomain<GlogApp>("bob");
-			_bob.Start(_service.Url, strSite, Path.Combine(_folder, "bob"), SoapListener.FreePort());
-			_bob.CreateAccount("bob@example.org", "HB", _service.VerificationCode("bob@example.org"));
-			_ann.CreateGroup("Photos", "bob@example.org");
-			for (int t = 0; t < 10000 && !_service.Log.Contains("Invitation code"); t += 100)
-				Thread.Sleep(100);
-			_bob.AcceptInvitation(_service.MailedCode("bob@example.org", "Invitation"));
+			ProgramApp.StartInOneGroup(_service, _folder, "Photos", ref _ann, ref _bob);
 
 			_ann.PostPicture("Photos", Pictures("ann", Color.Red), "ann's");
 			_bob.PostPicture("Photos", Pictures("bob", Color.Blue), "bob's");
