@@ -101,7 +101,11 @@ namespace BriraRex.Browsing
 			docSearch.DocumentElement.AppendChild(results.Query.ToXml(docSearch));
 			docSearch.DocumentElement.SetAttribute("sid", results.SearchID.ToString());
 			
-			foreach (User user in _group.Users)
+			// a copy, taken under the lock the network's threads change the members under
+			ArrayList users;
+			lock (_group.Users)
+				users = new ArrayList(_group.Users);
+			foreach (User user in users)
 			{
 				docSearch.DocumentElement.SetAttribute("uid", user.ID.ToString());
 				
