@@ -1,5 +1,6 @@
 // Stand-in for a DirectShow filter (stubs/DirectShow), the base of the stand-in's filters: it
-// keeps its pins. The filter graph stops it at the graph's end; nothing else of its state is kept.
+// keeps its pins and the graph it was added to. The filter graph stops it at the graph's end;
+// nothing else of its state is kept.
 using System;
 using System.Collections;
 
@@ -8,6 +9,11 @@ namespace Interop.AXExtendLib
 	public class Filter : IBaseFilter
 	{
 		internal ArrayList Pins = new ArrayList();
+
+		/// <summary>
+		/// The graph the filter was added to (the graph calls JoinFilterGraph); null before.
+		/// </summary>
+		protected IFilterGraph Graph;
 
 		public IEnumPins EnumPins
 		{
@@ -18,6 +24,11 @@ namespace Interop.AXExtendLib
 		{
 		}
 
+		public void JoinFilterGraph(IFilterGraph pGraph, string pName)
+		{
+			Graph = pGraph;
+		}
+
 		public Guid ClassID { get { throw new NotImplementedException(); } }
 		public void Pause() { throw new NotImplementedException(); }
 		public void Run(long tStart) { throw new NotImplementedException(); }
@@ -25,7 +36,6 @@ namespace Interop.AXExtendLib
 		public IReferenceClock SyncSource { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
 		public IPin FindPin(string Id) { throw new NotImplementedException(); }
 		public FilterInfo QueryFilterInfo { get { throw new NotImplementedException(); } }
-		public void JoinFilterGraph(IFilterGraph pGraph, string pName) { throw new NotImplementedException(); }
 		public void QueryVendorInfo(out string pVendorInfo) { throw new NotImplementedException(); }
 
 		class PinEnum : IEnumPins

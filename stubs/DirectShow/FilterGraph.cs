@@ -3,7 +3,8 @@
 // length (the render engine's timeline, or the length a rendered file's header gives), the stop
 // position and the current position, which moves with the clock while the graph runs; at the stop
 // position WaitForCompletion reports EC_COMPLETE once, after stopping the filters added to the
-// graph (the graph's end). It connects the stand-in's pins. The video window keeps only its style.
+// graph (the graph's end); a filter added joins the graph (JoinFilterGraph). It connects the
+// stand-in's pins. The video window keeps only its style.
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -80,7 +81,7 @@ namespace Interop.AXExtendLib
 		}
 
 		/// <summary>
-		/// The filter is kept, to be stopped at the graph's end.
+		/// The filter is kept, to be stopped at the graph's end, and joins the graph.
 		/// </summary>
 		public void AddFilter(IBaseFilter pFilter, string pName)
 		{
@@ -88,6 +89,7 @@ namespace Interop.AXExtendLib
 			{
 				mFilters.Add(pFilter);
 			}
+			pFilter.JoinFilterGraph(this, pName);
 		}
 
 		/// <summary>

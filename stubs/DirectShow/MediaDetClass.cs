@@ -2,9 +2,12 @@
 // what a file's own header plainly says. A picture (BMP, PNG, GIF, JPEG) is one video stream of
 // length 0 with its width and height; a WAV file is one audio stream whose length is its data over
 // its byte rate; an AVI file has the streams its header lists (strh: video or audio, each as long as
-// its frames over their rate) and the picture size of its main header (avih). Any other file has no
-// streams here. It decodes nothing: a frame grab is a blank picture of the size asked for.
+// its frames over their rate) and the picture size of its main header (avih); a file the ASF writer
+// stand-in wrote (stubs/WindowsMedia/WMAsfWriter.cs) has the streams its stream lines tell (video:
+// picture size, time a frame and length; audio: length). Any other file has no streams here. It
+// decodes nothing: a frame grab is a blank picture of the size asked for.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -24,9 +27,10 @@ namespace Interop.QEditLib
 		private double mStreamLength;
 		private int mWidth;
 		private int mHeight;
+		private long mTimePerFrame;
 		private byte[] mWaveFormat;
-		private Guid[] mAviTypes;
-		private double[] mAviLengths;
+		private Guid[] mStreamTypes;
+		private double[] mStreamLengths;
 
 		public string Filename
 		{
@@ -38,8 +42,9 @@ namespace Interop.QEditLib
 				mCurrentStream = 0;
 				mStreamType = Guid.Empty;
 				mStreamLength = 0;
+				mTimePerFrame = 0;
 				mWaveFormat = null;
-				mAviTypes = null;
+				mStreamTypes = null;
 				byte[] head;
 				using (FileStream file = File.OpenRead(value))
 				{
@@ -65,9 +70,9 @@ namespace Interop.QEditLib
 					mStreams = 1;
 					mStreamType = MEDIATYPE.Audio;
 				}
-				else if (ReadAvi(head))
+				else if (ReadAvi(head) || ReadAsfWriterFile(head))
 				{
-					mStreams = mAviTypes.Length;
+					mStreams = mStreamTypes.Length;
 					CurrentStream = 0;
 				}
 			}
@@ -88,10 +93,10 @@ namespace Interop.QEditLib
 					throw new ArgumentOutOfRangeException("value");
 				}
 				mCurrentStream = value;
-				if (mAviTypes != null)
+				if (mStreamTypes != null)
 				{
-					mStreamType = mAviTypes[value];
-					mStreamLength = mAviLengths[value];
+					mStreamType = mStreamTypes[value];
+					mStreamLength = mStreamLengths[value];
 				}
 			}
 		}
@@ -117,7 +122,8 @@ namespace Interop.QEditLib
 		}
 
 		/// <summary>
-		/// A picture's type carries a VIDEOINFOHEADER with its size, a WAV file's its WAVEFORMATEX;
+		/// A picture's type carries a VIDEOINFOHEADER with its size (and time a frame, where the
+		/// file tells it), a WAV file's its WAVEFORMATEX;
 		/// the format block is the caller's to free (CoTaskMem).
 		/// </summary>
 		public void get_StreamMediaType(AMMediaType pVal)
@@ -131,6 +137,7 @@ namespace Interop.QEditLib
 			if (mStreamType == MEDIATYPE.Video)
 			{
 				VIDEOINFOHEADER vih = new VIDEOINFOHEADER();
+				vih.AvgTimePerFrame = mTimePerFrame;
 				vih.bmiHeader.biSize = Marshal.SizeOf(typeof(BITMAPINFOHEADER));
 				vih.bmiHeader.biWidth = mWidth;
 				vih.bmiHeader.biHeight = mHeight;
@@ -269,8 +276,60 @@ namespace Interop.QEditLib
 			{
 				return false;
 			}
-			mAviTypes = (Guid[])types.ToArray(typeof(Guid));
-			mAviLengths = (double[])lengths.ToArray(typeof(double));
+			mStreamTypes = (Guid[])types.ToArray(typeof(Guid));
+			mStreamLengths = (double[])lengths.ToArray(typeof(double));
+			return true;
+		}
+
+		/// <summary>
+		/// The ASF writer stand-in's file: its metadata lines, then a line a stream, "Stream: video
+		/// WIDTHxHEIGHT TIME-A-FRAME LENGTH" or "Stream: audio LENGTH" (100 ns units), then the
+		/// bytes played into it.
+		/// </summary>
+		bool ReadAsfWriterFile(byte[] h)
+		{
+			System.Collections.ArrayList types = new System.Collections.ArrayList();
+			System.Collections.ArrayList lengths = new System.Collections.ArrayList();
+			int at = 0;
+			while (true)
+			{
+				int end = at;
+				while (end + 1 < h.Length && (h[end] != '\r' || h[end + 1] != '\n'))
+				{
+					end++;
+				}
+				if (end + 1 >= h.Length)
+				{
+					break;
+				}
+				string[] words = Encoding.UTF8.GetString(h, at, end - at).Split(' ');
+				at = end + 2;
+				if (words.Length == 5 && words[0] == "Stream:" && words[1] == "video")
+				{
+					string[] size = words[2].Split('x');
+					mWidth = int.Parse(size[0], CultureInfo.InvariantCulture);
+					mHeight = int.Parse(size[1], CultureInfo.InvariantCulture);
+					mTimePerFrame = long.Parse(words[3], CultureInfo.InvariantCulture);
+					types.Add(MEDIATYPE.Video);
+					lengths.Add(long.Parse(words[4], CultureInfo.InvariantCulture) / 10000000.0);
+				}
+				else if (words.Length == 3 && words[0] == "Stream:" && words[1] == "audio")
+				{
+					types.Add(MEDIATYPE.Audio);
+					lengths.Add(long.Parse(words[2], CultureInfo.InvariantCulture) / 10000000.0);
+				}
+				else if (types.Count > 0)
+				{
+					// the bytes played into it
+					break;
+				}
+			}
+			if (types.Count == 0)
+			{
+				return false;
+			}
+			mStreamTypes = (Guid[])types.ToArray(typeof(Guid));
+			mStreamLengths = (double[])lengths.ToArray(typeof(double));
 			return true;
 		}
 

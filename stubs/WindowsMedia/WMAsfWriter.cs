@@ -3,10 +3,13 @@
 // encodes nothing. It takes its file name and profile, has an input pin for each stream of its
 // profile (of the stream's type), gives its writer (WMWriter) through QueryService, and when the
 // graph has run to its end (the graph stops it) writes its file: what reached it, the metadata
-// set on its writer (a line "name: value" each) and then the bytes of the files played into its
-// input pins, in order; no content of its own.
+// set on its writer (a line "name: value" each), a line for each stream of its profile (as the
+// file's header tells its streams: "Stream: video WIDTHxHEIGHT TIME-A-FRAME LENGTH" or
+// "Stream: audio LENGTH", times in 100 ns units, the length the graph's position at its end) and
+// then the bytes of the files played into its input pins, in order; no content of its own.
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using Interop.WMFSDK;
@@ -57,11 +60,22 @@ namespace Interop.AXExtendLib
 			{
 				return;
 			}
+			long length;
+			((IMediaSeeking)Graph).GetCurrentPosition(out length);
 			using (FileStream file = new FileStream(mFileName, FileMode.Create, FileAccess.Write))
 			{
 				foreach (DictionaryEntry attribute in mWriter.Attributes)
 				{
 					byte[] line = Encoding.UTF8.GetBytes(attribute.Key + ": " + Encoding.Unicode.GetString((byte[])attribute.Value) + "\r\n");
+					file.Write(line, 0, line.Length);
+				}
+				for (uint i = 0; i < mProfile.StreamCount; i++)
+				{
+					WMStreamConfig stream = (WMStreamConfig)mProfile.GetStream(i);
+					string text = stream.StreamType == MEDIATYPE.Video
+						? String.Format(CultureInfo.InvariantCulture, "Stream: video {0}x{1} {2} {3}\r\n", stream.Width, stream.Height, stream.TimePerFrame, length)
+						: String.Format(CultureInfo.InvariantCulture, "Stream: audio {0}\r\n", length);
+					byte[] line = Encoding.UTF8.GetBytes(text);
 					file.Write(line, 0, line.Length);
 				}
 				foreach (Pin pin in Pins)

@@ -1,5 +1,6 @@
 // Stand-in for the Windows Media Format runtime's profile manager (WMVCore.dll,
-// stubs/WindowsMedia): reads a profile's XML (.prx) into its version and streams.
+// stubs/WindowsMedia): reads a profile's XML (.prx) into its version and streams (a video stream
+// with its picture size and time a frame).
 using System;
 using System.Globalization;
 using System.Xml;
@@ -9,8 +10,9 @@ namespace Interop.WMFSDK
 	public class WMProfileManager : IWMProfileManager
 	{
 		/// <summary>
-		/// Each streamconfig element is a stream: its majortype, and its inputname as its
-		/// connection name.
+		/// Each streamconfig element is a stream: its majortype, its inputname as its connection
+		/// name, and a video stream's videoinfoheader its avgtimeperframe and its bitmapinfoheader
+		/// its biwidth and biheight.
 		/// </summary>
 		public IWMProfile LoadProfileByData(string pwszProfile)
 		{
@@ -19,7 +21,15 @@ namespace Interop.WMFSDK
 			WMProfile profile = new WMProfile(uint.Parse(doc.DocumentElement.GetAttribute("version"), CultureInfo.InvariantCulture));
 			foreach (XmlElement stream in doc.GetElementsByTagName("streamconfig"))
 			{
-				profile.Streams.Add(new WMStreamConfig(new Guid(stream.GetAttribute("majortype")), stream.GetAttribute("inputname")));
+				WMStreamConfig config = new WMStreamConfig(new Guid(stream.GetAttribute("majortype")), stream.GetAttribute("inputname"));
+				foreach (XmlElement video in stream.GetElementsByTagName("videoinfoheader"))
+				{
+					XmlElement bitmap = (XmlElement)video.GetElementsByTagName("bitmapinfoheader")[0];
+					config.Width = int.Parse(bitmap.GetAttribute("biwidth"), CultureInfo.InvariantCulture);
+					config.Height = int.Parse(bitmap.GetAttribute("biheight"), CultureInfo.InvariantCulture);
+					config.TimePerFrame = long.Parse(video.GetAttribute("avgtimeperframe"), CultureInfo.InvariantCulture);
+				}
+				profile.Streams.Add(config);
 			}
 			return profile;
 		}

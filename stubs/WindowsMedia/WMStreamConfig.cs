@@ -1,6 +1,7 @@
 // Stand-in for a Windows Media stream (WMVCore.dll, stubs/WindowsMedia): a profile's stream, which
 // is also what the reader's outputs and the writer's inputs give (their media props). It keeps its
-// major type and connection name; its media type is only that major type.
+// major type and connection name, and a video stream its picture size and time a frame; its media
+// type is only that major type.
 using System;
 using System.Runtime.InteropServices;
 
@@ -10,6 +11,13 @@ namespace Interop.WMFSDK
 	{
 		private Guid mType;
 		private string mConnectionName;
+
+		/// <summary>
+		/// A video stream's picture size and time a frame (100 ns units), as its profile gives them.
+		/// </summary>
+		internal int Width;
+		internal int Height;
+		internal long TimePerFrame;
 
 		internal WMStreamConfig(Guid type, string connectionName)
 		{

@@ -2,9 +2,12 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
+using Grouper.GroovieLib;
 using Grouper.Network;
 using Grouper.Sharing;
+using Grouper.Tests.Groovie;
 using Xunit;
 
 namespace Grouper.Tests.Sharing
@@ -183,6 +186,48 @@ namespace Grouper.Tests.Sharing
 			Assert.StartsWith("<search", strResults.Substring(strResults.IndexOf('<')));
 			Assert.Contains("delta.txt", strResults);
 			Assert.DoesNotContain("gamma.txt", strResults);
+		}
+
+		[Fact]
+		public void AGroovieSharedPubliclyIsAVideoOfItsSizeAndLength()
+		{
+			Run(AGroovieSharedPubliclyIsAVideoOfItsSizeAndLengthIn);
+		}
+
+		private static void AGroovieSharedPubliclyIsAVideoOfItsSizeAndLengthIn()
+		{
+			StartHost();
+			string strFolder = Path.Combine(host.Folder, "My Groovies");
+			Directory.CreateDirectory(strFolder);
+			// made as the Groovie editor's Create makes it: three pictures and a WAV, 2.5 s
+			string strGroovie = Path.Combine(strFolder, "BlueDay.wmv");
+			SlideShowManager show = new SlideShowManager("medium", null);
+			try
+			{
+				SlideShowPreviewTests.AddPicturesAndMusic(show, strFolder);
+				show.Title = "BlueDay";
+				show.Author = "u11";
+				show.Description = "three pictures";
+				show.RebuildTimeline(true);
+				ManualResetEvent done = new ManualResetEvent(false);
+				show.RenderComplete += delegate { done.Set(); };
+				show.CreateOutputBegin(strGroovie, true);
+				Assert.True(done.WaitOne(20000));
+			}
+			finally
+			{
+				show.Dispose();
+			}
+
+			// "Share this groovie publicly"
+			PublicMembership ms = host.Settings.PublicMembership;
+			ms.AddFiles(new string[] { strGroovie }, null, new ArrayList());
+
+			SharedVideoFile video = (SharedVideoFile)Child(ms, "BlueDay.wmv");
+			Assert.Equal("320 x 240", video.GetProperty(ItemProperties.Dimensions));
+			Assert.Equal(2, video.DurationSeconds);
+			// as the upload makes its thumbnail (the cache's)
+			Assert.NotNull(video.GetThumbnail(260, 195, true));
 		}
 	}
 }

@@ -656,6 +656,7 @@ namespace Grouper.Sharing.Utils
 				".avi",
 				".mpeg",
 				".mpg",
+				".wmv",
 			};
 
 		public static bool IsQuickTimeExtension( string f )
