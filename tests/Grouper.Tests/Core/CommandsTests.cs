@@ -260,6 +260,36 @@ namespace Grouper.Tests.Core
 			AssertLogged("MAIL to <cy@request.example>");
 		}
 
+		// The leader has Invite Request Details open when the five-minute check comes: the check
+		// leaves the request alone while a screen is up, so it shows once.
+		[Fact]
+		public void ARequestOpenWhenTheFiveMinuteCheckRunsShowsOnce()
+		{
+			int idGroup = LeaderAndInvited("check");
+			Assert.Equal(CreateMembershipResCode.OK, _screens.Join(_service.MailedCode("bob@check.example", "Invitation")));
+			Assert.Equal(GroupOpResCode.OK, _screens.Invite(idGroup, "cy@check.example"));
+			_screens.SignIn("ann@check.example");
+			Assert.Equal(1, _screens.RequestScreensWhileTheCheckRuns());
+		}
+
+		// Signing in to an account last used on another computer: Transfer Account's "Create a
+		// New Account" link opens Create New Member.
+		[Fact]
+		public void TransferAccountsNewAccountLinkOpensCreateNewMember()
+		{
+			using (Grouper.Network.UsersService.UsersService us = new Grouper.Network.UsersService.UsersService())
+			{
+				us.Url = _service.Url;
+				HostID host;
+				string strKey;
+				us.CreateHost2(new HostCreationInfo(), out host, out strKey);
+				UserInfo user;
+				int nInvites;
+				Assert.Equal(CreateAccountResCode.OK, us.CreateAccount2(new AccountCreationInfo { IdHost = host, Key = strKey, Nickname = "al", PwordHash = HashUtils.GetPasswordHash("secret1"), IdToken = _service.VerificationCode("al@away.example") }, out user, out nInvites));
+			}
+			Assert.Equal("Create New Member", _screens.TransferAccountsNewAccountLink("al@away.example", "secret1"));
+		}
+
 		[Fact]
 		public void FeedbackIsSentToTheClientFeedbackBin()
 		{

@@ -224,6 +224,75 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// View > Incoming Invitations as a leader; while the request shows, the five-minute check
+		/// (WhatsNewController's lap) runs on a thread of its own, without its wait. Gives how many
+		/// request screens showed at once (each is cancelled).
+		/// </summary>
+		public int RequestScreensWhileTheCheckRuns()
+		{
+			int nShown = 0;
+			System.Threading.Thread check = null;
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					Form[] rg = Application.OpenForms.OfType<InviteRequestDetailsForm>().Where(f => f.Visible).ToArray();
+					if (check == null && rg.Length == 1)
+					{
+						check = new System.Threading.Thread(delegate()
+						{
+							if (!UIUtility.Singleton.IsModal())
+							{
+								_app.InviteManager.CheckServerInvites(true);
+								_app.Commands.RunInvitesDialog();
+							}
+						});
+						check.Start();
+					}
+					else if (check != null && (rg.Length > 1 || (rg.Length == 1 && !check.IsAlive)))
+					{
+						nShown = Math.Max(nShown, rg.Length);
+						rg[rg.Length - 1].DialogResult = DialogResult.Cancel;
+					}
+				};
+				timer.Start();
+				_app.Commands.CheckForInvitesCommand();
+			}
+			check.Join();
+			return nShown;
+		}
+
+		/// <summary>
+		/// The sign-in screen with an account hosted on another computer: "Create a New Account"
+		/// on Transfer Account. Gives the screen that then shows (cancelled, as is the sign-in
+		/// screen after it), or null when none shows.
+		/// </summary>
+		public string TransferAccountsNewAccountLink(string strEmail, string strPassword)
+		{
+			string strShown = null;
+			Answer<GLoginDialog>(dlg =>
+			{
+				dlg.Email = strEmail;
+				dlg.Controls.Find("_passwordText", true)[0].Text = strPassword;
+				Answer<GTransferDialog>(transfer =>
+				{
+					Answer<GNewAccount>(account =>
+					{
+						strShown = account.Text;
+						Answer<GLoginDialog>(login => login.DialogResult = DialogResult.Cancel);
+						account.DialogResult = DialogResult.Cancel;
+					});
+					LinkLabel link = (LinkLabel)transfer.Controls.Find("_newAccountLabel", true)[0];
+					typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+				});
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.LoginCommand(LoginType.AttemptManualLogin);
+			return strShown;
+		}
+
+		/// <summary>
 		/// Help > Feedback with the subject and text given, Send.
 		/// </summary>
 		public void Feedback(string strSubject, string strText)

@@ -585,11 +585,10 @@ namespace BriraRex.Forms
                                         // sign in again
                                         continue;
 
-                                    // Abort from the transfer dialog returns without touching
-                                    // e.Cancel, so the close continues. In OnClosing this is not
-                                    // the same as ResultLogin unless DialogResult itself was
-                                    // changed.
+                                    // Abort is the transfer dialog's "Create a New Account"
+                                    // link: the sign-in closes for the new account screen.
                                     case DialogResult.Abort:
+                                        this.DialogResult = ResultNewAccount;
                                         return;
 
                                     case DialogResult.Cancel:
