@@ -3,7 +3,12 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
+using BriraRex.Core;
+using Grouper.CustomControls;
 using Grouper.GroovieLib;
+using Grouper.Tests.Network;
+using Grouper.Tests.ShareUI;
 using Xunit;
 
 namespace Grouper.Tests.Groovie
@@ -46,6 +51,59 @@ namespace Grouper.Tests.Groovie
 			{
 				show.Dispose();
 				Directory.Delete(folder, true);
+			}
+		}
+
+		// The Groovie editor's timeline, its pictures' thumbnails in: the strip's background and
+		// each item's box show around the thumbnails.
+		[Fact]
+		public void TheTimelineDrawsEachPictureOnItsBox()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			using (SoapListener server = new SoapListener(DownloadPanelTests.Answer))
+			{
+				// the program's picture cache keeps the timeline's thumbnails
+				App app = new App(new string[] { "-test", "-data", Path.Combine(folder, "data"), "-service", server.Url, "-site", "http://127.0.0.1:1/" });
+				Assert.Equal(0, app.Start());
+				SlideShowManager show = new SlideShowManager("medium", null);
+				Form form = new Form();
+				try
+				{
+					GTimeLine timeline = new GTimeLine();
+					timeline.BackColor = Color.FromArgb(204, 203, 217);
+					timeline.Size = new Size(625, 96);
+					form.Controls.Add(timeline);
+					form.Show();
+					show.OnMediaInserted += delegate(int position, GroovieMediaClip clip) { timeline.InsertItem(position, new GTimeLineItem(clip)); };
+					AddPicturesAndMusic(show, folder);
+					int loaded = 0;
+					for (int t = 0; t < 10000 && loaded < 3; t += 50)
+					{
+						Application.DoEvents();
+						Thread.Sleep(50);
+						loaded = 0;
+						foreach (GTimeLineItem item in timeline.Items)
+							if (item.ThumbnailIndex != -1)
+								loaded++;
+					}
+					Assert.Equal(3, loaded);
+
+					using (Bitmap b = new Bitmap(timeline.Width, timeline.Height))
+					{
+						timeline.DrawToBitmap(b, new Rectangle(Point.Empty, b.Size));
+						// below the items, and the first item's box above its thumbnail
+						Assert.Equal(timeline.BackColor.ToArgb(), b.GetPixel(300, 80).ToArgb());
+						Assert.Equal(Color.White.ToArgb(), b.GetPixel(36, 7).ToArgb());
+					}
+				}
+				finally
+				{
+					form.Dispose();
+					show.Dispose();
+					app.Shutdown();
+					Directory.Delete(folder, true);
+				}
 			}
 		}
 

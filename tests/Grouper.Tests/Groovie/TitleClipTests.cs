@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Forms;
 using Grouper.CustomControls;
 using Grouper.GroovieLib;
 using Xunit;
@@ -36,6 +37,62 @@ namespace Grouper.Tests.Groovie
 						Assert.False(c.A > 128 && c.R < 128, "text at " + x + "," + y);
 					}
 			}
+		}
+
+		// The Groovie Title Editor, as a title item of the timeline opens it: the preview on the
+		// screen follows the text as it is typed.
+		[Fact]
+		public void TheTitleEditorsPreviewFollowsTheText()
+		{
+			SlideShowManager show = new SlideShowManager("medium", null);
+			try
+			{
+				using (Font f = new Font("Arial", 40F))
+				using (GVideoTitleEditor editor = new GVideoTitleEditor(new Size(320, 240), show.CreateTitle(0, "Groovie by Alice", f, Color.White, Color.Black)))
+				{
+					editor.Show();
+					BitmapPanel preview = Find<BitmapPanel>(editor);
+					Bitmap before = OnScreen(preview);
+					Find<GTextBox>(editor).Text = "Summer Trip";
+					Bitmap after = OnScreen(preview);
+					bool changed = false;
+					for (int x = 0; x < before.Width; x++)
+						for (int y = 0; y < before.Height; y++)
+							changed |= before.GetPixel(x, y) != after.GetPixel(x, y);
+					Assert.True(changed);
+				}
+			}
+			finally
+			{
+				show.Dispose();
+			}
+		}
+
+		// what the screen shows of c once its paints are done
+		static Bitmap OnScreen(Control c)
+		{
+			for (int i = 0; i < 10; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(50);
+			}
+			Bitmap b = new Bitmap(c.Width, c.Height);
+			using (Graphics g = Graphics.FromImage(b))
+			{
+				g.CopyFromScreen(c.PointToScreen(Point.Empty), Point.Empty, c.Size);
+			}
+			return b;
+		}
+
+		static T Find<T>(Control c) where T : Control
+		{
+			foreach (Control child in c.Controls)
+			{
+				T found = child as T ?? Find<T>(child);
+				if (found != null)
+					return found;
+			}
+			return null;
 		}
 	}
 }

@@ -95,7 +95,7 @@ namespace BriraRex.Picture
 			Rectangle dest = new Rectangle(r.X + (r.Width - size.X) / 2, r.Y + (r.Height - size.Y) / 2, size.X, size.Y);
 			if (saturation == 0f)
 			{
-				g.DrawImage(img, dest);
+				g.DrawImage(img, dest, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel);
 				return;
 			}
 			using (ImageAttributes attr = new ImageAttributes())

@@ -148,8 +148,6 @@ namespace Grouper.CustomControls
 
 		private void SetPictureInternal(Image i)
 		{
-			if (picture == i)
-				return;
 			picture = i;
 			OnPictureChanged(EventArgs.Empty);
 		}
