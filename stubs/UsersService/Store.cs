@@ -147,6 +147,14 @@ namespace UsersServiceStub
 		public List<MessageRecord> Messages { get; set; } = new List<MessageRecord>();
 		public List<SwarmRecord> Swarms { get; set; } = new List<SwarmRecord>();
 		public List<SessionRecord> Sessions { get; set; } = new List<SessionRecord>();
+
+		// Users and groups are numbered from one count (the larger of the two kept), so that no user
+		// has a group's id: the program keeps their pictures in one table by id (ProfileImageProvider).
+		public int NextUserOrGroupId()
+		{
+			NextUserId = NextGroupId = Math.Max(NextUserId, NextGroupId) + 1;
+			return NextUserId - 1;
+		}
 	}
 
 	public class Store

@@ -27,7 +27,7 @@ namespace UsersServiceStub
 				return CreateGroupResCode.CapReached;
 
 			GroupRecord g2 = new GroupRecord();
-			g2.Id = D.NextGroupId++;
+			g2.Id = D.NextUserOrGroupId();
 			g2.CreatorId = a.Id;
 			g2.Name = strName;
 			g2.Description = gi.Description;

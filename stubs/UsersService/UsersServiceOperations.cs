@@ -281,7 +281,7 @@ namespace UsersServiceStub
 				return CreateAccountResCode.InternalServerError;
 
 			a = new AccountRecord();
-			a.Id = D.NextUserId++;
+			a.Id = D.NextUserOrGroupId();
 			a.HostId = aco.IdHost.Value;
 			a.Emails.Add(strEmail);
 			a.EmailVerified = true;

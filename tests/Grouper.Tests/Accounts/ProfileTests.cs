@@ -131,6 +131,27 @@ namespace Grouper.Tests.Accounts
 		}
 
 		/// <summary>
+		/// A picture from the disk chosen in Edit my Profile (saved as soon as chosen), then Cancel.
+		/// </summary>
+		public void ChoosePictureAndCancel(Color color)
+		{
+			Run(delegate()
+			{
+				using (UserProfile form = new UserProfile())
+				{
+					form.Show();
+					ImageSelector selector = Selector(form);
+					selector.Items[0].Image = Picture(color);
+					selector.SelectedIndex = 0;
+					((UserImageSelector)selector).PersistImage(_user);
+					form.DialogResult = DialogResult.Cancel;
+					form.Close();
+				}
+				return null;
+			});
+		}
+
+		/// <summary>
 		/// The picture Edit my Profile (fGroup: Edit Group Profile) opens with, as the colour of its
 		/// middle, once loaded.
 		/// </summary>
@@ -247,6 +268,18 @@ namespace Grouper.Tests.Accounts
 			string strPicture = _program.Ann.HomePagePicture();
 			Assert.EndsWith("/avatar.jpg", strPicture);
 			Assert.Equal(200, Status(strPicture));
+		}
+
+		[Fact]
+		public void APictureChosenInEditMyProfileShowsInTheHeaderAfterCancel()
+		{
+			// the second is uploaded over the first
+			foreach (Color color in new Color[] { Color.FromArgb(30, 200, 30), Color.FromArgb(30, 30, 220) })
+			{
+				_program.Ann.ChoosePictureAndCancel(color);
+				Color header = _program.Ann.HeaderPicture();
+				Assert.True(Math.Abs(header.R - color.R) + Math.Abs(header.G - color.G) + Math.Abs(header.B - color.B) < 60, "header " + header);
+			}
 		}
 	}
 }

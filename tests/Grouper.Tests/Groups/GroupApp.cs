@@ -197,22 +197,53 @@ namespace Grouper.Tests.Groups
 		}
 
 		/// <summary>
-		/// Opens Edit Group Profile, sets the text of one of its boxes (groupName, groupDescription)
-		/// and presses Update; returns whether the dialog stayed open, then the group's name and
+		/// Opens Edit Group Profile, sets the text of one of its boxes (groupName, groupDescription),
+		/// leaves it (Tab) and presses Update; with strThen, then clicks into that box, types strThen
+		/// at its end and presses Update again; returns whether the dialog stayed open, then the group's name and
 		/// description as the program then holds them.
 		/// </summary>
-		public string EditGroupText(string strGroup, string strBox, string strText)
+		public string EditGroupText(string strGroup, string strBox, string strText, string strThen = null)
 		{
 			return (string)Run(delegate()
 			{
 				Group group = Group(strGroup);
 				using (GEditGroup form = ShowEditGroup(group))
 				{
-					form.Controls.Find(strBox, true)[0].Text = strText;
+					TextBox box = (TextBox)form.Controls.Find(strBox, true)[0];
+					box.Text = strText;
+					form.SelectNextControl(box, true, true, true, true);
 					form.DialogResult = DialogResult.OK;
 					form.Close();
+					if (strThen != null)
+					{
+						box.Focus();
+						box.AppendText(strThen);
+						form.DialogResult = DialogResult.OK;
+						form.Close();
+					}
 					return form.Visible + " " + group.Name + "|" + group.Description;
 				}
+			});
+		}
+
+		/// <summary>
+		/// Whether a member's node under the group's node in the main window's tree shows the
+		/// group's picture (the same slot of the tree's ProfileImageProvider).
+		/// </summary>
+		public bool MemberWearsGroupsPicture(string strGroup)
+		{
+			return (bool)Run(delegate()
+			{
+				foreach (GNode node in FindTree(_app.PrimaryWindow).Nodes)
+					foreach (GNode n in node.Children)
+						if (node is GroupsProxyNode && n.Text == strGroup)
+						{
+							n.Expanded = true;
+							foreach (GNode c in n.Children)
+								if (c is MemberNode && c.ImageIndexes[0].ImageIndex == n.ImageIndexes[0].ImageIndex)
+									return true;
+						}
+				return false;
 			});
 		}
 

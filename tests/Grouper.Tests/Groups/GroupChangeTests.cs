@@ -75,6 +75,13 @@ namespace Grouper.Tests.Groups
 		}
 
 		[Fact]
+		public void ANameTypedAfterABlankOneWasRefusedHasNoLeadingSpace()
+		{
+			users.Alice.CreateGroup("Alps");
+			Assert.Equal("False Hiking Club Alps|a club", users.Alice.EditGroupText("Alps", "groupName", "", "Hiking Club Alps"));
+		}
+
+		[Fact]
 		public void APageNoNodeOpenedIsNotFound()
 		{
 			HttpWebRequest req = (HttpWebRequest)WebRequest.Create("http://127.0.0.1:" + users.Alice.OpenHomePage() + "/home/Group424242.xml");

@@ -97,6 +97,13 @@ namespace Grouper.Tests.Groups
 		}
 
 		[Fact]
+		public void AGroupsMemberWearsAPictureOfHisOwn()
+		{
+			// alice and the group she made first, each made by the stand-in
+			Assert.False(users.Alice.MemberWearsGroupsPicture("Hiking Club"));
+		}
+
+		[Fact]
 		public void TheGlogPickerListsTheGroupsMembers()
 		{
 			users.Alice.CreateGroup("Pickers");

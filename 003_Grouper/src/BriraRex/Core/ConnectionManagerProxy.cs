@@ -307,10 +307,11 @@ namespace BriraRex.Core
 					if (us.SetUserImageType(user.ID, strPwordHash, nImageType) != OpResCode.OK)
 						return false;
 				// the other online members of the user's groups hear of the new picture too (-1:
-				// uploaded anew, to be fetched again)
+				// uploaded anew, to be fetched again), and the screens through UserProfileChanged
 				UserInfoNew ui = user.GetUserInfo();
 				ui.ImageType = nImageType;
 				_cm.ChangeUserProfile(user, ui, nImageType == -1);
+				App.AppInstance.FireUserProfileChanged(user, null);
 				return true;
 			}
 			catch (Exception excp)

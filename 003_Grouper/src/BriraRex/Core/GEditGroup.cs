@@ -651,11 +651,15 @@ namespace BriraRex.Core
         protected override void OnClosing(CancelEventArgs e)
         {
             // The hint text is swapped for a single space before the base closing logic runs, so
-            // the hint is never kept as the group's name or description.
-            if( groupName.Text == groupName.DefaultText )
+            // the hint is never kept as the group's name or description; a refused Update empties the
+            // box again (the hint shows unless it has the focus), so that nothing typed next follows
+            // the space.
+            bool fNameHint = groupName.Text == groupName.DefaultText;
+            if( fNameHint )
                 groupName.Text = " ";
             
-            if( groupDescription.Text == groupDescription.DefaultText )
+            bool fDescriptionHint = groupDescription.Text == groupDescription.DefaultText;
+            if( fDescriptionHint )
                 groupDescription.Text = " ";
             
             base.OnClosing (e);
@@ -663,6 +667,10 @@ namespace BriraRex.Core
             // description, picture) fails; nothing is checked or saved then. Cancel still closes.
             if( e.Cancel || (this.DialogResult == DialogResult.OK && Validator.AllValid(this, true) != null) )
             {
+                if( fNameHint )
+                    groupName.Text = "";
+                if( fDescriptionHint )
+                    groupDescription.Text = "";
                 e.Cancel = true;
                 return;
             }

@@ -402,12 +402,14 @@ namespace Grouper.CustomControls
             FileName, ImageBytes ) )
             return false;
 
+         // Without this, ServerImage would keep returning the old cached avatar; cleared before
+         // the new type is set, which the screens (the header) hear of and show at once.
+         UserServerImage.ClearCache(user.ID.Value);
+
          if ( !
             App.AppInstance.ConnManager.SetUserImageType(user, strPwordHash, 
             App.AppInstance.GetUserEmail(user.ID), ImageType ) )
             return false;
-
-         UserServerImage.ClearCache(user.ID.Value);
 
          return true;
       }
