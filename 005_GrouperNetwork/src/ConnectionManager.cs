@@ -1122,11 +1122,13 @@ namespace Grouper.Network
 		}
 
 		/// <summary>
-		/// A connection for a download: an idle one from the recycler, or a new direct one.
+		/// A connection for a download: an idle one from the recycler, or a new direct one. With
+		/// simple recycling it goes back to the recycler at the end of the reply's body; without,
+		/// whoever takes it returns it.
 		/// </summary>
-		private HttpConnection GetDownloadConnection(Host host)
+		private HttpConnection GetDownloadConnection(Host host, bool fSimpleRecycling)
 		{
-			HttpConnection con = _recycler.GetConnection(host, true);
+			HttpConnection con = _recycler.GetConnection(host, fSimpleRecycling);
 			if (con != null && con.IsConnected)
 				return con;
 
@@ -1154,7 +1156,7 @@ namespace Grouper.Network
 			}
 
 			AddConnection(con);
-			_recycler.RegisterConnection(host, con, true);
+			_recycler.RegisterConnection(host, con, fSimpleRecycling);
 			return con;
 		}
 
@@ -1373,7 +1375,10 @@ namespace Grouper.Network
 			HttpConnection con = null;
 			try
 			{
-				con = GetDownloadConnection(host);
+				// a file's request is a download's peer's: the download binds the connection to the
+				// peer (UserDownload.HandleDownloadResponse), which asks for the file's ranges on it and
+				// returns it when it closes (Peer.Close)
+				con = GetDownloadConnection(host, doc.DocumentElement.Name != "file");
 			}
 			catch (Exception e)
 			{

@@ -25,6 +25,7 @@ namespace Grouper.Tests.PeerToPeer
 		private readonly ArrayList _messages = new ArrayList();
 		private readonly ArrayList _searchReplies = new ArrayList();
 		private readonly ArrayList _progress = new ArrayList();
+		private readonly ManualResetEvent _release = new ManualResetEvent(true), _held = new ManualResetEvent(false);
 		private string _strFolder;
 		private string _strHash;
 
@@ -202,7 +203,8 @@ namespace Grouper.Tests.PeerToPeer
 		/// <summary>
 		/// Downloads the file the owner listed (an element of its items-added answer) into the
 		/// user's downloads, as a browsed file's Activate does; returns the bytes got, and the
-		/// downloaded counts the download object showed on the way.
+		/// downloaded counts the download object showed on the way (after Hold, its reading waits at
+		/// the first bytes of the file until Release).
 		/// </summary>
 		public byte[] Download(int idOwner, string strFileXml, string strParentLuid, out long[] rgProgress)
 		{
@@ -227,6 +229,11 @@ namespace Grouper.Tests.PeerToPeer
 			{
 				lock (_progress)
 					_progress.Add(dl.BytesDownloaded);
+				if (dl.BytesDownloaded > 0 && !_release.WaitOne(0))
+				{
+					_held.Set();
+					_release.WaitOne();
+				}
 			};
 			us.Downloads.DownloadStatusChangedEvent += delegate(UserDownload dl)
 			{
@@ -245,6 +252,28 @@ namespace Grouper.Tests.PeerToPeer
 			lock (_progress)
 				rgProgress = (long[])_progress.ToArray(typeof(long));
 			return download.IsCompleted ? File.ReadAllBytes(download.LocalPath) : null;
+		}
+
+		/// <summary>
+		/// The next download's reading stops at its file's first bytes, as a reader that does not
+		/// keep up, until Release.
+		/// </summary>
+		public void Hold()
+		{
+			_release.Reset();
+		}
+
+		/// <summary>
+		/// Whether a held download stopped at its first bytes within the time.
+		/// </summary>
+		public bool WaitHeld(int nTimeout)
+		{
+			return _held.WaitOne(nTimeout);
+		}
+
+		public void Release()
+		{
+			_release.Set();
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using Grouper.Network.UsersService;
 using Grouper.Tests.Accounts;
@@ -21,6 +22,7 @@ namespace Grouper.Tests.PeerToPeer
 		public readonly Peer Sharer, Member;
 		public readonly int SharerID, MemberID, SharerPort = SoapListener.FreePort();
 		public readonly string Photo = "photo bytes \u00e9\u0001" + new string('x', 300000);
+		public readonly string Big = new string('b', 3000000);
 
 		public TwoHosts()
 		{
@@ -50,7 +52,7 @@ namespace Grouper.Tests.PeerToPeer
 		/// </summary>
 		protected virtual void Share()
 		{
-			Sharer.ShareFolder("Trip", new string[] { "photo.jpg", "notes.txt" }, new string[] { Photo, "notes" });
+			Sharer.ShareFolder("Trip", new string[] { "photo.jpg", "notes.txt", "big.dat" }, new string[] { Photo, "notes", Big });
 		}
 
 		public void Dispose()
@@ -74,16 +76,24 @@ namespace Grouper.Tests.PeerToPeer
 			Assert.True(hosts.Member.WaitOnline(hosts.SharerID, 15000), "the sharer is not online for the member");
 		}
 
-		[Fact]
-		public void BrowsedFileIsDownloadedWithTheSameBytesAndProgress()
+		/// <summary>
+		/// The sharer's Trip folder as the member browses it: the membership's root, two levels (the
+		/// shared folder and its files).
+		/// </summary>
+		private XmlElement Trip()
 		{
-			// Browse: the membership's root, two levels (the shared folder and its files).
 			Assert.True(hosts.Member.SendXml(hosts.SharerID, "<list-dir><list did=\"" + Grouper.Network.ItemLUID.Invalid.ToString() + "\" depth=\"2\"/></list-dir>"));
 			string strListing = hosts.Member.WaitMessage("items-added", 15000);
 			Assert.NotNull(strListing);
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(strListing);
-			XmlElement folder = (XmlElement)doc.SelectSingleNode("//*[@name='Trip']");
+			return (XmlElement)doc.SelectSingleNode("//*[@name='Trip']");
+		}
+
+		[Fact]
+		public void BrowsedFileIsDownloadedWithTheSameBytesAndProgress()
+		{
+			XmlElement folder = Trip();
 			XmlElement file = (XmlElement)folder.SelectSingleNode("*[@name='photo.jpg']");
 			Assert.NotNull(folder.SelectSingleNode("*[@name='notes.txt']"));
 
@@ -93,6 +103,37 @@ namespace Grouper.Tests.PeerToPeer
 			Assert.Equal(Encoding.UTF8.GetBytes(hosts.Photo), rgb);
 			Assert.NotEmpty(rgProgress);
 			Assert.Equal(rgb.Length, rgProgress[rgProgress.Length - 1]);
+		}
+
+		/// <summary>
+		/// A search asked while a download's connection is busy with the file's bytes (its reading
+		/// held) is answered on a connection of its own, and the download then completes.
+		/// </summary>
+		[Fact]
+		public void SearchDuringADownloadIsAnsweredAndTheDownloadCompletes()
+		{
+			XmlElement folder = Trip();
+			XmlElement file = (XmlElement)folder.SelectSingleNode("*[@name='big.dat']");
+			byte[] rgb = null;
+			hosts.Member.Hold();
+			Thread download = new Thread(delegate()
+			{
+				long[] rgProgress;
+				rgb = hosts.Member.Download(hosts.SharerID, file.OuterXml, folder.GetAttribute("id"), out rgProgress);
+			});
+			download.Start();
+			try
+			{
+				Assert.True(hosts.Member.WaitHeld(15000), "the download got no bytes");
+				Assert.Contains("big.dat", hosts.Member.Search(hosts.SharerID, "BIG"));
+			}
+			finally
+			{
+				hosts.Member.Release();
+				download.Join();
+			}
+			Assert.Equal(Encoding.UTF8.GetBytes(hosts.Big), rgb);
+			Assert.Contains("notes.txt", hosts.Member.Search(hosts.SharerID, "NOTES"));
 		}
 
 		[Fact]
