@@ -3,8 +3,9 @@
 // ? and @name parameters (bound by position), TOP n, @@IDENTITY, DELETE without FROM, SELECT ... INTO,
 // IDENTITY(1,1) and WITH COMPRESSION in column definitions, text compared without regard to case (as
 // Jet does), index names that are per table in Jet, foreign keys with ON DELETE CASCADE added by ALTER
-// TABLE (made into delete triggers), and UPDATE through joins and through views (Jet updates the tables
-// beneath a view; the statement is split into one UPDATE per table).
+// TABLE (made into delete triggers), UPDATE through joins and through views (Jet updates the tables
+// beneath a view; the statement is split into one UPDATE per table), and the rows of a SELECT DISTINCT
+// sorted, as Jet's DISTINCT gives them.
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -28,6 +29,7 @@ namespace System.Data.OleDb
 
 			sql = Regex.Replace(sql, @"@@IDENTITY", "last_insert_rowid()", Opts);
 			sql = Regex.Replace(sql, @"^DELETE\s+(?!FROM\b)", "DELETE FROM ", Opts);
+			sql = SortDistinct(sql);
 			sql = TranslateTop(sql);
 
 			Match m;
@@ -155,6 +157,20 @@ namespace System.Data.OleDb
 			}
 
 			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Jet sorts the rows of a SELECT DISTINCT on its columns (the sort that drops the repeated
+		/// rows); SQLite gives them in the order it meets them. A SELECT DISTINCT without ORDER BY gets
+		/// one on its columns.
+		/// </summary>
+		private static string SortDistinct(string sql)
+		{
+			Match m = Regex.Match(sql, @"^SELECT\s+DISTINCT\s+(TOP\s+\d+\s+)?(?<cols>.+?)\s+FROM\b", Opts);
+			if (!m.Success || Regex.IsMatch(sql, @"\bORDER\s+BY\b", Opts))
+				return sql;
+
+			return sql + " ORDER BY " + m.Groups["cols"].Value;
 		}
 
 		/// <summary>

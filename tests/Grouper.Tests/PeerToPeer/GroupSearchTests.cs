@@ -3,6 +3,8 @@ using System.Collections;
 using System.IO;
 using System.Threading;
 using BriraRex.Browsing;
+using BriraRex.Player;
+using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Sharing;
@@ -37,6 +39,48 @@ namespace Grouper.Tests.PeerToPeer
 				_app.BrowseManager.GetGroupMembers(Group(strGroup)).StartSearch(results);
 				_results = (IBrowseFolder)results;
 				return null;
+			});
+		}
+
+		/// <summary>
+		/// The group's "Listen to ... > Fresh Music" or "Random Music": the search GViewNode's
+		/// FreshMusic or RandomMusic makes (the player shown first), started over every buddy's groups
+		/// as GroupNode.ListenSearch does; returns the number of songs the playlist held before.
+		/// </summary>
+		public int Listen(string strGroup, bool fRandom)
+		{
+			return (int)Run(delegate()
+			{
+				ISearchQuery query = new RandomMusicQuery(50);
+				if (!fRandom)
+				{
+					AndQuery fresh = new AndQuery();
+					fresh.Add(new RecentlySharedQuery(TimeSpan.FromDays(_app.CurrentUserSetting.FreshShareTime)));
+					fresh.Add(_app.CurrentUserSetting.MediaTypes.GetType("Audio").Query);
+					query = fresh;
+				}
+				_app.Commands.ShowMediaPlayer(System.Drawing.Rectangle.Empty);
+				ISearchResults results = _app.BrowseManager.CreateSearchResults(query, null, null, null, fRandom ? SearchResultTypes.RandomListen : SearchResultTypes.Listen, null);
+				foreach (User user in _user.Buddies)
+					_app.BrowseManager.GetMemberGroups(user).StartSearch(results);
+				return Grouper.Tests.Media.PlayerTests.Find<GList>(GMediaPlayer.MediaPlayer).Items.Count;
+			});
+		}
+
+		/// <summary>
+		/// The names of the songs of the player's playlist from nFrom on, each once, sorted.
+		/// </summary>
+		public string Playlist(int nFrom)
+		{
+			return (string)Run(delegate()
+			{
+				ArrayList names = new ArrayList();
+				GList list = Grouper.Tests.Media.PlayerTests.Find<GList>(GMediaPlayer.MediaPlayer);
+				for (int i = nFrom; i < list.Items.Count; i++)
+					if (!names.Contains(((PlaylistItem)list.Items[i].Tag).DisplayName))
+						names.Add(((PlaylistItem)list.Items[i].Tag).DisplayName);
+				names.Sort();
+				return string.Join(" ", (string[])names.ToArray(typeof(string)));
 			});
 		}
 
@@ -102,6 +146,52 @@ namespace Grouper.Tests.PeerToPeer
 					Thread.Sleep(300);
 			}
 			Assert.Equal(strExpected, str);
+		}
+
+		/// <summary>
+		/// ann and bob each share a folder with a song, then share it again with a text file added; both
+		/// programs start again, so each folder's children are read back from its database, the song's
+		/// row first. ann's "Listen to ... > Fresh Music", then "Random Music": the player holds both
+		/// members' songs.
+		/// </summary>
+		[Fact]
+		public void ListenPutsEveryMembersSongsInThePlayer()
+		{
+			ProgramApp.StartInOneGroup(_service, _folder, "Club", ref _ann, ref _bob);
+			foreach (SearchApp app in new SearchApp[] { _ann, _bob })
+			{
+				string strName = app == _ann ? "ann" : "bob", strDir = Path.Combine(_folder, strName + "-songs");
+				Directory.CreateDirectory(strDir);
+				File.WriteAllBytes(Path.Combine(strDir, strName + ".mp3"), new byte[64]);
+				app.ShareFolder("Club", strDir);
+				File.WriteAllText(Path.Combine(strDir, strName + ".txt"), strName);
+				app.ShareFolder("Club", strDir);
+			}
+			string strSite = _service.Url.Substring(0, _service.Url.IndexOf("/PriterenWebService/") + 1);
+			int nAnnPort = _ann.Port, nBobPort = _bob.Port;
+			_ann.Stop();
+			_bob.Stop();
+			_ann = Peer.InDomain<SearchApp>("ann again");
+			_ann.Start(_service.Url, strSite, Path.Combine(_folder, "ann"), nAnnPort);
+			_ann.SignIn("ann@example.org", "HA");
+			_bob = Peer.InDomain<SearchApp>("bob again");
+			_bob.Start(_service.Url, strSite, Path.Combine(_folder, "bob"), nBobPort);
+			_bob.SignIn("bob@example.org", "HB");
+
+			foreach (bool fRandom in new bool[] { false, true })
+			{
+				string str = null;
+				int nFrom = -1;
+				for (int n = 0; n < 5 && str != "ann bob"; n++)
+				{
+					int nBefore = _ann.Listen("Club", fRandom);
+					if (nFrom < 0)
+						nFrom = nBefore;
+					for (int t = 0; t < 3000 && (str = _ann.Playlist(nFrom)) != "ann bob"; t += 300)
+						Thread.Sleep(300);
+				}
+				Assert.Equal("ann bob", str);
+			}
 		}
 	}
 }

@@ -23,6 +23,7 @@ namespace Grouper.Tests.PeerToPeer
 		protected Thread _thread;
 		protected User _user;
 		protected string _strHash;
+		private int _nPort;
 
 		public override object InitializeLifetimeService()
 		{
@@ -34,7 +35,16 @@ namespace Grouper.Tests.PeerToPeer
 		/// </summary>
 		public void Start(string strServiceUrl, string strSiteUrl, string strFolder, int nPort)
 		{
+			_nPort = nPort;
 			Start(new string[] { "-test", "-data", strFolder, "-service", strServiceUrl, "-site", strSiteUrl }, nPort, true);
+		}
+
+		/// <summary>
+		/// The ServerPort the program was started with.
+		/// </summary>
+		public int Port
+		{
+			get { return _nPort; }
 		}
 
 		/// <summary>
@@ -123,6 +133,23 @@ namespace Grouper.Tests.PeerToPeer
 				_strHash = strHash;
 				_app.OnLoginSucceeded(_user, strEmail, true, false, strHash, null);
 				return _user.ID.Value;
+			});
+		}
+
+		/// <summary>
+		/// Signs in an account made before, as the sign-in screen does (LoginAccount, App.OnLoginSucceeded).
+		/// </summary>
+		public void SignIn(string strEmail, string strHash)
+		{
+			Run(delegate()
+			{
+				UserEmailsInfo uei;
+				short nMaxGroups, nMaxMembers;
+				if (_app.ConnManager.LoginAccount(strEmail, strHash, out _user, out uei, out nMaxGroups, out nMaxMembers) != LoginValidAccountResCode.OK)
+					throw new InvalidOperationException("not signed in");
+				_strHash = strHash;
+				_app.OnLoginSucceeded(_user, strEmail, false, false, strHash, null);
+				return null;
 			});
 		}
 
