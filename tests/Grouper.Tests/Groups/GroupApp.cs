@@ -199,8 +199,8 @@ namespace Grouper.Tests.Groups
 		/// <summary>
 		/// Opens Edit Group Profile, sets the text of one of its boxes (groupName, groupDescription),
 		/// leaves it (Tab) and presses Update; with strThen, then clicks into that box, types strThen
-		/// at its end and presses Update again; returns whether the dialog stayed open, then the group's name and
-		/// description as the program then holds them.
+		/// at its end and presses Update again; returns whether the dialog stayed open, whether the first
+		/// Update showed a balloon, then the group's name and description as the program then holds them.
 		/// </summary>
 		public string EditGroupText(string strGroup, string strBox, string strText, string strThen = null)
 		{
@@ -214,6 +214,8 @@ namespace Grouper.Tests.Groups
 					form.SelectNextControl(box, true, true, true, true);
 					form.DialogResult = DialogResult.OK;
 					form.Close();
+					bool fBalloon = VBalloon.BalloonShown;
+					VBalloon.HideAllBalloons();
 					if (strThen != null)
 					{
 						box.Focus();
@@ -221,7 +223,7 @@ namespace Grouper.Tests.Groups
 						form.DialogResult = DialogResult.OK;
 						form.Close();
 					}
-					return form.Visible + " " + group.Name + "|" + group.Description;
+					return form.Visible + " " + fBalloon + " " + group.Name + "|" + group.Description;
 				}
 			});
 		}

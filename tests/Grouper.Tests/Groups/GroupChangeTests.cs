@@ -69,16 +69,16 @@ namespace Grouper.Tests.Groups
 		[Fact]
 		public void EditGroupProfileRefusesABlankNameOrDescription()
 		{
-			// Update leaves the dialog open (its validators' balloon) and the group as it was
-			Assert.Equal("True Hiking Club|a club", users.Alice.EditGroupText("Hiking Club", "groupName", ""));
-			Assert.Equal("True Hiking Club|a club", users.Alice.EditGroupText("Hiking Club", "groupDescription", ""));
+			// Update leaves the dialog open, shows its validators' balloon and leaves the group as it was
+			Assert.Equal("True True Hiking Club|a club", users.Alice.EditGroupText("Hiking Club", "groupName", ""));
+			Assert.Equal("True True Hiking Club|a club", users.Alice.EditGroupText("Hiking Club", "groupDescription", ""));
 		}
 
 		[Fact]
 		public void ANameTypedAfterABlankOneWasRefusedHasNoLeadingSpace()
 		{
 			users.Alice.CreateGroup("Alps");
-			Assert.Equal("False Hiking Club Alps|a club", users.Alice.EditGroupText("Alps", "groupName", "", "Hiking Club Alps"));
+			Assert.Equal("False True Hiking Club Alps|a club", users.Alice.EditGroupText("Alps", "groupName", "", "Hiking Club Alps"));
 		}
 
 		[Fact]

@@ -653,7 +653,7 @@ namespace BriraRex.Core
             // The hint text is swapped for a single space before the base closing logic runs, so
             // the hint is never kept as the group's name or description; a refused Update empties the
             // box again (the hint shows unless it has the focus), so that nothing typed next follows
-            // the space.
+            // the space, and then shows the balloon (a change of its box's text closes it).
             bool fNameHint = groupName.Text == groupName.DefaultText;
             if( fNameHint )
                 groupName.Text = " ";
@@ -665,12 +665,15 @@ namespace BriraRex.Core
             base.OnClosing (e);
             // The base class may cancel the close, and an Update is refused when a validator (name,
             // description, picture) fails; nothing is checked or saved then. Cancel still closes.
-            if( e.Cancel || (this.DialogResult == DialogResult.OK && Validator.AllValid(this, true) != null) )
+            Validator invalid = null;
+            if( e.Cancel || (this.DialogResult == DialogResult.OK && (invalid = Validator.AllValid(this, false)) != null) )
             {
                 if( fNameHint )
                     groupName.Text = "";
                 if( fDescriptionHint )
                     groupDescription.Text = "";
+                if( invalid != null )
+                    invalid.ShowBalloon();
                 e.Cancel = true;
                 return;
             }
