@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
+using BriraRex.Forms;
 using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
@@ -260,16 +261,18 @@ namespace Grouper.Tests.Core
 			AssertLogged("MAIL to <cy@request.example>");
 		}
 
-		// The leader has Invite Request Details open when the five-minute check comes: the check
-		// leaves the request alone while a screen is up, so it shows once.
+		// An invitation's Invite Details (the invited member) and a request's Invite Request Details
+		// (the leader) are open when the five-minute check comes: the check leaves them alone while a
+		// screen is up, so each shows once.
 		[Fact]
-		public void ARequestOpenWhenTheFiveMinuteCheckRunsShowsOnce()
+		public void AnInvitationOrRequestOpenWhenTheFiveMinuteCheckRunsShowsOnce()
 		{
 			int idGroup = LeaderAndInvited("check");
+			Assert.Equal(1, _screens.ScreensWhileTheCheckRuns<InviteDetailsDialog>());
 			Assert.Equal(CreateMembershipResCode.OK, _screens.Join(_service.MailedCode("bob@check.example", "Invitation")));
 			Assert.Equal(GroupOpResCode.OK, _screens.Invite(idGroup, "cy@check.example"));
 			_screens.SignIn("ann@check.example");
-			Assert.Equal(1, _screens.RequestScreensWhileTheCheckRuns());
+			Assert.Equal(1, _screens.ScreensWhileTheCheckRuns<InviteRequestDetailsForm>());
 		}
 
 		// Signing in to an account last used on another computer: Transfer Account's "Create a

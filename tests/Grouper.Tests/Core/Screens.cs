@@ -224,11 +224,11 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
-		/// View > Incoming Invitations as a leader; while the request shows, the five-minute check
-		/// (WhatsNewController's lap) runs on a thread of its own, without its wait. Gives how many
-		/// request screens showed at once (each is cancelled).
+		/// View > Incoming Invitations; while its screen of type T (an invitation's or a request's)
+		/// shows, the five-minute check (WhatsNewController's lap) runs on a thread of its own,
+		/// without its wait. Gives how many such screens showed at once (each is cancelled).
 		/// </summary>
-		public int RequestScreensWhileTheCheckRuns()
+		public int ScreensWhileTheCheckRuns<T>() where T : Form
 		{
 			int nShown = 0;
 			System.Threading.Thread check = null;
@@ -237,7 +237,7 @@ namespace Grouper.Tests.Core
 				timer.Interval = 100;
 				timer.Tick += delegate
 				{
-					Form[] rg = Application.OpenForms.OfType<InviteRequestDetailsForm>().Where(f => f.Visible).ToArray();
+					Form[] rg = Application.OpenForms.OfType<T>().Where(f => f.Visible).ToArray();
 					if (check == null && rg.Length == 1)
 					{
 						check = new System.Threading.Thread(delegate()

@@ -339,7 +339,7 @@ namespace BriraRex.Core
 
 			using (InviteDetailsDialog dlgInviteDetails = new InviteDetailsDialog(info))
 			{
-				dlgInviteDetails.ShowDialog();
+				UIUtility.Singleton.ShowDialogSmart(dlgInviteDetails);
 
 				if (dlgInviteDetails.Accepted || dlgInviteDetails.Declined)
 				{
