@@ -85,6 +85,27 @@ namespace Grouper.Tests.PeerToPeer
 		}
 
 		/// <summary>
+		/// The connections this program's ConnectionManager holds open to the host of strGroup's member strNickname.
+		/// </summary>
+		public int ConnectionsTo(string strGroup, string strNickname)
+		{
+			return (int)Run(delegate()
+			{
+				Host host = null;
+				foreach (User user in Group(strGroup).Users)
+					if (user.Nickname == strNickname)
+						host = user.Host;
+				ConnectionManager cm = _app.ConnManager.ConnectionManager;
+				int n = 0;
+				lock (cm)
+					foreach (HttpConnection con in (ArrayList)typeof(ConnectionManager).GetField("_rgConnections", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cm))
+						if (con.Host == host && con.IsConnected)
+							n++;
+				return n;
+			});
+		}
+
+		/// <summary>
 		/// The results' names, sorted, as the results folder holds them.
 		/// </summary>
 		public string Results()
@@ -146,6 +167,39 @@ namespace Grouper.Tests.PeerToPeer
 					Thread.Sleep(300);
 			}
 			Assert.Equal(strExpected, str);
+		}
+
+		/// <summary>
+		/// ann searches the group until bob's program answers, then three times more, one after another:
+		/// each search's connection to bob goes back to the pool once its reply is read and the next search
+		/// takes it, so the three leave ann with as many connections to bob as before (not one more each).
+		/// </summary>
+		[Fact]
+		public void SearchesOneAfterAnotherTakeOneConnectionToTheMember()
+		{
+			ProgramApp.StartInOneGroup(_service, _folder, "Club", ref _ann, ref _bob);
+			_ann.ShareFolder("Club", Files("ann"));
+			_bob.ShareFolder("Club", Files("bob"));
+
+			string strExpected = "ann1.dat ann2.dat ann3.dat bob1.dat bob2.dat bob3.dat";
+			string str = null;
+			for (int n = 0; n < 10 && str != strExpected; n++)
+			{
+				_ann.Search("Club", "dat");
+				for (int t = 0; t < 3000 && (str = _ann.Results()) != strExpected; t += 300)
+					Thread.Sleep(300);
+			}
+			Thread.Sleep(500);
+			int nBefore = _ann.ConnectionsTo("Club", "bob");
+			for (int n = 0; n < 3; n++)
+			{
+				_ann.Search("Club", "dat");
+				for (int t = 0; t < 5000 && _ann.Results() != strExpected; t += 100)
+					Thread.Sleep(100);
+				Assert.Equal(strExpected, _ann.Results());
+				Thread.Sleep(500);
+			}
+			Assert.Equal(nBefore, _ann.ConnectionsTo("Club", "bob"));
 		}
 
 		/// <summary>

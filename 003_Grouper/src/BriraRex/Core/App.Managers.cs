@@ -70,7 +70,11 @@ namespace BriraRex.Core
 				return;
 			if (!resp.GetHeader("sid", out idSearch) || !resp.GetHeader("uid", out idUser))
 				return;
-			_browseManager.HandleSearchResponse(hostSource, group, _connManager.GetUser(idUser), idSearch, new XmlTextReader(resp.DecryptedBody));
+			XmlTextReader xtr = new XmlTextReader(resp.DecryptedBody);
+			_browseManager.HandleSearchResponse(hostSource, group, _connManager.GetUser(idUser), idSearch, xtr);
+			// read to the body's end (the browse manager stops at its element's end, or reads nothing), so
+			// the reply completes and its connection goes back to the pool for the next search
+			while (xtr.Read());
 			fHandled = true;
 		}
 	}
