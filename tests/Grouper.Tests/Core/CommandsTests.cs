@@ -275,6 +275,15 @@ namespace Grouper.Tests.Core
 			Assert.Equal(1, _screens.ScreensWhileTheCheckRuns<InviteRequestDetailsForm>());
 		}
 
+		// View > Incoming Invitations at the moment the five-minute check has found the invitation
+		// (its news still on the way to the screens): the program goes on and the invitation shows once.
+		[Fact]
+		public void IncomingInvitationsAsTheFiveMinuteCheckFindsTheInvitationShowsItOnce()
+		{
+			LeaderAndInvited("moment");
+			Assert.Equal(1, _screens.InvitationScreensWhenTheCheckFindsIt());
+		}
+
 		// Signing in to an account last used on another computer: Transfer Account's "Create a
 		// New Account" link opens Create New Member.
 		[Fact]

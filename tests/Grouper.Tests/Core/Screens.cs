@@ -264,6 +264,57 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// View > Incoming Invitations at the moment the five-minute check (WhatsNewController's lap,
+		/// on a thread of its own, without its wait) has found the invitation: the command starts
+		/// once the lap has put it in the list. Gives how many Invite Details showed at once (each is
+		/// cancelled), or -1 when the command had not come back after 20 seconds (it is then woken).
+		/// </summary>
+		public int InvitationScreensWhenTheCheckFindsIt()
+		{
+			int nShown = 0;
+			System.Threading.Thread check = new System.Threading.Thread(delegate()
+			{
+				if (!UIUtility.Singleton.IsModal())
+				{
+					_app.InviteManager.CheckServerInvites(true);
+					_app.Commands.RunInvitesDialog();
+				}
+			});
+			check.Start();
+			while (_app.InviteManager.Invites.Count == 0)
+				System.Threading.Thread.Sleep(10);
+			bool fFroze = false;
+			System.Threading.Thread ui = System.Threading.Thread.CurrentThread;
+			System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+			new System.Threading.Thread(delegate()
+			{
+				if (!done.WaitOne(20000))
+				{
+					fFroze = true;
+					ui.Interrupt();
+				}
+			}).Start();
+			using (Timer timer = new Timer())
+			{
+				timer.Interval = 100;
+				timer.Tick += delegate
+				{
+					Form[] rg = Application.OpenForms.OfType<InviteDetailsDialog>().Where(f => f.Visible).ToArray();
+					if (rg.Length > 1 || (rg.Length == 1 && !check.IsAlive))
+					{
+						nShown = Math.Max(nShown, rg.Length);
+						rg[rg.Length - 1].DialogResult = DialogResult.Cancel;
+					}
+				};
+				timer.Start();
+				_app.Commands.CheckForInvitesCommand();
+			}
+			done.Set();
+			check.Join();
+			return fFroze ? -1 : nShown;
+		}
+
+		/// <summary>
 		/// The sign-in screen with an account hosted on another computer: "Create a New Account"
 		/// on Transfer Account. Gives the screen that then shows (cancelled, as is the sign-in
 		/// screen after it), or null when none shows.

@@ -321,10 +321,11 @@ namespace BriraRex.Core
 		/// </summary>
 		public void RunInvitesDialog()
 		{
-			// The housekeeping thread runs it after its check: the screens open on the start thread.
+			// The housekeeping thread runs it after its check: the screens open on the start thread,
+			// unless a dialog has opened there since (the user's own Incoming Invitations).
 			if (_app.InvokeForm != null && _app.InvokeForm.InvokeRequired)
 			{
-				_app.InvokeForm.Invoke(new MethodInvoker(RunInvitesDialog));
+				_app.InvokeForm.Invoke(new MethodInvoker(delegate { if (!UIUtility.Singleton.IsModal()) RunInvitesDialog(); }));
 				return;
 			}
 			foreach (InviteInfo info in new ArrayList(_app.InviteManager.Invites))

@@ -123,16 +123,17 @@ namespace BriraRex.Core
         }
 
         /// <summary>
-        /// Throws on a duplicate group ID, and then no event is raised. The event fires while the
-        /// lock is held.
+        /// Throws on a duplicate group ID, and then no event is raised. The event fires after the
+        /// lock is let go: from another thread it waits for the UI thread, which may be waiting for
+        /// the lock (its own invite check).
         /// </summary>
         public void Add(InviteInfo value)
         {
             lock (Dictionary.SyncRoot)
             {
                 Dictionary.Add(value.idGroup.Value, value);
-                FireInviteAddedEvent(value);
             }
+            FireInviteAddedEvent(value);
         }
 
         public ICollection Values
