@@ -149,7 +149,9 @@ namespace Grouper.Tests.PeerToPeer
 
 		/// <summary>
 		/// ann and bob share folders made alike, so their files have the same ids on each host:
-		/// ann's group search lists the files of both.
+		/// ann's group search lists the files of both. Then three searches more, one after another:
+		/// each search's connection to bob goes back to the pool once its reply is read and the next
+		/// search takes it, so they leave ann with as many connections to bob as before (not one more each).
 		/// </summary>
 		[Fact]
 		public void GroupSearchListsEveryMembersFiles()
@@ -167,28 +169,6 @@ namespace Grouper.Tests.PeerToPeer
 					Thread.Sleep(300);
 			}
 			Assert.Equal(strExpected, str);
-		}
-
-		/// <summary>
-		/// ann searches the group until bob's program answers, then three times more, one after another:
-		/// each search's connection to bob goes back to the pool once its reply is read and the next search
-		/// takes it, so the three leave ann with as many connections to bob as before (not one more each).
-		/// </summary>
-		[Fact]
-		public void SearchesOneAfterAnotherTakeOneConnectionToTheMember()
-		{
-			ProgramApp.StartInOneGroup(_service, _folder, "Club", ref _ann, ref _bob);
-			_ann.ShareFolder("Club", Files("ann"));
-			_bob.ShareFolder("Club", Files("bob"));
-
-			string strExpected = "ann1.dat ann2.dat ann3.dat bob1.dat bob2.dat bob3.dat";
-			string str = null;
-			for (int n = 0; n < 10 && str != strExpected; n++)
-			{
-				_ann.Search("Club", "dat");
-				for (int t = 0; t < 3000 && (str = _ann.Results()) != strExpected; t += 300)
-					Thread.Sleep(300);
-			}
 			Thread.Sleep(500);
 			int nBefore = _ann.ConnectionsTo("Club", "bob");
 			for (int n = 0; n < 3; n++)
