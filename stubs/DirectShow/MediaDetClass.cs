@@ -272,6 +272,14 @@ namespace Interop.QEditLib
 				}
 				at += 8 + size + (size & 1);
 			}
+			return KeepStreams(types, lengths);
+		}
+
+		/// <summary>
+		/// The streams a header listed (their types and lengths, in seconds); false when it listed none.
+		/// </summary>
+		bool KeepStreams(System.Collections.ArrayList types, System.Collections.ArrayList lengths)
+		{
 			if (types.Count == 0)
 			{
 				return false;
@@ -324,13 +332,7 @@ namespace Interop.QEditLib
 					break;
 				}
 			}
-			if (types.Count == 0)
-			{
-				return false;
-			}
-			mStreamTypes = (Guid[])types.ToArray(typeof(Guid));
-			mStreamLengths = (double[])lengths.ToArray(typeof(double));
-			return true;
+			return KeepStreams(types, lengths);
 		}
 
 		/// <summary>

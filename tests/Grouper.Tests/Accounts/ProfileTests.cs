@@ -98,6 +98,23 @@ namespace Grouper.Tests.Accounts
 		}
 
 		/// <summary>
+		/// A picture from the disk chosen in Edit my Profile (saved as soon as chosen), then OK or Cancel.
+		/// </summary>
+		private void ChooseInEditMyProfile(Color color, DialogResult result)
+		{
+			using (UserProfile form = new UserProfile())
+			{
+				form.Show();
+				ImageSelector selector = Selector(form);
+				selector.Items[0].Image = Picture(color);
+				selector.SelectedIndex = 0;
+				((UserImageSelector)selector).PersistImage(_user);
+				form.DialogResult = result;
+				form.Close();
+			}
+		}
+
+		/// <summary>
 		/// A picture from the disk chosen in Edit my Profile (saved as soon as chosen) and in Edit
 		/// Group Profile of a new group (saved on Update), then both saved with OK.
 		/// </summary>
@@ -107,16 +124,7 @@ namespace Grouper.Tests.Accounts
 			{
 				if (_app.ConnManager.CreateGroup(_user, _strHash, "Painters", "a club", true, out _group) != CreateGroupResCode.OK)
 					throw new InvalidOperationException("group not made");
-				using (UserProfile form = new UserProfile())
-				{
-					form.Show();
-					ImageSelector selector = Selector(form);
-					selector.Items[0].Image = Picture(user);
-					selector.SelectedIndex = 0;
-					((UserImageSelector)selector).PersistImage(_user);
-					form.DialogResult = DialogResult.OK;
-					form.Close();
-				}
+				ChooseInEditMyProfile(user, DialogResult.OK);
 				using (GEditGroup form = new GEditGroup(_group))
 				{
 					form.Show();
@@ -137,16 +145,7 @@ namespace Grouper.Tests.Accounts
 		{
 			Run(delegate()
 			{
-				using (UserProfile form = new UserProfile())
-				{
-					form.Show();
-					ImageSelector selector = Selector(form);
-					selector.Items[0].Image = Picture(color);
-					selector.SelectedIndex = 0;
-					((UserImageSelector)selector).PersistImage(_user);
-					form.DialogResult = DialogResult.Cancel;
-					form.Close();
-				}
+				ChooseInEditMyProfile(color, DialogResult.Cancel);
 				return null;
 			});
 		}

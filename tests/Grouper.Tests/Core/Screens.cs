@@ -224,6 +224,23 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// The five-minute check's lap (WhatsNewController), on a thread of its own, without its wait.
+		/// </summary>
+		System.Threading.Thread StartLap()
+		{
+			System.Threading.Thread check = new System.Threading.Thread(delegate()
+			{
+				if (!UIUtility.Singleton.IsModal())
+				{
+					_app.InviteManager.CheckServerInvites(true);
+					_app.Commands.RunInvitesDialog();
+				}
+			});
+			check.Start();
+			return check;
+		}
+
+		/// <summary>
 		/// View > Incoming Invitations; while its screen of type T (an invitation's or a request's)
 		/// shows, the five-minute check (WhatsNewController's lap) runs on a thread of its own,
 		/// without its wait. Gives how many such screens showed at once (each is cancelled).
@@ -240,15 +257,7 @@ namespace Grouper.Tests.Core
 					Form[] rg = Application.OpenForms.OfType<T>().Where(f => f.Visible).ToArray();
 					if (check == null && rg.Length == 1)
 					{
-						check = new System.Threading.Thread(delegate()
-						{
-							if (!UIUtility.Singleton.IsModal())
-							{
-								_app.InviteManager.CheckServerInvites(true);
-								_app.Commands.RunInvitesDialog();
-							}
-						});
-						check.Start();
+						check = StartLap();
 					}
 					else if (check != null && (rg.Length > 1 || (rg.Length == 1 && !check.IsAlive)))
 					{
@@ -272,15 +281,7 @@ namespace Grouper.Tests.Core
 		public int InvitationScreensWhenTheCheckFindsIt()
 		{
 			int nShown = 0;
-			System.Threading.Thread check = new System.Threading.Thread(delegate()
-			{
-				if (!UIUtility.Singleton.IsModal())
-				{
-					_app.InviteManager.CheckServerInvites(true);
-					_app.Commands.RunInvitesDialog();
-				}
-			});
-			check.Start();
+			System.Threading.Thread check = StartLap();
 			while (_app.InviteManager.Invites.Count == 0)
 				System.Threading.Thread.Sleep(10);
 			bool fFroze = false;
