@@ -261,6 +261,18 @@ namespace Grouper.Tests.Core
 			AssertLogged("MAIL to <cy@request.example>");
 		}
 
+		// A request whose sentence wraps: Invite Request Details shows "Click Invite to approve this
+		// request." on a row of its own under the sentence's two.
+		[Fact]
+		public void InviteRequestDetailsShowsTheLineAfterAWrappedSentenceUnderIt()
+		{
+			int idGroup = LeaderAndInvited("wrapped-sentence");
+			Assert.Equal(CreateMembershipResCode.OK, _screens.Join(_service.MailedCode("bob@wrapped-sentence.example", "Invitation")));
+			Assert.Equal(GroupOpResCode.OK, _screens.Invite(idGroup, "cy@wrapped-sentence.example"));
+			_screens.SignIn("ann@wrapped-sentence.example");
+			Assert.Equal(3, _screens.InvitationRequestTextRows());
+		}
+
 		// An invitation's Invite Details (the invited member) and a request's Invite Request Details
 		// (the leader) are open when the five-minute check comes: the check leaves them alone while a
 		// screen is up, so each shows once.

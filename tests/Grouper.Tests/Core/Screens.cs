@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -221,6 +222,36 @@ namespace Grouper.Tests.Core
 			Answer<InviteRequestDetailsForm>(dlg => dlg.DialogResult = DialogResult.Yes);
 			_app.Commands.CheckForInvitesCommand();
 			return _app.InviteManager.InviteRequests.Count;
+		}
+
+		/// <summary>
+		/// View > Incoming Invitations as a leader: the request's sentence (senderInfo) in Invite
+		/// Request Details, drawn as the screen draws it; gives how many rows of text it shows,
+		/// each row's ink apart from the next (the screen is cancelled).
+		/// </summary>
+		public int InvitationRequestTextRows()
+		{
+			int nRows = 0;
+			Answer<InviteRequestDetailsForm>(dlg =>
+			{
+				TextRegion info = (TextRegion)dlg.Controls.Find("senderInfo", true)[0];
+				using (Bitmap bitmap = new Bitmap(info.Width, info.Height))
+				{
+					using (Graphics g = Graphics.FromImage(bitmap))
+						info.Draw(new PaintEventArgs(g, info.ClientRectangle));
+					bool fInk = false;
+					for (int y = 0; y < bitmap.Height; y++)
+					{
+						bool fRow = Enumerable.Range(0, bitmap.Width).Any(x => bitmap.GetPixel(x, y).A > 128);
+						if (fRow && !fInk)
+							nRows++;
+						fInk = fRow;
+					}
+				}
+				dlg.DialogResult = DialogResult.Cancel;
+			});
+			_app.Commands.CheckForInvitesCommand();
+			return nRows;
 		}
 
 		/// <summary>
