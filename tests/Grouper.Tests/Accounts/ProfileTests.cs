@@ -1,7 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Net;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using BriraRex.Core;
@@ -169,6 +171,72 @@ namespace Grouper.Tests.Accounts
 		}
 
 		/// <summary>
+		/// A new group's Edit Group Profile: its picture clicked with the mouse (xdotool), the menu's
+		/// last picture looked for on the screen and clicked; whether it is then the chosen one.
+		/// </summary>
+		public bool ChooseLastPictureWithTheMouse()
+		{
+			ImageSelector selector = null;
+			Color last = Color.Empty;
+			Run(delegate()
+			{
+				Group group;
+				_app.ConnManager.CreateGroup(_user, _strHash, "Weavers", "a club", true, out group);
+				Form form = new GEditGroup(group);
+				form.Show();
+				selector = Selector(form);
+				for (int t = 0; t < 15000 && selector.Items[selector.Items.Count - 1].Image == null; t += 50)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				using (Bitmap bitmap = new Bitmap(selector.Items[selector.Items.Count - 1].Image))
+					last = bitmap.GetPixel(bitmap.Width / 2, bitmap.Height / 2);
+				return null;
+			});
+			Point p = (Point)Run(delegate() { return selector.PointToScreen(new Point(selector.Width / 2, selector.Height / 2)); });
+			Xdotool("mousemove " + p.X + " " + p.Y + " click 1");
+			p = Point.Empty;
+			for (int t = 0; t < 10000 && p.IsEmpty; t += 200)
+			{
+				Thread.Sleep(200);
+				p = OnScreen(last);
+			}
+			Xdotool(p.IsEmpty ? "key Escape" : "mousemove " + (p.X + 20) + " " + (p.Y + 20) + " click 1");
+			bool fChosen = false;
+			for (int t = 0; t < 10000 && !fChosen; t += 200)
+			{
+				Thread.Sleep(200);
+				fChosen = (bool)Run(delegate() { return selector.SelectedIndex == selector.Items.Count - 1; });
+			}
+			Run(delegate() { selector.FindForm().Dispose(); return null; });
+			return fChosen;
+		}
+
+		private static void Xdotool(string strArgs)
+		{
+			Process.Start("xdotool", strArgs).WaitForExit();
+		}
+
+		/// <summary>
+		/// The first place (every fourth pixel looked at) where the screen shows colour; empty where none.
+		/// </summary>
+		private static Point OnScreen(Color color)
+		{
+			Rectangle screen = Screen.PrimaryScreen.Bounds;
+			using (Bitmap bitmap = new Bitmap(screen.Width, screen.Height))
+			{
+				using (Graphics g = Graphics.FromImage(bitmap))
+					g.CopyFromScreen(screen.Location, Point.Empty, screen.Size);
+				for (int y = 0; y < screen.Height; y += 4)
+					for (int x = 0; x < screen.Width; x += 4)
+						if (bitmap.GetPixel(x, y).ToArgb() == color.ToArgb())
+							return new Point(screen.X + x, screen.Y + y);
+			}
+			return Point.Empty;
+		}
+
+		/// <summary>
 		/// The picture the main window's header (MainUser) shows, as the colour of its middle.
 		/// </summary>
 		public Color HeaderPicture()
@@ -267,6 +335,12 @@ namespace Grouper.Tests.Accounts
 			string strPicture = _program.Ann.HomePagePicture();
 			Assert.EndsWith("/avatar.jpg", strPicture);
 			Assert.Equal(200, Status(strPicture));
+		}
+
+		[Fact]
+		public void TheLastPictureOfEditGroupProfilesMenuIsChosenWithTheMouse()
+		{
+			Assert.True(_program.Ann.ChooseLastPictureWithTheMouse());
 		}
 
 		[Fact]

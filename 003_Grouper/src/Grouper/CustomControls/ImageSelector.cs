@@ -169,19 +169,23 @@ namespace Grouper.CustomControls
 
 		#region Menu
 		/// <summary>
-		/// Shows the menu of pictures at (x, y).
+		/// Shows the menu of pictures at (x, y), a new column started where the next picture would
+		/// pass the bottom of the screen's working area (less the menu's border): menus don't scroll
+		/// under Mono.
 		/// </summary>
 		public void RunSelection(int x, int y)
 		{
 			if (!allowSelection || items.Count == 0)
 				return;
 			ContextMenu m = new ContextMenu();
+			int rows = (Screen.FromControl(this).WorkingArea.Height - 6) / (ThumbSize.Height + 8);
 			foreach (ImageItem i in items)
 			{
 				if (i.ItemType == ImageItem.ImageItemType.Browse && !allowBrowse)
 					continue;
 				MenuItem mi = new MenuItem(i.ItemType == ImageItem.ImageItemType.Browse && i.Image == null ? "Browse..." : "");
 				mi.OwnerDraw = true;
+				mi.BarBreak = m.MenuItems.Count > 0 && m.MenuItems.Count % rows == 0;
 				mi.Click += new EventHandler(i.Clicked);
 				mi.MeasureItem += new MeasureItemEventHandler(OnMeasureMenuItem);
 				mi.DrawItem += new DrawItemEventHandler(OnDrawMenuItem);
