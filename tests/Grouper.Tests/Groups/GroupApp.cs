@@ -328,6 +328,43 @@ namespace Grouper.Tests.Groups
 		}
 
 		/// <summary>
+		/// The black pixels the screen shows in the main window's toolbar row (its view's: "Go Back",
+		/// "Forward", ...) and in its profile box (MainUser: the name, the status, the side strips)
+		/// but for the box's toolbar ("Create a Groovie", black letters).
+		/// </summary>
+		public string BlackInTheMainWindowsRows()
+		{
+			return (string)Run(delegate()
+			{
+				_app.Commands.ShowPrimaryWindowCommand(true);
+				for (int i = 0; i < 10; i++)
+				{
+					Application.DoEvents();
+					Thread.Sleep(50);
+				}
+				GView view = _app.PrimaryWindow.View;
+				Control box = _app.PrimaryWindow.Controls.Find("uc", true)[0], toolbar = view.Controls.Find("toolbar", false)[0];
+				return Black(view, new Rectangle(0, toolbar.Top, view.Width, toolbar.Height), Rectangle.Empty) + " " + Black(box, box.ClientRectangle, box.Controls.Find("toolbar", false)[0].Bounds);
+			});
+		}
+
+		// the black pixels the screen shows of r (in c) but in besides
+		private static int Black(Control c, Rectangle r, Rectangle besides)
+		{
+			int n = 0;
+			using (Bitmap b = new Bitmap(r.Width, r.Height))
+			{
+				using (Graphics g = Graphics.FromImage(b))
+					g.CopyFromScreen(c.PointToScreen(r.Location), Point.Empty, r.Size);
+				for (int x = 0; x < r.Width; x++)
+					for (int y = 0; y < r.Height; y++)
+						if (b.GetPixel(x, y).ToArgb() == Color.Black.ToArgb() && !besides.Contains(r.X + x, r.Y + y))
+							n++;
+			}
+			return n;
+		}
+
+		/// <summary>
 		/// Saves the profile (My Profile, OK) nTimes, then reads it again from the service;
 		/// returns whether that read came back within 20 seconds.
 		/// </summary>

@@ -113,6 +113,12 @@ namespace Grouper.Tests.Groups
 		}
 
 		[Fact]
+		public void TheMainWindowsRowsShowTheirSkinBehindTheirCaptions()
+		{
+			Assert.Equal("0 0", users.Alice.BlackInTheMainWindowsRows());
+		}
+
+		[Fact]
 		public void ProfileSavesLeaveTheServiceReachable()
 		{
 			Assert.True(users.Alice.SaveProfile(3));

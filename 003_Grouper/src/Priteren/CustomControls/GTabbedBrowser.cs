@@ -221,7 +221,7 @@ namespace Grouper.CustomControls
 			e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
 			e.Graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 			e.Graphics.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
-			e.Graphics.DrawImage( toolbarskin, GetToolBarRect(), new Rectangle( 0, 0, toolbarskin.Width, toolbarskin.Height), GraphicsUnit.Pixel );
+			Zone.DrawStretched( e.Graphics, toolbarskin, GetToolBarRect(), new Rectangle( 0, 0, toolbarskin.Width, toolbarskin.Height) );
 
 			// fill in epty space
 			if( this.selected == null )
@@ -231,6 +231,9 @@ namespace Grouper.CustomControls
 					e.Graphics.FillRectangle( b, GetViewRect() );
 				}
 			}
+			// libgdiplus keeps SourceCopy through Mono's Graphics.Save/Restore around this OnPaint painting a
+			// transparent child's background, and the child's Color.Transparent fill would then wipe the skin.
+			e.Graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 		}
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)

@@ -94,7 +94,27 @@ namespace Grouper.CustomControls
 			if(z.Bounds.Width <= 0 || z.Bounds.Height <= 0)
 				return;
 
-			g.DrawImage(b, dst, z.Bounds, GraphicsUnit.Pixel);
+			DrawStretched(g, b, dst, z.Bounds);
+		}
+
+		/// <summary>
+		/// Draws the src rectangle of the image stretched over dst, as GDI+ does. libgdiplus's
+		/// DrawImage(image, dst, src, GraphicsUnit.Pixel) stretches only when both sides change (else
+		/// it draws src unstretched and leaves the rest of dst), so the stretch is the transform's; and
+		/// it always interpolates, so a stretched side's source is taken half a pixel in, or its edges
+		/// blend with what lies beyond src (at the picture's edge, transparent black).
+		/// </summary>
+		public static void DrawStretched(Graphics g, Image image, Rectangle dst, Rectangle src)
+		{
+			float ix = dst.Width == src.Width ? 0 : 0.5f, iy = dst.Height == src.Height ? 0 : 0.5f;
+			RectangleF s = RectangleF.FromLTRB(src.Left + ix, src.Top + iy, src.Right - ix, src.Bottom - iy);
+			using(Matrix m = g.Transform)
+			{
+				g.TranslateTransform(dst.X, dst.Y);
+				g.ScaleTransform(dst.Width / s.Width, dst.Height / s.Height);
+				g.DrawImage(image, new RectangleF(0, 0, s.Width, s.Height), s, GraphicsUnit.Pixel);
+				g.Transform = m;
+			}
 		}
 
 		/// <summary>
@@ -132,7 +152,7 @@ namespace Grouper.CustomControls
 			if(z.Bounds.Width <= 0 || z.Bounds.Height <= 0)
 				return;
 
-			g.DrawImage(b, dst, z.Bounds, GraphicsUnit.Pixel);
+			DrawStretched(g, b, dst, z.Bounds);
 		}
 
 		/// <summary>
