@@ -162,8 +162,7 @@ namespace Grouper.CustomControls
 				Zone.DrawZone (e.Graphics, skin, lz, new Rectangle (0, offsetY, ClientRectangle.Width - rightSize - cz.Bounds.Width, kNAV_HEIGHT));
 				
 			}
-			// libgdiplus keeps SourceCopy through Mono's Graphics.Save/Restore around this OnPaint painting a
-			// transparent child's background, and the child's Color.Transparent fill would then wipe the skin.
+			// SourceOver again: a transparent child's fill, painted after this, would wipe the skin (see ProfileImageProvider).
 			e.Graphics.CompositingMode = CompositingMode.SourceOver;
 		}
 

@@ -107,8 +107,7 @@ namespace Grouper.CustomControls
         // beyond the toolbar.
         Zone.DrawZone(e.Graphics, skin, left,  new Rectangle(0, 0, ClientRectangle.Width - toolbarWidth - center.Bounds.Width, kNAV_HEIGHT));
       }
-      // libgdiplus keeps SourceCopy through Mono's Graphics.Save/Restore around this OnPaint painting a
-      // transparent child's background, and the child's Color.Transparent fill would then wipe the skin.
+      // SourceOver again: a transparent child's fill, painted after this, would wipe the skin (see ProfileImageProvider).
       e.Graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
     }
 

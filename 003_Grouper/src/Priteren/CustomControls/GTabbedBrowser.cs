@@ -231,8 +231,7 @@ namespace Grouper.CustomControls
 					e.Graphics.FillRectangle( b, GetViewRect() );
 				}
 			}
-			// libgdiplus keeps SourceCopy through Mono's Graphics.Save/Restore around this OnPaint painting a
-			// transparent child's background, and the child's Color.Transparent fill would then wipe the skin.
+			// SourceOver again: a transparent child's fill, painted after this, would wipe the skin (see ProfileImageProvider).
 			e.Graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 		}
 

@@ -121,8 +121,7 @@ namespace Grouper.CustomControls {
 
 				// Right
 				Zone.DrawZone(e.Graphics, this.skin, rightSkin, new Rectangle(ClientRectangle.Width - rightSkin.Bounds.Width, 0, rightSkin.Bounds.Width, ClientRectangle.Height));
-				// libgdiplus keeps SourceCopy through Mono's Graphics.Save/Restore around this OnPaint painting a
-				// transparent child's background, and the child's Color.Transparent fill would then wipe the skin.
+				// SourceOver again: a transparent child's fill, painted after this, would wipe the skin (see ProfileImageProvider).
 				e.Graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 			}
 		}
