@@ -69,7 +69,7 @@ namespace Grouper.Tests.Groovie
 		}
 
 		// what the screen shows of c once its paints are done
-		static Bitmap OnScreen(Control c)
+		internal static Bitmap OnScreen(Control c)
 		{
 			for (int i = 0; i < 10; i++)
 			{

@@ -337,30 +337,21 @@ namespace Grouper.Tests.Groups
 			return (string)Run(delegate()
 			{
 				_app.Commands.ShowPrimaryWindowCommand(true);
-				for (int i = 0; i < 10; i++)
-				{
-					Application.DoEvents();
-					Thread.Sleep(50);
-				}
 				GView view = _app.PrimaryWindow.View;
 				Control box = _app.PrimaryWindow.Controls.Find("uc", true)[0], toolbar = view.Controls.Find("toolbar", false)[0];
 				return Black(view, new Rectangle(0, toolbar.Top, view.Width, toolbar.Height), Rectangle.Empty) + " " + Black(box, box.ClientRectangle, box.Controls.Find("toolbar", false)[0].Bounds);
 			});
 		}
 
-		// the black pixels the screen shows of r (in c) but in besides
+		// the black pixels the screen shows of r (in c) but in besides, once c's paints are done
 		private static int Black(Control c, Rectangle r, Rectangle besides)
 		{
 			int n = 0;
-			using (Bitmap b = new Bitmap(r.Width, r.Height))
-			{
-				using (Graphics g = Graphics.FromImage(b))
-					g.CopyFromScreen(c.PointToScreen(r.Location), Point.Empty, r.Size);
-				for (int x = 0; x < r.Width; x++)
-					for (int y = 0; y < r.Height; y++)
-						if (b.GetPixel(x, y).ToArgb() == Color.Black.ToArgb() && !besides.Contains(r.X + x, r.Y + y))
+			using (Bitmap b = Grouper.Tests.Groovie.TitleClipTests.OnScreen(c))
+				for (int x = r.Left; x < r.Right; x++)
+					for (int y = r.Top; y < r.Bottom; y++)
+						if (b.GetPixel(x, y).ToArgb() == Color.Black.ToArgb() && !besides.Contains(x, y))
 							n++;
-			}
 			return n;
 		}
 
