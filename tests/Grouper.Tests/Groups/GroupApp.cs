@@ -356,6 +356,27 @@ namespace Grouper.Tests.Groups
 		}
 
 		/// <summary>
+		/// Opens Completed Downloads, Incoming Files and Outgoing Files in the main window, as their
+		/// menus do; returns the captions of the view's toolbar buttons narrower than their text.
+		/// </summary>
+		public string CutToolbarCaptions()
+		{
+			return (string)Run(delegate()
+			{
+				_app.Commands.ShowPrimaryWindowCommand(true);
+				string str = "";
+				foreach (MethodInvoker open in new MethodInvoker[] { _app.PrimaryWindow.BrowseCompletedDownloads, _app.PrimaryWindow.BrowseDownloads, _app.PrimaryWindow.BrowseUploads })
+				{
+					open();
+					foreach (Control c in _app.PrimaryWindow.View.Controls.Find("toolbar", false)[0].Controls)
+						if (c.Width < TextRenderer.MeasureText(c.Text, c.Font).Width)
+							str += "|" + c.Text;
+				}
+				return str;
+			});
+		}
+
+		/// <summary>
 		/// Saves the profile (My Profile, OK) nTimes, then reads it again from the service;
 		/// returns whether that read came back within 20 seconds.
 		/// </summary>

@@ -119,6 +119,12 @@ namespace Grouper.Tests.Groups
 		}
 
 		[Fact]
+		public void TheFileViewsToolbarsShowTheirWholeCaptions()
+		{
+			Assert.Equal("", users.Bob.CutToolbarCaptions());
+		}
+
+		[Fact]
 		public void ProfileSavesLeaveTheServiceReachable()
 		{
 			Assert.True(users.Alice.SaveProfile(3));

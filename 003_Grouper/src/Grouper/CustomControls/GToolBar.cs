@@ -234,11 +234,11 @@ namespace Grouper.CustomControls
                 }
 
                 if( i.button != null ) {
-                    // Set the control's size
-                    i.button.AutoSize ();
-
                     // Set up the callbacks
                     i.Element.AddControl (i.button);
+
+                    // Set the control's size
+                    i.button.AutoSize ();
                 }
             }
 
