@@ -86,6 +86,33 @@ namespace Grouper.Tests.Accounts
 			return strLocation;
 		}
 
+		/// <summary>
+		/// Edit my Profile with strNickname and OK: how many pixels behind the message of its
+		/// balloon (Invalid Nickname) the screen shows black.
+		/// </summary>
+		public int BlackInTheBalloon(string strNickname)
+		{
+			return (int)Run(delegate()
+			{
+				using (UserProfile form = new UserProfile())
+				{
+					form.Show();
+					form.Controls.Find("nicknameTextbox", true)[0].Text = strNickname;
+					form.DialogResult = DialogResult.OK;
+					form.Close();
+					Form balloon = null;
+					foreach (Form f in Application.OpenForms)
+						balloon = f as VBalloon ?? balloon;
+					int nBlack = 0;
+					using (Bitmap bitmap = Grouper.Tests.Groovie.TitleClipTests.OnScreen(balloon.Controls.Find("balloonMessage", true)[0]))
+						for (int x = 0; x < bitmap.Width; x++)
+							for (int y = 0; y < bitmap.Height; y++)
+								nBlack += bitmap.GetPixel(x, y).GetBrightness() < 0.05 ? 1 : 0;
+					return nBlack;
+				}
+			});
+		}
+
 		private static Bitmap Picture(Color color)
 		{
 			Bitmap bitmap = new Bitmap(50, 50);
@@ -335,6 +362,12 @@ namespace Grouper.Tests.Accounts
 			string strPicture = _program.Ann.HomePagePicture();
 			Assert.EndsWith("/avatar.jpg", strPicture);
 			Assert.Equal(200, Status(strPicture));
+		}
+
+		[Fact]
+		public void TheInvalidNicknameBalloonIsNotBlack()
+		{
+			Assert.Equal(0, _program.Ann.BlackInTheBalloon("vera!"));
 		}
 
 		[Fact]

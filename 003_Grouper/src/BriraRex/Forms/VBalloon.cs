@@ -289,14 +289,16 @@ namespace BriraRex.Forms {
             // Draw the background
             using( SolidBrush backgroundBrush = new SolidBrush( UIPalette.Singleton.kLIGHT_STRIPE ) ) {
                 e.Graphics.SmoothingMode = SmoothingMode.None;
-                // SourceCopy writes the fill without blending; border drawing below switches back
-                // to SourceOver so its half-transparent pen blends.
+                // SourceCopy writes the fill without blending; the icon below switches back to
+                // SourceOver, as libgdiplus draws a picture in SourceCopy by clearing the rest of
+                // the clip.
                 e.Graphics.CompositingMode = CompositingMode.SourceCopy;
                 e.Graphics.FillRectangle( Brushes.White, this.ClientRectangle );
             }
 
 			// Draw warning icon.
             System.Drawing.Rectangle boundIconRect = new Rectangle( this.balloonMessage.Left, this.balloonTitle.Top, 16, 16 );
+            e.Graphics.CompositingMode = CompositingMode.SourceOver;
             e.Graphics.DrawIcon( SystemIcons.Warning, boundIconRect );
 
             // Draw Border
