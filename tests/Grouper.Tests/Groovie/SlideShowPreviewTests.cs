@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -101,6 +102,54 @@ namespace Grouper.Tests.Groovie
 				{
 					form.Dispose();
 					show.Dispose();
+					app.Shutdown();
+					Directory.Delete(folder, true);
+				}
+			}
+		}
+
+		// Create a Groovie with two pictures (as the picture importer's Create a Groovie opens it,
+		// its picker answered Add): the preview's strip under the video, with its tracker and
+		// buttons, shows the control's colour, not black.
+		[Fact]
+		public void TheCreatorsPreviewShowsItsButtonsOnTheControlsColour()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			using (SoapListener server = new SoapListener(DownloadPanelTests.Answer))
+			{
+				App app = new App(new string[] { "-test", "-data", Path.Combine(folder, "data"), "-service", server.Url, "-site", "http://127.0.0.1:1/" });
+				Assert.Equal(0, app.Start());
+				EventHandler add = delegate
+				{
+					foreach (Form f in Application.OpenForms)
+						if (f is GFilePicker && f.Visible && ((GFilePicker)f).LocalSelections().Count == 2)
+							f.DialogResult = DialogResult.OK;
+				};
+				Application.Idle += add;
+				try
+				{
+					System.Collections.ArrayList pictures = new System.Collections.ArrayList();
+					for (int i = 0; i < 2; i++)
+					{
+						pictures.Add(Path.Combine(folder, "picture" + i + ".png"));
+						using (Bitmap b = new Bitmap(640, 480))
+							b.Save((string)pictures[i], ImageFormat.Png);
+					}
+					app.Commands.CreateVideoEditorCommand(pictures);
+					Form editor = Application.OpenForms.OfType<GVideoEditor>().Single();
+					int black = 0;
+					using (Bitmap b = TitleClipTests.OnScreen(editor.Controls.Find("previewControl", true)[0]))
+						for (int x = 0; x < b.Width; x++)
+							for (int y = b.Height - 60; y < b.Height; y++)
+								if (b.GetPixel(x, y).ToArgb() == Color.Black.ToArgb())
+									black++;
+					editor.Close();
+					Assert.InRange(black, 0, 500);
+				}
+				finally
+				{
+					Application.Idle -= add;
 					app.Shutdown();
 					Directory.Delete(folder, true);
 				}

@@ -616,6 +616,8 @@ namespace Grouper.CustomControls
 					e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
 					e.Graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 					e.Graphics.FillRegion(brush, region);
+					// SourceOver again: a transparent child's fill, painted after this, would wipe the background colour (see ProfileImageProvider).
+					e.Graphics.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 				}
 			}
 		}
