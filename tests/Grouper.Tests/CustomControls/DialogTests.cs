@@ -1,7 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Threading;
 using System.Windows.Forms;
+using BriraRex.Core;
 using Grouper.CustomControls;
+using Grouper.Tests.Accounts;
 using Xunit;
 
 namespace Grouper.Tests.CustomControls
@@ -62,6 +67,60 @@ namespace Grouper.Tests.CustomControls
 				dlg.NCM.MouseDown(close);
 				dlg.NCM.MouseUp(close);
 				Assert.False(dlg.Visible);
+			}
+		}
+
+		// a caption box clicked with the mouse: close 15 pixels from the right, maximize 35
+		static void ClickCaption(GDialog window, int fromRight)
+		{
+			Point p = window.PointToScreen(new Point(window.ClientSize.Width - fromRight, NonClientManager.kCAPTION_HEIGHT / 2));
+			Process.Start("xdotool", "mousemove " + p.X + " " + p.Y + " click 1").WaitForExit();
+			for (int i = 0; i < 10; i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(100);
+			}
+		}
+
+		[Fact]
+		public void TheMainWindowAndTheMusicPlayerShowTheirCaptionAndItsBoxesWork()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "grouper-dialogs-" + Guid.NewGuid().ToString("N"));
+			UsersServiceFixture service = new UsersServiceFixture();
+			App app = new App(new string[] { "-test", "-data", dir, "-service", service.Url, "-site", "http://127.0.0.1:1/" });
+			try
+			{
+				Assert.Equal(0, app.Start());
+				using (GrouperMain main = new GrouperMain())
+				{
+					app.PrimaryWindow = main.gmain;
+					main.Show();
+					app.Commands.ShowMediaPlayer(Rectangle.Empty);
+					GMediaPlayer player = GMediaPlayer.MediaPlayer;
+					foreach (GDialog window in new GDialog[] { main, player })
+						Assert.Equal(NonClientManager.kCAPTION_HEIGHT, window.Controls[0].Top);
+
+					ClickCaption(player, 15);
+					Assert.False(GMediaPlayer.Exists);
+
+					Rectangle normal = main.Bounds;
+					ClickCaption(main, 35);
+					Assert.Equal(Screen.PrimaryScreen.WorkingArea, main.Bounds);
+					ClickCaption(main, 35);
+					Assert.Equal(normal, main.Bounds);
+					// GMain's Form_Closing hides it
+					ClickCaption(main, 15);
+					Assert.False(main.Visible);
+					app.PrimaryWindow = null;
+				}
+			}
+			finally
+			{
+				if (GMediaPlayer.Exists)
+					GMediaPlayer.MediaPlayer.Dispose();
+				app.Shutdown();
+				service.Dispose();
+				try { Directory.Delete(dir, true); } catch { }
 			}
 		}
 	}

@@ -125,16 +125,15 @@ namespace BriraRex.Core
 			_app.Shutdown();
 		}
 
-		public void ShowPrimaryWindowCommand(bool fActivate)
+		public void ShowPrimaryWindowCommand(bool fShow)
 		{
 			if (_app.PrimaryWindow == null)
 				return;
 			Form f = _app.PrimaryWindow.Form;
-			if (!f.Visible)
-				f.Show();
+			f.Visible = fShow;
 			if (f.WindowState == FormWindowState.Minimized)
 				f.WindowState = FormWindowState.Normal;
-			if (fActivate)
+			if (fShow)
 				f.Activate();
 		}
 

@@ -24,6 +24,8 @@ namespace Grouper.CustomControls
 
 		protected NonClientManager ncm;
 		protected Rectangle lastBounds = Rectangle.Empty;
+		// The caption is painted in the client area: room for it is kept above the children.
+		protected int captionRoom = NonClientManager.kCAPTION_HEIGHT;
 		private int ownerThread;
 
 		public GDialog()
@@ -31,8 +33,6 @@ namespace Grouper.CustomControls
 			ncm = new NonClientManager(this);
 			ShowInTaskbar = false;
 			KeyPreview = true;
-			// The caption is painted in the client area: room for it is kept above the children.
-			DockPadding.Top = NonClientManager.kCAPTION_HEIGHT;
 		}
 
 		/// <summary>
@@ -65,6 +65,18 @@ namespace Grouper.CustomControls
 			}
 		}
 
+		/// <summary>
+		/// Maximizes the window to its screen's working area, or gives it back its normal bounds:
+		/// the caption does it itself, Mono leaves it to a window manager (none under Xvfb) and
+		/// does not read a maximized window back as Maximized.
+		/// </summary>
+		public void ToggleMaximized()
+		{
+			Rectangle normal = LastBounds, wa = Screen.FromControl(this).WorkingArea;
+			Bounds = Bounds == wa ? normal : wa;
+			lastBounds = normal;
+		}
+
 		public void CenterScreen()
 		{
 			Rectangle wa = Screen.FromControl(this).WorkingArea;
@@ -75,9 +87,9 @@ namespace Grouper.CustomControls
 		protected override void OnLoad(EventArgs e)
 		{
 			Register();
-			// As below a caption of its own: the form grows by the room kept for the caption (none
-			// where a window sets DockPadding to 0) and the children placed from the top move down by it.
-			int room = DockPadding.Top;
+			// As below a caption of its own: the form grows by the room kept for the caption and the
+			// children placed from the top move down by it.
+			int room = captionRoom;
 			foreach (Control c in Controls)
 				if (c.Dock == DockStyle.None && (c.Anchor & AnchorStyles.Top) != 0)
 					c.SetBounds(c.Left, c.Top + room, c.Width, (c.Anchor & AnchorStyles.Bottom) != 0 ? c.Height - room : c.Height);
@@ -140,6 +152,15 @@ namespace Grouper.CustomControls
 		#endregion
 
 		#region Bounds, caption, painting
+		public override Rectangle DisplayRectangle
+		{
+			get
+			{
+				Rectangle r = base.DisplayRectangle;
+				return new Rectangle(r.X, r.Y + captionRoom, r.Width, r.Height - captionRoom);
+			}
+		}
+
 		protected override void OnResize(EventArgs e)
 		{
 			base.OnResize(e);
@@ -218,7 +239,7 @@ namespace Grouper.CustomControls
 		protected override void OnMouseDoubleClick(MouseEventArgs e)
 		{
 			if (Resizable && ncm.ShowMinMax && ncm.DragRect.Contains(e.X, e.Y))
-				WindowState = WindowState == FormWindowState.Maximized ? FormWindowState.Normal : FormWindowState.Maximized;
+				ToggleMaximized();
 			base.OnMouseDoubleClick(e);
 		}
 		#endregion

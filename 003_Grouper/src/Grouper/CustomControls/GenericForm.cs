@@ -19,7 +19,7 @@ namespace Grouper.CustomControls
 		{
 			InitializeComponent();
 			// its header (captionPanel, closeButton) stands for the caption: no room is kept above it
-			DockPadding.All = 0;
+			captionRoom = 0;
 		}
 
 		private void InitializeComponent()

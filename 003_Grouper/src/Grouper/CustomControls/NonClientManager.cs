@@ -261,7 +261,7 @@ namespace Grouper.CustomControls
 					form.WindowState = FormWindowState.Minimized;
 					break;
 				case CaptionButton.Maximize:
-					form.WindowState = form.WindowState == FormWindowState.Maximized ? FormWindowState.Normal : FormWindowState.Maximized;
+					((GDialog)form).ToggleMaximized();
 					break;
 			}
 			return true;
