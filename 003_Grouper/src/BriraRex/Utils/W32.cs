@@ -143,14 +143,23 @@ namespace Win32NameSpace
 				c.Enabled = false;
 			c.Visible = true;
 			c.Enabled = fEnabled;
+			if (nCmdShow == SW_RESTORE && c is Form)
+				((Form)c).WindowState = FormWindowState.Normal;
 			return fWasVisible;
 		}
 
 		[DllImport("user32.dll")]
 		public static extern bool IsWindowVisible(IntPtr hWnd);
 
-		[DllImport("user32.dll")]
-		public static extern bool IsIconic(IntPtr hWnd);
+		/// <summary>
+		/// user32's IsIconic for the program's own windows (see ShowWindow): whether the form is
+		/// minimized.
+		/// </summary>
+		public static bool IsIconic(IntPtr hWnd)
+		{
+			Form f = Control.FromHandle(hWnd) as Form;
+			return f != null && f.WindowState == FormWindowState.Minimized;
+		}
 
 		[DllImport("user32.dll")]
 		public static extern IntPtr GetAncestor(IntPtr hWnd, uint gaFlags);
