@@ -128,9 +128,9 @@ namespace Win32NameSpace
 
 		/// <summary>
 		/// user32's ShowWindow for the program's own windows, which under Mono are not native
-		/// windows the Win32 stand-in could show: the window is shown here. Mono's Form gives the
-		/// keyboard focus to each form it shows; for SW_SHOWNOACTIVATE the window is disabled while
-		/// it is shown, so it takes none.
+		/// windows the Win32 stand-in could show: the window is shown here (SW_RESTORE also gives a
+		/// minimized form its normal state). Mono's Form gives the keyboard focus to each form it
+		/// shows; for SW_SHOWNOACTIVATE the window is disabled while it is shown, so it takes none.
 		/// </summary>
 		public static bool ShowWindow(IntPtr hWnd, int nCmdShow)
 		{
