@@ -103,12 +103,8 @@ namespace Grouper.Tests.Accounts
 					Form balloon = null;
 					foreach (Form f in Application.OpenForms)
 						balloon = f as VBalloon ?? balloon;
-					int nBlack = 0;
-					using (Bitmap bitmap = Grouper.Tests.Groovie.TitleClipTests.OnScreen(balloon.Controls.Find("balloonMessage", true)[0]))
-						for (int x = 0; x < bitmap.Width; x++)
-							for (int y = 0; y < bitmap.Height; y++)
-								nBlack += bitmap.GetPixel(x, y).GetBrightness() < 0.05 ? 1 : 0;
-					return nBlack;
+					Control message = balloon.Controls.Find("balloonMessage", true)[0];
+					return Grouper.Tests.Groovie.TitleClipTests.Black(message, message.ClientRectangle, Rectangle.Empty);
 				}
 			});
 		}
@@ -240,7 +236,7 @@ namespace Grouper.Tests.Accounts
 			return fChosen;
 		}
 
-		private static void Xdotool(string strArgs)
+		internal static void Xdotool(string strArgs)
 		{
 			Process.Start("xdotool", strArgs).WaitForExit();
 		}

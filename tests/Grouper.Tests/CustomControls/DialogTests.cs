@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -74,7 +73,7 @@ namespace Grouper.Tests.CustomControls
 		static void ClickCaption(GDialog window, int fromRight)
 		{
 			Point p = window.PointToScreen(new Point(window.ClientSize.Width - fromRight, NonClientManager.kCAPTION_HEIGHT / 2));
-			Process.Start("xdotool", "mousemove " + p.X + " " + p.Y + " click 1").WaitForExit();
+			ProfileApp.Xdotool("mousemove " + p.X + " " + p.Y + " click 1");
 			for (int i = 0; i < 10; i++)
 			{
 				Application.DoEvents();

@@ -138,12 +138,8 @@ namespace Grouper.Tests.Groovie
 					}
 					app.Commands.CreateVideoEditorCommand(pictures);
 					Form editor = Application.OpenForms.OfType<GVideoEditor>().Single();
-					int black = 0;
-					using (Bitmap b = TitleClipTests.OnScreen(editor.Controls.Find("previewControl", true)[0]))
-						for (int x = 0; x < b.Width; x++)
-							for (int y = b.Height - 60; y < b.Height; y++)
-								if (b.GetPixel(x, y).ToArgb() == Color.Black.ToArgb())
-									black++;
+					Control preview = editor.Controls.Find("previewControl", true)[0];
+					int black = TitleClipTests.Black(preview, new Rectangle(0, preview.Height - 60, preview.Width, 60), Rectangle.Empty);
 					editor.Close();
 					Assert.InRange(black, 0, 500);
 				}

@@ -84,6 +84,18 @@ namespace Grouper.Tests.Groovie
 			return b;
 		}
 
+		// the black pixels the screen shows of r (in c) but in besides, once c's paints are done
+		internal static int Black(Control c, Rectangle r, Rectangle besides)
+		{
+			int n = 0;
+			using (Bitmap b = OnScreen(c))
+				for (int x = r.Left; x < r.Right; x++)
+					for (int y = r.Top; y < r.Bottom; y++)
+						if (b.GetPixel(x, y).ToArgb() == Color.Black.ToArgb() && !besides.Contains(x, y))
+							n++;
+			return n;
+		}
+
 		static T Find<T>(Control c) where T : Control
 		{
 			foreach (Control child in c.Controls)

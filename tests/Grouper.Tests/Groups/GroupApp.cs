@@ -339,20 +339,8 @@ namespace Grouper.Tests.Groups
 				_app.Commands.ShowPrimaryWindowCommand(true);
 				GView view = _app.PrimaryWindow.View;
 				Control box = _app.PrimaryWindow.Controls.Find("uc", true)[0], toolbar = view.Controls.Find("toolbar", false)[0];
-				return Black(view, new Rectangle(0, toolbar.Top, view.Width, toolbar.Height), Rectangle.Empty) + " " + Black(box, box.ClientRectangle, box.Controls.Find("toolbar", false)[0].Bounds);
+				return Grouper.Tests.Groovie.TitleClipTests.Black(view, new Rectangle(0, toolbar.Top, view.Width, toolbar.Height), Rectangle.Empty) + " " + Grouper.Tests.Groovie.TitleClipTests.Black(box, box.ClientRectangle, box.Controls.Find("toolbar", false)[0].Bounds);
 			});
-		}
-
-		// the black pixels the screen shows of r (in c) but in besides, once c's paints are done
-		private static int Black(Control c, Rectangle r, Rectangle besides)
-		{
-			int n = 0;
-			using (Bitmap b = Grouper.Tests.Groovie.TitleClipTests.OnScreen(c))
-				for (int x = r.Left; x < r.Right; x++)
-					for (int y = r.Top; y < r.Bottom; y++)
-						if (b.GetPixel(x, y).ToArgb() == Color.Black.ToArgb() && !besides.Contains(x, y))
-							n++;
-			return n;
 		}
 
 		/// <summary>
