@@ -148,8 +148,15 @@ namespace Win32NameSpace
 			return fWasVisible;
 		}
 
-		[DllImport("user32.dll")]
-		public static extern bool IsWindowVisible(IntPtr hWnd);
+		/// <summary>
+		/// user32's IsWindowVisible for the program's own windows (see ShowWindow): whether the
+		/// window and its parents are visible.
+		/// </summary>
+		public static bool IsWindowVisible(IntPtr hWnd)
+		{
+			Control c = Control.FromHandle(hWnd);
+			return c != null && c.Visible;
+		}
 
 		/// <summary>
 		/// user32's IsIconic for the program's own windows (see ShowWindow): whether the form is

@@ -18,8 +18,10 @@ namespace Grouper.CustomControls
 		public GenericForm()
 		{
 			InitializeComponent();
-			// its header (captionPanel, closeButton) stands for the caption: no room is kept above it
+			// its header (captionPanel, closeButton) stands for the caption: no room is kept above it,
+			// and closeButton for the caption's close box
 			captionRoom = 0;
+			ncm.ShowClose = false;
 		}
 
 		private void InitializeComponent()
