@@ -110,9 +110,10 @@ namespace Grouper.Tests.Groovie
 
 		// Create a Groovie with two pictures (as the picture importer's Create a Groovie opens it,
 		// its picker answered Add): the preview's strip under the video, with its tracker and
-		// buttons, shows the control's colour, not black.
+		// buttons, shows the control's colour, not black. Play counts its time label up while it
+		// plays; Stop gives 00:00:00 back.
 		[Fact]
-		public void TheCreatorsPreviewShowsItsButtonsOnTheControlsColour()
+		public void TheCreatorsPreviewShowsItsButtonsOnTheControlsColourAndPlayCountsItsTime()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 			Directory.CreateDirectory(folder);
@@ -140,8 +141,21 @@ namespace Grouper.Tests.Groovie
 					Form editor = Application.OpenForms.OfType<GVideoEditor>().Single();
 					Control preview = editor.Controls.Find("previewControl", true)[0];
 					int black = TitleClipTests.Black(preview, new Rectangle(0, preview.Height - 60, preview.Width, 60), Rectangle.Empty);
+					Control time = preview.Controls.Find("timeLabel", true)[0];
+					((Button)preview.Controls.Find("playButton", true)[0]).PerformClick();
+					for (int t = 0; t < 1500; t += 50)
+					{
+						Application.DoEvents();
+						Thread.Sleep(50);
+					}
+					string playing = time.Text;
+					((Button)preview.Controls.Find("stopButton", true)[0]).PerformClick();
+					TitleClipTests.OnScreen(preview).Dispose();
+					string stopped = time.Text;
 					editor.Close();
 					Assert.InRange(black, 0, 500);
+					Assert.Matches("^00:00:0[1-9]$", playing);
+					Assert.Equal("00:00:00", stopped);
 				}
 				finally
 				{
