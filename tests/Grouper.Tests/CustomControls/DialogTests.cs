@@ -99,6 +99,11 @@ namespace Grouper.Tests.CustomControls
 					foreach (GDialog window in new GDialog[] { main, player })
 						Assert.Equal(NonClientManager.kCAPTION_HEIGHT, window.Controls[0].Top);
 
+					// moved aside, the open player asked for again (View > Grouper Music Player) stays there
+					player.Location = new Point(40, 50);
+					app.Commands.ShowMediaPlayer(Rectangle.Empty);
+					Assert.Equal(new Point(40, 50), player.Location);
+
 					ClickCaption(player, 15);
 					Assert.False(GMediaPlayer.Exists);
 
