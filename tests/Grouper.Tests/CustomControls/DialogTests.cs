@@ -70,7 +70,7 @@ namespace Grouper.Tests.CustomControls
 		}
 
 		// a caption box clicked with the mouse: close 15 pixels from the right, maximize 35
-		static void ClickCaption(GDialog window, int fromRight)
+		internal static void ClickCaption(GDialog window, int fromRight)
 		{
 			Point p = window.PointToScreen(new Point(window.ClientSize.Width - fromRight, NonClientManager.kCAPTION_HEIGHT / 2));
 			ProfileApp.Xdotool("mousemove " + p.X + " " + p.Y + " click 1");

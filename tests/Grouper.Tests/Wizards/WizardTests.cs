@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -9,6 +10,7 @@ using Grouper.CustomControls;
 using Grouper.Network;
 using Grouper.Network.UsersService;
 using Grouper.Tests.Accounts;
+using Grouper.Tests.CustomControls;
 using Grouper.WebServiceClientUtils;
 using Xunit;
 
@@ -95,6 +97,40 @@ namespace Grouper.Tests.Wizards
 				Assert.True(create.Group.Listed);
 				Assert.Equal(((GroupCategory) cats.SelectedItem).Id, create.Group.Category);
 			}
+		}
+
+		// File > New Group's wizard has one close box, its header's: a click where the caption's
+		// close box would be, left of the header's, leaves it open; the header's closes it.
+		[Fact]
+		public void NewGroupWizardHasOneCloseBoxTheHeaders()
+		{
+			SignIn("cy@example.org");
+			bool fOpenAfterCaption = false;
+			DialogResult afterHeader = DialogResult.None;
+			// on a thread of its own, whose message loop no earlier Application.ExitThread has ended
+			Thread thread = new Thread(delegate()
+			{
+				EventHandler idle = null;
+				idle = delegate
+				{
+					WizardWindow wiz = Application.OpenForms.OfType<WizardWindow>().FirstOrDefault(f => f.Visible);
+					if (wiz == null)
+						return;
+					Application.Idle -= idle;
+					DialogTests.ClickCaption(wiz, 23);
+					fOpenAfterCaption = wiz.Visible && wiz.DialogResult == DialogResult.None;
+					DialogTests.ClickCaption(wiz, 15);
+					afterHeader = wiz.DialogResult;
+					wiz.DialogResult = DialogResult.Cancel;
+				};
+				Application.Idle += idle;
+				_app.Commands.NewGroup1Command(false);
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(60000));
+			Assert.True(fOpenAfterCaption);
+			Assert.Equal(DialogResult.Cancel, afterHeader);
 		}
 
 		// Create New Member, Create with an empty e-mail, then a bad one: each time the e-mail
