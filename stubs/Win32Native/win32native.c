@@ -132,7 +132,6 @@ EXPORT BOOL BringWindowToTop(void *hwnd) { return FALSE; }
 EXPORT void *SetActiveWindow(void *hwnd) { return NULL; }
 EXPORT BOOL SetForegroundWindow(void *hwnd) { return FALSE; }
 EXPORT BOOL ShowWindow(void *hwnd, int nCmdShow) { return FALSE; }
-EXPORT BOOL IsIconic(void *hwnd) { return FALSE; }
 EXPORT void *GetAncestor(void *hwnd, UINT gaFlags) { return NULL; }
 EXPORT void *GetCapture(void) { return NULL; }
 EXPORT BOOL UpdateWindow(void *hwnd) { return FALSE; }

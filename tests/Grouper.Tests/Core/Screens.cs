@@ -104,7 +104,7 @@ namespace Grouper.Tests.Core
 		}
 
 		// Answers the first screen of type T that shows.
-		private static void Answer<T>(Action<T> answer) where T : Form
+		internal static void Answer<T>(Action<T> answer) where T : Form
 		{
 			EventHandler idle = null;
 			idle = delegate

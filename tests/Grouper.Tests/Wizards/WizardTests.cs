@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -110,20 +109,14 @@ namespace Grouper.Tests.Wizards
 			// on a thread of its own, whose message loop no earlier Application.ExitThread has ended
 			Thread thread = new Thread(delegate()
 			{
-				EventHandler idle = null;
-				idle = delegate
+				Core.Screens.Answer<WizardWindow>(wiz =>
 				{
-					WizardWindow wiz = Application.OpenForms.OfType<WizardWindow>().FirstOrDefault(f => f.Visible);
-					if (wiz == null)
-						return;
-					Application.Idle -= idle;
 					DialogTests.ClickCaption(wiz, 23);
 					fOpenAfterCaption = wiz.Visible && wiz.DialogResult == DialogResult.None;
 					DialogTests.ClickCaption(wiz, 15);
 					afterHeader = wiz.DialogResult;
 					wiz.DialogResult = DialogResult.Cancel;
-				};
-				Application.Idle += idle;
+				});
 				_app.Commands.NewGroup1Command(false);
 			});
 			thread.SetApartmentState(ApartmentState.STA);
