@@ -138,8 +138,12 @@ namespace Resources {
 		private static Bitmap GetInternalBitmap(string strName) {
 			// Create the image.
 			try {
+				// GDI+ reads the stream for the bitmap's lifetime, so the bitmap gets a copy in
+				// memory, and a download's cached file is not held open.
 				using(Stream stream = GetStream(strName)) {
-					return new Bitmap(stream);
+					MemoryStream memory = new MemoryStream();
+					stream.CopyTo(memory);
+					return new Bitmap(memory);
 				}
 			}
 			catch(Exception) {
