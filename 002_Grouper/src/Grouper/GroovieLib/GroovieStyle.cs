@@ -92,9 +92,9 @@ namespace Grouper.GroovieLib {
 		// Most convenient way to write out a style class is as XML
 		public void SaveToGxl(string path) {
 			XmlSerializer ser=new XmlSerializer(typeof(GroovieStyle));
-			// OpenWrite does not truncate, so if a shorter style is saved over a longer file, the
+			// Create truncates, so if a shorter style is saved over a longer file, no
 			// old XML is left trailing after it.
-			FileStream fs=File.OpenWrite(path);
+			FileStream fs=File.Create(path);
 			ser.Serialize(fs, this);
 			fs.Close();
 		}
