@@ -45,9 +45,11 @@ namespace Grouper.GroovieLib {
 		public static SlideShowPreviewTimeline CreateTranscoder(string filename,
 				Size maxSize, double fMaxDurationOrZero, string profileText, string watermarkFile,
 				out string strTempPath, bool limitCpuLoad) {
-			// CreateFromFile returns null on failure, and this method uses the result without
-			// checking it.
+			// CreateFromFile returns null on failure, so the result is checked before use.
 			GroovieMediaClip c=GroovieMediaClip.CreateFromFile(filename);
+			if(c==null) {
+				throw new Exception("Unable to share "+Path.GetFileName(filename)+", it could not be opened.");
+			}
 
 			// we scale down to <upsample_limit>=max size
 			Size upsample_limit=maxSize;
