@@ -727,10 +727,10 @@ namespace Grouper.GroovieLib
                     Guid majorMediaType = inProps.Type;
                     if(majorMediaType == MEDIATYPE.Video)
                     {
-                        // The DWORD setting is passed by reference through a one-byte local, with
+                        // The DWORD setting is passed by reference through a four-byte buffer, with
                         // a declared length of 4 bytes.
-                        byte val = 1;
-                        mWriterAdvanced2.SetInputSetting(i, "DeinterlaceMode", WMT_ATTR_DATATYPE.WMT_TYPE_DWORD, ref val, 4);
+                        byte[] val = BitConverter.GetBytes((uint)1);
+                        mWriterAdvanced2.SetInputSetting(i, "DeinterlaceMode", WMT_ATTR_DATATYPE.WMT_TYPE_DWORD, ref val[0], 4);
                     }
                     if(Marshal.IsComObject(inProps)) Marshal.ReleaseComObject(inProps);
                 }
@@ -1109,7 +1109,7 @@ namespace Grouper.GroovieLib
         }
 
         /// <summary>
-        /// Any assigned value hides the window, including true.
+        /// True shows the window and false hides it.
         /// </summary>
         public bool Visible
         {
@@ -1117,7 +1117,7 @@ namespace Grouper.GroovieLib
             {
                 if(mVideoWindow != null)
                 {
-                    mVideoWindow.put_Visible(OABool.False);
+                    mVideoWindow.put_Visible(value ? OABool.True : OABool.False);
                 }
             }
         }
