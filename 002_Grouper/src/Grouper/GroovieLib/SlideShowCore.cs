@@ -342,8 +342,8 @@ namespace Grouper.GroovieLib
       bool loopToFitDuration, bool fadeInAndFadeOut, double fadeInOutDur,
       double mixPercent)
     {
-      // Any failure while building the soundtrack is swallowed, so the timeline can be left
-      // holding only part of the soundtrack.
+      // Any failure while building the soundtrack is passed on to the caller; the timeline can be
+      // left holding only part of the soundtrack.
       try
       {
         if( null != mRootAudioGroup )
@@ -393,6 +393,7 @@ namespace Grouper.GroovieLib
         }
       } catch( Exception )
       {
+        throw;
       }
     }
 
