@@ -484,7 +484,11 @@ namespace BriraRex.Browsing
 							
 							try
 							{
-								Bitmap bmp = (Bitmap)Image.FromStream(stream);
+								Bitmap bmp;
+								using (Image imgSource = Image.FromStream(stream))
+								{
+									bmp = new Bitmap(imgSource);
+								}
 								SharingManager.AddThumbnail(new ItemID(idHost, fid), bmp);
 							}
 							finally

@@ -1368,8 +1368,10 @@ namespace Grouper.Sharing
 							        
 							        using (stmThumb)
 							        {
-								        Bitmap bmp = (Bitmap) Image.FromStream(stmThumb);
-								        AddThumbnail(id, bmp);
+								        // The stream is disposed after decoding, so the thumbnail is a copy that
+								        // does not depend on it.
+								        using (Image img = Image.FromStream(stmThumb))
+									        AddThumbnail(id, new Bitmap(img));
 							        }
 
 							        reader.ReadEndElement();
