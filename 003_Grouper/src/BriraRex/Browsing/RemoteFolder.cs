@@ -48,7 +48,10 @@ namespace BriraRex.Browsing
 			{
 				ArrayList rgFiles = new ArrayList();
 				foreach ( XmlElement eltChild in elt.ChildNodes )
-					rgFiles.Add(RemoteFile.CreateFrom(this, eltChild));
+				{
+					RemoteFile file = RemoteFile.CreateFrom(this, eltChild);
+					if ( file != null ) rgFiles.Add(file);
+				}
 				AddChildren(rgFiles);
 			}
 		}
@@ -238,6 +241,13 @@ namespace BriraRex.Browsing
 				else
 				{
 					file = RemoteFile.CreateFrom(this, xtr);
+					// An element of an unknown type is skipped with its whole subtree, keeping
+					// the reader aligned.
+					if ( file == null )
+					{
+						xtr.Skip();
+						continue;
+					}
 					AddChild(file, false, false);
 				}
 
@@ -280,11 +290,13 @@ namespace BriraRex.Browsing
 							MemoryStream stm = new MemoryStream(rgBytes);
 							try
 							{
-								// The stream is disposed right after decoding; GDI+ bitmaps
-								// generally expect their source stream to stay open for their
-								// lifetime.
-								Bitmap bmp = (Bitmap) Bitmap.FromStream(stm);
-								App.AppInstance.SharingManager.AddThumbnail(new ItemID(idHost, uidFolder), bmp);
+								// The stream is disposed right after decoding, so the decoded
+								// image is copied into a bitmap that does not depend on it.
+								using ( Image img = Bitmap.FromStream(stm) )
+								{
+									Bitmap bmp = new Bitmap(img);
+									App.AppInstance.SharingManager.AddThumbnail(new ItemID(idHost, uidFolder), bmp);
+								}
 							}
 							finally
 							{
