@@ -136,6 +136,11 @@ namespace BriraRex.ContactsImporter
 
 		private void _importer_ImportCompleteEvent( object sender, Hashtable mapContacts, bool fError, string strError )
 		{
+			if ( this.WizardWindow.InvokeRequired )
+			{
+				this.WizardWindow.Invoke( new MethodInvoker( delegate { this._importer_ImportCompleteEvent( sender, mapContacts, fError, strError ); } ) );
+				return;
+			}
 			ProgressControl pc = this.WizardWindow.PageControl as ProgressControl;
 			// The user has left the progress page, so the result is discarded.
 			if ( pc == null )
