@@ -563,8 +563,15 @@ namespace BriraRex.Controls
 			// The mask limits the state change to the Hidden bit. dwState stays 0 (shown) when
 			// m_visible is true.
 			data.dwStateMask |= NotifyState.Hidden;
+			data.uFlags |= NotifyFlags.State;
 
 			Shell_NotifyIcon(NotifyCommand.Add, ref data);
+
+			m_messageSink.ClickNotify		-= new NotifyIconTarget.NotifyIconHandler(OnClick);
+			m_messageSink.DoubleClickNotify	-= new NotifyIconTarget.NotifyIconHandler(OnDoubleClick);
+			m_messageSink.LeftClickNotify	-= new NotifyIconTarget.NotifyIconHandler(OnLeftClick);
+			m_messageSink.RightClickNotify	-= new NotifyIconTarget.NotifyIconHandler(OnRightClick);
+			m_messageSink.ClickBalloonNotify-= new NotifyIconTarget.NotifyIconHandler(OnClickBalloon);
 
 			m_messageSink.ClickNotify		+= new NotifyIconTarget.NotifyIconHandler(OnClick);
 			m_messageSink.DoubleClickNotify	+= new NotifyIconTarget.NotifyIconHandler(OnDoubleClick);
