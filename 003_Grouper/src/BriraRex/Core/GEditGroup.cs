@@ -682,7 +682,7 @@ namespace BriraRex.Core
             // case-sensitive, and the group being edited is skipped.
             foreach (Grouper.Network.Group g in App.AppInstance.CurrentUser.LedGroups)
             {
-                if (g != _group && groupName.Text == g.Name)
+                if (this.DialogResult == DialogResult.OK && g != _group && groupName.Text == g.Name)
                 {
                     Grouper.CustomControls.EWM.MessageBox("You have already created another group with this name. Please choose a different name.",
                         "Can not rename group", MessageBoxButtons.OK, MessageBoxIcon.Information);
