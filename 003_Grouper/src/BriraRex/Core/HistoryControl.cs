@@ -128,6 +128,9 @@ namespace BriraRex.Core
                 to = back;
             }
 
+            if ( current != null )
+                to.Insert(0, new BrowseHistoryFolder( current, sg ) );
+
             while ( true )
             {
                 BrowseHistoryFolder tmp = (BrowseHistoryFolder)from[0];
@@ -135,9 +138,6 @@ namespace BriraRex.Core
 
                 if ( tmp == bhi )
                 {
-                    if ( current != null )
-                        back.Insert(0, new BrowseHistoryFolder( current, sg ) );
-
                     FireChangeEvent();
                     return;
                 }
