@@ -117,7 +117,14 @@ namespace BriraRex.Core
             this.Flush();
             // Overwrites the previous backup, so only one older generation is kept; then the
             // active file is truncated to empty.
-            System.IO.File.Copy(this.Name, _strRotatePath, true);
+            using (FileStream src = new FileStream(this.Name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (FileStream dst = new FileStream(_strRotatePath, FileMode.Create, FileAccess.Write))
+            {
+                byte[] rgbBuffer = new byte[81920];
+                int cbRead;
+                while ((cbRead = src.Read(rgbBuffer, 0, rgbBuffer.Length)) > 0)
+                    dst.Write(rgbBuffer, 0, cbRead);
+            }
             this.SetLength(0);
         }
 
