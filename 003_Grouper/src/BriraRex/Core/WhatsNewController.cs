@@ -202,6 +202,7 @@ namespace BriraRex.Core
 			usNew.Uploads.UploadStartEvent += new UserUploads.UploadEventHandler(Uploads_UploadStartEvent);
 			usNew.Uploads.UploadCloseEvent += new UserUploads.UploadEventHandler(Uploads_UploadCloseEvent);
 
+			App.AppInstance.IMManager.OnGroupChatMessage -= new IMManager.GroupChatMessage(IMManager_OnGroupChatMessage);
 			App.AppInstance.IMManager.OnGroupChatMessage += new IMManager.GroupChatMessage(IMManager_OnGroupChatMessage);
 		}
 
