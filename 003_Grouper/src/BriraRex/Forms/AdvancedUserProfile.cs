@@ -1087,7 +1087,7 @@ namespace BriraRex.Forms
 			// country was applied.
 			if(info.LocationCode != null)
 			{
-				if(zipBox.Visible)
+				if(countryBox.SelectedIndex == -1 || (countryBox.Items[countryBox.SelectedIndex] as Country).Name == "United States")
 					zipBox.Text = info.LocationCode;
 				else
 					aeroBox.Text = info.LocationCode;
@@ -1105,9 +1105,9 @@ namespace BriraRex.Forms
 		{
 			// The table is indexed by month (1 = January) and holds the first day of that month
 			// that belongs to the next sign. Sign indices start at 1 = Capricorn and follow
-			// calendar order, so month m gives sign m before the cutoff and (m + 1) % 12 from the
+			// calendar order, so month m gives sign m before the cutoff and m % 12 + 1 from the
 			// cutoff on. For example, January 25 gives 25 >= 19, so sign 2 (Aquarius). December 25
-			// gives 13 % 12 = 1, wrapping back to Capricorn.
+			// gives 12 % 12 + 1 = 1, wrapping back to Capricorn.
 			int[] checkpointDays = new int[] {0, 19, 18, 20, 19, 20, 20, 22, 22, 22, 22, 21, 21};
 			if(monthBox.SelectedIndex != -1)
 			{
@@ -1115,7 +1115,7 @@ namespace BriraRex.Forms
 				// day chosen the index is -1, which is below every cutoff, so the month's first
 				// sign is used.
 				if(dayBox.SelectedIndex >= checkpointDays[monthBox.SelectedIndex])
-					astrologicalSign.SelectedIndex = (monthBox.SelectedIndex + 1) % 12;
+					astrologicalSign.SelectedIndex = monthBox.SelectedIndex % 12 + 1;
 				else
 					astrologicalSign.SelectedIndex = monthBox.SelectedIndex;
 			}
@@ -1217,8 +1217,8 @@ namespace BriraRex.Forms
 				aeroBox.Visible = false;
 				return;
 			}
-			// The zip box stays enabled here but hidden, and OnLoad relies on Visible to pick
-			// which box gets the location code.
+			// The zip box stays enabled here but hidden, and OK relies on Visible to pick which
+			// box's text is sent as the location code.
 			zipBox.Visible = false;
 			zipLabel.Visible = false;
 			aeroLabel.Visible = true;
