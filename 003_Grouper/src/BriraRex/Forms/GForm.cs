@@ -481,8 +481,8 @@ namespace BriraRex.Forms
 						if(n != null)
 						{
 							// handle nonclient hittests
-							short x = (short)((int)m.LParam & 0xFFFF);
-							short y = (short)((int)m.LParam >> 16);
+							short x = (short)(m.LParam.ToInt64() & 0xFFFF);
+							short y = (short)((m.LParam.ToInt64() >> 16) & 0xFFFF);
 							Point p = new Point(x, y);
 							// The NonClient rectangles are compared in client coordinates, so the
 							// point must be converted before any Contains test.
@@ -622,6 +622,9 @@ namespace BriraRex.Forms
 
 		[DllImport("user32.dll", EntryPoint = "SendMessageA")]
 		public static extern int SendMessage(IntPtr hwnd, int wMsg, IntPtr wParam, object lParam);
+
+		[DllImport("user32.dll", EntryPoint = "SendMessageA")]
+		private static extern IntPtr SendMessage(IntPtr hwnd, int wMsg, IntPtr wParam, IntPtr lParam);
 		#endregion
 
 		#region Logoff/Shutdown Handling
