@@ -509,12 +509,13 @@ namespace BriraRex.Forms
                     case LoginValidAccountResCode.EmailNotVerified:
                     {
                         // When the verification dialog has already chosen a result, this dialog
-                        // keeps that DialogResult and closes. Otherwise e.Cancel is cleared, so
-                        // the dialog closes with OK even though the login did not complete.
+                        // keeps that DialogResult and closes. Otherwise the dialog is shown again
+                        // and e.Cancel is set, so it stays open because the login did not complete.
                         if (ValidateUnvalidatedAccount())
                             return;
 
-                        e.Cancel = false;
+                        this.Visible = true;
+                        e.Cancel = true;
                         return;
                     }
 
@@ -629,7 +630,7 @@ namespace BriraRex.Forms
                 out na);
 
             // A false return covers both "not unvalidated" and "dialog dismissed". The caller then
-            // clears e.Cancel and lets the close go ahead.
+            // shows the dialog again and cancels the close.
             if (res != VerifyEmailResCode.Unvalidated)
                 return false;
 
@@ -788,9 +789,9 @@ namespace BriraRex.Forms
                             switch (dr)
                             {
                                 case DialogResult.OK:
-                                // After a transfer the login is retried once. Its result is not
-                                // checked before success handling runs with whatever _user and
-                                // counts it returned.
+                                // After a transfer the login is retried once. Success handling
+                                // runs only when that retry succeeds; otherwise the close is
+                                // cancelled.
                                 res = App.AppInstance.ConnManager.LoginAccount(
                                     Email, 
                                     this.PasswordHash,
@@ -799,7 +800,10 @@ namespace BriraRex.Forms
                                     out nMaxGroups,
                                     out nMaxMembers);
 
-                                    JalvetraLoginSucceeded(firstTime, uei, nMaxGroups, nMaxMembers);
+                                    if (res == LoginValidAccountResCode.Success)
+                                        JalvetraLoginSucceeded(firstTime, uei, nMaxGroups, nMaxMembers);
+                                    else
+                                        e.Cancel = true;
                                     break;
 
                                 // Returning here leaves e.Cancel as it is, so the dialog closes.
@@ -834,9 +838,12 @@ namespace BriraRex.Forms
             VerifyEmailResCode verifyRes = App.AppInstance.ConnManager.VerifyEmailAddress(this.Email, false, out emailAddressExists);
 
             // Account creation continues only if the email is reported as Unvalidated. Any other
-            // verification result returns silently and leaves e.Cancel unchanged.
+            // verification result cancels the close and returns.
             if (verifyRes != VerifyEmailResCode.Unvalidated)
+            {
+                e.Cancel = true;
                 return;
+            }
 
             using (GNewAccountEmailVerification gfcad = new GNewAccountEmailVerification(Email, Password))
             {
