@@ -231,6 +231,8 @@ namespace BriraRex.Forms
 		private static void ThreadProc()
 		{
 			_splash = new GSplash();
+			// Creates the window handle on this thread before Start returns.
+			IntPtr handle = _splash.Handle;
 
 			_evtStart.Set();
 			try
