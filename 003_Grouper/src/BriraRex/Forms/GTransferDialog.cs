@@ -184,6 +184,11 @@ namespace BriraRex.Forms
                         App.AppInstance.ConnManager.ConnectionManager.CompleteTransferHost();
                     }
                 }
+                catch (Exception)
+                {
+                    failed = true;
+                    break;
+                }
                 finally
                 {
                     this.Cursor = origCursor;
