@@ -381,6 +381,11 @@ namespace BriraRex.Forms {
           components.Dispose();
         }
 
+        if (_imManager != null && _imManager.App != null) {
+          _imManager.App.UserProfileChanged -= new App.UserProfileChangedHandler(_app_UserProfileChanged);
+          _imManager.App.GroupProfileChanged -= new App.GroupProfileChangedHandler(_app_GroupProfileChanged);
+        }
+
         if (chatIcon != null) {
           chatIcon.Dispose();
           chatIcon = null;
