@@ -191,6 +191,7 @@ namespace BriraRex.Forms
 			}
 
 			editPicture = new Picture.Picture();
+			pictureIndex = index;
 
 			editPicture.Filename = pictures[index] as string;
 			pictureControl.Picture = editPicture;
