@@ -208,7 +208,7 @@ namespace BriraRex.Forms
 
 		/// <summary>
 		/// When the new request is online/offline and the queue already holds one, the queue is
-		/// rebuilt keeping only online/offline entries and the new request is rejected (returns
+		/// rebuilt without the online/offline entries and the new request is rejected (returns
 		/// true). With no such entry queued, nothing changes and the request goes through.
 		/// </summary>
 		protected bool FilterOnlineOffline(Grouper.Sharing.PopupFlags category)
@@ -230,7 +230,7 @@ namespace BriraRex.Forms
 					System.Collections.ArrayList na = new System.Collections.ArrayList();
 					foreach(PopupRequest pr in popupQueue)
 					{
-						if ((pr.Category & Grouper.Sharing.PopupFlags.CategoryOnlineOffline) == 0)
+						if ((pr.Category & Grouper.Sharing.PopupFlags.CategoryOnlineOffline) != 0)
 						{
 							continue;
 						}
@@ -752,11 +752,9 @@ namespace BriraRex.Forms
 			if (mainWindowVisible && (us.PopupSettings & Grouper.Sharing.PopupFlags.PopupWhenMainWindowShowing) == 0)
 				return true;
 
-			// Subtraction strips the session bits from both masks; it equals a mask-out only when
-			// every SessionFlags bit is set, which the earlier checks guarantee for Category but
-			// not for PopupSettings.
-			UInt32 flags = (UInt32) us.PopupSettings - (UInt32)PopupFlags.SessionFlags;
-			UInt32 reqFlags = (UInt32) pr.Category - (UInt32)PopupFlags.SessionFlags;
+			// Strip the session bits from both masks.
+			UInt32 flags = (UInt32) us.PopupSettings & ~(UInt32)PopupFlags.SessionFlags;
+			UInt32 reqFlags = (UInt32) pr.Category & ~(UInt32)PopupFlags.SessionFlags;
 
 			// Suppressed when the user enabled none of the request's remaining category bits.
 			if ((flags & reqFlags) == 0)
@@ -1135,7 +1133,7 @@ namespace BriraRex.Forms
 				this.BeginInvoke(new System.EventHandler(textUpdateTimer_Tick));
 				return;
 			}
-			this.Text = prequest.LatestText;
+			this.testLabel.Text = prequest.LatestText;
 		}
 		#endregion
 
