@@ -132,8 +132,12 @@ namespace BriraRex.Forms
 			aso.minFileDate = datePicker.Value;
 
 			aso.imageSizeFile = imageSizeCheckbox.Checked;
-			// This is null when nothing is selected in the combo.
-			aso.imageSize = imageSizeCombo.SelectedItem as VideoResolution;
+			// The stored size is kept when nothing is selected in the combo.
+			VideoResolution selectedSize = imageSizeCombo.SelectedItem as VideoResolution;
+			if(selectedSize != null)
+			{
+				aso.imageSize = selectedSize;
+			}
 
 			aso.fileSize = fileSizeCheckbox.Checked;
 			// The value is in kilobytes, as the label shows. For example, 2,048 in the box stores
