@@ -969,7 +969,16 @@ namespace BriraRex.Forms
 		{
 			// The search completes on the worker thread, so the UI update is posted with
 			// BeginInvoke. Posting does not block the worker.
-			if(InvokeRequired) BeginInvoke(new OnSearchCompleteDelegate(SearchCompleteInternal), null);
+			if(IsDisposed || !IsHandleCreated) return;
+			if(InvokeRequired)
+			{
+				try
+				{
+					BeginInvoke(new OnSearchCompleteDelegate(SearchCompleteInternal), null);
+				}
+				catch(ObjectDisposedException){}
+				catch(InvalidOperationException){}
+			}
 			else SearchCompleteInternal();
 		}
 
