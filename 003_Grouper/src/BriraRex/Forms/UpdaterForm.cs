@@ -505,12 +505,12 @@ namespace BriraRex.Forms
 				bool f = false;
 				try
 				{
-					f = EnumProcesses(rgIDs, rgIDs.Length * IntPtr.Size, out iRootId);
+					f = EnumProcesses(rgIDs, rgIDs.Length * sizeof(int), out iRootId);
 				}
 				catch{}
 				if (f)
 				{
-					int cProcesses = iRootId / IntPtr.Size;
+					int cProcesses = iRootId / sizeof(int);
 					for (int i=0; i < cProcesses; i++)
 					{
 						int processID = rgIDs[i];
@@ -725,7 +725,8 @@ namespace BriraRex.Forms
 			try
 			{
 				t.Resume();
-				t.Join();
+				while (!t.Join(50))
+					Application.DoEvents();
 			}
 			catch (Exception)
 			{
