@@ -16,6 +16,10 @@ namespace BriraRex.Forms {
 
 		// instances: A collection of currently open balloons.
         private static System.Collections.ArrayList instances = new ArrayList();
+
+		// hookedControl, hookedForm: The control and form whose events this balloon listens to.
+		private Control hookedControl;
+		private Form hookedForm;
         public enum BalloonResult {
             Clear,
             Reset,
@@ -109,9 +113,9 @@ namespace BriraRex.Forms {
                 c.TextChanged += new EventHandler( v.ControlTextChanged );
             }
             
-			// These handlers are never detached, so the control and form keep references to the
-			// closed balloon; Close on a disposed balloon may then run again.
+			// These handlers are detached again when the balloon closes.
 			c.Leave += new EventHandler( v.ControlLeave );
+			v.hookedControl = c;
 
             // hooks for catching when the associated form closes or moves
             if( c.FindForm() != null ) {
@@ -120,6 +124,7 @@ namespace BriraRex.Forms {
                 f.LocationChanged += new EventHandler( v.f_LocationChanged );
                 f.SizeChanged += new EventHandler( v.f_SizeChanged );
                 f.Deactivate += new EventHandler( v.f_Deactivate );
+                v.hookedForm = f;
             }
         }
 
@@ -333,9 +338,30 @@ namespace BriraRex.Forms {
             // at once cannot throw out of the event.
             try {
                 instances.Remove( this );
+                DetachHooks();
                 this.Dispose();
             }
             catch( Exception ) {
+            }
+        }
+
+        private void DetachHooks() {
+            if( hookedControl != null ) {
+                if( hookedControl is GCombo ) {
+                    ( hookedControl as GCombo ).TextBox.TextChanged -= new EventHandler( this.ControlTextChanged );
+                }
+                else {
+                    hookedControl.TextChanged -= new EventHandler( this.ControlTextChanged );
+                }
+                hookedControl.Leave -= new EventHandler( this.ControlLeave );
+                hookedControl = null;
+            }
+            if( hookedForm != null ) {
+                hookedForm.Closed -= new EventHandler( this.f_Closed );
+                hookedForm.LocationChanged -= new EventHandler( this.f_LocationChanged );
+                hookedForm.SizeChanged -= new EventHandler( this.f_SizeChanged );
+                hookedForm.Deactivate -= new EventHandler( this.f_Deactivate );
+                hookedForm = null;
             }
         }
 
