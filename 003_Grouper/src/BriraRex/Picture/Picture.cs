@@ -41,6 +41,7 @@ namespace BriraRex.Picture
             get { return filename; }
             set {
                 filename = value;
+                if (proxy != null) { proxy.Dispose(); proxy = null; }
                 // The name is stored whatever the result. If loading throws, bitmap keeps its old
                 // value; a result that is not a Bitmap sets it to null.
                 Load(filename);
@@ -54,7 +55,9 @@ namespace BriraRex.Picture
         {
             try
             {
+                Bitmap old = bitmap;
                 bitmap = ImageUtility.CreateImage(f, PixelFormat.Format32bppArgb) as Bitmap;
+                if (old != null && old != bitmap) { old.Dispose(); }
                 return bitmap != null;
             }
             catch
