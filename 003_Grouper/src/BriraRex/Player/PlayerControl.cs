@@ -1003,6 +1003,7 @@ namespace BriraRex.Player
 		{
 			ArrayList selected = ((ArrayList)_playlist.SelectedItems.Clone());
 			int newIdxTrack = NULL_TRACK;
+			GItem currItem = ( _idxCurrTrack != NULL_TRACK && _idxCurrTrack < _playlist.Items.Count ) ? _playlist.Items[ _idxCurrTrack ] : null ;
 			if( selected.Count == 0 )
 			{
 				return;
@@ -1048,7 +1049,11 @@ namespace BriraRex.Player
 					}
 				}
 
-				if( newIdxTrack != NULL_TRACK )
+				if( currItem != null )
+				{
+					newIdxTrack = _playlist.Items.IndexOf( currItem ) ;
+				}
+				if( newIdxTrack != NULL_TRACK && newIdxTrack != _idxCurrTrack )
 				{
 					SetCurrentTrack( newIdxTrack ) ;
 				}
@@ -1451,8 +1456,11 @@ namespace BriraRex.Player
 				{
 					MessageBox.Show(this, "Sorry this playlist has been corrupted and won't work anymore.", "Corrupted Playlist", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
-				// A file that does not parse as XML is deleted, whether or not a warning is shown.
-				File.Delete( strFileName ) ;
+				// A file that does not parse as XML is deleted only when loaded without a warning.
+				if( !showWarning )
+				{
+					File.Delete( strFileName ) ;
+				}
 				return ;
 			}
 			XmlElement xmlPlaylist = doc.DocumentElement ;
@@ -1474,8 +1482,11 @@ namespace BriraRex.Player
 				{
 					MessageBox.Show(this, "Sorry this playlist is in an old format and won't work anymore.", "Old Playlist", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
-				// A file whose entries cannot be read is also deleted and nothing is loaded.
-				File.Delete( strFileName ) ;
+				// A file whose entries cannot be read is deleted only when loaded without a warning, and nothing is loaded.
+				if( !showWarning )
+				{
+					File.Delete( strFileName ) ;
+				}
 				items.Clear() ;
 			}
 			// An empty or unreadable playlist leaves the current list untouched.
