@@ -116,8 +116,11 @@ namespace BriraRex.Player
 			
 			// find this item
 			Shell32.FolderItem sfi = sfParent.ParseName(_strName);
-			// If the shell cannot find the file, every field except the name and local path stays
-			// at its default, and the string fields stay null.
+			// If the shell cannot find the file, every field except the name, local path, title,
+			// artist and album stays at its default.
+			_strTitle = "";
+			_strArtist = "";
+			_strAlbum = "";
 			if(sfi != null)
 			{
 				// An empty URL makes Url fall back to the local path or return null, never to the
