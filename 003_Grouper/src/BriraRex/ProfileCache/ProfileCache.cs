@@ -46,8 +46,8 @@ namespace BriraRex.ProfileCache
 
 		private ProfileCache()
 		{
-			imageHash = new Hashtable();
-			requestHash = new Hashtable();
+			imageHash = Hashtable.Synchronized(new Hashtable());
+			requestHash = Hashtable.Synchronized(new Hashtable());
 
 			timer = new System.Timers.Timer();
 			timer.Interval = 500;
@@ -190,12 +190,11 @@ namespace BriraRex.ProfileCache
 			{
 				try
 				{
-					// requestHash entries are never removed here, so each load leaves its request
-					// in the table.
+					// Each request is taken out of requestHash once its reply arrives.
 					ProfileRequest pr = requestHash[m_image.MessageHandle] as ProfileRequest;
+					requestHash.Remove(m_image.MessageHandle);
 					Object groupOrUser = pr.group != null ? (Object)pr.group : (Object)pr.user;
-					imageHash.Remove(groupOrUser);
-					imageHash.Add(groupOrUser, m_image.Image);
+					imageHash[groupOrUser] = m_image.Image;
 					pr.image = m_image.Image as Image;
 				
 					try
