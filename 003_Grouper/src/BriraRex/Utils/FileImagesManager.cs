@@ -156,11 +156,17 @@ namespace BriraRex.Utils
                 // lookup is retried next time.
                 if ((iconNormal != null) && (iconOpen != null))
                 {
-                    ii.ImageIndex = ImageListAdd(imageList, iconNormal);
-                    ii.OpenImageIndex = ImageListAdd(imageList, iconOpen);
+                    lock (imageList)
+                    {
+                        if (tblImages.ContainsKey(strPath))
+                            return (ImagesIndexInfo)tblImages[strPath];
 
-                    tblImages[strPath] = ii;
-                    return ii;
+                        ii.ImageIndex = ImageListAdd(imageList, iconNormal);
+                        ii.OpenImageIndex = ImageListAdd(imageList, iconOpen);
+
+                        tblImages[strPath] = ii;
+                        return ii;
+                    }
                 }
 
                 return null;
@@ -171,13 +177,20 @@ namespace BriraRex.Utils
                 return (ImagesIndexInfo)tblImages[extension];
 
             ii = new ImagesIndexInfo();
+            Icon iconType = this.GetIconForType(extension, fSmallIcon, false);
 
-            // The closed and open indexes are the same for files.
-            ii.OpenImageIndex = ii.ImageIndex = ImageListAdd(imageList, this.GetIconForType(extension, fSmallIcon, false));
-            ii.OfflineImageIndex = ImageListAdd(imageList, CreateOfflineIcon(imageList.Images[ii.ImageIndex]));
+            lock (imageList)
+            {
+                if (tblImages.ContainsKey(extension))
+                    return (ImagesIndexInfo)tblImages[extension];
 
-            tblImages[extension] = ii;
-            return ii;
+                // The closed and open indexes are the same for files.
+                ii.OpenImageIndex = ii.ImageIndex = ImageListAdd(imageList, iconType);
+                ii.OfflineImageIndex = ImageListAdd(imageList, CreateOfflineIcon(imageList.Images[ii.ImageIndex]));
+
+                tblImages[extension] = ii;
+                return ii;
+            }
         }
 
         private Image CreateOfflineIcon(Image image)
