@@ -71,7 +71,11 @@ namespace BriraRex.VP
 			duration = 0;
 
 			if(_values == null || _times == null)
+			{
+				path = null;
+				Invalidate();
 				return;
+			}
 
 			values = _values.Clone() as float[];
 			times = _times.Clone() as float[];
