@@ -106,7 +106,7 @@ namespace BriraRex.VP
 				g.Clear(Color.Black);
 			}
 
-			BitmapData maskData = mask.LockBits(new Rectangle(0, 0, mask.Width, mask.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+			BitmapData maskData = mask.LockBits(new Rectangle(0, 0, mask.Width, mask.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
 			BitmapData imageData = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
 
 			int crMinT = (int)crMin.Value;
@@ -406,6 +406,7 @@ namespace BriraRex.VP
 					sourcePath.Text = gfb.SelectedPath;
 					GetFiles();	
 					UpdateImage();
+					CreateMask();
 				}		 
 			}
 		}
@@ -430,7 +431,7 @@ namespace BriraRex.VP
 
 		protected void GetFiles()
 		{
-			files = Directory.GetFiles(sourcePath.Text, "*.jpg");
+			files = Directory.Exists(sourcePath.Text) ? Directory.GetFiles(sourcePath.Text, "*.jpg") : null;
 		}
 
 		private void previousImage_Click(object sender, System.EventArgs e)
