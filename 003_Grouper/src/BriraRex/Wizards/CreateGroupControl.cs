@@ -92,8 +92,7 @@ namespace BriraRex.Wizards
 		}
 
         /// <summary>
-        /// Enter in the name box acts like a quick submit: it sets the dialog result to OK directly
-        /// and does not go through CreateGroup.
+        /// Enter in the name box acts like a quick submit: it does what a click on Create does.
         /// </summary>
         private void KeyUpHandler(object sender, KeyEventArgs e)
         {
@@ -107,7 +106,7 @@ namespace BriraRex.Wizards
                         return;
                 }
 
-                this.WizardWindow.DialogResult = DialogResult.OK;
+                this.WizardWindow.OnB2Clicked(this, EventArgs.Empty);
             }
         }
 
