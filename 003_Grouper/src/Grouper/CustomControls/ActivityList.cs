@@ -454,7 +454,7 @@ namespace Grouper.CustomControls
 					ActivityItem aiOld = ((ActivityItem)aic[0]);
 					try
 					{
-						App.AppInstance.PrimaryWindow.View.ActivityHistoryPanel.RemoveTag(ai);
+						App.AppInstance.PrimaryWindow.View.ActivityHistoryPanel.RemoveTag(aiOld);
 						if (aiOld == mouseInItem)
 						{
 							mouseInItem = null;
