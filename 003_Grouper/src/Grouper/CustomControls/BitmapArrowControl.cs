@@ -119,7 +119,7 @@ namespace Grouper.CustomControls
 					case ArrowStyles.East:
 					default:
 					{
-						f = new Rectangle(0, 0, 0, 0);
+						f = new Rectangle(0, 0, backgroundPicture.Width, backgroundPicture.Height);
 						break;
 					}
 				}
