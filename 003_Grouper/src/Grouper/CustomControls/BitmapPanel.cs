@@ -320,7 +320,7 @@ namespace Grouper.CustomControls
 
 						// move to account for pad
 						Matrix m = new Matrix();
-						m.Translate(pad/2 , pad/2);
+						m.Translate(pad/2 - r.X, pad/2 - r.Y);
 						gp.Transform(m);
 
 						// standard link colors
