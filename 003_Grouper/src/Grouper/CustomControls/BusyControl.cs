@@ -50,7 +50,7 @@ namespace Grouper.CustomControls
 			InitializeComponent();
 
 			// set up a timer for our scroll effect
-			timer = new System.Threading.Timer (new TimerCallback(this.OnTimerTick), this, 0, 20);
+			timer = new System.Threading.Timer (new TimerCallback(this.OnTimerTick), this, Timeout.Infinite, 20);
 
             try {
                 pen = new Pen(Color.FromArgb(0xff, 0x5d, 0x79, 0xe1), kPEN_WIDTH);
@@ -124,6 +124,10 @@ namespace Grouper.CustomControls
 		protected override void Dispose(bool disposing)
 		{
             if (disposing) {
+                if (timer != null) {
+                    timer.Dispose();
+                }
+
                 if (pen != null) {
                     pen.Dispose();
                     pen = null;
