@@ -322,13 +322,10 @@ namespace Grouper.CustomControls
 						if (browseItem == null)
 							return;
 
+						// The refusal cursor is the only feedback here. A modal warning would
+						// interrupt the drag loop.
 						if (_group != browseItem.Group)
 						{
-							EWM.ShowWarning(
-									"Some of the files are not shared in the group, "
-									+ _group
-									+ ". You can only send links to files in that group.",
-									"Can not send link");
 							return;
 						}
 					}
@@ -343,13 +340,6 @@ namespace Grouper.CustomControls
 
 						if(_otherUser.IsMemberOf(file.Group) == false)
 						{
-							EWM.ShowWarning(
-									"The user, "
-									+ _otherUser.Nickname
-									+ " is not member of the group, "
-									+ file.Group
-									+ ". You can only files links to group members.",
-									"Can not send link");
 							return;
 						}
 					}
@@ -452,7 +442,7 @@ namespace Grouper.CustomControls
 
 				if(item == null)
 				{
-					AppendTextAsRtf(string.Format("{0} is no longer available\n", item.Name), Font, RtfColor.Red);
+					AppendTextAsRtf("An item is no longer available\n", Font, RtfColor.Red);
 				}
 				else
 				{
