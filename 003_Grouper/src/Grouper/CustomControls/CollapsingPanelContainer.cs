@@ -98,10 +98,10 @@ namespace Grouper.CustomControls
 				foreach (CollapsingPanel cp in collapsingPanels)
 				{
 					Rectangle rect = cp.ClientRectangle;
-					// The point is converted into panel-local coordinates. Only the first panel
+					// The point is converted into panel-local coordinates. Only the first visible panel
 					// that contains it gets the event, so for overlapping panels the order in the
 					// collection decides which one wins.
-					if (rect.Contains(new Point(e.X - cp.Location.X, e.Y - cp.Location.Y)))
+					if (cp.Visible && rect.Contains(new Point(e.X - cp.Location.X, e.Y - cp.Location.Y)))
 					{
 						MouseEventArgs mouseEventArgs = new MouseEventArgs(e.Button, e.Clicks, e.X - cp.Location.X, e.Y - cp.Location.Y, e.Delta);
 						cp.FireMouseUp(mouseEventArgs);
@@ -119,7 +119,7 @@ namespace Grouper.CustomControls
 				foreach (CollapsingPanel cp in collapsingPanels)
 				{
 					Rectangle rect = cp.ClientRectangle;
-					if (rect.Contains(new Point(e.X - cp.Location.X, e.Y - cp.Location.Y)))
+					if (cp.Visible && rect.Contains(new Point(e.X - cp.Location.X, e.Y - cp.Location.Y)))
 					{
 						MouseEventArgs mouseEventArgs = new MouseEventArgs(e.Button, e.Clicks, e.X - cp.Location.X, e.Y - cp.Location.Y, e.Delta);
 						cp.FireMouseDown(mouseEventArgs);
@@ -136,8 +136,7 @@ namespace Grouper.CustomControls
 			bool pointInControl = false;
 			foreach (CollapsingPanel cp in collapsingPanels)
 			{
-				// Hidden panels are skipped here, while the mouse-down and mouse-up handlers do
-				// not check visibility.
+				// Hidden panels are skipped here, as in the mouse-down and mouse-up handlers.
 				if (cp.Visible)
 				{
 					Rectangle rect = cp.ClientRectangle;
