@@ -55,9 +55,9 @@ namespace Grouper.CustomControls {
                 // modified.
                 sformat = (StringFormat)StringFormat.GenericTypographic.Clone();
                 sformat.LineAlignment = StringAlignment.Center;
-                // Trailing spaces are not measured, so a fragment ending in a space adds no gap
+                // Trailing spaces are measured, so a fragment ending in a space keeps its gap
                 // before the next one.
-                sformat.FormatFlags &= ~StringFormatFlags.MeasureTrailingSpaces;
+                sformat.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
             }
 
             FTextFragment frag = new FTextFragment(t, f, c);
