@@ -197,7 +197,11 @@ namespace Grouper.CustomControls
 			// until Run clears it.
 			base.OnClosing (e);
 			if (e.Cancel) return;
-			if (this.closing) return;
+			if (this.closing)
+			{
+				e.Cancel = true;
+				return;
+			}
 
 			e.Cancel = true;
 			this.closing = true;
