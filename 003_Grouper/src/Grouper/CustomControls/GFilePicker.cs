@@ -63,6 +63,7 @@ namespace Grouper.CustomControls {
         protected bool showLocal;
         protected bool multiSelect;
         protected string localPath;
+        private string localPathKey;
         protected ArrayList initialSelections;
         protected string filter;
         protected GHistory history;
@@ -172,6 +173,10 @@ namespace Grouper.CustomControls {
             }
             set {
                 string path = value;
+                localPathKey = value;
+                if (persistentLocal == null) {
+                    persistentLocal = new Hashtable();
+                }
                 // If a folder was remembered for this starting path, it is used in place of the
                 // given one. The key is the value passed in here, not the folder finally browsed.
                 if (path != null && persistentLocal[path] != null) {
@@ -202,6 +207,7 @@ namespace Grouper.CustomControls {
         /// </summary>
         public void SetLocalPath(string s, bool rootAlternative) {
             string path = s;
+            localPathKey = s;
             bool dirExists = false;
             try {
                 dirExists = Directory.Exists(path);
@@ -261,8 +267,7 @@ namespace Grouper.CustomControls {
                 if (showLocal) {
                     if (useCheckboxes) {
                         if (localBrowser.CheckedPaths.Count > 0) {
-                            GShellItem gsi = ((localBrowser.CheckedPaths[0] as GItem).Tag as GShellItem);
-                            return gsi.Path;
+                            return (string)localBrowser.CheckedPaths[0];
                         }
                     } else {
                         if (localBrowser.SelectedPaths.Count > 0) {
@@ -1303,16 +1308,19 @@ namespace Grouper.CustomControls {
                 // Only an accepted close that no earlier check cancelled updates the remembered
                 // folder. A cancelled overwrite or a folder redirect leaves the old value in
                 // place.
-                if (!e.Cancel && localPath != null) {
+                if (!e.Cancel && localPathKey != null) {
+                    if (persistentLocal == null) {
+                        persistentLocal = new Hashtable();
+                    }
                     // The earlier entry is removed before it is set again, so only one remembered
                     // folder exists per starting path.
-                    if (persistentLocal[localPath] != null) {
-                        persistentLocal.Remove(localPath);
+                    if (persistentLocal[localPathKey] != null) {
+                        persistentLocal.Remove(localPathKey);
                     }
                     // Overwrites the remembered folder for this key with the one actually used:
                     // the browsed folder when opening, the parent folder of the chosen name when
                     // saving. The LocalPath setter reads this back on the next dialog.
-                    persistentLocal[localPath] = OpenDialog ? localBrowser.CurrentPath : Path.GetDirectoryName(GetSaveFileName());
+                    persistentLocal[localPathKey] = OpenDialog ? localBrowser.CurrentPath : Path.GetDirectoryName(GetSaveFileName());
                 }
             }
         }
