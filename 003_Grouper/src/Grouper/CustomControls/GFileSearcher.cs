@@ -81,9 +81,12 @@ namespace Grouper.CustomControls
 				{
 					String s = toProcess[toProcess.Count-1] as String;
 					toProcess.RemoveAt(toProcess.Count-1);
-					Shell32.Folder folder = UIUtility.Singleton.NameSpace(s);
+					Shell32.Folder folder = null;
 				
 					ArrayList found = null;
+					try
+					{
+					folder = UIUtility.Singleton.NameSpace(s);
 					if (folder!=null && !filter.ShouldFilter(folder))
 					{
 						if (ga!=null) ga(folder.Title, ((Folder2)folder).Self.Path);
@@ -114,6 +117,11 @@ namespace Grouper.CustomControls
 							else if (check.IsFolder)
 								toProcess.Add(xt.Path);
 						}
+					}
+					}
+					catch (Exception)
+					{
+						// A folder the shell cannot list is skipped and the walk goes on.
 					}
 					if (found!=null)
 						OnMatch(folder.Title, found);
