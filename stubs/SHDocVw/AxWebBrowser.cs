@@ -59,6 +59,11 @@ namespace AxSHDocVw
 			get { return _document; }
 		}
 
+		public string LocationURL
+		{
+			get { return _iCurrent < 0 ? "" : _rgHistory[_iCurrent]; }
+		}
+
 		public tagREADYSTATE ReadyState
 		{
 			get { return _readyState; }

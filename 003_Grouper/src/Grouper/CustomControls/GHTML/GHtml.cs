@@ -203,12 +203,22 @@ namespace Grouper.CustomControls.GHTML
             }
             catch
             {
+                _strPendingForced = null;
             }
         }
 
+        string _strPendingHtml = null;
+
         public void SetHtml(string strHtml)
         {
-            StartNavigation("about:blank");
+            if (axb.LocationURL != "about:blank")
+            {
+                // The blank page loads asynchronously; the HTML is written
+                // once it has finished loading (see OnDocumentComplete).
+                _strPendingHtml = strHtml;
+                StartNavigation("about:blank");
+                return;
+            }
 
             object oHtmlDoc = axb.Document;
             if (oHtmlDoc == null)
@@ -429,8 +439,17 @@ namespace Grouper.CustomControls.GHTML
         {
             if (App.AppInstance == null)
                 return null;
-            else
-                return App.AppInstance.Commands;
+
+            // The site's pages, the program's own home pages (served on its port) and the pages
+            // it writes itself reach the commands.
+            string location = axb.LocationURL;
+            if (location == null
+                || (location != "about:blank"
+                    && !location.ToLower().StartsWith(App.AppInstance.PublicSiteURL.ToLower())
+                    && !location.ToLower().StartsWith("http://localhost:" + App.AppInstance.ConnManager.BoundPort + "/home/")))
+                return null;
+
+            return App.AppInstance.Commands;
         }
 
         public uint TranslateUrl(uint dwTranslate, string URLIn, ref string URLOut)
@@ -447,9 +466,9 @@ namespace Grouper.CustomControls.GHTML
 
         public uint ShowMessage(IntPtr hwnd, String msgText, String msgCaption, uint dwType, String lpstrHelpFile, uint dwHelpContext, out int lpResult)
         {
-            lpResult = 0;
-            
-            EWM.MessageBox(msgText, "Grouper Internet Explorer", 0, MessageBoxIcon.None);
+            // The buttons are the low bits of the MB_ type and the answer is the button's ID;
+            // MessageBoxButtons and DialogResult have the same values.
+            lpResult = (int) EWM.MessageBox(msgText, "Grouper Internet Explorer", (MessageBoxButtons) (dwType & 0xF), MessageBoxIcon.None);
             return (uint)DOCHOSTUIRESULT.S_OK;
         }
 
@@ -487,13 +506,13 @@ namespace Grouper.CustomControls.GHTML
                     // add optimized view param
                     if (urlStr.IndexOf("webhost.example") != -1)
                     {
-                        if (urlStr.EndsWith("/"))
-                            urlStr += "?c=1";
+                        string origUrl = (string) e.uRL;
 
                         if (urlStr.IndexOf("c=1") == -1)
-                            urlStr += "&c=1";
+                            origUrl += (origUrl.IndexOf('?') == -1) ? "?c=1" : "&c=1";
 
-                        e.uRL = urlStr;
+                        e.uRL = origUrl;
+                        urlStr = origUrl.ToLower();
                     }
                     
                     string targetFrameName = "";
@@ -634,6 +653,13 @@ namespace Grouper.CustomControls.GHTML
 
                         if (OnAfterBrowse != null)
                             OnAfterBrowse(((string) e.uRL).ToString());
+
+                        if (_strPendingHtml != null && axb.LocationURL == "about:blank")
+                        {
+                            string html = _strPendingHtml;
+                            _strPendingHtml = null;
+                            SetHtml(html);
+                        }
 
                         if (_strPendingForced != null)
                         {
@@ -797,7 +823,7 @@ namespace Grouper.CustomControls.GHTML
             try
             {
                 Mshtm.IHTMLDocument2 document = (Mshtm.IHTMLDocument2)axb.Document;
-                string url = RemoveClientUrlParams(document.GetURL().ToLower());
+                string url = RemoveClientUrlParams(document.GetURL());
 
                 Clipboard.SetDataObject(url);
             }
@@ -811,7 +837,7 @@ namespace Grouper.CustomControls.GHTML
             try
             {
                 Mshtm.IHTMLDocument2 document = (Mshtm.IHTMLDocument2)axb.Document;
-                string url = RemoveClientUrlParams(document.GetURL().ToLower());
+                string url = RemoveClientUrlParams(document.GetURL());
                 if (url != null && url.Length > 0)
                 {
                     App.AppInstance.Commands.BrowseUrlCommand(url);
