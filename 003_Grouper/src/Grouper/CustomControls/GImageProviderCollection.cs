@@ -69,10 +69,10 @@ namespace Grouper.CustomControls
 
 		public IEnumerator GetEnumerator()
 		{
-			// Returns null rather than an empty enumerator when nothing has been added, so a
-			// foreach over an empty collection throws.
+			// Returns an empty enumerator when nothing has been added, so a foreach over an
+			// empty collection runs zero times.
 			if ( this.providers == null )
-				return null;
+				return new GIImageProvider[0].GetEnumerator();
 			return this.providers.GetEnumerator();
 		}
 
