@@ -69,6 +69,8 @@ namespace Grouper.CustomControls{
 			if(this.DesignMode)
 				return;
 
+			BriraRex.Core.App.AppInstance.LocalUserLoginEvent += new BriraRex.Core.App.LocalUserLoginEventHandler(this.AppInstance_LocalUserLoginEvent);
+
 			// Replays a login event for a user who is already logged in, so the preview starts in
 			// the same state as one that saw the event.
 			if(BriraRex.Core.App.AppInstance.CurrentUser != null){
@@ -368,6 +370,11 @@ namespace Grouper.CustomControls{
 			imagePanel.Visible = true;
 			imagePanel.BringToFront();
 			iconPanel.Visible = false;
+
+			if(videoPanel != null){
+				videoPanel.LocalPath = null;
+				videoPanel.Visible = false;
+			}
 		}
 
 		#endregion
