@@ -152,7 +152,7 @@ namespace Grouper.CustomControls
             }
         }
         /// <summary>
-        /// Unlike Add, Parent is not assigned here, SetTree runs after the list insert, and neither
+        /// Unlike Add, SetTree and the Parent assignment run after the list insert, and neither
         /// selection nor repaint is updated.
         /// </summary>
         public void Insert(int index, GNode node)
@@ -163,6 +163,7 @@ namespace Grouper.CustomControls
             //make sure we're parented correctly
             if (Parent != null && Parent.Tree != null)
                 Parent.Tree.SetTree(node);
+            node.Parent = Parent;
 
             //notify our parent to update display
             if (null != Tree)
