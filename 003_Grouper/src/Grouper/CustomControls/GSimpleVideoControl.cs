@@ -227,6 +227,8 @@ namespace Grouper.CustomControls
 
 		public void SetPlayer(ISlideShowPreview _gpreview, Size ms)
 		{
+			if(gpreview != null)
+				gpreview.PlayStateChanged -= new System.EventHandler(this.mPlayer_IsPlayingChanged);
 			gpreview = _gpreview;
 			// An external preview reports any position as a fraction of a 1000-step bar, not in
 			// milliseconds.
@@ -243,6 +245,8 @@ namespace Grouper.CustomControls
 			if( disposing )
 			{ 
 				checkPlayPositionTimer.Enabled = false;
+				if (gpreview != null)
+					gpreview.PlayStateChanged -= new System.EventHandler(this.mPlayer_IsPlayingChanged);
 				
 				if (mPlayer != null)
 				{
@@ -764,16 +768,16 @@ namespace Grouper.CustomControls
 
 		private void OnStartMarkInOut(object sender, EventArgs e)
 		{
-			// This uses mPlayer directly and assumes it is set; with only gpreview, it fails on
-			// null.
-			trackStatus = mPlayer.IsPlaying;
-			if(mPlayer.IsPlaying)
-				mPlayer.Pause();
+			// This uses whichever player is active, the external preview or the internal one.
+			trackStatus = AnyPlayer.IsPlaying;
+			if(AnyPlayer.IsPlaying)
+				AnyPlayer.Pause();
 		}
 
 		private void OnEndMarkInOut(object sender, EventArgs e)
 		{
-			clip.MarkInOutChanged();
+			if(clip != null)
+				clip.MarkInOutChanged();
 
 			BriraRex.Forms.GSmartTip.ConvertToFloat(this);
 		}
