@@ -55,7 +55,7 @@ namespace Grouper.CustomControls
 			get { return list; }
 		}
 
-		[DefaultValue(true)]
+		[DefaultValue(false)]
 		[Category("Grouper")]
 		[Description("If false the preview area is hidden")]
 		public bool ShowPreview {
