@@ -512,6 +512,8 @@ namespace Grouper.CustomControls
             item.FireHidePage();
             item.FireClosePage();
             tabs.Remove(item);
+            item.Control.Visible = false;
+            this.Controls.Remove(item.Control);
             if (tabs.Count == 0)
             {
                 SelectTab(null);
