@@ -828,8 +828,9 @@ namespace Grouper.CustomControls
 					this.insertIndex = ww.insertIndex;
 
 					// if delegate set on preview, call it
-					if (OnPreviewShouldSeekTo != null)
-						OnPreviewShouldSeekTo(ww.itemIndex, items[ww.itemIndex] as GTimeLineItem);
+					int seekIndex = (ww.flags & WhereFlags.Item) != 0 ? ww.itemIndex : Math.Min(ww.insertIndex, items.Count - 1);
+					if (OnPreviewShouldSeekTo != null && seekIndex >= 0)
+						OnPreviewShouldSeekTo(seekIndex, items[seekIndex] as GTimeLineItem);
 
 					// repaint
 					this.Invalidate();
