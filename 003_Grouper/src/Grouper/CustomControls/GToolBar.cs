@@ -89,6 +89,10 @@ namespace Grouper.CustomControls
 
                         Controls.Remove (i.Control);
                     }
+                    else if (i.button != null) {
+
+                        Controls.Remove (i.button);
+                    }
                     
                     items.Remove (i);
                     Recalculate();
@@ -140,6 +144,8 @@ namespace Grouper.CustomControls
                     }
                 }
             }
+
+            Recalculate();
         }
 
         /// <summary>
