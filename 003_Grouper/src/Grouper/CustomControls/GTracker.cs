@@ -203,9 +203,9 @@ namespace Grouper.CustomControls
 				
 			// Maps val linearly onto the track width minus the thumb width, so the thumb stays
 			// inside the track at both ends. With workingArea.Width 200, thumb width 12, range
-			// 0..100 and val 50, t = 188 * 50 / 100 = 94. maximum equal to minimum divides by
-			// zero.
-			int t = r * (val - minimum) / (maximum - minimum);
+			// 0..100 and val 50, t = 188 * 50 / 100 = 94. maximum equal to minimum puts the
+			// thumb at the left end.
+			int t = r * (val - minimum) / Math.Max(1, maximum - minimum);
 
 			// The height argument adds workingArea.Top to the zone height, so the rectangle is
 			// taller than the thumb zone whenever Top is above zero.
@@ -627,7 +627,7 @@ namespace Grouper.CustomControls
 		{
 			int scale = (workingArea.Width);
 			
-			int t = scale * (v - minimum) / (maximum - minimum);
+			int t = scale * (v - minimum) / Math.Max(1, maximum - minimum);
 
 			return new Point(workingArea.X + t - kHOT.X, workingArea.Y + kSH - kHOT.Y);
 
