@@ -92,7 +92,6 @@ namespace Grouper.CustomControls
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
-			Init();
 			GToolBarItem viewButton = new GToolBarItem();
 			viewButton.ButtonImageID = "ButtonsView.png";
 			viewButton.Element = guiSwitchView;
@@ -109,6 +108,7 @@ namespace Grouper.CustomControls
 			GToolBarItem miscSliderToolBarItem = new GToolBarItem();
 			miscSliderToolBarItem.Control = sc;
 			this.toolbar.AddItem(miscSliderToolBarItem);
+			Init();
 		}
 
 		protected void Init()
@@ -392,6 +392,7 @@ namespace Grouper.CustomControls
 			// The list is cleared on both login and logout, so rows from one user never carry over
 			// to the next.
 			this.list.Clear();
+			this.distributedUploadItems.Clear();
 
 			if (args.Login == false)
 			{
