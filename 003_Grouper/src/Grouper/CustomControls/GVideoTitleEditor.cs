@@ -44,9 +44,10 @@ namespace Grouper.CustomControls
 		public GVideoTitleEditor(System.Drawing.Size imageSize, Grouper.GroovieLib.GroovieMediaTitleClip clip) : this()
 		{
 			_imageSize = imageSize;
-			// A blank bitmap of the clip's size is created first so UpdatePreview has a picture to
+			// A blank bitmap of the clip's size (when non-zero) is created first so UpdatePreview has a picture to
 			// redraw; Scaled then fits it into the 160x120 panel.
-			bitmapPanel1.SetPicture(new System.Drawing.Bitmap(imageSize.Width, imageSize.Height));	
+			if(imageSize.Width > 0 && imageSize.Height > 0)
+				bitmapPanel1.SetPicture(new System.Drawing.Bitmap(imageSize.Width, imageSize.Height));	
 			bitmapPanel1.ImageMode = Grouper.CustomControls.BitmapPanel.ImageModes.Scaled;
 			_clip = clip;
 			this.titleText.Text = _clip.Title;
@@ -240,9 +241,9 @@ namespace Grouper.CustomControls
 		protected override void OnClosing( System.ComponentModel.CancelEventArgs e)
 		{
 			// The base handler runs first so a cancel set there is seen; the clip is saved only
-			// when the form really closes, as a bitmap of the preview.
+			// when the form really closes and a preview was made, as a bitmap of the preview.
 			base.OnClosing (e);
-			if(!e.Cancel)
+			if(!e.Cancel && bitmapPanel1.Picture != null)
 			{
 				// Now save the Clip
 				_clip.Save(bitmapPanel1.Picture as System.Drawing.Bitmap, System.Drawing.Imaging.ImageFormat.Bmp);
