@@ -150,9 +150,8 @@ namespace Grouper.CustomControls
 		public Font Font 
 		{
 			get {return font;}
-			// Does not reset the cached width, so a new font is only measured after some other
-			// change sets width back to -1.
-			set {font = value; RefreshNode();}
+			// Resets the cached width so the node is measured again with the new font.
+			set {font = value; width = -1; RefreshNode();}
 		}
 		public object Tag 
 		{
@@ -345,19 +344,6 @@ namespace Grouper.CustomControls
                 w += provider.ImageSize(index.ImageIndex,
                     new Rectangle(0, 0, 1024, Tree.ItemHeight - 2),
                     index.Rotation).Width;
-
-                GImageIndex extraIndex = ImageIndexes[i];
-                if (extraIndex != null)
-                {
-                    provider = Tree.ImageProviders[extraIndex.ImageProviderIndex];
-                    Image image = provider.GetImage(extraIndex.ImageIndex, extraIndex.Rotation);
-                    if (image != null)
-                    {
-                        w += provider.ImageSize(extraIndex.ImageIndex,
-                            new Rectangle(0, 0, 1024, Tree.ItemHeight - 2),
-                            extraIndex.Rotation).Width / 2;
-                    }
-                }
             }
 
             w += (imageCount + 1) * 3;
