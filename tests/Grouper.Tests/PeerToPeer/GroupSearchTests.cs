@@ -44,8 +44,8 @@ namespace Grouper.Tests.PeerToPeer
 
 		/// <summary>
 		/// The group's "Listen to ... > Fresh Music" or "Random Music": the search GViewNode's
-		/// FreshMusic or RandomMusic makes (the player shown first), started over every buddy's groups
-		/// as GroupNode.ListenSearch does; returns the number of songs the playlist held before.
+		/// FreshMusic or RandomMusic makes (the player shown first), started over every buddy's groups;
+		/// returns the number of songs the playlist held before.
 		/// </summary>
 		public int Listen(string strGroup, bool fRandom)
 		{

@@ -253,10 +253,8 @@ namespace Grouper.CustomControls
 		// LISTEN METHODS FOR GROUPS
 		private void ListenSearch(ListenSearchResults results)
 		{
-			// Listen searches run over the buddies' member groups rather than over this group's
-			// members.
-			foreach (User u in App.AppInstance.CurrentUser.Buddies)
-				App.BrowseMgr.GetMemberGroups(u).StartSearch(results);
+			// Listen searches run over this group's members.
+			App.BrowseMgr.GetGroupMembers(this.Group).StartSearch(results);
 		}
 
 		private void Listen(object sender, EventArgs e)
