@@ -53,7 +53,7 @@ namespace Grouper.CustomControls
 
                 // A newer ProfileImage may have been assigned while this one downloaded. Its late
                 // result is dropped so it never overwrites the current picture.
-                if (ci != profileImage)
+                if (ci != profileImage || itemType != ImageItemType.ProfileImage)
                     return;
                 image = imgDl;
                 // This may run on a thread-pool thread, so the repaint is requested through the
