@@ -528,6 +528,11 @@ namespace Grouper.CustomControls
 				
 				// Null means no import is running, so a later call does nothing.
 				_threadImport = null;
+
+				importing = false;
+				gBalls1.EndBalls();
+				gBalls1.Visible = false;
+				EnableButton(Buttons.Middle, "Import", DialogResult.Yes);
 			}
 		}
 
@@ -595,6 +600,13 @@ namespace Grouper.CustomControls
 
         private void _importer_ImportCompleteEvent(Object sender, Hashtable mapContacts, bool fError, string strError)
 		{
+			if ( InvokeRequired )
+			{
+				BeginInvoke( new Grouper.WebClientUtils.ContactsImporter.ImportCompleteDelegate( _importer_ImportCompleteEvent ),
+							 new object[] { sender, mapContacts, fError, strError } );
+				return;
+			}
+
             importing = false;
 			gBalls1.EndBalls();
             gBalls1.Visible = false;
