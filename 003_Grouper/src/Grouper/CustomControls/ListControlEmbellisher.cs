@@ -157,7 +157,10 @@ namespace Grouper.CustomControls
             {
                 sf.LineAlignment = StringAlignment.Center;
                 e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
-                e.Graphics.DrawString(s,ListControl.Font,textBrush,r,sf);
+                using (SolidBrush fb = (textBrush == null) ? new SolidBrush(ListControl.ForeColor) : null)
+                {
+                    e.Graphics.DrawString(s,ListControl.Font,textBrush ?? fb,r,sf);
+                }
             }
             if ((e.State & DrawItemState.Focus) != 0)
             {
