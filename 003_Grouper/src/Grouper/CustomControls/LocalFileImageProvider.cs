@@ -156,6 +156,7 @@ namespace Grouper.CustomControls
                         Image orig_image = table[index] as Image;
                         table.Remove(index);
                     }
+                    RemoveRotated(index);
                     App.AppInstance.LocalImageCache.Remove(filename);
                 }
             }
@@ -395,8 +396,8 @@ namespace Grouper.CustomControls
 			if(rotate != System.Drawing.RotateFlipType.RotateNoneFlipNone)
 			{
 				// Rotated copies are cached per index and rotation, e.g. index 42 with
-				// Rotate90FlipNone gives key "42Rotate90FlipNone". Entries are never removed
-				// except by ClearAll.
+				// Rotate90FlipNone gives key "42Rotate90FlipNone". Entries are removed by
+				// ClearAll and when the file is refreshed.
 				string			key				= index.ToString() + rotate.ToString();
 				if(rotatedTable.Contains(key))
 				{
@@ -569,6 +570,15 @@ namespace Grouper.CustomControls
 
 			// The returned image is still held in the cache; callers must not dispose it.
 			return img;
+		}
+
+		private void RemoveRotated(int index)
+		{
+			lock (rotatedTable)
+			{
+				foreach (System.Drawing.RotateFlipType rt in Enum.GetValues(typeof(System.Drawing.RotateFlipType)))
+					rotatedTable.Remove(index.ToString() + rt.ToString());
+			}
 		}
 
 		public void ClearAll()
