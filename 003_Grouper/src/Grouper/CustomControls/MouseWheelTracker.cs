@@ -33,7 +33,7 @@ namespace Grouper.CustomControls
          {
             // The wheel delta is the high word of WParam. Returning true swallows the message, so
             // the focused control never sees it.
-            this.mwc.ConsumeMouseWheel(((int)m.WParam) >> 16);
+            this.mwc.ConsumeMouseWheel(unchecked((int)m.WParam.ToInt64()) >> 16);
             return true;
          }
          return false;
