@@ -579,15 +579,19 @@ namespace Grouper.CustomControls
         {
             App.AppInstance.Commands.ShowMediaPlayer(Rectangle.Empty);
 
-			// get range of "fresh" in days
+			// get range of "fresh" in days, and the media types (built-in ones without settings)
 			int 	range= 7;
+			MediaTypes	types	= new MediaTypes();
 			if ((App.AppInstance != null) && (App.AppInstance.CurrentUserSetting != null))
+			{
 				range	= App.AppInstance.CurrentUserSetting.FreshShareTime;
+				types	= App.AppInstance.CurrentUserSetting.MediaTypes;
+			}
 
             RecentlySharedQuery recentQuery = new RecentlySharedQuery(TimeSpan.FromDays(range));
 
             // get the audio media type
-            MediaType musicType = App.AppInstance.CurrentUserSetting.MediaTypes.GetType("Audio");
+            MediaType musicType = types.GetType("Audio");
             ISearchQuery musicQuery = musicType.Query;
 
 			// anded together

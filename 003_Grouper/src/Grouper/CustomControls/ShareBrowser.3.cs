@@ -847,15 +847,18 @@ namespace Grouper.CustomControls
 				{
 					if (IsSearchValid)
 					{
-						// Seven days is used when no user settings are available. The value is in
-						// days, so a FreshShareTime of 14 gives TimeSpan.FromDays(14).
+						// Seven days and the built-in media types are used when no user settings are
+						// available. The value is in days, so a FreshShareTime of 14 gives
+						// TimeSpan.FromDays(14).
 						int days = 7;
+						MediaTypes types = new MediaTypes();
 						if (App.AppInstance != null && App.AppInstance.CurrentUserSetting != null)
 						{
 							days = App.AppInstance.CurrentUserSetting.FreshShareTime;
+							types = App.AppInstance.CurrentUserSetting.MediaTypes;
 						}
 						RecentlySharedQuery rs = new RecentlySharedQuery(TimeSpan.FromDays(days));
-						ISearchQuery q = App.AppInstance.CurrentUserSetting.MediaTypes.GetType("Audio").Query;
+						ISearchQuery q = types.GetType("Audio").Query;
 						// The AndQuery returns only items that are both recently shared and audio.
 						AndQuery aq = new AndQuery();
 						aq.Add(rs);
