@@ -439,6 +439,8 @@ namespace Grouper.CustomControls
         /// </summary>
         public void ViewGlog(GroupID groupID)
         {
+            // Groups-first order is needed so the selected group's members are browsed.
+            GroupsFirst = true;
             ctlMembers.SelectUser(null);
             ctlGroups.SelectGroup(App.AppInstance.ConnManager.GetGroup(groupID));
             App.AppInstance.PrimaryWindow.ShowBrowser();
