@@ -79,6 +79,7 @@ namespace Grouper.CustomControls
 		public void Dispose ()
 		{
 			GC.SuppressFinalize(this);
+			App.AppInstance.SharingManager.ThumbnailAddedEvent -= new Grouper.Sharing.SharingManager.OnThumbnailAddedHandler ( SharingManager_ThumbnailAddedEvent );
 			StopThread();
 			ClearAll();
 		}
@@ -220,8 +221,9 @@ namespace Grouper.CustomControls
 								minIndex = 0;
 								req = ir;
 								top = i;
+								bVisible = true;
 							}
-							else if ( ir.item.Index < minIndex )
+							else if ( ir.item.Index < minIndex || ( ir.item.Visible == true && bVisible == false ) )
 							{
 								if ( ir.item.Visible == true )
 								{
