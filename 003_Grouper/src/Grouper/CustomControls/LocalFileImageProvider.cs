@@ -456,7 +456,7 @@ namespace Grouper.CustomControls
 				if((flags & 1) != 0)
 				{
 					g.SmoothingMode		= System.Drawing.Drawing2D.SmoothingMode.None;
-					g.CompositingMode	= System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+					g.CompositingMode	= System.Drawing.Drawing2D.CompositingMode.SourceOver;
 					g.DrawImage(link,
 						new Rectangle(r.X, r.Bottom - link.Height, link.Width, link.Height),
 						new Rectangle(Point.Empty, link.Size),

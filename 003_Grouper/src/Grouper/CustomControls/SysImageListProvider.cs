@@ -78,8 +78,10 @@ namespace Grouper.CustomControls
 			if ((flags & 1u) != 0)
 			{
 				// Draw overlay
+				System.Drawing.Drawing2D.SmoothingMode oldSmoothing = g.SmoothingMode;
+				System.Drawing.Drawing2D.CompositingMode oldCompositing = g.CompositingMode;
 				g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
-				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+				g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
 				// The overlay choice reads the field, not the local size, so with IconSize unset
 				// it always picks the small bitmap even for large lists.
 				Bitmap overlay = (this.iconSize.Width < 32) ? linkSmall : link;
@@ -87,6 +89,8 @@ namespace Grouper.CustomControls
 					new Rectangle(destination.X, destination.Bottom - overlay.Height, overlay.Width, overlay.Height),
 					new Rectangle(Point.Empty, overlay.Size),
 					GraphicsUnit.Pixel);
+				g.SmoothingMode = oldSmoothing;
+				g.CompositingMode = oldCompositing;
 			}
 			// Returns the width used so callers can advance past the icon.
 			return iconSize.Width;
