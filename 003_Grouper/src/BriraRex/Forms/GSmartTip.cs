@@ -629,8 +629,8 @@ namespace BriraRex.Forms
                                 // LParam packs the pointer position as two signed 16-bit halves,
                                 // low word X and high word Y. The casts to short keep negative
                                 // coordinates on monitors left of or above the primary one.
-                                p.x = (short)((int)m.LParam);
-                                p.y = (short)((int)m.LParam >> 16);
+                                p.x = (short)((int)m.LParam.ToInt64());
+                                p.y = (short)((int)m.LParam.ToInt64() >> 16);
                                 // WM_MOUSEMOVE carries client coordinates and is converted to
                                 // screen coordinates here. WM_NCMOUSEMOVE already carries screen
                                 // coordinates.

@@ -534,8 +534,8 @@ namespace Grouper.CustomControls
 					// The low word of LParam holds the screen X and the high word the screen Y;
 					// casting each to short keeps negative coordinates on multi-monitor setups,
 					// e.g. 0xFFF6 becomes -10.
-					short xPos=(short) (((int)m.LParam) & 0xFFFF);
-					short yPos=(short) (((int)m.LParam) >> 16);
+					short xPos=(short) (((int)m.LParam.ToInt64()) & 0xFFFF);
+					short yPos=(short) (((int)m.LParam.ToInt64()) >> 16);
 
 					Point p=new Point(xPos,yPos);
 					p=this.PointToClient(p);
