@@ -66,13 +66,11 @@ namespace Grouper.CustomControls
         }
 
         /// <summary>
-        /// The event is raised even when the item was not in the list.
+        /// An item not in the list throws ArgumentException, and no event is raised.
         /// </summary>
         public void Remove(TextRegion value)
         {
             this.List.Remove(value);
-
-            OnCollectionUpdated(new EventArgs());
         }
 
         public bool Contains(TextRegion value)
@@ -89,6 +87,18 @@ namespace Grouper.CustomControls
             if (this.CollectionUpdated != null)
                 this.CollectionUpdated(this, e);
 
+        }
+
+        protected override void OnRemoveComplete(int index, object value)
+        {
+            base.OnRemoveComplete(index, value);
+            OnCollectionUpdated(new EventArgs());
+        }
+
+        protected override void OnClearComplete()
+        {
+            base.OnClearComplete();
+            OnCollectionUpdated(new EventArgs());
         }
     }
 
