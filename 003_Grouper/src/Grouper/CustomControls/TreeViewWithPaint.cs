@@ -65,6 +65,7 @@ namespace Grouper.CustomControls
 
         protected override void OnResize(EventArgs e)
         {
+            base.OnResize(e);
             // The back buffer is rebuilt only when the size changes; a zero width or height keeps
             // the old buffer, because a Bitmap cannot have a zero size.
             if (internalBitmap == null || internalBitmap.Width != Width || internalBitmap.Height != Height)
@@ -247,6 +248,10 @@ namespace Grouper.CustomControls
         /// </summary>
         public void ClearSelections()
         {
+            foreach (NodeExtra n in selectedTreeNodes)
+            {
+                n.Selected = false;
+            }
             selectedTreeNodes.Clear();
             Invalidate();
         }
