@@ -1163,7 +1163,7 @@ namespace Grouper.CustomControls
             if (searchTerm == null || searchTerm.Trim().Length <= 0) return;
 
             string path = BriraRex.Core.App.AppInstance.PublicSiteURL
-                    + "search.aspx?s=7&q=" + HttpUtility.HtmlEncode(searchTerm) + "&c=1";
+                    + "search.aspx?s=7&q=" + Uri.EscapeDataString(HttpUtility.HtmlEncode(searchTerm)) + "&c=1";
 
             // The node is selected without its action so its default page does not replace the
             // search results navigated to next.

@@ -106,8 +106,8 @@ namespace Grouper.CustomControls
 			else if ( null != search )
 			{
 				// This replaces the GroupProfiles/ base with the site search page; the search text
-				// is added without encoding.
-				loc = App.AppInstance.PublicSiteURL + "search.aspx?c=1&s=7&st=4&q=" + search;
+				// is added URL-encoded.
+				loc = App.AppInstance.PublicSiteURL + "search.aspx?c=1&s=7&st=4&q=" + Uri.EscapeDataString( search );
 			}
 			else if ( gid != GroupID.Invalid )
 			{

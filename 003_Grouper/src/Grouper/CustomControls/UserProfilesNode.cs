@@ -97,8 +97,8 @@ namespace Grouper.CustomControls
 			else if ( null != search )
 			{
 				// This replaces the Members/ base with the site search page; the search text is
-				// added without encoding.
-				loc = App.AppInstance.PublicSiteURL + "search.aspx?c=1&s=7&st=3&q=" + search;
+				// added URL-encoded.
+				loc = App.AppInstance.PublicSiteURL + "search.aspx?c=1&s=7&st=3&q=" + Uri.EscapeDataString( search );
 			}
 			else if ( uid != UserID.Invalid )
 			{
