@@ -215,12 +215,12 @@ namespace Grouper.CustomControls
 		{
 			validatee.Text = validatee.Text.Trim();
 
-			if(Regex.IsMatch(validatee.Text, @"^\d{5}$"))
+			if(Regex.IsMatch(validatee.Text, @"^[a-zA-Z]{3}$"))
 				return validatee.Text;
 			return null;
 		}
-		protected override string ErrorMessage { get{return "Please enter a valid 5 digit zip code for example '95446'";} }
-		protected override string ErrorTitle { get{return "Invalid Zip Code";} }
+		protected override string ErrorMessage { get{return "Please enter a valid 3 letter airport code";} }
+		protected override string ErrorTitle { get{return "Invalid Airport Code";} }
 	}
 
 	public class ValidatorRequiredText : Validator
