@@ -104,17 +104,20 @@ namespace Grouper.Network
 		}
 
 		/// <summary>
-		/// Iterates _rgLines without the lock, so a concurrent Add can make the enumeration throw.
+		/// Iterates _rgLines under the lock, so concurrent logging cannot disturb the enumeration.
 		/// </summary>
 		public string Log
 		{
 			get 
 			{
 				StringBuilder sb = new StringBuilder();
-				foreach(string strLine in _rgLines)
+				lock ( this )
 				{
-					sb.Append(strLine);
-					sb.Append("\r\n");
+					foreach(string strLine in _rgLines)
+					{
+						sb.Append(strLine);
+						sb.Append("\r\n");
+					}
 				}
 
 				return sb.ToString();
