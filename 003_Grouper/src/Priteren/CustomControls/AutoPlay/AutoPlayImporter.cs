@@ -42,6 +42,8 @@ namespace Grouper.CustomControls.AutoPlay
 			// Required for Windows Form Designer support
 			//
 			InitializeComponent();
+
+			defSize = Size;
 		}
 
 		public  AutoPlayImporter(string p) :
