@@ -79,6 +79,8 @@ namespace Grouper.CustomControls
 				if( tabsVisible != value )
 				{
 					tabsVisible = value;
+					CustomLayout();
+					Invalidate();
 				}
 			}
 		}
