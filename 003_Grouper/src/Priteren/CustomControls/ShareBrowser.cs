@@ -95,6 +95,10 @@ namespace Grouper.CustomControls
             }
         }
         private bool addedFileSharedHandlers = false;
+        // The main view and tab handler that OnLoad hooked, kept for Dispose: when the main window
+        // disposes its panels, App's PrimaryWindow is already null.
+        private GView tabbedView;
+        private GTabbedBrowser.TabSelectedDelegate tabSelectedHandler;
         private System.Windows.Forms.Panel pathPanel;
         /// <summary>
         /// Gets a handle to the underlying GList object.
@@ -554,6 +558,11 @@ namespace Grouper.CustomControls
                     App.BrowseMgr.RefreshStartingEvent -= new BrowseManager.RefreshCompleteHandler(this.BrowseMgr_RefreshStartingEvent);
                     App.AppInstance.UserProfileChanged -= new BriraRex.Core.App.UserProfileChangedHandler(this.AppInstance_UserProfileChanged);
                     App.AppInstance.GroupProfileChanged -= new BriraRex.Core.App.GroupProfileChangedHandler(this.AppInstance_GroupProfileChanged);
+                    App.AppInstance.LocalUserLoginEvent -= new BriraRex.Core.App.LocalUserLoginEventHandler(this.AppInstance_LocalUserLoginEvent);
+                    App.AppInstance.UserStatusChangedEvent -= new BriraRex.Core.UserStatusChangedEventHandler(this.App_UserStatusChangedEvent);
+                    App.AppInstance.UserProfileChanged -= new App.UserProfileChangedHandler(this.UserProfileChanged);
+                    if (tabbedView != null)
+                        tabbedView.OnTabSelected -= tabSelectedHandler;
                     // These static events are unhooked only if the constructor hooked them.
                     // Otherwise the static SharedFolder events would keep this control alive after
                     // disposal.
@@ -718,7 +727,9 @@ namespace Grouper.CustomControls
                 contextMenuPanel.AddPanel(pnlGlog);
                 contextMenuPanel.AddPanel(pnlListen);
 
-                App.AppInstance.PrimaryWindow.View.OnTabSelected += delegate { this.OnTabSelected(); };
+                tabbedView = App.AppInstance.PrimaryWindow.View;
+                tabSelectedHandler = delegate { this.OnTabSelected(); };
+                tabbedView.OnTabSelected += tabSelectedHandler;
                 App.AppInstance.UserProfileChanged += new App.UserProfileChangedHandler(this.UserProfileChanged);
 
                 UpdateViewAreaSize();
