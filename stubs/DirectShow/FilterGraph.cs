@@ -346,7 +346,7 @@ namespace Interop.AXExtendLib
 		public int get_FullScreenMode(out OABool fullScreenMode) { throw new NotImplementedException(); }
 		public int put_FullScreenMode(OABool fullScreenMode) { throw new NotImplementedException(); }
 		public int SetWindowForeground(OABool focus) { throw new NotImplementedException(); }
-		public int NotifyOwnerMessage(IntPtr hwnd, int msg, int wParam, int lParam) { throw new NotImplementedException(); }
+		public int NotifyOwnerMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam) { throw new NotImplementedException(); }
 		public int GetMinIdealImageSize(out int width, out int height) { throw new NotImplementedException(); }
 		public int GetMaxIdealImageSize(out int width, out int height) { throw new NotImplementedException(); }
 		public int GetRestorePosition(out int left, out int top, out int width, out int height) { throw new NotImplementedException(); }

@@ -169,11 +169,11 @@ namespace Interop.AXExtendLib
         [PreserveSig]
         int SetWindowForeground([In] OABool focus);
         /// <summary>
-        /// The message parameters are passed as 32-bit ints, so pointer-sized wParam or lParam
-        /// values are truncated in a 64-bit process.
+        /// The wParam and lParam parameters are pointer-sized, so they carry full message values
+        /// in a 64-bit process.
         /// </summary>
         [PreserveSig]
-        int NotifyOwnerMessage([In] IntPtr hwnd, [In] int msg, [In] int wParam, [In] int lParam);
+        int NotifyOwnerMessage([In] IntPtr hwnd, [In] int msg, [In] IntPtr wParam, [In] IntPtr lParam);
         [PreserveSig]
         int SetWindowPosition([In] int left, [In] int top, [In] int width, [In] int height);
         [PreserveSig]
