@@ -465,9 +465,10 @@ namespace Interop.AXExtendLib
     }
 
     /// <summary>
-    /// Unlike the other interfaces here this one lacks ComImport, so the runtime does not treat it
-    /// as a COM interface and casting a COM object to it fails.
+    /// Like the other interfaces here this one has ComImport, so the runtime treats it as a COM
+    /// interface and a COM object can be cast to it.
     /// </summary>
+    [ComImport]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     [Guid("56a868b3-0ad4-11ce-b03a-0020af0ba770")]
     public interface IBasicAudio
