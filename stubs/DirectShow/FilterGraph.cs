@@ -177,7 +177,7 @@ namespace Interop.AXExtendLib
 		/// msTimeout for it, -1 without limit), its filters stopped first; E_ABORT when the time runs out first;
 		/// VFW_E_WRONG_STATE when the graph is not running.
 		/// </summary>
-		public uint WaitForCompletion(int msTimeout, out EventCode pEvCode)
+		public int WaitForCompletion(int msTimeout, out EventCode pEvCode)
 		{
 			pEvCode = 0;
 			long remaining;
@@ -185,7 +185,7 @@ namespace Interop.AXExtendLib
 			{
 				if (mState != FilterState.Running)
 				{
-					return unchecked((uint)VFW_E_WRONG_STATE);
+					return VFW_E_WRONG_STATE;
 				}
 				remaining = StopTime - CurrentPosition;
 			}
@@ -199,7 +199,7 @@ namespace Interop.AXExtendLib
 			{
 				if (mState != FilterState.Running || mCompleteReported || CurrentPosition < StopTime)
 				{
-					return unchecked((uint)E_ABORT);
+					return E_ABORT;
 				}
 				mCompleteReported = true;
 				filters = (IBaseFilter[])mFilters.ToArray(typeof(IBaseFilter));

@@ -84,7 +84,7 @@ namespace Interop.AXExtendLib {
         /// elapses. Only a success result means pEvCode holds the finishing event.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
-        uint WaitForCompletion([System.Runtime.InteropServices.InAttribute()] int msTimeout, out Interop.AXExtendLib.EventCode pEvCode);
+        int WaitForCompletion([System.Runtime.InteropServices.InAttribute()] int msTimeout, out Interop.AXExtendLib.EventCode pEvCode);
         
         /// <summary>
         /// While handling is cancelled, the graph forwards this event to the caller instead of

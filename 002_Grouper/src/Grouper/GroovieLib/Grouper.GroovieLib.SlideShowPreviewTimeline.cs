@@ -1220,7 +1220,7 @@ namespace Grouper.GroovieLib
                 {
                     Thread.Sleep(100);
                     EventCode code;
-                    uint waitResult = mEvent.WaitForCompletion(100, out code);
+                    int waitResult = mEvent.WaitForCompletion(100, out code);
                     // A zero result is S_OK, meaning the graph reported completion within the
                     // wait. Any nonzero result, including a timeout, keeps the loop going.
                     if(waitResult == 0) // means timelineDone
