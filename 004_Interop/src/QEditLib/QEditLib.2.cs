@@ -195,6 +195,7 @@ namespace Interop.QEditLib
     [ComImport, Guid("56A86899-0AD4-11CE-B03A-0020AF0BA770"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown), TypeLibType((short)0)]
     public interface IMediaFilter
     {
+        System.Guid ClassID { get; }
         void Stop();
         void Pause();
         void Run(long tStart);
