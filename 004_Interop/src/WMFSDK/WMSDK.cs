@@ -79,6 +79,12 @@ namespace Interop.WMFSDK
     [ComImport]
     public interface IWMMutualExclusion
     {
+        void GetStreams([Out][MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] ushort[] pwStreamNumArray, [In, Out] ref ushort pcStreams);
+
+        void AddStream([In] ushort wStreamNum);
+
+        void RemoveStream([In] ushort wStreamNum);
+
         System.Guid Type
         {
             get;
