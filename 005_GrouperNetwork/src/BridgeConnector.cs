@@ -102,6 +102,7 @@ namespace Grouper.Network
                 // check is repeated.
                 if (IsConnected)
                 {
+                    _evtContinue.Set();
                     return;
                 }
             }
