@@ -121,7 +121,9 @@ namespace Grouper.Network
 		{
 			lock (_callbackWriteOuter)
 			{
-				_callbackWrite(ar);
+				AsyncCallback callbackWrite = _callbackWrite;
+				if (callbackWrite != null)
+					callbackWrite(ar);
 			}
 		}
 		
@@ -225,7 +227,8 @@ namespace Grouper.Network
 				throw new ArgumentException();
 			
 			long posnew = _range.Member(pos);
-			return base.Seek(posnew, SeekOrigin.Begin);
+			base.Seek(posnew, SeekOrigin.Begin);
+			return pos;
 		}
 
 		public override void SetLength(long value)
