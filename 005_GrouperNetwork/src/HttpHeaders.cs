@@ -33,8 +33,8 @@ namespace Grouper.Network
 			else
 			{
 				string strKey, strValue;
-				ParseHeaderLine(strLine, out strKey, out strValue);
-				AddHeader(strKey, strValue);
+				if (ParseHeaderLine(strLine, out strKey, out strValue))
+					AddHeader(strKey, strValue);
 			}
 		}
 
