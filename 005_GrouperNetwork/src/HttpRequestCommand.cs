@@ -34,7 +34,7 @@ namespace Grouper.Network
 			
 			//	Parse query string
 			if (strQuery != null)
-				ParseQueryString(HttpUtility.UrlDecode(strQuery));
+				ParseQueryString(strQuery);
 		}
 
 		/// Stop-characters that separate the path from the rest of the command
@@ -125,14 +125,14 @@ namespace Grouper.Network
 				//	Key and value
 				if (ich > 0)
 				{
-					string strKey = strQueryOne.Substring(0, ich);
+					string strKey = HttpUtility.UrlDecode(strQueryOne.Substring(0, ich));
 					string strValue = strQueryOne.Substring(ich + 1);
 					_mapQueries[strKey] = HttpUtility.UrlDecode(strValue);
 				}
 				//	Key only
 				else if (ich < 0)
 				{
-					_mapQueries[strQueryOne] = "";
+					_mapQueries[HttpUtility.UrlDecode(strQueryOne)] = "";
 				}
 			}
 		}
