@@ -194,8 +194,10 @@ namespace Grouper.Network
 				_writeTimer = new Timer(cb, ar, (int)(delay * 1000), Timeout.Infinite);
 			}
 			else {
-				_writeMeter.FinishMeasurement();
-				_callbackWrite(ar);
+				if(_writeMeter != null)
+					_writeMeter.FinishMeasurement();
+				if(_callbackWrite != null)
+					_callbackWrite(ar);
 			}
 		}
 
@@ -204,7 +206,7 @@ namespace Grouper.Network
 			lock(_callbackWriteOuter) {
 				// Bytes are counted once the inner write completes, and the reset to zero keeps
 				// them from being counted again.
-				double remainingSeconds = _writeMeter.StartMeasurement(_cbWrite);
+				double remainingSeconds = _writeMeter != null ? _writeMeter.StartMeasurement(_cbWrite) : 0.0;
 				_cbWrite = 0;
 
 				HitWriteTimer(remainingSeconds, ar);
@@ -217,7 +219,7 @@ namespace Grouper.Network
 				_writeTimer.Dispose();
 				_writeTimer = null;
 
-				double remainingSeconds = _writeMeter.UpdateThrottle();
+				double remainingSeconds = _writeMeter != null ? _writeMeter.UpdateThrottle() : 0.0;
 
 				HitWriteTimer(remainingSeconds, (IAsyncResult)ar);
 			}
