@@ -14,6 +14,7 @@ namespace Grouper.Network
 
 		private IOAsyncResult _iar;
 		private int _bytesPendingRead;
+		private int _ibPendingRead;
 		private bool _fClosed;
 
 		public int BytesPendingRead
@@ -119,6 +120,7 @@ namespace Grouper.Network
 				ar = new IOAsyncResult(rgb, ib, cb, callback, state);
 
 				_iar = ar;
+				_ibPendingRead = ib;
 				_bytesPendingRead = cb;
 			}
 
@@ -136,9 +138,8 @@ namespace Grouper.Network
 				_iar = null;
 				_bytesPendingRead = 0;
 
-				// Copies to the start of the caller's buffer, not to the offset given to
-				// BeginRead.
-				Array.Copy(rgb, 0, iar.Buffer, 0, cb);
+				// Copies to the offset given to BeginRead in the caller's buffer.
+				Array.Copy(rgb, 0, iar.Buffer, _ibPendingRead, cb);
 				iar.OnRead(cb);
 				iar.DoCallback();
 			}
