@@ -199,7 +199,7 @@ namespace Grouper.Network {
 				_deathTimer.Dispose();
 				_deathTimer = null;
 
-				if (_rgListeners.Count == 0) {
+				if ((_rgListeners.Count == 0) && (_rgListenersPendingStart.Count == 0)) {
 					Close();
 				}
 			}
