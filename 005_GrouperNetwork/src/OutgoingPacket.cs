@@ -46,7 +46,7 @@ namespace Grouper.Network {
 					if (_fMulti) {
 						body.Seek(_ibStart, SeekOrigin.Begin);
 						if (body is MemoryStream) {
-							body = new MemoryStream(((MemoryStream) body).GetBuffer());
+							body = new MemoryStream(((MemoryStream) body).GetBuffer(), (int) _ibStart, (int) (body.Length - _ibStart), false);
 						} else {
 							MemoryStream streamCopy = new MemoryStream();
 							AsyncStreamCopier.SyncCopy(body, streamCopy);
@@ -131,6 +131,12 @@ namespace Grouper.Network {
 					sendAr.HandleException(e);
 				}
 			} else {
+				try {
+					sendAr.Stream.EndWrite(ar);
+				} catch (Exception e) {
+					sendAr.HandleException(e);
+					return;
+				}
 				sendAr.DoCallback();
 			}
 		}
