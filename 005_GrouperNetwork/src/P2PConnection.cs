@@ -147,9 +147,10 @@ namespace Grouper.Network {
         _sockListen.Listen(1);
         _sockListen.BeginAccept(new AsyncCallback(OnServerAccept), _sockListen);
 
+        // The relay socket is closed once the response has gone out.
         using (Stream stm = new NetworkStream(sock, false)) {
           OutgoingPacket p = new P2PResponse(ID, null);
-          p.BeginSend(stm, false, new RoutingInfo(ConnectionManager.Host, Host, group), null, null);
+          p.BeginSend(stm, false, new RoutingInfo(ConnectionManager.Host, Host, group), delegate(IAsyncResult arSend) { sock.Close(); }, null);
         }
 
         // Bound to the same local port as the listener, so both paths share it.
@@ -160,8 +161,12 @@ namespace Grouper.Network {
 			} catch (Exception e) {
         Trace.WriteLine("P2PConnection.Respond: " + e);
         sock.Close();
-        if (_sockListen != null)
-          _sockListen.Close();
+        lock (this) {
+          if (_sockListen != null) {
+            _sockListen.Close();
+            _sockListen = null;
+          }
+        }
         if (_sockConnect != null)
           _sockConnect.Close();
         throw;
