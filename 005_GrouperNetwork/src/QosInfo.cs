@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace Grouper.Network {
@@ -47,39 +48,39 @@ namespace Grouper.Network {
     /// Parse then throws FormatException.
     /// </summary>
     public QosInfo(XmlElement elt) {
-      MaxUpBps = Double.Parse(elt.GetAttribute("max-up-bps"));
-      PeakUpBps = Double.Parse(elt.GetAttribute("peak-up-bps"));
-      TotalUpBps = Double.Parse(elt.GetAttribute("total-up-bps"));
-      MaxDownBps = Double.Parse(elt.GetAttribute("max-down-bps"));
-      PeakDownBps = Double.Parse(elt.GetAttribute("peak-down-bps"));
-      TotalDownBps = Double.Parse(elt.GetAttribute("total-down-bps"));
+      MaxUpBps = Double.Parse(elt.GetAttribute("max-up-bps"), CultureInfo.InvariantCulture);
+      PeakUpBps = Double.Parse(elt.GetAttribute("peak-up-bps"), CultureInfo.InvariantCulture);
+      TotalUpBps = Double.Parse(elt.GetAttribute("total-up-bps"), CultureInfo.InvariantCulture);
+      MaxDownBps = Double.Parse(elt.GetAttribute("max-down-bps"), CultureInfo.InvariantCulture);
+      PeakDownBps = Double.Parse(elt.GetAttribute("peak-down-bps"), CultureInfo.InvariantCulture);
+      TotalDownBps = Double.Parse(elt.GetAttribute("total-down-bps"), CultureInfo.InvariantCulture);
       // Byte counts are parsed as double and then truncated toward zero by the cast.
-      TotalUpBytes = (long)Double.Parse(elt.GetAttribute("total-up-bytes"));
-      TotalDownBytes = (long)Double.Parse(elt.GetAttribute("total-down-bytes"));
-      TotalUpTransfers = Int32.Parse(elt.GetAttribute("total-up-transfers"));
-      TotalDownTransfers = Int32.Parse(elt.GetAttribute("total-down-transfers"));
-      AllowedUpStreams = Int32.Parse(elt.GetAttribute("allowed-up-streams"));
-      CurrentUpStreams = Int32.Parse(elt.GetAttribute("current-up-streams"));
+      TotalUpBytes = (long)Double.Parse(elt.GetAttribute("total-up-bytes"), CultureInfo.InvariantCulture);
+      TotalDownBytes = (long)Double.Parse(elt.GetAttribute("total-down-bytes"), CultureInfo.InvariantCulture);
+      TotalUpTransfers = Int32.Parse(elt.GetAttribute("total-up-transfers"), CultureInfo.InvariantCulture);
+      TotalDownTransfers = Int32.Parse(elt.GetAttribute("total-down-transfers"), CultureInfo.InvariantCulture);
+      AllowedUpStreams = Int32.Parse(elt.GetAttribute("allowed-up-streams"), CultureInfo.InvariantCulture);
+      CurrentUpStreams = Int32.Parse(elt.GetAttribute("current-up-streams"), CultureInfo.InvariantCulture);
     }
 
     /// <summary>
-    /// Numbers are written with the current culture, the same culture the XmlElement constructor
+    /// Numbers are written with the invariant culture, the same culture the XmlElement constructor
     /// parses with.
     /// </summary>
     public XmlElement ToXml(XmlDocument doc) {
       XmlElement elt = doc.CreateElement("qos-info");
-      elt.SetAttribute("max-up-bps", MaxUpBps.ToString());
-      elt.SetAttribute("peak-up-bps", PeakUpBps.ToString());
-      elt.SetAttribute("total-up-bps", TotalUpBps.ToString());
-      elt.SetAttribute("max-down-bps", MaxDownBps.ToString());
-      elt.SetAttribute("peak-down-bps", PeakDownBps.ToString());
-      elt.SetAttribute("total-down-bps", TotalDownBps.ToString());
-      elt.SetAttribute("total-up-bytes", TotalUpBytes.ToString());
-      elt.SetAttribute("total-down-bytes", TotalDownBytes.ToString());
-      elt.SetAttribute("total-up-transfers", TotalUpTransfers.ToString());
-      elt.SetAttribute("total-down-transfers", TotalDownTransfers.ToString());
-      elt.SetAttribute("allowed-up-streams", AllowedUpStreams.ToString());
-      elt.SetAttribute("current-up-streams", CurrentUpStreams.ToString());
+      elt.SetAttribute("max-up-bps", MaxUpBps.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("peak-up-bps", PeakUpBps.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("total-up-bps", TotalUpBps.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("max-down-bps", MaxDownBps.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("peak-down-bps", PeakDownBps.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("total-down-bps", TotalDownBps.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("total-up-bytes", TotalUpBytes.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("total-down-bytes", TotalDownBytes.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("total-up-transfers", TotalUpTransfers.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("total-down-transfers", TotalDownTransfers.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("allowed-up-streams", AllowedUpStreams.ToString(CultureInfo.InvariantCulture));
+      elt.SetAttribute("current-up-streams", CurrentUpStreams.ToString(CultureInfo.InvariantCulture));
       return elt;
     }
 
