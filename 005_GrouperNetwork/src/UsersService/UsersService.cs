@@ -671,10 +671,14 @@ namespace Grouper {
                 private System.Threading.ManualResetEvent _awh = new System.Threading.ManualResetEvent(false);
                 
                 /// <summary>
-                /// Creation time is the tie-breaker between equal priorities, so items of the same
-                /// priority keep the order they were queued in.
+                /// Creation time, then a creation sequence number, break ties between equal
+                /// priorities, so items of the same priority keep the order they were queued in.
                 /// </summary>
                 private System.DateTime _date = System.DateTime.Now;
+                
+                private static long __seqNext = 0;
+                
+                private long _seq = System.Threading.Interlocked.Increment(ref __seqNext);
                 
                 public AsyncResult(System.IComparable priority, Delegate method, object[] args) {
                     this._method = method;
@@ -759,7 +763,11 @@ namespace Grouper {
                         if ((result != 0)) {
                             return result;
                         }
-                        return this.Date.CompareTo(obj.Date);
+                        result = this.Date.CompareTo(obj.Date);
+                        if ((result != 0)) {
+                            return result;
+                        }
+                        return this._seq.CompareTo(obj._seq);
                     }
                 }
                 public IComparable Priority {
@@ -1083,9 +1091,15 @@ namespace Grouper {
                                       oar));
                 }
                 catch (Exception e) {
-                    // If BeginRead fails, the copy is treated as end of input and the writer is
+                    // If BeginRead fails on an open input, the copy ends with its error; on an
+                    // input closed meanwhile it is treated as end of input and the writer is
                     // started so queued data is still flushed and the outer result completes.
+                    bool fClosed = (this._streamIn == null);
                     CloseInput();
+                    if (!fClosed) {
+                        oar.HandleException(e);
+                        return;
+                    }
                     if (!this.IsWriting) {
                         this.ContinueWriting(oar);
                     }
@@ -1129,7 +1143,12 @@ namespace Grouper {
                     }
                     catch (Exception e) {
                         // EndRead throws an exception if the stream has been closed in mid operation
+                        bool fClosed = (this._streamIn == null);
                         this.CloseInput();
+                        if (!fClosed) {
+                            oar.HandleException(e);
+                            return;
+                        }
                         if (!this.IsWriting) {
                             this.ContinueWriting(oar);
                         }
