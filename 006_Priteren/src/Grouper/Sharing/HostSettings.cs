@@ -627,7 +627,7 @@ namespace Grouper.Sharing
                 foreach (int port in _rgPortsConnect)
                 {
                     XmlElement eltPort = doc.CreateElement("port-connect");
-                    eltPort.Value = port.ToString();
+                    eltPort.InnerText = port.ToString();
                     elt.AppendChild(eltPort);
                 }
 
@@ -861,7 +861,7 @@ namespace Grouper.Sharing
             foreach (int port in _rgPortsConnect)
             {
                 XmlElement eltPort = doc.CreateElement("port-connect");
-                eltPort.Value = port.ToString();
+                eltPort.InnerText = port.ToString();
                 eltRoot.AppendChild(eltPort);
             }
 
