@@ -53,9 +53,9 @@ namespace Grouper.Sharing
 		{
 			// A source already within the box keeps its size, since upscale is false here.
 			Size size = GetThumbSize(src.Width, src.Height, kMW, kMH, false);
-			// The thumbnail keeps the source pixel format; formats that Graphics.FromImage cannot
-			// draw on, such as indexed ones, throw here.
-			Bitmap bmp = new Bitmap(size.Width, size.Height, src.PixelFormat);
+			// The thumbnail keeps the source pixel format, except that indexed ones become 32bpp ARGB;
+			// other formats that Graphics.FromImage cannot draw on throw here.
+			Bitmap bmp = new Bitmap(size.Width, size.Height, (src.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format32bppArgb : src.PixelFormat);
 			using (Graphics g = Graphics.FromImage(bmp)) 
 			{
 				g.InterpolationMode      = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
