@@ -141,8 +141,13 @@ namespace Grouper.Sharing
 					continue;
 				}
 			}
-			// Defaults are added after loaded types; when a loaded file lacks a built-in type name
-			// this call throws.
+			// Defaults are added after loaded types; a built-in type name the loaded file lacks
+			// is registered first.
+			foreach( string strName in new string[] { SpecialNames.Audio, SpecialNames.Videos, SpecialNames.Images, SpecialNames.Documents } )
+			{
+				if( GetType( strName ) == null )
+					AddType( new MediaType( strName ) );
+			}
 			AddDefaultTypes();
 		}
 
