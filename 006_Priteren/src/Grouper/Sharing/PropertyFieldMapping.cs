@@ -106,9 +106,9 @@ namespace Grouper.Sharing
 
 		public override OleDbParameter GetParameter( SharedItem item )
 		{
-			// Unlike the base class, a missing property leaves the parameter value unset rather
-			// than DBNull.
+			// As in the base class, a missing property is written as DBNull.
 			OleDbParameter param = new OleDbParameter( SQLParamName, OleDbType.Integer );
+			param.Value = DBNull.Value;
 			if( item.HasProperty( Prop ) )
 			{
 				// Looking up an unknown value inserts a new lookup row.
