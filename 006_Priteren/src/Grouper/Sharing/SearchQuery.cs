@@ -40,10 +40,12 @@ namespace Grouper.Sharing
 			strMapping.Add("folder", 13);
 			strMapping.Add("glog", 14);
 			strMapping.Add("description", 15);
+			strMapping.Add("recently-modified", 16);
+			strMapping.Add("modified-between", 17);
 				     
 			
-			// Elements named "recently-modified" and "modified-between" are not mapped here, so
-			// they come back as null.
+			// Elements named "recently-modified" and "modified-between" are mapped to their
+			// own queries.
 			switch (strMapping[elt.Name] as int?)
 			{
 				case 0:
@@ -78,6 +80,10 @@ namespace Grouper.Sharing
 					return new GlogQuery(elt);
 				case 15:
 					return new DescriptionQuery();
+				case 16:
+					return new RecentlyModifiedQuery(elt);
+				case 17:
+					return new ModifiedBetweenQuery(elt);
 			}
 			
 
@@ -103,9 +109,13 @@ namespace Grouper.Sharing
 					int comma = gurl.IndexOf(',', index);
 
 					// Stops when neither a comma nor a close paren is left; the text after the
-					// last comma is added further down.
+					// last comma is added here.
 					if(comma == -1 && close == -1)
+					{
+						if(index < gurl.Length)
+							l.Add(gurl.Substring(index));
 						break;
+					}
 
 					// Emits every comma-separated piece that lies before the next open paren.
 					while(comma != -1 && (comma < open || open == -1))
