@@ -336,6 +336,7 @@ namespace Grouper.Sharing
 				if (!_rgfChanged[i])
 				{
 					_rgfChanged[i] = true;
+					_rgfChanged[(int)ItemProperties.DateModified] = true;
 
 					if (!_fChanged)
 					{
@@ -980,7 +981,7 @@ namespace Grouper.Sharing
                     cmd.Connection = con.Con;
 
                     // Up to five tries, sleeping 10, 20, 30, 40 and 50 ms after each failure. If
-                    // all five fail the error is swallowed and the item is left unwritten.
+                    // all five fail the last error is thrown and the item is left unwritten.
                     for (int ncAttempts = 1; ncAttempts <= 5; ncAttempts++)
                     {
                         try
@@ -990,6 +991,9 @@ namespace Grouper.Sharing
                         }
                         catch (Exception)
                         {
+                            if (ncAttempts == 5)
+                                throw;
+
                             System.Threading.Thread.Sleep(10 * ncAttempts); // sleep a little longer each attempt
                         }
                     }
