@@ -392,9 +392,8 @@ namespace Grouper.Sharing
 				return;
 
             UserP2PUpload upload = null;
-            foreach (User user in _hostSettings.Users)
+            foreach (UserSettings settings in _hostSettings.Users)
             {
-                UserSettings settings = GetUserSettings(user);
                 UserUploads uploads = settings.Uploads;
                 upload = uploads.FindP2PUpload(guidTransferID);
                 if (upload != null)
