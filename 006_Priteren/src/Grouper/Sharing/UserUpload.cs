@@ -104,6 +104,7 @@ namespace Grouper.Sharing {
 
 	public class UserWebUpload : UserUpload {
 		volatile bool				_completed = false;
+		volatile bool				_cancelled = false;
 		long						_lengthAlreadyRead = 0;
 
 		AsyncStreamCopier			_upload;
@@ -315,9 +316,9 @@ namespace Grouper.Sharing {
 					return;
 				try{
 					using (HttpWebResponse	res = (HttpWebResponse)wr.EndGetResponse(ar)) {
-						if (res.StatusCode == HttpStatusCode.OK){
-							// Only an OK reply to the POST removes this upload from the queue head
-							// and wakes the worker for the next one; any other status or error
+						if (res.StatusCode == HttpStatusCode.OK || _cancelled){
+							// An OK reply to the POST, or a cancel, removes this upload from the queue
+							// head and wakes the worker for the next one; any other status or error
 							// re-probes the server with HEAD and resumes from whatever it now
 							// holds.
 							StartNext();
@@ -326,7 +327,10 @@ namespace Grouper.Sharing {
 						}
 					}
 				}catch{
-					StartHead();
+					if (_cancelled)
+						StartNext();
+					else
+						StartHead();
 					return;
 				}
 			}
@@ -412,11 +416,14 @@ namespace Grouper.Sharing {
 				if (IsUploading){
 					// A running upload is stopped by closing its file stream, which makes the copy
 					// fail; a waiting one is removed by rebuilding the queue without it.
+					_cancelled = true;
 					_fs.Close();
 				}else if (_webUploadQueue.Contains(this)){
 					ArrayList	al = new ArrayList(_webUploadQueue);
 					al.Remove(this);
-					_webUploadQueue = new Queue(al);
+					_webUploadQueue.Clear();
+					foreach (object o in al)
+						_webUploadQueue.Enqueue(o);
 				}
 			}
 		}
@@ -490,7 +497,8 @@ namespace Grouper.Sharing {
 				_ps = null;
 				_meter = null;
 			}
-			Complete();
+			if (_range != null && _ib >= _range.End)
+				Complete();
 		}
 
 		private void _stream_ClosingEvent(CallbackStream stream) {
