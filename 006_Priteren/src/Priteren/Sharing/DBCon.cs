@@ -720,7 +720,7 @@ namespace Grouper.Sharing
 
                 lock(_setConnections)
                 {
-                    foreach (DBCon dbcon in _setConnections)
+                    foreach (DBCon dbcon in new System.Collections.ArrayList(_setConnections))
                     {
                         dbcon.Close();
                     }
