@@ -91,7 +91,9 @@ namespace Grouper.Sharing
 
 				using (DBCon con = DBCon.GetConnection())
 				{
-					OleDbCommand cmd = AdapterInstance.GetReadChildCommand(con, idChild);
+					SharedItem.SQLAdapter adapter = ItemTypeCollection.Get(ItemTypes.GlogEntry);
+					OleDbCommand cmd = new OleDbCommand("SELECT * FROM vwItemGlogEntry WHERE ID = ?", con.Con);
+					cmd.Parameters.Add(null, OleDbType.Integer).Value = (int)idChild.ID;
 					try
 					{
 						using (OleDbDataReader reader = cmd.ExecuteReader())
@@ -112,7 +114,7 @@ namespace Grouper.Sharing
 									// List contains the specified ID, but we dont yet
 									// have the specific child in memory
 									//
-									childItem = Adapter.CreateSharedItem(this, null, reader);
+									childItem = adapter.CreateSharedItem(this, null, reader);
 									if (childItem != null)
 									{
 										// 
@@ -134,7 +136,7 @@ namespace Grouper.Sharing
 					}
 					finally
 					{
-						AdapterInstance.ReleaseReadChildCommand(cmd);
+						cmd.Dispose();
 					}
 				}
 			
