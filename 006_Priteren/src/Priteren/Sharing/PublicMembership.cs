@@ -411,14 +411,13 @@ namespace Grouper.Sharing
                 {
                     if ((_uploadCurrent != null) && (_uploadCurrent.Item == item))
                         fUpdateFolderCount = true;
-                    else
-                        _uploads.DeleteItem(shared);
+                    _uploads.DeleteItem(shared);
                 }
             }
             if (fUpdateFolderCount)
             {
                 // Removing the item that is currently uploading stops its transfer and frees the
-                // slot. Its status entry is kept, unlike other removed items.
+                // slot. Its status entry is removed, like other removed items.
                 _uploadCurrent.Stop();
                 _uploadCurrent = null;
             }
@@ -1668,7 +1667,7 @@ namespace Grouper.Sharing
 
             try
             {
-                using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
+                using (HttpWebResponse resp = (HttpWebResponse)req.EndGetResponse(ar))
                 {
                     // The pending signature becomes official only after the service responds. Any
                     // failure clears the pending one and keeps the old signature.
@@ -1682,7 +1681,6 @@ namespace Grouper.Sharing
             catch
             {
                 _videoSignatureNew = null;
-                throw;
             }
             finally
             {
