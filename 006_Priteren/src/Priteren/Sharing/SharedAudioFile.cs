@@ -50,9 +50,9 @@ namespace Grouper.Sharing
         try
         {
           string str = folder.GetDetailsOf(item, 22);
-          // The check is case-sensitive, so a value ending in "Kbps" with a capital K is skipped
-          // and no bit rate is stored.
-          if (str != null && str.EndsWith("kbps"))
+          // The check ignores case, so a value ending in "Kbps" with a capital K is accepted
+          // and its bit rate is stored.
+          if (str != null && str.ToLower().EndsWith("kbps"))
           {
             // note: "audio bit rates are always presented in kilobits per second (Kbps)
             // and the strings displayed in the audio bit rate column of the List view

@@ -96,8 +96,8 @@ namespace Grouper.Sharing
           try
           {
             string str = folder.GetDetailsOf(item, 22);
-            // The same case-sensitive "kbps" suffix rule as for audio applies.
-            if (str != null && str.EndsWith("kbps"))
+            // The same case-insensitive "kbps" suffix rule as for audio applies.
+            if (str != null && str.ToLower().EndsWith("kbps"))
             {
               // note: "audio bit rates are always presented in kilobits per second (Kbps)
               // and the strings displayed in the audio bit rate column of the List view
