@@ -128,7 +128,8 @@ namespace Grouper.Sharing {
 						}
 						if (imageThumb != null) {
 							// refresh it in the cache
-							_mru.Remove(iditem);
+							lock (_mru)
+								_mru.Remove(iditem);
 							imageThumb = AddThumbnail(iditem, imageThumb);
 						}
 					}
@@ -191,7 +192,9 @@ namespace Grouper.Sharing {
 		internal Image AddThumbnail(ItemID id, Image image) {
 			if (image == null)
 				return null;
-			ThumbnailEntry te = (ThumbnailEntry)_mru[id];
+			ThumbnailEntry te;
+			lock (_mru)
+				te = (ThumbnailEntry)_mru[id];
 			if (te != null)
 				te.Touch();
 			else {
