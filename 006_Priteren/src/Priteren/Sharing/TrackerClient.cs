@@ -60,7 +60,9 @@ namespace Grouper.Sharing {
 
 				TrackerAsyncResult tar = new TrackerAsyncResult(fHostRoutable, req, rgbForm, callback, state);
 				req.BeginGetRequestStream(new AsyncCallback(OnRequestStream), tar);
-			} catch (System.Exception ) {
+			} catch (System.Exception e) {
+				TrackerAsyncResult tarError = new TrackerAsyncResult(fHostRoutable, null, null, callback, state);
+				tarError.HandleException(e);
 			}
 		}
 
