@@ -124,31 +124,52 @@ namespace Grouper.Sharing.Transcoder
 			}
 
 			// The source file is opened outside the map lock, so two requests for the same ID can
-			// both transcode into the same cache file.
+			// both transcode; only the first writes the cache file.
 			return GetStream(new FileStream(strPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 0x8000, true), idFile);
 		}
 		
 		public Stream GetStream(FileStream fsLocal, ItemID idFile)
 		{
 			Transcoder transcoder = new Transcoder(fsLocal);
-			transcoder.Initialize(ProfileStream);
+			lock (_lockProfile)
+			{
+				transcoder.Initialize(ProfileStream);
+			}
 
 			// The cache file name comes only from the ID, so a later transcode of the same ID
 			// overwrites the earlier file.
 			string strFile = idFile.ToString() + ".wma";
 			FileInfo fi = new FileInfo(Path.Combine(_strCacheDir, strFile));
 
-			CachingStream stream = new CachingStream(fi, transcoder);
-			stream.OnComplete += _callbackOnStreamClose;
-
 			lock (_mapTranscodings)
 			{
+				// While a transcode of this ID writes its cache file, another one is streamed
+				// without caching.
+				foreach (CacheItem itemPending in _mapTranscodings.Values)
+				{
+					if (itemPending.ID == idFile)
+						return transcoder;
+				}
+
+				CachingStream stream = new CachingStream(fi, transcoder);
+				stream.OnComplete += _callbackOnStreamClose;
+				stream.OnClose += new NotificationStream.OnCompleteCallback(OnClose);
+
 				// The item stays pending until the stream reports completion. Only then is it
 				// published to the index, so a half-written file is never served from the cache.
 				_mapTranscodings[stream] = new CacheItem(idFile, DateTime.UtcNow, strFile);
+				return stream;
 			}
+		}
 
-			return stream;
+		private void OnClose(NotificationStream stream)
+		{
+			// A transcode closed before its end is pending no more, so the next one of its ID
+			// writes the cache file.
+			lock (_mapTranscodings)
+			{
+				_mapTranscodings.Remove(stream);
+			}
 		}
 
 		private void OnComplete(NotificationStream stream)
@@ -172,6 +193,7 @@ namespace Grouper.Sharing.Transcoder
 		}
 
 		private Stream _streamProfile = null;
+		private object _lockProfile = new object();
 		/// <summary>
 		/// Loads the profile once, from the configured file or else from the embedded resource, and
 		/// rewinds it on every access so each transcoder reads it from the start. It is null if
