@@ -323,6 +323,8 @@ namespace Grouper.Sharing
 			int				idMedia					= (int)args[4];
 			bool			fOpenWhenDone			= (bool)args[5];
 	
+			lock(this)
+			{
 			// Re-checked because another request for the same hash may have finished while this
 			// one was pending.
 			if (_mapDownloadsByRootHash.ContainsKey(rootHash))
@@ -350,6 +352,7 @@ namespace Grouper.Sharing
 			FireDownloadAdded(dl);
 
 			RefreshDownloads();
+			}
 		}
 
 		public void ClearCompleted(ICollection rgItems)
