@@ -78,7 +78,7 @@ namespace Grouper.Sharing
         // Prunes first so that collected entries are not reported; an object can still be
         // collected after this returns.
         Prune();
-        return dict.Keys;
+        return new ArrayList(dict.Keys);
       }
     }
     /// <summary>
