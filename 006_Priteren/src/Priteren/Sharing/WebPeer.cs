@@ -41,6 +41,8 @@ namespace Grouper.Sharing
 
 			// Any status other than OK or PartialContent ends here with no download started and no
 			// error reported.
+			try
+			{
 			using ( HttpWebResponse rsp = (HttpWebResponse)req.EndGetResponse( ar ) )
 			{
 
@@ -65,6 +67,9 @@ namespace Grouper.Sharing
 					nreq.BeginGetResponse( new AsyncCallback( OnFileDownloadStart ), nreq );
 				}
 			}
+			}
+			catch ( WebException )
+			{}
 		}
 		HttpWebResponse rsp;
 		private void OnFileDownloadStart( IAsyncResult ar )
