@@ -391,7 +391,7 @@ namespace Interop.Outlook {
         /// call returns.
         /// </summary>
         [DispId(64072)]
-        void GetNewNickNames([In] ref object pvar);
+        void GetNewNickNames([In, Out] ref object pvar);
         
         [DispId(64153)]
         object Reminders { [DispId(64153)] get; }
