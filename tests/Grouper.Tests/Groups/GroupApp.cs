@@ -201,8 +201,9 @@ namespace Grouper.Tests.Groups
 		/// leaves it (Tab) and presses Update; with strThen, then clicks into that box, types strThen
 		/// at its end and presses Update again; returns whether the dialog stayed open, whether the first
 		/// Update showed a balloon, then the group's name and description as the program then holds them.
+		/// With fCancel it presses Cancel instead of the first Update (a message box is answered OK).
 		/// </summary>
-		public string EditGroupText(string strGroup, string strBox, string strText, string strThen = null)
+		public string EditGroupText(string strGroup, string strBox, string strText, string strThen = null, bool fCancel = false)
 		{
 			return (string)Run(delegate()
 			{
@@ -212,8 +213,20 @@ namespace Grouper.Tests.Groups
 					TextBox box = (TextBox)form.Controls.Find(strBox, true)[0];
 					box.Text = strText;
 					form.SelectNextControl(box, true, true, true, true);
-					form.DialogResult = DialogResult.OK;
+					EventHandler answer = delegate
+					{
+						foreach (Form shown in Application.OpenForms)
+							if (shown != form && shown.Visible && shown.Modal)
+							{
+								shown.DialogResult = DialogResult.OK;
+								return;
+							}
+					};
+					if (fCancel)
+						Application.Idle += answer;
+					form.DialogResult = fCancel ? DialogResult.Cancel : DialogResult.OK;
 					form.Close();
+					Application.Idle -= answer;
 					bool fBalloon = VBalloon.BalloonShown;
 					VBalloon.HideAllBalloons();
 					if (strThen != null)

@@ -7,7 +7,8 @@ namespace Grouper.Tests.Groups
 {
 	/// <summary>
 	/// Two whole programs (AliceAndBob): a member removed and invited again, group and member
-	/// profiles changed, a blank group name or description refused, a page nobody opened.
+	/// profiles changed, a blank group name or description refused, a rename cancelled, a page nobody
+	/// opened.
 	/// </summary>
 	public class GroupChangeTests : IClassFixture<AliceAndBob>
 	{
@@ -79,6 +80,14 @@ namespace Grouper.Tests.Groups
 		{
 			users.Alice.CreateGroup("Alps");
 			Assert.Equal("False True Hiking Club Alps|a club", users.Alice.EditGroupText("Alps", "groupName", "", "Hiking Club Alps"));
+		}
+
+		[Fact]
+		public void CancelClosesEditGroupProfileOverTheNameOfAnotherGroup()
+		{
+			users.Alice.CreateGroup("Ramblers");
+			users.Alice.CreateGroup("Walkers");
+			Assert.Equal("False False Walkers|a club", users.Alice.EditGroupText("Walkers", "groupName", "Ramblers", null, true));
 		}
 
 		[Fact]
