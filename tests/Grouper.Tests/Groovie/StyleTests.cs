@@ -38,6 +38,10 @@ namespace Grouper.Tests.Groovie
 				Assert.Equal("pan left", effect.GetDescription());
 				Assert.Equal(GroovieStyle.KBEffectAspectType.vertical, effect.aspectType);
 				Assert.Equal(0.5, effect.zoomEnd);
+
+				// a shorter style saved over it leaves nothing of the longer one behind
+				new GroovieStyle(Effect("in", GroovieStyle.KBEffectAspectType.either, 0.2, 0.6)).SaveToGxl(path);
+				Assert.Empty(GroovieStyle.CreateFromFile(path).TransitionGuids);
 			}
 			finally
 			{
