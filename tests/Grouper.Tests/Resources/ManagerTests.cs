@@ -95,6 +95,8 @@ namespace Grouper.Tests.Resources
 					"<Overrides><DownloadImage><Image>img/WelcomeIMG.png</Image></DownloadImage>"
 					+ "<DownloadImage><Image>../Splash.png</Image></DownloadImage></Overrides>", dataPath, site));
 				Assert.True(File.Exists(Path.Combine(dataPath, "cache/img/WelcomeIMG.png")));
+				// asked for again, from the cached file
+				Assert.Equal(new Size(32, 32), probe.SizeOf("WelcomeIMG.png", null, null));
 				Assert.Equal(new Size(18, 18), probe.SizeOf("Splash.png", null, null));
 			}
 			finally
