@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Core;
@@ -95,6 +96,27 @@ namespace Grouper.Tests.Wizards
 				Assert.IsType<InviteControl>(wiz.PageControl);
 				Assert.True(create.Group.Listed);
 				Assert.Equal(((GroupCategory) cats.SelectedItem).Id, create.Group.Category);
+			}
+		}
+
+		// Enter in the name box does what Create does: the group is made and its profile follows.
+		[Fact]
+		public void EnterInTheGroupNameCreatesTheGroupAsCreateDoes()
+		{
+			User user = SignIn("dee@example.org");
+			using (WizardWindow wiz = new WizardWindow(_app, new CreateGroupControl(_app, user, false)))
+			{
+				wiz.Show();
+				Application.DoEvents();
+				CreateGroupControl create = (CreateGroupControl) wiz.PageControl;
+				Find<GroupImageSelector>(create, "groupImageSelector").SelectedIndex = 1;
+
+				TextBox name = Find<TextBox>(create, "groupName");
+				name.Text = "Dee's friends";
+				typeof(Control).GetMethod("OnKeyUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(name, new object[] { new KeyEventArgs(Keys.Enter) });
+				Application.DoEvents();
+				Assert.IsType<GroupProfileControl>(wiz.PageControl);
+				Assert.Equal("Dee's friends", create.Group.Name);
 			}
 		}
 
