@@ -100,5 +100,35 @@ namespace Grouper.Tests.CustomControls
 				Assert.False(dropDown.Visible);
 			}
 		}
+
+		[Fact]
+		public void ADoubleClickInTheDropDownListLeavesTheListToOpenAgain()
+		{
+			using (Form f = new Form())
+			{
+				DroppedCombo combo = new DroppedCombo();
+				combo.Mode = GCombo.Modes.DropDownList;
+				combo.Size = new Size(200, 22);
+				f.Controls.Add(combo);
+				foreach (string s in new string[] { "Family", "Friends", "Hobbies" })
+					combo.AddItem(s);
+				f.Show();
+
+				combo.DropDown();
+				GList list = combo.List;
+				Form dropDown = list.FindForm();
+
+				// the second click of the double click reaches the list as it closes
+				Rectangle r = list.GetItemRect(list.Items[1]);
+				for (int clicks = 1; clicks <= 2; clicks++)
+					foreach (string name in new string[] { "OnMouseDown", "OnMouseUp" })
+						typeof(GList).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic)
+							.Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, clicks, r.X + 4, r.Y + r.Height / 2, 0) });
+
+				Assert.Equal("Friends", combo.Text);
+				combo.DropDown();
+				Assert.True(dropDown.Visible);
+			}
+		}
 	}
 }
