@@ -154,6 +154,21 @@ namespace Grouper.Tests.Core
 		}
 
 		[Fact]
+		public void TheActivityPushedOutOfAFullListLeavesTheHistoryToo()
+		{
+			using (GrouperMain main = new GrouperMain())
+			{
+				_app.PrimaryWindow = main.gmain;
+				User user = NewAccount("full@example.com");
+				// the list keeps 500 activities, the oldest giving way to the newest
+				for (int i = 0; i <= 500; i++)
+					main.gmain.ActivityList.Add(new UserProfileActivityParameters(user.ID), user.ID, "ann shared file " + i, null);
+				Assert.Equal(500, main.gmain.View.ActivityHistoryPanel.Items.Count);
+				_app.PrimaryWindow = null;
+			}
+		}
+
+		[Fact]
 		public void FolderSharedIntoTheShownMembershipShowsInTheMainWindowsListAtOnce()
 		{
 			using (GrouperMain main = new GrouperMain())
