@@ -68,6 +68,40 @@ namespace Grouper.Tests.PeerToPeer
 		}
 
 		/// <summary>
+		/// "Random Music" of the group's "Listen to ..." menu, as its node in the tree gives it;
+		/// returns the number of songs the playlist held before.
+		/// </summary>
+		public int ListenFromGroupMenu(string strGroup)
+		{
+			return (int)Run(delegate()
+			{
+				_app.Commands.ShowMediaPlayer(System.Drawing.Rectangle.Empty);
+				int n = Grouper.Tests.Media.PlayerTests.Find<GList>(GMediaPlayer.MediaPlayer).Items.Count;
+				System.Windows.Forms.ContextMenu menu = new System.Windows.Forms.ContextMenu();
+				new GroupNode(Group(strGroup)).GetContextMenuItems(menu);
+				foreach (System.Windows.Forms.MenuItem item in menu.MenuItems)
+					if (item.Text.StartsWith("Listen to "))
+						item.MenuItems[0].PerformClick();
+				return n;
+			});
+		}
+
+		/// <summary>
+		/// The names of the members of this user's group strGroup, sorted.
+		/// </summary>
+		public string Members(string strGroup)
+		{
+			return (string)Run(delegate()
+			{
+				ArrayList names = new ArrayList();
+				foreach (User user in Group(strGroup).Users)
+					names.Add(user.Nickname);
+				names.Sort();
+				return string.Join(" ", (string[])names.ToArray(typeof(string)));
+			});
+		}
+
+		/// <summary>
 		/// The names of the songs of the player's playlist from nFrom on, each once, sorted.
 		/// </summary>
 		public string Playlist(int nFrom)
@@ -226,6 +260,40 @@ namespace Grouper.Tests.PeerToPeer
 				}
 				Assert.Equal("ann bob", str);
 			}
+		}
+
+		/// <summary>
+		/// ann and bob are in two groups, Club and Band, and bob shares a song in each. ann's "Listen
+		/// to Club's: > Random Music" puts Club's song in the player, not Band's.
+		/// </summary>
+		[Fact]
+		public void ListenToAGroupPlaysThatGroupsSongsOnly()
+		{
+			ProgramApp.StartInOneGroup(_service, _folder, "Club", ref _ann, ref _bob);
+			_ann.CreateGroup("Band", "bob@example.org");
+			for (int t = 0; t < 10000 && _service.Log.Split(new string[] { "Invitation code" }, StringSplitOptions.None).Length < 3; t += 100)
+				Thread.Sleep(100);
+			_bob.AcceptInvitation(_service.MailedCode("bob@example.org", "Invitation"));
+			for (int t = 0; t < 10000 && _ann.Members("Band") != "ann bob"; t += 100)
+				Thread.Sleep(100);
+			foreach (string strGroup in new string[] { "Club", "Band" })
+			{
+				string strDir = Path.Combine(_folder, "bob-" + strGroup);
+				Directory.CreateDirectory(strDir);
+				File.WriteAllBytes(Path.Combine(strDir, "bob-" + strGroup + ".mp3"), new byte[64]);
+				_bob.ShareFolder(strGroup, strDir);
+			}
+
+			string str = null;
+			for (int n = 0; n < 5 && str != "bob-Club"; n++)
+			{
+				int nFrom = _ann.ListenFromGroupMenu("Club");
+				for (int t = 0; t < 3000 && (str = _ann.Playlist(nFrom)) != "bob-Club"; t += 300)
+					Thread.Sleep(300);
+				Thread.Sleep(2000);
+				str = _ann.Playlist(nFrom);
+			}
+			Assert.Equal("bob-Club", str);
 		}
 	}
 }
