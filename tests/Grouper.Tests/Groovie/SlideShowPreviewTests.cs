@@ -108,6 +108,52 @@ namespace Grouper.Tests.Groovie
 			}
 		}
 
+		// Pictures dragged over the Groovie editor's timeline: over the empty timeline the preview
+		// is not moved; past the last of three pictures it seeks to the last one.
+		[Fact]
+		public void DraggingPicturesOverTheTimelineSeeksToWhereTheyGo()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			using (SoapListener server = new SoapListener(DownloadPanelTests.Answer))
+			{
+				App app = new App(new string[] { "-test", "-data", Path.Combine(folder, "data"), "-service", server.Url, "-site", "http://127.0.0.1:1/" });
+				Assert.Equal(0, app.Start());
+				SlideShowManager show = new SlideShowManager("medium", null);
+				Form form = new Form();
+				try
+				{
+					GTimeLine timeline = new GTimeLine();
+					timeline.Size = new Size(625, 96);
+					form.Controls.Add(timeline);
+					form.Show();
+					int seekTo = -1;
+					timeline.OnPreviewShouldSeekTo += delegate(int pos, GTimeLineItem item) { seekTo = pos; };
+					DataObject data = new DataObject(DataFormats.FileDrop, new string[] { Path.Combine(folder, "picture0.png") });
+					Action dragOverEnd = delegate
+					{
+						Point p = timeline.PointToScreen(new Point(400, 40));
+						typeof(Control).GetMethod("OnDragOver", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+							.Invoke(timeline, new object[] { new DragEventArgs(data, 0, p.X, p.Y, DragDropEffects.All, DragDropEffects.None) });
+					};
+					dragOverEnd();
+					Assert.Equal(-1, seekTo);
+
+					show.OnMediaInserted += delegate(int position, GroovieMediaClip clip) { timeline.InsertItem(position, new GTimeLineItem(clip)); };
+					AddPicturesAndMusic(show, folder);
+					dragOverEnd();
+					Assert.Equal(2, seekTo);
+				}
+				finally
+				{
+					form.Dispose();
+					show.Dispose();
+					app.Shutdown();
+					Directory.Delete(folder, true);
+				}
+			}
+		}
+
 		// Create a Groovie with two pictures (as the picture importer's Create a Groovie opens it,
 		// its picker answered Add): the preview's strip under the video, with its tracker and
 		// buttons, shows the control's colour, not black. Play counts its time label up while it
