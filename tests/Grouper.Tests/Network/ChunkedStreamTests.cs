@@ -36,5 +36,27 @@ namespace Grouper.Tests.Network
 			Assert.Equal("hello, chunked world of many small chunks", Encoding.ASCII.GetString(body.ToArray()));
 			Assert.Equal("GET /next HTTP/1.1", new StreamReader(input).ReadLine());
 		}
+
+		[Fact]
+		public void AFileRangeSeeksAndReadsFromTheRangesStart()
+		{
+			string path = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(path, "0123456789abcdefghij");
+				using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
+				using (FileRangeStream range = new FileRangeStream(fs, new Grouper.WebClientUtils.Range(10, 19)))
+				{
+					Assert.Equal(5, range.Seek(5, SeekOrigin.Begin));
+					byte[] rgb = new byte[5];
+					Assert.Equal(5, range.Read(rgb, 0, rgb.Length));
+					Assert.Equal("fghij", Encoding.ASCII.GetString(rgb));
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }
