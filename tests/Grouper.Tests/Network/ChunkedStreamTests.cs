@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Text;
+using System.Xml;
 using Grouper.Network;
 using Xunit;
 
@@ -56,6 +58,58 @@ namespace Grouper.Tests.Network
 			finally
 			{
 				File.Delete(path);
+			}
+		}
+
+		[Fact]
+		public void XmlBodyForSeveralHostsIsSentWithItsLengthOnly()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<chat text=\"hello\"/>");
+			HttpResponse resp = new HttpResponse();
+			resp.SetBody(doc, false, true);
+			MyMemoryStream wire = new MyMemoryStream();
+			IAsyncResult ar = resp.BeginSend(wire, false, null, null, null);
+			Assert.True(ar.AsyncWaitHandle.WaitOne(5000));
+			resp.EndSend(ar);
+
+			string strWire = Encoding.ASCII.GetString(wire.ToArray());
+			int ichBody = strWire.IndexOf("\r\n\r\n") + 4;
+			Assert.Contains("\r\nContent-Length: " + (strWire.Length - ichBody) + "\r\n", strWire);
+			Assert.EndsWith("<chat text=\"hello\" />", strWire);
+		}
+
+		[Fact]
+		public void BodyCopyCutOffByTheConnectionReportsTheError()
+		{
+			MyMemoryStream output = new MyMemoryStream();
+			AsyncStreamCopier copier = new AsyncStreamCopier(new DroppedConnectionStream(Encoding.ASCII.GetBytes("the first part")), output, "body in");
+			Exception error = null;
+			IAsyncResult ar = copier.BeginCopy(delegate(IAsyncResult arCopy)
+			{
+				error = Record.Exception(() => copier.EndCopy(arCopy));
+			}, null);
+			Assert.True(ar.AsyncWaitHandle.WaitOne(5000));
+			Assert.IsType<IOException>(error);
+		}
+
+		/// <summary>
+		/// Gives its bytes, then fails as a connection reset where the end would come.
+		/// </summary>
+		private class DroppedConnectionStream : MyMemoryStream
+		{
+			public DroppedConnectionStream(byte[] rgb)
+			{
+				Write(rgb, 0, rgb.Length);
+				Position = 0;
+			}
+
+			public override int EndRead(IAsyncResult ar)
+			{
+				int cb = base.EndRead(ar);
+				if (cb == 0)
+					throw new IOException("Connection reset by peer");
+				return cb;
 			}
 		}
 	}
