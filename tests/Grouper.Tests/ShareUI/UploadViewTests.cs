@@ -104,7 +104,10 @@ namespace Grouper.Tests.ShareUI
 					up = app.SharingManager.GetUploads(ann).AddP2PUpload(idTransfer, file, bob,
 						new MemoryStream(rgbBody), ConnectionTypes.LAN, null, strResource, new Range(0, rgbBody.Length - 1));
 					AsyncStreamCopier copier = new AsyncStreamCopier(up.Stream, new MemoryStream(), "body out");
-					copier.EndCopy(copier.BeginCopy(null, null));
+					IAsyncResult arCopy = copier.BeginCopy(null, null);
+					// closed once the copy is done, as OutgoingPacket's OnCopyDone closes it
+					arCopy.AsyncWaitHandle.WaitOne(10000);
+					copier.EndCopy(arCopy);
 					copier.Close();
 				}
 				Assert.True(up.IsCompleted);
