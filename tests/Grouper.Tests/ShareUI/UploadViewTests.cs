@@ -31,6 +31,14 @@ namespace Grouper.Tests.ShareUI
 			Assert.Equal("Complete 100%", run.FinishedSmallUploadRow(_dir));
 		}
 
+		// An upload whose connection closes part way through stays unfinished: Stopped, not Complete.
+		[Fact]
+		public void UploadClosedPartWayShowsAsStopped()
+		{
+			UploadPanelRun run = Grouper.Tests.PeerToPeer.Peer.InDomain<UploadPanelRun>("closed upload");
+			Assert.Equal("Stopped", run.ClosedPartWayUploadStatus(_dir));
+		}
+
 		// An upload that stops moving (its reader waits): the row's rate is refreshed as time passes.
 		[Fact]
 		public void StalledUploadsRateIsRefreshed()
@@ -120,6 +128,21 @@ namespace Grouper.Tests.ShareUI
 					System.Threading.Thread.Sleep(50);
 				}
 				return row == null ? "no row" : row.SubItems[1].Text + " " + row.SubItems[2].Text;
+			});
+		}
+
+		/// <summary>The Status of an upload whose reader read 64 KB of 256 KB and then closed it.</summary>
+		public string ClosedPartWayUploadStatus(string strDir)
+		{
+			return WithPanel(strDir, "big.bin", new byte[256 * 1024], (app, list, file, ann, bob) =>
+			{
+				UserP2PUpload up = app.SharingManager.GetUploads(ann).AddP2PUpload(Guid.NewGuid(), file, bob,
+					new MemoryStream(File.ReadAllBytes(file.LocalPath)), ConnectionTypes.LAN, null, "file", new Range(0, 256 * 1024 - 1));
+				byte[] rgb = new byte[64 * 1024];
+				up.Stream.EndRead(up.Stream.BeginRead(rgb, 0, rgb.Length, null, null));
+				up.Stream.Close();
+				Assert.False(up.IsCompleted);
+				return up.Status;
 			});
 		}
 
