@@ -45,6 +45,45 @@ namespace Grouper.Tests.Media
 			}
 		}
 
+		// Two members listen to one song at once; one stops part way: the kept file is still the song.
+		[Fact]
+		public void TwoStreamsOfOneSongAtOnceKeepTheWholeSong()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			try
+			{
+				string song = Path.Combine(folder, "song.mp3");
+				byte[] bytes = new byte[300000];
+				new Random(26).NextBytes(bytes);
+				File.WriteAllBytes(song, bytes);
+				ItemID id = new ItemID(new HostID(7), (ItemIDValue)42);
+				Cache cache = new Cache(Path.Combine(folder, "Transcoder Cache"), Path.Combine(folder, "cache.xml"), null);
+
+				byte[] buffer = new byte[0x8000];
+				using (Stream first = cache.GetStream(id, song))
+				{
+					for (int cb = 0; cb < 100000; )
+						cb += first.Read(buffer, 0, buffer.Length);
+					using (Stream second = cache.GetStream(id, song))
+					{
+						second.Read(buffer, 0, buffer.Length);
+					}
+					ReadToEnd(first);
+				}
+
+				File.Delete(song);
+				using (Stream stream = cache.GetStream(id, song))
+				{
+					Assert.Equal(bytes, ReadToEnd(stream));
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
 		static byte[] ReadToEnd(Stream stream)
 		{
 			MemoryStream all = new MemoryStream();
