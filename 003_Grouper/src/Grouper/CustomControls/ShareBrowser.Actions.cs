@@ -32,7 +32,7 @@ namespace Grouper.CustomControls
 
 			// Large selections need confirmation first, so an accidental click cannot start many
 			// transfers at once.
-			if (list.SelectedTags.Count > __iColGroup)
+			if (list.SelectedTags.Count > 10)
 			{
 				DialogResult result = EWM.MessageBox("You are about to open, download or stream more than 10 files.\nAre you sure you want to continue ?", "Activation Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 				if (result != DialogResult.Yes) return;
@@ -82,7 +82,7 @@ namespace Grouper.CustomControls
 		{
 			if (FirePreActivation()) return;
 
-			if (list.SelectedTags.Count > __iColGroup)
+			if (list.SelectedTags.Count > 10)
 			{
 				DialogResult result = EWM.MessageBox("You are about to open, download or stream more than 10 files.\nAre you sure you want to continue ?", "Activation Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 				if (result != DialogResult.Yes) return;
@@ -142,7 +142,7 @@ namespace Grouper.CustomControls
 		{
 			if (FirePreActivation()) return;
 
-			if (list.SelectedTags.Count > __iColGroup)
+			if (list.SelectedTags.Count > 10)
 			{
 				DialogResult result = EWM.MessageBox("You are about to open, download or stream more than 10 files.\nAre you sure you want to continue ?", "Activation Confirmation", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 				if (result != DialogResult.Yes) return;
