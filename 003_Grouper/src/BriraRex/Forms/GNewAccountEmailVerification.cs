@@ -549,10 +549,10 @@ namespace BriraRex.Forms
 		{
 			ConnectionManagerProxy cm = App.AppInstance.ConnManager;
 			string email = Email;
-			bool resendEmailVerification = false;
-			bool temporaryPasswordSent = false;
+			bool fAdditionalEmail = false;
+			bool fAccountExists = false;
 			// Only success gives feedback. Any other result code leaves the dialog silent.
-			VerifyEmailResCode vcode = cm.VerifyEmailAddress(email, resendEmailVerification, out temporaryPasswordSent);
+			VerifyEmailResCode vcode = cm.VerifyEmailAddress(email, fAdditionalEmail, out fAccountExists);
 
 			if(vcode == VerifyEmailResCode.success)
 				App.StatusText("Please check your inbox for the verification email.", PopupFlags.logoMessage);
