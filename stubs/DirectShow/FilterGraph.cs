@@ -177,7 +177,7 @@ namespace Interop.AXExtendLib
 		/// msTimeout for it, -1 without limit), its filters stopped first; E_ABORT when the time runs out first;
 		/// VFW_E_WRONG_STATE when the graph is not running.
 		/// </summary>
-		public uint WaitForCompletion(int msTimeout, out EventCode pEvCode)
+		public int WaitForCompletion(int msTimeout, out EventCode pEvCode)
 		{
 			pEvCode = 0;
 			long remaining;
@@ -185,7 +185,7 @@ namespace Interop.AXExtendLib
 			{
 				if (mState != FilterState.Running)
 				{
-					return unchecked((uint)VFW_E_WRONG_STATE);
+					return VFW_E_WRONG_STATE;
 				}
 				remaining = StopTime - CurrentPosition;
 			}
@@ -199,7 +199,7 @@ namespace Interop.AXExtendLib
 			{
 				if (mState != FilterState.Running || mCompleteReported || CurrentPosition < StopTime)
 				{
-					return unchecked((uint)E_ABORT);
+					return E_ABORT;
 				}
 				mCompleteReported = true;
 				filters = (IBaseFilter[])mFilters.ToArray(typeof(IBaseFilter));
@@ -346,7 +346,7 @@ namespace Interop.AXExtendLib
 		public int get_FullScreenMode(out OABool fullScreenMode) { throw new NotImplementedException(); }
 		public int put_FullScreenMode(OABool fullScreenMode) { throw new NotImplementedException(); }
 		public int SetWindowForeground(OABool focus) { throw new NotImplementedException(); }
-		public int NotifyOwnerMessage(IntPtr hwnd, int msg, int wParam, int lParam) { throw new NotImplementedException(); }
+		public int NotifyOwnerMessage(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam) { throw new NotImplementedException(); }
 		public int GetMinIdealImageSize(out int width, out int height) { throw new NotImplementedException(); }
 		public int GetMaxIdealImageSize(out int width, out int height) { throw new NotImplementedException(); }
 		public int GetRestorePosition(out int left, out int top, out int width, out int height) { throw new NotImplementedException(); }

@@ -392,9 +392,8 @@ namespace Grouper.Sharing
 				return;
 
             UserP2PUpload upload = null;
-            foreach (User user in _hostSettings.Users)
+            foreach (UserSettings settings in _hostSettings.Users)
             {
-                UserSettings settings = GetUserSettings(user);
                 UserUploads uploads = settings.Uploads;
                 upload = uploads.FindP2PUpload(guidTransferID);
                 if (upload != null)
@@ -1368,8 +1367,10 @@ namespace Grouper.Sharing
 							        
 							        using (stmThumb)
 							        {
-								        Bitmap bmp = (Bitmap) Image.FromStream(stmThumb);
-								        AddThumbnail(id, bmp);
+								        // The stream is disposed after decoding, so the thumbnail is a copy that
+								        // does not depend on it.
+								        using (Image img = Image.FromStream(stmThumb))
+									        AddThumbnail(id, new Bitmap(img));
 							        }
 
 							        reader.ReadEndElement();
