@@ -119,12 +119,7 @@ namespace BriraRex.Core
             // active file is truncated to empty.
             using (FileStream src = new FileStream(this.Name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (FileStream dst = new FileStream(_strRotatePath, FileMode.Create, FileAccess.Write))
-            {
-                byte[] rgbBuffer = new byte[81920];
-                int cbRead;
-                while ((cbRead = src.Read(rgbBuffer, 0, rgbBuffer.Length)) > 0)
-                    dst.Write(rgbBuffer, 0, cbRead);
-            }
+                src.CopyTo(dst);
             this.SetLength(0);
         }
 

@@ -174,9 +174,6 @@ namespace Grouper.CustomControls {
             set {
                 string path = value;
                 localPathKey = value;
-                if (persistentLocal == null) {
-                    persistentLocal = new Hashtable();
-                }
                 // If a folder was remembered for this starting path, it is used in place of the
                 // given one. The key is the value passed in here, not the folder finally browsed.
                 if (path != null && persistentLocal[path] != null) {
@@ -1309,9 +1306,6 @@ namespace Grouper.CustomControls {
                 // folder. A cancelled overwrite or a folder redirect leaves the old value in
                 // place.
                 if (!e.Cancel && localPathKey != null) {
-                    if (persistentLocal == null) {
-                        persistentLocal = new Hashtable();
-                    }
                     // The earlier entry is removed before it is set again, so only one remembered
                     // folder exists per starting path.
                     if (persistentLocal[localPathKey] != null) {

@@ -92,8 +92,7 @@ namespace Grouper.Sharing
 				using (DBCon con = DBCon.GetConnection())
 				{
 					SharedItem.SQLAdapter adapter = ItemTypeCollection.Get(ItemTypes.GlogEntry);
-					OleDbCommand cmd = new OleDbCommand("SELECT * FROM vwItemGlogEntry WHERE ID = ?", con.Con);
-					cmd.Parameters.Add(null, OleDbType.Integer).Value = (int)idChild.ID;
+					OleDbCommand cmd = AdapterInstance.GetReadChildCommand(con, idChild);
 					try
 					{
 						using (OleDbDataReader reader = cmd.ExecuteReader())
@@ -136,7 +135,7 @@ namespace Grouper.Sharing
 					}
 					finally
 					{
-						cmd.Dispose();
+						AdapterInstance.ReleaseReadChildCommand(cmd);
 					}
 				}
 			
@@ -553,8 +552,9 @@ namespace Grouper.Sharing
 			{
 				StringBuilder sbCmd = new StringBuilder();
 
+				// The children are glog entries, so their view is read.
 				sbCmd.Append("SELECT * FROM ");
-				sbCmd.Append(ViewName);
+				sbCmd.Append(ItemTypeCollection.Get(ItemTypes.GlogEntry).ViewName);
 				sbCmd.Append(" WHERE ID = ?");
 
 				OleDbCommand cmd = new OleDbCommand(sbCmd.ToString());
