@@ -69,9 +69,6 @@ namespace Grouper.Network
 				// Clearing the callback means a second completion cannot invoke it again.
 				_callback = null;
 			}
-			// The exception is cleared after the callback, so CheckException reports it only when
-			// called from inside the callback.
-			_exception = null;
 		}
 
 	#region Implementation of IAsyncResult

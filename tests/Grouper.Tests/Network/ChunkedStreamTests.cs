@@ -80,6 +80,18 @@ namespace Grouper.Tests.Network
 		}
 
 		[Fact]
+		public void ChunkedBodyCutOffByTheConnectionFailsTheBlockingRead()
+		{
+			UndoInputStream input = new UndoInputStream(new DroppedConnectionStream(Encoding.ASCII.GetBytes("5\r\nhello\r\n")));
+			using (ChunkedHttpInputStream inStream = new ChunkedHttpInputStream(input, false))
+			{
+				byte[] rgb = new byte[5];
+				Assert.Equal(5, inStream.Read(rgb, 0, rgb.Length));
+				Assert.Throws<IOException>(() => inStream.Read(rgb, 0, rgb.Length));
+			}
+		}
+
+		[Fact]
 		public void BodyCopyCutOffByTheConnectionReportsTheError()
 		{
 			MyMemoryStream output = new MyMemoryStream();
