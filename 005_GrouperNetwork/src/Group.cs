@@ -592,10 +592,12 @@ public class Group {
 	}
 
 	/// <summary>
-	/// Uses the group's shared key and the IV reported by the IV property.
+	/// Uses the group's shared key and the IV given, a fresh one from the IV property for each
+	/// message, sent alongside it.
 	/// </summary>
-	public ICryptoTransform CreateEncryptor() {
-		return Crypto.CreateEncryptor();
+	public ICryptoTransform CreateEncryptor(string strIV) {
+		byte[] rgb = Convert.FromBase64String(strIV);
+		return Crypto.CreateEncryptor(Crypto.Key, rgb);
 	}
 
 	/// <summary>
@@ -618,11 +620,9 @@ public class Group {
 			if (_crypto == null) {
 				lock (this) {
 					if (_crypto == null) {
-						// key and IV are fixed before other threads see the instance (a lazily made
-						// IV or key differs between two first senders)
+						// the key is set before other threads see the instance
 						RijndaelManaged crypto = new RijndaelManaged();
 						crypto.Key = Convert.FromBase64String(_strKey);
-						_strIV = Convert.ToBase64String(crypto.IV);
 						_strKey = null;
 						_crypto = crypto;
 					}
@@ -633,15 +633,14 @@ public class Group {
 	}
 
 	/// <summary>
-	/// The base64 form of the IV the RijndaelManaged instance generated is cached on first read.
-	/// CreateEncryptor uses that same instance's IV, so the string sent alongside encrypted data
-	/// matches what CreateDecryptor needs at the other end.
+	/// A new random IV, in base64, at each read: the sender passes it to CreateEncryptor and sends
+	/// it alongside the encrypted data, for CreateDecryptor at the other end.
 	/// </summary>
 	public string IV {
 		get {
-			if (_strIV == null)
-				_strIV = Convert.ToBase64String(Crypto.IV);
-			return _strIV;
+			byte[] rgb = new byte[Crypto.BlockSize / 8];
+			__rng.GetBytes(rgb);
+			return Convert.ToBase64String(rgb);
 		}
 	}
 
@@ -651,7 +650,6 @@ public class Group {
 	DateTime _dateCreated;
 	DateTime _dateModified;
 	RijndaelManaged _crypto;
-	string _strIV;
 	string _strKey;
 	string _strProfilePath;
 	int _nImageType;
@@ -676,5 +674,6 @@ public class Group {
 	/// same random sequence.
 	/// </summary>
 	static Random __rand = new Random();
+	static RandomNumberGenerator __rng = new RNGCryptoServiceProvider();
 }
 }

@@ -39,6 +39,7 @@ namespace Grouper.Network {
 
 		internal IAsyncResult BeginSend(Stream stream, bool fKeepAlive, RoutingInfo ri, AsyncCallback callback, object state) {
 			Stream body = _streamBody;
+			string strIV = null;
 			if (body != null) {
 				lock (this) {
 					// A multi body can be sent more than once. Each send works on an in-memory
@@ -55,15 +56,13 @@ namespace Grouper.Network {
 						body.Seek(0, SeekOrigin.Begin);
 					}
 
-					// Encryption applies only on group routes. Ciphertext length is unknown ahead
-					// of time, so Content-Length is dropped. The IV header is replaced, not
-					// duplicated.
+					// Encryption applies only on group routes, with a fresh IV for each send.
+					// Ciphertext length is unknown ahead of time, so Content-Length is dropped.
 					if (_fSecure && ri != null && ri.Router.IsGroup) {
-						ICryptoTransform ct = ri.Router.Group.CreateEncryptor();
+						strIV = ri.Router.Group.IV;
+						ICryptoTransform ct = ri.Router.Group.CreateEncryptor(strIV);
 						body = new MyCryptoStream(body, ct);
 						_fHasLength = false;
-						_headers.RemoveHeader("grouper-IV");
-						_headers.AddHeader("grouper-IV", ri.Router.Group.IV);
 					}
 				}
 
@@ -101,7 +100,16 @@ namespace Grouper.Network {
 				}
 				bodyCopier = new AsyncStreamCopier(body, dest, "body out");
 			}
-			StringBuilder sb = RenderHeaders(ri, fKeepAlive, body != null);
+			// The IV header is replaced, not duplicated, and rendered under the same lock, so a
+			// send of the same packet to another host does not swap in its own IV meanwhile.
+			StringBuilder sb;
+			lock (this) {
+				if (strIV != null) {
+					_headers.RemoveHeader("grouper-IV");
+					_headers.AddHeader("grouper-IV", strIV);
+				}
+				sb = RenderHeaders(ri, fKeepAlive, body != null);
+			}
 
 			string strHeader = sb.ToString();
 			byte[] rgAsciiHeader = Encoding.ASCII.GetBytes(strHeader);

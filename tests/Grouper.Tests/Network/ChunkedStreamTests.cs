@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using Grouper.Network;
+using Grouper.Network.UsersService;
 using Xunit;
 
 namespace Grouper.Tests.Network
@@ -77,6 +79,32 @@ namespace Grouper.Tests.Network
 			int ichBody = strWire.IndexOf("\r\n\r\n") + 4;
 			Assert.Contains("\r\nContent-Length: " + (strWire.Length - ichBody) + "\r\n", strWire);
 			Assert.EndsWith("<chat text=\"hello\" />", strWire);
+		}
+
+		[Fact]
+		public void GroupMessageSentTwiceGoesWithAFreshIVEachTime()
+		{
+			Group group = new Group(new GroupID(7), "friends", "", DateTime.UtcNow, DateTime.UtcNow, Convert.ToBase64String(new byte[32]),
+				null, null, 0, false, null, 0, 0, false, 10, false);
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<chat text=\"hello\"/>");
+			HttpResponse resp = new HttpResponse();
+			resp.SetBody(doc, true, true);
+			string[] rgIV = new string[2];
+			for (int i = 0; i < 2; i++)
+			{
+				MyMemoryStream wire = new MyMemoryStream();
+				IAsyncResult ar = resp.BeginSend(wire, false, new RoutingInfo(null, null, group), null, null);
+				Assert.True(ar.AsyncWaitHandle.WaitOne(5000));
+				resp.EndSend(ar);
+				string strWire = Encoding.GetEncoding(28591).GetString(wire.ToArray());
+				int ichIV = strWire.IndexOf("grouper-IV: ") + 12;
+				rgIV[i] = strWire.Substring(ichIV, strWire.IndexOf("\r\n", ichIV) - ichIV);
+				byte[] rgbBody = Encoding.GetEncoding(28591).GetBytes(strWire.Substring(strWire.IndexOf("\r\n\r\n") + 4));
+				using (CryptoStream cs = new CryptoStream(new MemoryStream(rgbBody), group.CreateDecryptor(rgIV[i]), CryptoStreamMode.Read))
+					Assert.Equal("<chat text=\"hello\" />", new StreamReader(cs).ReadToEnd());
+			}
+			Assert.NotEqual(rgIV[0], rgIV[1]);
 		}
 
 		[Fact]
