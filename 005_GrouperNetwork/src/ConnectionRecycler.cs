@@ -42,8 +42,8 @@ namespace Grouper.Network
 			if (host == null)
 				return;
 
-			// The map lock is held only to find or create the host's list; the list has its own
-			// lock for adding.
+			// Both locks are held for the add, map then list, so the list cannot be removed from
+			// the map (GetConnection, RemoveStale) between finding it and adding to it.
 			ArrayList infos = null;
 			lock (_mapHostInfos)
 			{
@@ -53,18 +53,18 @@ namespace Grouper.Network
 				{
 					_mapHostInfos[host] = infos = new ArrayList();
 				}
-			}
 
-			lock (infos)
-			{
-				Trace.WriteLine("ConnectionRecycler: ReturnConnection: " + con.GetHashCode() + " (" + host.Name + ")");
-				// Swaps handlers so a pooled connection is no longer returned twice but is dropped
-				// from the pool if it closes while idle.
-				con.OnNextPacket -= _callbackOnNext;
-				con.OnConnectionClose += _callbackOnClose;
-				infos.Add(new ConnectionInfo(host, con));
-				// Called under the list lock so the worker exists whenever the pool has entries.
-				Start();
+				lock (infos)
+				{
+					Trace.WriteLine("ConnectionRecycler: ReturnConnection: " + con.GetHashCode() + " (" + host.Name + ")");
+					// Swaps handlers so a pooled connection is no longer returned twice but is dropped
+					// from the pool if it closes while idle.
+					con.OnNextPacket -= _callbackOnNext;
+					con.OnConnectionClose += _callbackOnClose;
+					infos.Add(new ConnectionInfo(host, con));
+					// Called under the list lock so the worker exists whenever the pool has entries.
+					Start();
+				}
 			}
 		}
 
