@@ -3,6 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BriraRex.Glog;
@@ -98,6 +99,47 @@ namespace Grouper.Tests.Sharing
 				Thread.Sleep(300);
 			return str;
 		}
+
+		/// <summary>
+		/// Clicks the glog's entry titled strTitle and presses Ctrl+D (xdotool); whether the delete
+		/// confirmation came up within nTimeout ms (it is answered No, so nothing is deleted).
+		/// </summary>
+		public bool CtrlDAsksToDelete(string strGroup, string strTitle, int nTimeout)
+		{
+			string strPoint = (string)Run(delegate()
+			{
+				GlogViewer viewer = Viewer(Group(strGroup));
+				_form.BringToFront();
+				SortedList items = (SortedList)typeof(GlogViewer).GetField("items", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(viewer);
+				foreach (GlogItem gi in items.Keys)
+					if (gi.title == strTitle)
+					{
+						viewer.SetSelected(gi);
+						viewer.Refresh();
+						Point p = viewer.PointToScreen(new Point(gi.bounds.Right - 40, gi.bounds.Top + 8));
+						return p.X + " " + p.Y;
+					}
+				return null;
+			});
+			ProfileApp.Xdotool("mousemove " + strPoint + " click 1");
+			ProfileApp.Xdotool("key ctrl+d");
+			for (int t = 0; t < nTimeout; t += 200)
+			{
+				if ((bool)Run(delegate()
+				{
+					foreach (Form form in Application.OpenForms)
+						if (form.Text == "Delete Glog Entry ?")
+						{
+							form.DialogResult = DialogResult.No;
+							return true;
+						}
+					return false;
+				}))
+					return true;
+				Thread.Sleep(200);
+			}
+			return false;
+		}
 	}
 
 	public class GlogThumbnailTests : IDisposable
@@ -144,6 +186,23 @@ namespace Grouper.Tests.Sharing
 
 			Assert.Equal("ann's:picture bob's:picture", _ann.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
 			Assert.Equal("ann's:picture bob's:picture", _bob.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
+		}
+
+		/// <summary>
+		/// bob's Ctrl+D in the glog asks to delete his own entry and, as the menu's Delete Entry,
+		/// does nothing on ann's.
+		/// </summary>
+		[Fact]
+		public void CtrlDDeletesOnlyTheOwnEntry()
+		{
+			ProgramApp.StartInOneGroup(_service, _folder, "Photos", ref _ann, ref _bob);
+
+			_ann.PostPicture("Photos", Pictures("ann", Color.Red), "ann's");
+			_bob.PostPicture("Photos", Pictures("bob", Color.Blue), "bob's");
+			Assert.Equal("ann's:picture bob's:picture", _bob.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
+
+			Assert.True(_bob.CtrlDAsksToDelete("Photos", "bob's", 10000));
+			Assert.False(_bob.CtrlDAsksToDelete("Photos", "ann's", 3000));
 		}
 	}
 }

@@ -2529,11 +2529,11 @@ namespace Grouper.CustomControls
                 case Keys.D:
                     {
                         // removes the selected item if it belongs to us
-                        if (item == null) break;
+                        if (item == null || item.user != App.AppInstance.CurrentUser) break;
                         if (Control.ModifierKeys != Keys.Control) break;
 
-                        // Ctrl+D still asks for confirmation in OnDeleteItem, but it does not
-                        // check authorship the way the menu does.
+                        // Ctrl+D still asks for confirmation in OnDeleteItem, and it checks
+                        // authorship above the way the menu does.
                         OnDeleteItem(item);
                         BriraRex.Forms.GToolTip.HideToolTip();
                         break;
