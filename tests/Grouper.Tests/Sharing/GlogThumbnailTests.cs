@@ -101,6 +101,21 @@ namespace Grouper.Tests.Sharing
 		}
 
 		/// <summary>
+		/// The glog's modification counts: the owner's, then each other author's (GlogModCount).
+		/// </summary>
+		public string ModCounts(string strGroup)
+		{
+			return (string)Run(delegate()
+			{
+				Glog glog = _app.SharingManager.GetMembership(_user, Group(strGroup)).Glog;
+				string str = glog.ModCount.ToString();
+				foreach (GlogModCount count in glog.ModCounts)
+					str += " " + count.ModCount;
+				return str;
+			});
+		}
+
+		/// <summary>
 		/// Clicks the glog's entry titled strTitle and presses Ctrl+D (xdotool); whether the delete
 		/// confirmation came up within nTimeout ms (it is answered No, so nothing is deleted).
 		/// </summary>
@@ -186,6 +201,20 @@ namespace Grouper.Tests.Sharing
 
 			Assert.Equal("ann's:picture bob's:picture", _ann.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
 			Assert.Equal("ann's:picture bob's:picture", _bob.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
+		}
+
+		/// <summary>
+		/// ann's entry copied into bob's glog leaves bob's modification counts as they were (his
+		/// own 0, the new count for ann 0), so the copy is not taken for an edit of bob's.
+		/// </summary>
+		[Fact]
+		public void EntryCopiedFromAnotherLeavesTheModCountsAsTheyWere()
+		{
+			ProgramApp.StartInOneGroup(_service, _folder, "Photos", ref _ann, ref _bob);
+
+			_ann.PostPicture("Photos", Pictures("ann", Color.Red), "ann's");
+			Assert.Equal("ann's:picture", _bob.WaitThumbnails("Photos", "ann's:picture", 30000));
+			Assert.Equal("0 0", _bob.ModCounts("Photos"));
 		}
 
 		/// <summary>

@@ -53,8 +53,8 @@ namespace BriraRex.Browsing
 		#endregion
 		
 		/// <summary>
-		/// Returns true only if this entry or a descendant hit an exception. Whether anything was
-		/// saved shows in modGlogEntries, not in the return value.
+		/// Returns true if this entry or a descendant was saved or hit an exception, so that the
+		/// caller restores the modification counts; the saved entries are also in modGlogEntries.
 		/// </summary>
 		internal bool SaveLocally(ContainerItem parent, ArrayList modGlogEntries)
 		{
@@ -172,7 +172,7 @@ namespace BriraRex.Browsing
 					fChildrenChanged |= remoteEntry.SaveLocally(entry, modGlogEntries);
 			}
 			
-			return (fChildrenChanged);
+			return (fChanged || fChildrenChanged);
 		}
 
 		public override string XmlName { get { return (Type); } }
