@@ -296,6 +296,15 @@ namespace Grouper.Tests.Core
 			Assert.Equal(1, _screens.InvitationScreensWhenTheCheckFindsIt());
 		}
 
+		// An invitation taken out of the list on another thread: the screens' thread gets the list
+		// at once, while the news of its removal waits for that thread.
+		[Fact]
+		public void InvitationRemovedOnAnotherThreadLetsTheScreensHaveTheList()
+		{
+			LeaderAndInvited("removed");
+			Assert.False(_screens.InvitationRemovedOnAnotherThreadHoldsTheList());
+		}
+
 		// Signing in to an account last used on another computer: Transfer Account's "Create a
 		// New Account" link opens Create New Member.
 		[Fact]

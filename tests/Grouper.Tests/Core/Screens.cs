@@ -347,6 +347,35 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// The invitation found by a check, then taken out of the list on a thread of its own while
+		/// the screens' thread looks an invitation up. True when that look-up waited 10 seconds for
+		/// the list (it is then woken).
+		/// </summary>
+		public bool InvitationRemovedOnAnotherThreadHoldsTheList()
+		{
+			_app.InviteManager.CheckServerInvites(true);
+			InviteInfo info = new ArrayList(_app.InviteManager.Invites).Cast<InviteInfo>().Single();
+			System.Threading.Thread remove = new System.Threading.Thread(delegate() { _app.InviteManager.RemoveInvitation(info); });
+			remove.Start();
+			while (_app.InviteManager.Invites.Count != 0)
+				System.Threading.Thread.Sleep(10);
+			bool fFroze = false;
+			System.Threading.Thread ui = System.Threading.Thread.CurrentThread;
+			System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+			new System.Threading.Thread(delegate()
+			{
+				if (!done.WaitOne(10000))
+					ui.Interrupt();
+			}).Start();
+			try { _app.InviteManager.GetInvite(info.Id); }
+			catch (System.Threading.ThreadInterruptedException) { fFroze = true; }
+			done.Set();
+			while (remove.IsAlive)
+				Application.DoEvents();
+			return fFroze;
+		}
+
+		/// <summary>
 		/// The sign-in screen with an account hosted on another computer: "Create a New Account"
 		/// on Transfer Account. Gives the screen that then shows (cancelled, as is the sign-in
 		/// screen after it), or null when none shows.

@@ -174,7 +174,7 @@ namespace BriraRex.Core
 
         /// <summary>
         /// Throws InvalidOperationException when the group has no invite, rather than ignoring the
-        /// call.
+        /// call. The event fires after the lock is let go, as Add's does.
         /// </summary>
         public void Remove(Grouper.Network.UsersService.GroupID idGroup)
         {
@@ -185,8 +185,8 @@ namespace BriraRex.Core
                 if (lvi == null)
                     throw new System.InvalidOperationException();
                 Dictionary.Remove(idGroup.Value);
-                FireInviteRemovedEvent(lvi);
             }
+            FireInviteRemovedEvent(lvi);
         }
     }
 }
