@@ -125,6 +125,26 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void AnAutoFolderLoadedFromItsRowHasItsName()
+		{
+			Run(AnAutoFolderLoadedFromItsRowHasItsNameIn);
+		}
+
+		private static void AnAutoFolderLoadedFromItsRowHasItsNameIn()
+		{
+			StartHost();
+			SharedFolder folder = ShareFolder("Trips", "one.txt");
+
+			// the row as the auto folder's adapter reads it: the id, the item's columns, nFavorite
+			using (DBCon con = DBCon.GetConnection())
+			using (var reader = con.ExecReader("SELECT id, idParent, nType, strName, dateShared, dateCreated, dateModified, strDescription, 0 FROM tblItems WHERE id=?", (int)folder.ID.ID))
+			{
+				Assert.True(reader.Read());
+				Assert.Equal("Trips", new AutoFolder(host.Membership, null, reader).Name, true);
+			}
+		}
+
+		[Fact]
 		public void GlogEntryWrittenIsReadBack()
 		{
 			Run(GlogEntryWrittenIsReadBackIn);

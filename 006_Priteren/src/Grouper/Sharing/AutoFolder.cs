@@ -22,7 +22,7 @@ namespace Grouper.Sharing
 		}
 
 		/// <summary>
-		/// Loads a saved folder; _di is not set on this path, so Name and child loading need the
+		/// Loads a saved folder; _di is not set on this path, so child loading needs the
 		/// DirectoryInfo constructor.
 		/// </summary>
 		public AutoFolder(ContainerItem parent, Hashtable mapResultSet, OleDbDataReader reader) :
@@ -39,7 +39,7 @@ namespace Grouper.Sharing
 
 		public override string Name
 		{
-			get { return _di.Name; }
+			get { return base.Name; }
 		}
 
 		public override string XmlName
