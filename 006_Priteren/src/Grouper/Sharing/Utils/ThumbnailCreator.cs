@@ -380,11 +380,17 @@ namespace Grouper.Sharing.Utils
 					// Thumbnails requested at 128 pixels or less in both bounds use 24 bits per
 					// pixel (libgdiplus, Mono's GDI+, can't draw into 16-bit bitmaps: every picture
 					// then fell through to the shell and had no thumbnail). Larger requests use 32.
+					// A transparent source keeps its alpha channel at any size.
 					PixelFormat pf = PixelFormat.Format24bppRgb ;
 					
 					if ( width > 128 || height > 128 )
 					{
 						pf = PixelFormat.Format32bppRgb ;
+					}
+
+					if ( fTransparent )
+					{
+						pf = PixelFormat.Format32bppArgb ;
 					}
 							
 					Bitmap result = new Bitmap( size.X, size.Y, pf ) ;
