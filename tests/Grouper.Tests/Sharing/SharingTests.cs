@@ -208,6 +208,23 @@ namespace Grouper.Tests.Sharing
 			Assert.DoesNotContain("gamma.txt", strResults);
 		}
 
+		/// <summary>
+		/// A query written in the compact form of a grouper link reads back as the same query.
+		/// </summary>
+		[Fact]
+		public void ARecentlyModifiedQueryInItsCompactFormReadsBackAsItself()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<recently-modified span=\"" + TimeSpan.FromDays(2).Ticks + "\" />");
+			ISearchQuery query = BaseQuery.Create(doc.DocumentElement);
+
+			ISearchQuery read = BaseQuery.Create(query.ToGurl());
+
+			Assert.IsType<RecentlyModifiedQuery>(read);
+			Assert.Equal(query.ToGurl(), read.ToGurl());
+			Assert.IsType<RandomMusicQuery>(BaseQuery.Create(new RandomMusicQuery(50).ToGurl()));
+		}
+
 		[Fact]
 		public void AGroovieSharedPubliclyIsAVideoOfItsSizeAndLength()
 		{

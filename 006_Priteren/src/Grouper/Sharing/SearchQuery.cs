@@ -162,8 +162,7 @@ namespace Grouper.Sharing
 		public static ISearchQuery Create ( string gurl )
 		{
 			// These IDs are only for this parser. "p" and "f" are swapped compared with the
-			// classes' GurlId values, and "rm" creates RandomMusicQuery even though
-			// RecentlyModifiedQuery also has GurlId "rm".
+			// classes' GurlId values.
 			Hashtable opMapping = new Hashtable(30, 0.5f);
 			opMapping.Add("r", 0); 
 			opMapping.Add("s", 1); 
@@ -180,6 +179,7 @@ namespace Grouper.Sharing
 			opMapping.Add("pm", 12);
 			opMapping.Add("i", 13);
 			opMapping.Add("d", 14);
+			opMapping.Add("rmd", 15);
 			
 			try
 			{
@@ -269,6 +269,9 @@ namespace Grouper.Sharing
 
 						case 14:
 							return new DescriptionQuery();
+
+						case 15:
+							return new RecentlyModifiedQuery(new TimeSpan ( GURL.GurlToLong ( m.Groups[2].ToString() ) ));
 					}
 				}
 
@@ -1070,7 +1073,7 @@ namespace Grouper.Sharing
     {
         //=============================================
         //
-        public const string GurlId = "rm";
+        public const string GurlId = "rmd";
 
         //=============================================
         //
@@ -1079,6 +1082,12 @@ namespace Grouper.Sharing
         //=============================================
         //
         public RecentlyModifiedQuery(XmlElement elt) : base(elt)
+        {
+        }
+
+        //=============================================
+        //
+        public RecentlyModifiedQuery ( TimeSpan timeSpan ) : base(timeSpan)
         {
         }
 
