@@ -187,6 +187,30 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void ANewStatsPeriodStartsItsCountersAtZero()
+		{
+			Run(ANewStatsPeriodStartsItsCountersAtZeroIn);
+		}
+
+		private static void ANewStatsPeriodStartsItsCountersAtZeroIn()
+		{
+			StartHost();
+			Stats stats = host.Manager.HostSettings.Stats;
+			stats.IncrKeywordSearchesRequested();
+			stats.IncrFoldersBrowsed();
+			stats.IncrGlogLinksActivated();
+
+			// as the checkpoint starts the next period after reporting this one
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Stats).GetMethod("InitPeriod", flags).Invoke(stats, new object[] { DateTime.Now, DateTime.Now });
+
+			Grouper.Network.UsersService.StatsInfo si = (Grouper.Network.UsersService.StatsInfo)typeof(Stats).GetField("_si", flags).GetValue(stats);
+			Assert.Equal(0, si.periodKeywordSearchesRequested);
+			Assert.Equal(0, si.periodFoldersBrowsed);
+			Assert.Equal(0, si.periodGlogLinksActivated);
+		}
+
+		[Fact]
 		public void SearchFindsAMatchAndNotAMiss()
 		{
 			Run(SearchFindsAMatchAndNotAMissIn);

@@ -386,6 +386,7 @@ namespace Grouper.Sharing {
 				_si.periodDownStreams								= 0;
 				_si.periodInstantMessagesSent						= 0;
 				_si.periodSearchesRequested							= 0;
+				_si.periodKeywordSearchesRequested					= 0;
 				_si.periodGlogEntriesPosted							= 0;
 				_si.periodPeakUpBps									= 0;
 				_si.periodPeakDownBps								= 0;
@@ -406,6 +407,8 @@ namespace Grouper.Sharing {
 				_si.periodReverseConnections						= 0;
 				_si.periodLanConnections							= 0;
 				_si.periodFullConnections							= 0;
+				_si.periodFoldersBrowsed							= 0;
+				_si.periodGlogLinksActivated						= 0;
 				_si.periodPublicUploadsStarted						= 0;
 				_si.periodPublicUploadsCompleted					= 0;
 				_si.periodPublicUploadsThumbnailErrors				= 0;
