@@ -136,6 +136,26 @@ namespace Grouper.Tests.Core
 			}
 		}
 
+		// Create New Member, Create, then "Change it here." on Email Verification and "Sign in as
+		// Existing User" there: Create New Member ends for the sign-in.
+		[Fact]
+		public void SignInChosenAfterChangingTheAddressEndsCreateNewMemberForTheSignIn()
+		{
+			Screens.Answer<GNewAccount>(dlg =>
+			{
+				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
+				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Screens.Answer<GNewAccountEmailVerification>(verify =>
+				{
+					Screens.Answer<GNewAccount>(again => again.DialogResult = GNewAccount.ResultLogin);
+					typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
+				});
+				dlg.DialogResult = DialogResult.OK;
+			});
+			using (GNewAccount dlg = new GNewAccount("changed@example.com"))
+				Assert.Equal(GNewAccount.ResultLogin, dlg.ShowDialog());
+		}
+
 		[Fact]
 		public void ActivitiesShowOnceAfterSigningInAgainAndTheConsolePostsToTheShownGroup()
 		{

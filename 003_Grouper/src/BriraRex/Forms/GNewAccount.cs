@@ -520,10 +520,10 @@ namespace BriraRex.Forms
 					    }
 					    break;
 				    case ResultNewAccount:
-					    DialogResult = ResultLogin;
+					    DialogResult = ResultNewAccount;
 						break;
 					case ResultLogin:
-						DialogResult = ResultNewAccount;
+						DialogResult = ResultLogin;
 						break;
 					case DialogResult.Cancel:
 					default:
