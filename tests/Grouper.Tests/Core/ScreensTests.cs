@@ -156,6 +156,23 @@ namespace Grouper.Tests.Core
 				Assert.Equal(GNewAccount.ResultLogin, dlg.ShowDialog());
 		}
 
+		// Create New Member's Create with the users service out of reach: no account is made, and
+		// the dialog ends with Cancel, not OK.
+		[Fact]
+		public void CreateNewMemberEndsWithCancelWhenTheServiceIsOutOfReach()
+		{
+			ConnectionManager.Settings settings = (ConnectionManager.Settings)typeof(ConnectionManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app.ConnManager.ConnectionManager);
+			settings.UsersServiceURL = "http://127.0.0.1:1/PriterenWebService/UsersService.asmx";
+			Screens.Answer<GNewAccount>(dlg =>
+			{
+				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
+				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				dlg.DialogResult = DialogResult.OK;
+			});
+			using (GNewAccount dlg = new GNewAccount("away@example.com"))
+				Assert.Equal(DialogResult.Cancel, dlg.ShowDialog());
+		}
+
 		[Fact]
 		public void ActivitiesShowOnceAfterSigningInAgainAndTheConsolePostsToTheShownGroup()
 		{

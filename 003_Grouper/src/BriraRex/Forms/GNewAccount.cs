@@ -476,8 +476,8 @@ namespace BriraRex.Forms
 				return;
 			}
 
-			// The dialog is hidden before the server calls. A non-Success result returns without
-			// setting e.Cancel, so the dialog closes with OK.
+			// The dialog is hidden before the server calls. A non-Success result closes it with
+			// Cancel, as no account was made.
 			Visible = false;
 			bool isInUse = false;
             // See if the email address is in use
@@ -485,6 +485,7 @@ namespace BriraRex.Forms
                 App.AppInstance.ConnManager.VerifyEmailAddress(Email, false, out isInUse);
 			if (resCode != UsersService.VerifyEmailResCode.Success)
 			{
+				DialogResult = DialogResult.Cancel;
 				return;
 			}
 			// An address in use changes DialogResult instead of cancelling, so the caller learns
