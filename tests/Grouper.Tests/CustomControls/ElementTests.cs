@@ -99,5 +99,16 @@ namespace Grouper.Tests.CustomControls
 				Assert.True(Math.Abs(want.R - got.R) + Math.Abs(want.G - got.G) + Math.Abs(want.B - got.B) < 24, want + " drawn as " + got);
 			}
 		}
+
+		[Fact]
+		public void ANewProgressBarIsFilledAsFarAsItsValue()
+		{
+			// as made, 50 of 0..100, and 50 set again at once
+			using (BriraRex.Controls.UI2.GProgress progress = new BriraRex.Controls.UI2.GProgress())
+			{
+				progress.Value = 50;
+				Assert.Equal(progress.ClientSize.Width / 2, progress.Controls[0].Width);
+			}
+		}
 	}
 }

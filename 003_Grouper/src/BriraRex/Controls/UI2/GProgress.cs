@@ -24,6 +24,7 @@ namespace BriraRex.Controls.UI2
 			this.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.BackColor = Grouper.CustomControls.UIPalette.Singleton.kLIGHT_STRIPE;
 
+			ResizeBar();
 		}
 
 		/// <summary>
