@@ -100,6 +100,42 @@ namespace Grouper.Tests.CustomControls
 			}
 		}
 
+		private class PressedArrow : ArrowControl
+		{
+			public void Mouse(int x, int y, bool fDown, bool fUp)
+			{
+				MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+				OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
+				if (fDown)
+					OnMouseDown(e);
+				if (fUp)
+					OnMouseUp(e);
+			}
+		}
+
+		[Fact]
+		public void AnArrowReleasedOffItsTriangleRepeatsNoMore()
+		{
+			int clicks = 0;
+			using (Form f = new Form())
+			{
+				PressedArrow arrow = new PressedArrow();
+				arrow.Size = new Size(20, 20);
+				arrow.ArrowClicked += delegate { clicks++; };
+				f.Controls.Add(arrow);
+				f.Show();
+				// pressed on the triangle, released on the control's corner beside it
+				arrow.Mouse(10, 15, true, false);
+				arrow.Mouse(0, 0, false, true);
+				// back over the triangle, no button down
+				arrow.Mouse(10, 15, false, false);
+				DateTime end = DateTime.Now.AddMilliseconds(600);
+				while (DateTime.Now < end)
+					Application.DoEvents();
+				Assert.Equal(0, clicks);
+			}
+		}
+
 		[Fact]
 		public void ANewProgressBarIsFilledAsFarAsItsValue()
 		{

@@ -280,7 +280,8 @@ namespace Grouper.CustomControls
 						ArrowClicked(this, EventArgs.Empty);
 					}
 				}
-				// Cleared even when the release lands outside the arrow.
+				// Stopped and cleared even when the release lands outside the arrow.
+				repeatTimer.Enabled = false;
 				leftDown = false;
 			}
 		}
