@@ -679,9 +679,10 @@ namespace BriraRex.Mshtm
 	TypeLibType ((short) 4160)]
 	public interface IHTMLObjectElement : IHTMLElement {
 		/// <summary>
-		/// The DispId here must stay as written, because calls are bound by this number alone.
+		/// The DispId here must be MSHTML's for the element's object, because calls are bound by
+		/// this number alone.
 		/// </summary>
-		[DispId (-214741511)]
+		[DispId (-2147415111)]
 		[return: MarshalAs (UnmanagedType.Interface)]
 		object GetObject ();
 	}
