@@ -95,6 +95,20 @@ namespace Grouper.Tests.Core
 			Assert.Equal("bob@taken.org", _screens.NewAccountInUse("bob@taken.org"));
 		}
 
+		// File > New Account: "Sign in as Existing User" after "Change it here." opens the sign-in.
+		[Fact]
+		public void NewAccountsSignInAfterChangingTheAddressOpensTheSignIn()
+		{
+			Assert.Equal("cal@changed.org", _screens.NewAccountChangedToSignIn("cal@changed.org"));
+		}
+
+		// Create New Member with the users service out of reach makes no account and ends with Cancel.
+		[Fact]
+		public void NewAccountEndsWithCancelWhenTheServiceIsOutOfReach()
+		{
+			Assert.Equal(DialogResult.Cancel, _screens.NewAccountOutOfReach("dee@away.org"));
+		}
+
 		// The program started with a playlist on its command line, signed in by its saved sign-in:
 		// the player opens in front of the main window.
 		[Fact]

@@ -182,6 +182,52 @@ namespace Grouper.Tests.Core
 			return strShown;
 		}
 
+		/// <summary>
+		/// File > New Account, Create, then "Change it here." on Email Verification and "Sign in
+		/// as Existing User" there: the address the sign-in screen then shows (cancelled there), or
+		/// null when none shows.
+		/// </summary>
+		public string NewAccountChangedToSignIn(string strEmail)
+		{
+			string strShown = null;
+			Answer<GNewAccount>(dlg =>
+			{
+				dlg.Email = strEmail;
+				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
+				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Answer<GNewAccountEmailVerification>(verify =>
+				{
+					Answer<GNewAccount>(again => again.DialogResult = GNewAccount.ResultLogin);
+					typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
+				});
+				Answer<GLoginDialog>(login =>
+				{
+					strShown = login.Email;
+					login.DialogResult = DialogResult.Cancel;
+				});
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.NewAccountCommand();
+			return strShown;
+		}
+
+		/// <summary>
+		/// Create New Member's Create with the users service out of reach: the result it ends with.
+		/// </summary>
+		public DialogResult NewAccountOutOfReach(string strEmail)
+		{
+			ConnectionManager.Settings settings = (ConnectionManager.Settings)typeof(ConnectionManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app.ConnManager.ConnectionManager);
+			settings.UsersServiceURL = "http://127.0.0.1:1/PriterenWebService/UsersService.asmx";
+			Answer<GNewAccount>(dlg =>
+			{
+				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
+				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				dlg.DialogResult = DialogResult.OK;
+			});
+			using (GNewAccount dlg = new GNewAccount(strEmail))
+				return dlg.ShowDialog();
+		}
+
 		// Answers the first screen of type T with the caption given that shows.
 		private static void Answer<T>(Action<T> answer, string strCaption) where T : Form
 		{

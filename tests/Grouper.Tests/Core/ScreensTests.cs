@@ -136,43 +136,6 @@ namespace Grouper.Tests.Core
 			}
 		}
 
-		// Create New Member, Create, then "Change it here." on Email Verification and "Sign in as
-		// Existing User" there: Create New Member ends for the sign-in.
-		[Fact]
-		public void SignInChosenAfterChangingTheAddressEndsCreateNewMemberForTheSignIn()
-		{
-			Screens.Answer<GNewAccount>(dlg =>
-			{
-				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
-				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
-				Screens.Answer<GNewAccountEmailVerification>(verify =>
-				{
-					Screens.Answer<GNewAccount>(again => again.DialogResult = GNewAccount.ResultLogin);
-					typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
-				});
-				dlg.DialogResult = DialogResult.OK;
-			});
-			using (GNewAccount dlg = new GNewAccount("changed@example.com"))
-				Assert.Equal(GNewAccount.ResultLogin, dlg.ShowDialog());
-		}
-
-		// Create New Member's Create with the users service out of reach: no account is made, and
-		// the dialog ends with Cancel, not OK.
-		[Fact]
-		public void CreateNewMemberEndsWithCancelWhenTheServiceIsOutOfReach()
-		{
-			ConnectionManager.Settings settings = (ConnectionManager.Settings)typeof(ConnectionManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app.ConnManager.ConnectionManager);
-			settings.UsersServiceURL = "http://127.0.0.1:1/PriterenWebService/UsersService.asmx";
-			Screens.Answer<GNewAccount>(dlg =>
-			{
-				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
-				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
-				dlg.DialogResult = DialogResult.OK;
-			});
-			using (GNewAccount dlg = new GNewAccount("away@example.com"))
-				Assert.Equal(DialogResult.Cancel, dlg.ShowDialog());
-		}
-
 		[Fact]
 		public void ActivitiesShowOnceAfterSigningInAgainAndTheConsolePostsToTheShownGroup()
 		{
