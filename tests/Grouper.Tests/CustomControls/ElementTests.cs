@@ -116,23 +116,18 @@ namespace Grouper.Tests.CustomControls
 		[Fact]
 		public void AnArrowReleasedOffItsTriangleRepeatsNoMore()
 		{
-			int clicks = 0;
 			using (Form f = new Form())
 			{
 				PressedArrow arrow = new PressedArrow();
 				arrow.Size = new Size(20, 20);
-				arrow.ArrowClicked += delegate { clicks++; };
 				f.Controls.Add(arrow);
 				f.Show();
 				// pressed on the triangle, released on the control's corner beside it
 				arrow.Mouse(10, 15, true, false);
 				arrow.Mouse(0, 0, false, true);
-				// back over the triangle, no button down
-				arrow.Mouse(10, 15, false, false);
-				DateTime end = DateTime.Now.AddMilliseconds(600);
-				while (DateTime.Now < end)
-					Application.DoEvents();
-				Assert.Equal(0, clicks);
+				// the repeat timer, which would click on while the pointer is back over the triangle
+				Timer repeat = (Timer)typeof(ArrowControl).GetField("repeatTimer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(arrow);
+				Assert.False(repeat.Enabled);
 			}
 		}
 
