@@ -856,14 +856,14 @@ namespace BriraRex.Forms
                             e.Cancel = true;
                         break;
 
-                    // This mapping is the reverse of ValidateUnvalidatedAccount. Here No becomes
-                    // ResultLogin and Abort becomes ResultNewAccount.
+                    // This mapping is the same as ValidateUnvalidatedAccount's. No becomes
+                    // ResultNewAccount and Abort becomes ResultLogin.
                     case DialogResult.No:
-                        this.DialogResult = ResultLogin;
+                        this.DialogResult = ResultNewAccount;
                         break;
 
                     case DialogResult.Abort:
-                        this.DialogResult = ResultNewAccount;
+                        this.DialogResult = ResultLogin;
                         break;
 
                     case DialogResult.Cancel:
