@@ -102,6 +102,14 @@ namespace Grouper.Tests.Core
 			Assert.Equal("cal@changed.org", _screens.NewAccountChangedToSignIn("cal@changed.org"));
 		}
 
+		// File > New Account: an account made through "Change it here." is signed in and nothing more is asked.
+		[Fact]
+		public void NewAccountMadeAfterChangingTheAddressIsSignedIn()
+		{
+			Guid idToken = _service.VerificationCode("eve@changed.org");
+			Assert.Equal("eve@changed.org ", _screens.NewAccountChangedAndMade("eve@first.org", "eve@changed.org", idToken));
+		}
+
 		// Create New Member with the users service out of reach makes no account and ends with Cancel.
 		[Fact]
 		public void NewAccountEndsWithCancelWhenTheServiceIsOutOfReach()

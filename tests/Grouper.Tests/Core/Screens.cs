@@ -212,6 +212,46 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// File > New Account, Create, then "Change it here." on Email Verification, another
+		/// address there, Create and its code, OK: the address then signed in, and the address of
+		/// an Email Verification shown again afterwards (cancelled there), if any.
+		/// </summary>
+		public string NewAccountChangedAndMade(string strEmail, string strChanged, Guid idToken)
+		{
+			string strAgain = null;
+			Answer<GNewAccount>(dlg =>
+			{
+				dlg.Email = strEmail;
+				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
+				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Answer<GNewAccountEmailVerification>(verify =>
+				{
+					Answer<GNewAccount>(again =>
+					{
+						again.Email = strChanged;
+						again.Controls.Find("_tboxPassword", true)[0].Text = "secret2";
+						again.Controls.Find("_tboxRepassword", true)[0].Text = "secret2";
+						Answer<GNewAccountEmailVerification>(code =>
+						{
+							Answer<GNewAccountEmailVerification>(shown =>
+							{
+								strAgain = shown.Email;
+								shown.DialogResult = DialogResult.Cancel;
+							});
+							code.Controls.Find("_validationCode", true)[0].Text = idToken.ToString("N");
+							code.DialogResult = DialogResult.OK;
+						});
+						again.DialogResult = DialogResult.OK;
+					});
+					typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
+				});
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.NewAccountCommand();
+			return _app.CurrentEmail + " " + strAgain;
+		}
+
+		/// <summary>
 		/// Create New Member's Create with the users service out of reach: the result it ends with.
 		/// </summary>
 		public DialogResult NewAccountOutOfReach(string strEmail)

@@ -642,9 +642,11 @@ namespace BriraRex.Forms
                 switch (gisdResult)
                 {
                     // The verification dialog's own results are mapped onto this dialog's result
-                    // codes. OK becomes ResultTransfer, No becomes ResultNewAccount and Abort
+                    // codes. OK (and Ignore, an account made and signed in through "Change it
+                    // here.") becomes ResultTransfer, No becomes ResultNewAccount and Abort
                     // becomes ResultLogin.
                     case DialogResult.OK:
+                    case DialogResult.Ignore:
                         this.DialogResult = ResultTransfer;
                         return true;
                     case DialogResult.No:

@@ -17,7 +17,8 @@ namespace BriraRex.Forms
 	/// <summary>
 	/// Sign-up dialog that waits for the e-mail verification, either as a server message after the
 	/// link is clicked or as a code typed into the box. It ends with OK when verified, Abort or the
-	/// nested dialog's result when the address is changed, and Cancel otherwise.
+	/// nested dialog's result when the address is changed (Ignore for its OK, the account made
+	/// and signed in), and Cancel otherwise.
 	/// </summary>
 	public class GNewAccountEmailVerification : GButtonDialog
 	{
@@ -534,7 +535,8 @@ namespace BriraRex.Forms
 
 		private void correctLink_Click(object sender, System.EventArgs e)
 		{
-			// Abort is overwritten below by the result of the nested dialog once it closes.
+			// Abort is overwritten below by the result of the nested dialog once it closes. Its OK
+			// (the account made and signed in) goes on as Ignore: nothing is left to create here.
 			DialogResult = DialogResult.Abort;
 			this.Visible = false;
 			// you need to unregister to avoid losing server messages
@@ -542,7 +544,10 @@ namespace BriraRex.Forms
 
 			// go back to start screen to retype email
 			using(GDialog dlg = new GNewAccount(Email))
-				DialogResult = UIUtility.Singleton.ShowDialogSmart(dlg);
+			{
+				DialogResult dr = UIUtility.Singleton.ShowDialogSmart(dlg);
+				DialogResult = dr == DialogResult.OK ? DialogResult.Ignore : dr;
+			}
 		}
 
 		private void resendLabel_Click(object sender, System.EventArgs e)
