@@ -159,6 +159,24 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// Create New Member's address and both password boxes.
+		/// </summary>
+		static void Fill(GNewAccount dlg, string strEmail, string strPassword)
+		{
+			dlg.Email = strEmail;
+			dlg.Controls.Find("_tboxPassword", true)[0].Text = strPassword;
+			dlg.Controls.Find("_tboxRepassword", true)[0].Text = strPassword;
+		}
+
+		/// <summary>
+		/// Email Verification's "Change it here." link, clicked.
+		/// </summary>
+		static void ChangeItHere(GNewAccountEmailVerification verify)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
+		}
+
+		/// <summary>
 		/// File > New Account with an address in use, Yes to signing in to it: the address the
 		/// sign-in screen then shows (cancelled there), or null when none shows.
 		/// </summary>
@@ -167,9 +185,7 @@ namespace Grouper.Tests.Core
 			string strShown = null;
 			Answer<GNewAccount>(dlg =>
 			{
-				dlg.Email = strEmail;
-				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
-				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Fill(dlg, strEmail, "secret1");
 				Answer<Form>(box => box.DialogResult = DialogResult.Yes, "Email Address In Use");
 				Answer<GLoginDialog>(login =>
 				{
@@ -192,13 +208,11 @@ namespace Grouper.Tests.Core
 			string strShown = null;
 			Answer<GNewAccount>(dlg =>
 			{
-				dlg.Email = strEmail;
-				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
-				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Fill(dlg, strEmail, "secret1");
 				Answer<GNewAccountEmailVerification>(verify =>
 				{
 					Answer<GNewAccount>(again => again.DialogResult = GNewAccount.ResultLogin);
-					typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
+					ChangeItHere(verify);
 				});
 				Answer<GLoginDialog>(login =>
 				{
@@ -221,16 +235,12 @@ namespace Grouper.Tests.Core
 			string strAgain = null;
 			Answer<GNewAccount>(dlg =>
 			{
-				dlg.Email = strEmail;
-				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
-				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Fill(dlg, strEmail, "secret1");
 				Answer<GNewAccountEmailVerification>(verify =>
 				{
 					Answer<GNewAccount>(again =>
 					{
-						again.Email = strChanged;
-						again.Controls.Find("_tboxPassword", true)[0].Text = "secret2";
-						again.Controls.Find("_tboxRepassword", true)[0].Text = "secret2";
+						Fill(again, strChanged, "secret2");
 						Answer<GNewAccountEmailVerification>(code =>
 						{
 							Answer<GNewAccountEmailVerification>(shown =>
@@ -243,7 +253,7 @@ namespace Grouper.Tests.Core
 						});
 						again.DialogResult = DialogResult.OK;
 					});
-					typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
+					ChangeItHere(verify);
 				});
 				dlg.DialogResult = DialogResult.OK;
 			});
