@@ -95,6 +95,28 @@ namespace Grouper.Tests.Core
 			Assert.Equal("bob@taken.org", _screens.NewAccountInUse("bob@taken.org"));
 		}
 
+		// File > New Account: "Sign in as Existing User" after "Change it here." opens the sign-in.
+		[Fact]
+		public void NewAccountsSignInAfterChangingTheAddressOpensTheSignIn()
+		{
+			Assert.Equal("cal@changed.org", _screens.NewAccountChangedToSignIn("cal@changed.org"));
+		}
+
+		// File > New Account: an account made through "Change it here." is signed in and nothing more is asked.
+		[Fact]
+		public void NewAccountMadeAfterChangingTheAddressIsSignedIn()
+		{
+			Guid idToken = _service.VerificationCode("eve@changed.org");
+			Assert.Equal("eve@changed.org ", _screens.NewAccountChangedAndMade("eve@first.org", "eve@changed.org", idToken));
+		}
+
+		// Create New Member with the users service out of reach makes no account and ends with Cancel.
+		[Fact]
+		public void NewAccountEndsWithCancelWhenTheServiceIsOutOfReach()
+		{
+			Assert.Equal(DialogResult.Cancel, _screens.NewAccountOutOfReach("dee@away.org"));
+		}
+
 		// The program started with a playlist on its command line, signed in by its saved sign-in:
 		// the player opens in front of the main window.
 		[Fact]
@@ -294,6 +316,15 @@ namespace Grouper.Tests.Core
 		{
 			LeaderAndInvited("moment");
 			Assert.Equal(1, _screens.InvitationScreensWhenTheCheckFindsIt());
+		}
+
+		// An invitation taken out of the list on another thread: the screens' thread gets the list
+		// at once, while the news of its removal waits for that thread.
+		[Fact]
+		public void InvitationRemovedOnAnotherThreadLetsTheScreensHaveTheList()
+		{
+			LeaderAndInvited("removed");
+			Assert.False(_screens.InvitationRemovedOnAnotherThreadHoldsTheList());
 		}
 
 		// Signing in to an account last used on another computer: Transfer Account's "Create a

@@ -159,6 +159,24 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// Create New Member's address and both password boxes.
+		/// </summary>
+		static void Fill(GNewAccount dlg, string strEmail, string strPassword)
+		{
+			dlg.Email = strEmail;
+			dlg.Controls.Find("_tboxPassword", true)[0].Text = strPassword;
+			dlg.Controls.Find("_tboxRepassword", true)[0].Text = strPassword;
+		}
+
+		/// <summary>
+		/// Email Verification's "Change it here." link, clicked.
+		/// </summary>
+		static void ChangeItHere(GNewAccountEmailVerification verify)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(verify.Controls.Find("correctLink", true)[0], new object[] { EventArgs.Empty });
+		}
+
+		/// <summary>
 		/// File > New Account with an address in use, Yes to signing in to it: the address the
 		/// sign-in screen then shows (cancelled there), or null when none shows.
 		/// </summary>
@@ -167,9 +185,7 @@ namespace Grouper.Tests.Core
 			string strShown = null;
 			Answer<GNewAccount>(dlg =>
 			{
-				dlg.Email = strEmail;
-				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
-				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Fill(dlg, strEmail, "secret1");
 				Answer<Form>(box => box.DialogResult = DialogResult.Yes, "Email Address In Use");
 				Answer<GLoginDialog>(login =>
 				{
@@ -180,6 +196,86 @@ namespace Grouper.Tests.Core
 			});
 			_app.Commands.NewAccountCommand();
 			return strShown;
+		}
+
+		/// <summary>
+		/// File > New Account, Create, then "Change it here." on Email Verification and "Sign in
+		/// as Existing User" there: the address the sign-in screen then shows (cancelled there), or
+		/// null when none shows.
+		/// </summary>
+		public string NewAccountChangedToSignIn(string strEmail)
+		{
+			string strShown = null;
+			Answer<GNewAccount>(dlg =>
+			{
+				Fill(dlg, strEmail, "secret1");
+				Answer<GNewAccountEmailVerification>(verify =>
+				{
+					Answer<GNewAccount>(again => again.DialogResult = GNewAccount.ResultLogin);
+					ChangeItHere(verify);
+				});
+				Answer<GLoginDialog>(login =>
+				{
+					strShown = login.Email;
+					login.DialogResult = DialogResult.Cancel;
+				});
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.NewAccountCommand();
+			return strShown;
+		}
+
+		/// <summary>
+		/// File > New Account, Create, then "Change it here." on Email Verification, another
+		/// address there, Create and its code, OK: the address then signed in, and the address of
+		/// an Email Verification shown again afterwards (cancelled there), if any.
+		/// </summary>
+		public string NewAccountChangedAndMade(string strEmail, string strChanged, Guid idToken)
+		{
+			string strAgain = null;
+			Answer<GNewAccount>(dlg =>
+			{
+				Fill(dlg, strEmail, "secret1");
+				Answer<GNewAccountEmailVerification>(verify =>
+				{
+					Answer<GNewAccount>(again =>
+					{
+						Fill(again, strChanged, "secret2");
+						Answer<GNewAccountEmailVerification>(code =>
+						{
+							Answer<GNewAccountEmailVerification>(shown =>
+							{
+								strAgain = shown.Email;
+								shown.DialogResult = DialogResult.Cancel;
+							});
+							code.Controls.Find("_validationCode", true)[0].Text = idToken.ToString("N");
+							code.DialogResult = DialogResult.OK;
+						});
+						again.DialogResult = DialogResult.OK;
+					});
+					ChangeItHere(verify);
+				});
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.NewAccountCommand();
+			return _app.CurrentEmail + " " + strAgain;
+		}
+
+		/// <summary>
+		/// Create New Member's Create with the users service out of reach: the result it ends with.
+		/// </summary>
+		public DialogResult NewAccountOutOfReach(string strEmail)
+		{
+			ConnectionManager.Settings settings = (ConnectionManager.Settings)typeof(ConnectionManager).GetField("_settings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_app.ConnManager.ConnectionManager);
+			settings.UsersServiceURL = "http://127.0.0.1:1/PriterenWebService/UsersService.asmx";
+			Answer<GNewAccount>(dlg =>
+			{
+				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
+				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				dlg.DialogResult = DialogResult.OK;
+			});
+			using (GNewAccount dlg = new GNewAccount(strEmail))
+				return dlg.ShowDialog();
 		}
 
 		// Answers the first screen of type T with the caption given that shows.
@@ -344,6 +440,35 @@ namespace Grouper.Tests.Core
 			done.Set();
 			check.Join();
 			return fFroze ? -1 : nShown;
+		}
+
+		/// <summary>
+		/// The invitation found by a check, then taken out of the list on a thread of its own while
+		/// the screens' thread looks an invitation up. True when that look-up waited 10 seconds for
+		/// the list (it is then woken).
+		/// </summary>
+		public bool InvitationRemovedOnAnotherThreadHoldsTheList()
+		{
+			_app.InviteManager.CheckServerInvites(true);
+			InviteInfo info = new ArrayList(_app.InviteManager.Invites).Cast<InviteInfo>().Single();
+			System.Threading.Thread remove = new System.Threading.Thread(delegate() { _app.InviteManager.RemoveInvitation(info); });
+			remove.Start();
+			while (_app.InviteManager.Invites.Count != 0)
+				System.Threading.Thread.Sleep(10);
+			bool fFroze = false;
+			System.Threading.Thread ui = System.Threading.Thread.CurrentThread;
+			System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+			new System.Threading.Thread(delegate()
+			{
+				if (!done.WaitOne(10000))
+					ui.Interrupt();
+			}).Start();
+			try { _app.InviteManager.GetInvite(info.Id); }
+			catch (System.Threading.ThreadInterruptedException) { fFroze = true; }
+			done.Set();
+			while (remove.IsAlive)
+				Application.DoEvents();
+			return fFroze;
 		}
 
 		/// <summary>

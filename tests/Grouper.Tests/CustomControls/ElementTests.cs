@@ -99,5 +99,47 @@ namespace Grouper.Tests.CustomControls
 				Assert.True(Math.Abs(want.R - got.R) + Math.Abs(want.G - got.G) + Math.Abs(want.B - got.B) < 24, want + " drawn as " + got);
 			}
 		}
+
+		private class PressedArrow : ArrowControl
+		{
+			public void Mouse(int x, int y, bool fDown, bool fUp)
+			{
+				MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+				OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
+				if (fDown)
+					OnMouseDown(e);
+				if (fUp)
+					OnMouseUp(e);
+			}
+		}
+
+		[Fact]
+		public void AnArrowReleasedOffItsTriangleRepeatsNoMore()
+		{
+			using (Form f = new Form())
+			{
+				PressedArrow arrow = new PressedArrow();
+				arrow.Size = new Size(20, 20);
+				f.Controls.Add(arrow);
+				f.Show();
+				// pressed on the triangle, released on the control's corner beside it
+				arrow.Mouse(10, 15, true, false);
+				arrow.Mouse(0, 0, false, true);
+				// the repeat timer, which would click on while the pointer is back over the triangle
+				Timer repeat = (Timer)typeof(ArrowControl).GetField("repeatTimer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(arrow);
+				Assert.False(repeat.Enabled);
+			}
+		}
+
+		[Fact]
+		public void ANewProgressBarIsFilledAsFarAsItsValue()
+		{
+			// as made, 50 of 0..100, and 50 set again at once
+			using (BriraRex.Controls.UI2.GProgress progress = new BriraRex.Controls.UI2.GProgress())
+			{
+				progress.Value = 50;
+				Assert.Equal(progress.ClientSize.Width / 2, progress.Controls[0].Width);
+			}
+		}
 	}
 }

@@ -125,6 +125,26 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void AnAutoFolderLoadedFromItsRowHasItsName()
+		{
+			Run(AnAutoFolderLoadedFromItsRowHasItsNameIn);
+		}
+
+		private static void AnAutoFolderLoadedFromItsRowHasItsNameIn()
+		{
+			StartHost();
+			SharedFolder folder = ShareFolder("Trips", "one.txt");
+
+			// the row as the auto folder's adapter reads it: the id, the item's columns, nFavorite
+			using (DBCon con = DBCon.GetConnection())
+			using (var reader = con.ExecReader("SELECT id, idParent, nType, strName, dateShared, dateCreated, dateModified, strDescription, 0 FROM tblItems WHERE id=?", (int)folder.ID.ID))
+			{
+				Assert.True(reader.Read());
+				Assert.Equal("Trips", new AutoFolder(host.Membership, null, reader).Name, true);
+			}
+		}
+
+		[Fact]
 		public void GlogEntryWrittenIsReadBack()
 		{
 			Run(GlogEntryWrittenIsReadBackIn);
@@ -167,6 +187,30 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void ANewStatsPeriodStartsItsCountersAtZero()
+		{
+			Run(ANewStatsPeriodStartsItsCountersAtZeroIn);
+		}
+
+		private static void ANewStatsPeriodStartsItsCountersAtZeroIn()
+		{
+			StartHost();
+			Stats stats = host.Manager.HostSettings.Stats;
+			stats.IncrKeywordSearchesRequested();
+			stats.IncrFoldersBrowsed();
+			stats.IncrGlogLinksActivated();
+
+			// as the checkpoint starts the next period after reporting this one
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Stats).GetMethod("InitPeriod", flags).Invoke(stats, new object[] { DateTime.Now, DateTime.Now });
+
+			Grouper.Network.UsersService.StatsInfo si = (Grouper.Network.UsersService.StatsInfo)typeof(Stats).GetField("_si", flags).GetValue(stats);
+			Assert.Equal(0, si.periodKeywordSearchesRequested);
+			Assert.Equal(0, si.periodFoldersBrowsed);
+			Assert.Equal(0, si.periodGlogLinksActivated);
+		}
+
+		[Fact]
 		public void SearchFindsAMatchAndNotAMiss()
 		{
 			Run(SearchFindsAMatchAndNotAMissIn);
@@ -186,6 +230,23 @@ namespace Grouper.Tests.Sharing
 			Assert.StartsWith("<search", strResults.Substring(strResults.IndexOf('<')));
 			Assert.Contains("delta.txt", strResults);
 			Assert.DoesNotContain("gamma.txt", strResults);
+		}
+
+		/// <summary>
+		/// A query written in the compact form of a grouper link reads back as the same query.
+		/// </summary>
+		[Fact]
+		public void ARecentlyModifiedQueryInItsCompactFormReadsBackAsItself()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<recently-modified span=\"" + TimeSpan.FromDays(2).Ticks + "\" />");
+			ISearchQuery query = BaseQuery.Create(doc.DocumentElement);
+
+			ISearchQuery read = BaseQuery.Create(query.ToGurl());
+
+			Assert.IsType<RecentlyModifiedQuery>(read);
+			Assert.Equal(query.ToGurl(), read.ToGurl());
+			Assert.IsType<RandomMusicQuery>(BaseQuery.Create(new RandomMusicQuery(50).ToGurl()));
 		}
 
 		[Fact]

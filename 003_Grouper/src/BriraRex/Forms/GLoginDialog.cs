@@ -642,9 +642,11 @@ namespace BriraRex.Forms
                 switch (gisdResult)
                 {
                     // The verification dialog's own results are mapped onto this dialog's result
-                    // codes. OK becomes ResultTransfer, No becomes ResultNewAccount and Abort
+                    // codes. OK (and Ignore, an account made and signed in through "Change it
+                    // here.") becomes ResultTransfer, No becomes ResultNewAccount and Abort
                     // becomes ResultLogin.
                     case DialogResult.OK:
+                    case DialogResult.Ignore:
                         this.DialogResult = ResultTransfer;
                         return true;
                     case DialogResult.No:
@@ -856,14 +858,14 @@ namespace BriraRex.Forms
                             e.Cancel = true;
                         break;
 
-                    // This mapping is the reverse of ValidateUnvalidatedAccount. Here No becomes
-                    // ResultLogin and Abort becomes ResultNewAccount.
+                    // This mapping is the same as ValidateUnvalidatedAccount's. No becomes
+                    // ResultNewAccount and Abort becomes ResultLogin.
                     case DialogResult.No:
-                        this.DialogResult = ResultLogin;
+                        this.DialogResult = ResultNewAccount;
                         break;
 
                     case DialogResult.Abort:
-                        this.DialogResult = ResultNewAccount;
+                        this.DialogResult = ResultLogin;
                         break;
 
                     case DialogResult.Cancel:
