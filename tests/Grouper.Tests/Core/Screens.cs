@@ -270,8 +270,7 @@ namespace Grouper.Tests.Core
 			settings.UsersServiceURL = "http://127.0.0.1:1/PriterenWebService/UsersService.asmx";
 			Answer<GNewAccount>(dlg =>
 			{
-				dlg.Controls.Find("_tboxPassword", true)[0].Text = "secret1";
-				dlg.Controls.Find("_tboxRepassword", true)[0].Text = "secret1";
+				Fill(dlg, strEmail, "secret1");
 				dlg.DialogResult = DialogResult.OK;
 			});
 			using (GNewAccount dlg = new GNewAccount(strEmail))
