@@ -72,9 +72,10 @@ namespace Grouper.Network.JalvetraAPI {
             friends = ((JalvetraMiniUser[])(results[0]));
         }
         
-        public System.IAsyncResult BeginAPIGetAllUsersFriends(int uid, System.AsyncCallback callback, object asyncState) {
+        public System.IAsyncResult BeginAPIGetAllUsersFriends(int uid, string password, System.AsyncCallback callback, object asyncState) {
             return this.BeginInvoke("APIGetAllUsersFriends", new object[] {
-                        uid}, callback, asyncState);
+                        uid,
+                        password}, callback, asyncState);
         }
         
         public JalvetraMiniUser[] EndAPIGetAllUsersFriends(System.IAsyncResult asyncResult) {
