@@ -170,10 +170,10 @@ namespace Interop.QEditLib
         Interop.AXExtendLib.AMMediaType MediaType { get; set; }
         int BufferSamples { set; }
         /// <summary>
-        /// pBuffer is declared as a single int, so only the first four bytes of the sample are
-        /// copied back; pBufferSize still reports the full size.
+        /// pBuffer points to the caller's buffer of pBufferSize bytes, which receives the whole
+        /// sample.
         /// </summary>
-        void GetCurrentBuffer([In][Out] ref int pBufferSize, [Out] out int pBuffer);
+        void GetCurrentBuffer([In][Out] ref int pBufferSize, System.IntPtr pBuffer);
         Interop.QEditLib.IMediaSample CurrentSample { get; }
         /// <summary>
         /// WhichMethodToCallback selects the callback: 0 calls SampleCB and 1 calls BufferCB.
