@@ -333,7 +333,7 @@ EXPORT int32_t SHGetFolderPath(void *hwnd, int csidl, void *hToken, UINT dwFlags
 
 typedef struct {
 	void *hIcon;
-	intptr_t iIcon;
+	int iIcon;
 	uint32_t dwAttributes;
 	char szDisplayName[MAX_PATH];
 	char szTypeName[80];

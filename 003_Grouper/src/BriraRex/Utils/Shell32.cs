@@ -42,10 +42,7 @@ namespace BriraRex.Utils {
     /// </summary>
     public struct SHFILEINFO {
         public IntPtr hIcon;
-        /// <summary>
-        /// Declared pointer-sized, so the icon index is read from the low part of the field.
-        /// </summary>
-        public IntPtr iIcon;
+        public int iIcon;
         public uint dwAttributes;
         [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
         public string szDisplayName;
