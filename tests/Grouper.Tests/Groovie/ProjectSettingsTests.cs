@@ -50,5 +50,14 @@ namespace Grouper.Tests.Groovie
 				File.Delete(path);
 			}
 		}
+
+		// the hidden Alt-click save panel of the Groovie editor, its file in a folder that isn't there
+		[Fact]
+		public void SavingToAFolderThatIsNotThereFails()
+		{
+			SlideShowManager show = new SlideShowManager("medium", null);
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "trip.groovie");
+			Assert.Throws<DirectoryNotFoundException>(() => show.SaveTo(path));
+		}
 	}
 }

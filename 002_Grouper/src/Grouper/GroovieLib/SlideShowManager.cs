@@ -185,9 +185,6 @@ namespace Grouper.GroovieLib
 				tw = new XmlTextWriter(filename, Encoding.Unicode);
 				writer.Serialize(tw, mSettings);
 			}
-			catch (Exception)
-			{
-			}
 			finally
 			{
 				if (tw != null)

@@ -1715,7 +1715,14 @@ namespace Grouper.CustomControls
 
 				if (sfd.ShowDialog(this) == DialogResult.OK)
 				{
-					mSlideShowManager.SaveTo(sfd.FileName);
+					try
+					{
+						mSlideShowManager.SaveTo(sfd.FileName);
+					}
+					catch (System.Exception exception)
+					{
+						GExceptionDialog.ShowDialog("save the Groovie", exception);
+					}
 				}
 			}
 		}
