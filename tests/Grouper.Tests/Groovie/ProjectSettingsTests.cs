@@ -59,5 +59,22 @@ namespace Grouper.Tests.Groovie
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "trip.groovie");
 			Assert.Throws<DirectoryNotFoundException>(() => show.SaveTo(path));
 		}
+
+		// the hidden Alt-click load panel of the Groovie editor, given a file that is no project
+		[Fact]
+		public void LoadingAFileThatIsNoProjectFails()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".groovie");
+			File.WriteAllText(path, "not a Groovie");
+			try
+			{
+				SlideShowManager show = new SlideShowManager("medium", null);
+				Assert.Throws<InvalidOperationException>(() => show.LoadFrom(path));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }

@@ -210,9 +210,6 @@ namespace Grouper.GroovieLib
 					mSettings = (GroovieProjectSettings)reader.Deserialize(xr); 
 				}
 			}
-			catch (Exception)
-			{
-			}
 			finally
 			{
 				if(r!=null)

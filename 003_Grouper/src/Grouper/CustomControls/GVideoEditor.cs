@@ -1689,9 +1689,16 @@ namespace Grouper.CustomControls
 				if (ofd.ShowDialog(this) == DialogResult.OK)
 				{
 					// The timeline is cleared without firing events, then rebuilt from the loaded
-					// clips in order.
+					// clips in order (from the clips kept, when the file could not be loaded).
 					timeLine.RemoveAllFireNoEvents();
-					mSlideShowManager.LoadFrom(ofd.FileName);
+					try
+					{
+						mSlideShowManager.LoadFrom(ofd.FileName);
+					}
+					catch (System.Exception exception)
+					{
+						GExceptionDialog.ShowDialog("open the Groovie", exception);
+					}
 
 					for (int i = 0; i < mSlideShowManager.Clips.Count; i++)
 					{
