@@ -58,6 +58,27 @@ namespace Grouper.Tests.Groovie
 			}
 		}
 
+		// Create in the Groovie editor, its video's file moved away since it was added: the render
+		// can't be built, and the editor hears so (its creating dialog would wait for the end)
+		[Fact]
+		public void CreateWithAVideoGoneFails()
+		{
+			SlideShowManager show = new SlideShowManager("medium", null);
+			try
+			{
+				GroovieMediaClip video = new GroovieMediaClip();
+				video.Filename = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".avi");
+				video.FullDuration = 12.0;
+				video.EndTime = 12.0;
+				show.InsertExistingMedia(0, video);
+				Assert.Throws<FileNotFoundException>(() => show.CreateOutputBegin(Path.Combine(Path.GetTempPath(), "Gone.wmv"), true));
+			}
+			finally
+			{
+				show.Dispose();
+			}
+		}
+
 		[Fact]
 		public void AVideoSharedPubliclyGetsItsPreviewAndThumbnail()
 		{

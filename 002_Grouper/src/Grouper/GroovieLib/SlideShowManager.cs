@@ -331,104 +331,98 @@ namespace Grouper.GroovieLib
 			mOutputFilename = filename;
 			if (mSettings.Clips.Count > 0)
 			{
+				RebuildTimeline(false);
+
+				// Profile may already be set from DVD project
+				string profile = Profile;
+
+				if (profile == null)
+				{
+					using (StreamReader sr2 = new StreamReader( this.GetType().Assembly.GetManifestResourceStream(@"Priteren.GroovieLib.EncoderPresets.high.prx")))
+					{
+						profile = sr2.ReadToEnd();
+					}
+				}
+
+				// Video profile may already be set from DVD project menu profile
+				string clipProfile = Profile;
+
+				if (clipProfile == null)
+				{
+					using (StreamReader sr = new StreamReader( this.GetType().Assembly.GetManifestResourceStream(@"Priteren.GroovieLib.EncoderPresets.vhigh.prx")))
+					{
+						clipProfile = sr.ReadToEnd();
+					}
+				}
+
+				Size overallProfileSize = new Size(mCanvasSize.Width, mCanvasSize.Height);
+
+				bool willUpscaleToStandard = false;
+				if (this.HasAnyVideo())
+				{
+					// With any video present the output size no longer follows the canvas:
+					// 320x240 by default, or 400x300 with upscaling when the largest source is
+					// exactly 640x480 or 768x576.
+					overallProfileSize = new Size(320,240);
+					Size largestSourceVideo = GetLargestSourceVideo();
+
+					// Width and height maxima are taken separately, so they may come from
+					// different clips and only match these pairs when one clip dominates both.
+					if (largestSourceVideo.Width == 640 && largestSourceVideo.Height == 480 ||
+						largestSourceVideo.Width == 768 && largestSourceVideo.Height == 576)
+					{
+						overallProfileSize = new Size(400,300);
+						willUpscaleToStandard = true;
+					}
+				}
+
+				GroovieLib.SlideShowPreviewTimeline.Output outputType = GroovieLib.SlideShowPreviewTimeline.Output.Wmv;
 				try
 				{
-					RebuildTimeline(false);
+					// Registry overrides can replace the encoder profile text and the output
+					// container; any failure here leaves the defaults in place.
+					RegistryKey hklm = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Priteren");
 
-					// Profile may already be set from DVD project
-					string profile = Profile;
-
-					if (profile == null)
+					if( hklm != null && hklm.GetValue ("gprofile") != null)
 					{
-						using (StreamReader sr2 = new StreamReader( this.GetType().Assembly.GetManifestResourceStream(@"Priteren.GroovieLib.EncoderPresets.high.prx")))
-						{
-							profile = sr2.ReadToEnd();
-						}
-					}
-
-					// Video profile may already be set from DVD project menu profile
-					string clipProfile = Profile;
-
-					if (clipProfile == null)
-					{
-						using (StreamReader sr = new StreamReader( this.GetType().Assembly.GetManifestResourceStream(@"Priteren.GroovieLib.EncoderPresets.vhigh.prx")))
-						{
-							clipProfile = sr.ReadToEnd();
-						}
-					}
-
-					Size overallProfileSize = new Size(mCanvasSize.Width, mCanvasSize.Height);
-
-					bool willUpscaleToStandard = false;
-					if (this.HasAnyVideo())
-					{
-						// With any video present the output size no longer follows the canvas:
-						// 320x240 by default, or 400x300 with upscaling when the largest source is
-						// exactly 640x480 or 768x576.
-						overallProfileSize = new Size(320,240);
-						Size largestSourceVideo = GetLargestSourceVideo();
-
-						// Width and height maxima are taken separately, so they may come from
-						// different clips and only match these pairs when one clip dominates both.
-						if (largestSourceVideo.Width == 640 && largestSourceVideo.Height == 480 ||
-							largestSourceVideo.Width == 768 && largestSourceVideo.Height == 576)
-						{
-							overallProfileSize = new Size(400,300);
-							willUpscaleToStandard = true;
-						}
-					}
-
-					GroovieLib.SlideShowPreviewTimeline.Output outputType = GroovieLib.SlideShowPreviewTimeline.Output.Wmv;
-					try
-					{
-						// Registry overrides can replace the encoder profile text and the output
-						// container; any failure here leaves the defaults in place.
-						RegistryKey hklm = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Priteren");
-
-						if( hklm != null && hklm.GetValue ("gprofile") != null)
-						{
-							string profileName = (string) hklm.GetValue("gprofile");
+						string profileName = (string) hklm.GetValue("gprofile");
             
-							using (TextReader tr = File.OpenText(profileName))
-							{
-								profile = tr.ReadToEnd();
-							}
-						}
-
-						if( hklm != null && hklm.GetValue ("gout") != null)
+						using (TextReader tr = File.OpenText(profileName))
 						{
-							string outputText = hklm.GetValue("gout") as string;
-							if (outputText != null)
-								outputType = (GroovieLib.SlideShowPreviewTimeline.Output) System.Enum.Parse(typeof(GroovieLib.SlideShowPreviewTimeline.Output), outputText, true);
+							profile = tr.ReadToEnd();
 						}
 					}
-					catch (Exception)
+
+					if( hklm != null && hklm.GetValue ("gout") != null)
 					{
+						string outputText = hklm.GetValue("gout") as string;
+						if (outputText != null)
+							outputType = (GroovieLib.SlideShowPreviewTimeline.Output) System.Enum.Parse(typeof(GroovieLib.SlideShowPreviewTimeline.Output), outputText, true);
 					}
-			
-					profile = MediaUtils.SetProfileVideoStreamSize(profile, overallProfileSize);
-					// The extension always follows the chosen output type, so the file written may
-					// differ from the name passed in.
-					filename = Path.ChangeExtension(filename, outputType.ToString().ToLower());
-
-					bool doPlay = !previewVideo;
-					SlideShowPreviewTimeline preview = mSlideShowCore.CreateSlideShow(mSlideShowPreviewHolder.GetOwner(),
-						previewVideo, doPlay, filename, profile, outputType, willUpscaleToStandard);
-					mSlideShowPreviewHolder.AttachedTo = preview;
-
-					if (outputType == GroovieLib.SlideShowPreviewTimeline.Output.Wmv)
-					{
-						preview.SetMetadata("Title", Title);
-						preview.SetMetadata("Author", Author);
-						preview.SetMetadata("Description", Description);
-					}
-
-					preview.TranscodeDone+=new EventHandler(RenderToFileCompleted);
-					preview.Play();
 				}
 				catch (Exception)
 				{
 				}
+		
+				profile = MediaUtils.SetProfileVideoStreamSize(profile, overallProfileSize);
+				// The extension always follows the chosen output type, so the file written may
+				// differ from the name passed in.
+				filename = Path.ChangeExtension(filename, outputType.ToString().ToLower());
+
+				bool doPlay = !previewVideo;
+				SlideShowPreviewTimeline preview = mSlideShowCore.CreateSlideShow(mSlideShowPreviewHolder.GetOwner(),
+					previewVideo, doPlay, filename, profile, outputType, willUpscaleToStandard);
+				mSlideShowPreviewHolder.AttachedTo = preview;
+
+				if (outputType == GroovieLib.SlideShowPreviewTimeline.Output.Wmv)
+				{
+					preview.SetMetadata("Title", Title);
+					preview.SetMetadata("Author", Author);
+					preview.SetMetadata("Description", Description);
+				}
+
+				preview.TranscodeDone+=new EventHandler(RenderToFileCompleted);
+				preview.Play();
 			}
 		}
 

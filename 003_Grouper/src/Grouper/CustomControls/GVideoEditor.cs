@@ -1250,19 +1250,23 @@ namespace Grouper.CustomControls
 								{
 									// The handler must be attached before CreateOutput starts the
 									// render, so the creating dialog can see completion. It is
-									// detached afterwards so the next render does not call into a
-									// disposed dialog.
+									// detached afterwards, also when the render fails to start, so
+									// the next render does not call into a disposed dialog.
 									mSlideShowManager.RenderComplete += new EventHandler(creator.mSlideShowManager_RenderComplete);
+									try
+									{
+										this.CreateOutput(filename);
 
-									this.CreateOutput(filename);
-
-									result = UIUtility.Singleton.ShowDialogSmart(creator);
-									// No from the creating dialog means the user cancelled, so the
-									// render still in progress is stopped.
-									if (result == DialogResult.No)
-										mSlideShowManager.CancelRenderOutputMedia();
-
-									mSlideShowManager.RenderComplete -= new EventHandler(creator.mSlideShowManager_RenderComplete);
+										result = UIUtility.Singleton.ShowDialogSmart(creator);
+										// No from the creating dialog means the user cancelled, so the
+										// render still in progress is stopped.
+										if (result == DialogResult.No)
+											mSlideShowManager.CancelRenderOutputMedia();
+									}
+									finally
+									{
+										mSlideShowManager.RenderComplete -= new EventHandler(creator.mSlideShowManager_RenderComplete);
+									}
 								}
 
 								if (result == DialogResult.OK)
@@ -1449,14 +1453,18 @@ namespace Grouper.CustomControls
 						using (BriraRex.Forms.GGroovieCreatingDialog creator = new BriraRex.Forms.GGroovieCreatingDialog(this.mSlideShowManager))
 						{
 							mSlideShowManager.RenderComplete += new EventHandler(creator.mSlideShowManager_RenderComplete);
+							try
+							{
+								this.CreateOutput(w);
 
-							this.CreateOutput(w);
-
-							result = creator.ShowDialog(this);
-							if (result == DialogResult.No)
-								mSlideShowManager.CancelRenderOutputMedia();
-
-							mSlideShowManager.RenderComplete -= new EventHandler(creator.mSlideShowManager_RenderComplete);
+								result = creator.ShowDialog(this);
+								if (result == DialogResult.No)
+									mSlideShowManager.CancelRenderOutputMedia();
+							}
+							finally
+							{
+								mSlideShowManager.RenderComplete -= new EventHandler(creator.mSlideShowManager_RenderComplete);
+							}
 						}
 
 						if (System.IO.File.Exists(w))
