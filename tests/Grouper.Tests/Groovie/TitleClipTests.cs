@@ -39,6 +39,25 @@ namespace Grouper.Tests.Groovie
 			}
 		}
 
+		// titles made for a show that already holds a clip: the title goes first, the credits last
+		[Fact]
+		public void CreditsGoAfterTheClips()
+		{
+			SlideShowManager show = new SlideShowManager("medium", null);
+			try
+			{
+				GroovieMediaClip video = new GroovieMediaClip();
+				show.InsertExistingMedia(0, video);
+				show.CreateTitles("Alice", "title.jpg", "credits.jpg");
+				Assert.Equal(3, show.Clips.Count);
+				Assert.Same(video, show.Clips[1]);
+			}
+			finally
+			{
+				show.Dispose();
+			}
+		}
+
 		// The Groovie Title Editor, as a title item of the timeline opens it: the preview on the
 		// screen follows the text as it is typed.
 		[Fact]

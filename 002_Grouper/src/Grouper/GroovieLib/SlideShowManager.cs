@@ -688,14 +688,14 @@ namespace Grouper.GroovieLib
 		{
 			Font f = new Font("Arial", 15);
 
-			// The credits clip is inserted at index 1, after the title, and takes the same default
-			// text.
+			// The credits clip is inserted at the end, after the title and any clips, and takes the
+			// same default text.
 			mDefaultTitleText = "Groovie\r\nby\r\n"+userName;
 
 			if (titleImage !=null && titleImage.Length> 0)
 				mTitleClip = CreateTitle(0, mDefaultTitleText, f, Color.White, Color.Black);
 			if (creditsImage !=null && creditsImage.Length> 0)
-				mCreditsClip = CreateTitle(1, mDefaultTitleText, f, Color.White, Color.Black);
+				mCreditsClip = CreateTitle(mSettings.Clips.Count, mDefaultTitleText, f, Color.White, Color.Black);
 		}
 
 		public string GetFirstTitleTextOrDefault()
