@@ -79,6 +79,23 @@ namespace Grouper.Tests.Groovie
 			}
 		}
 
+		// Create in the Groovie editor, its title and credits removed from the timeline and nothing
+		// added: there is nothing to render, and the editor hears so (its creating dialog would
+		// wait for the end)
+		[Fact]
+		public void CreateWithNothingInTheGroovieFails()
+		{
+			SlideShowManager show = new SlideShowManager("medium", null);
+			try
+			{
+				Assert.Throws<InvalidOperationException>(() => show.CreateOutputBegin(Path.Combine(Path.GetTempPath(), "Empty.wmv"), true));
+			}
+			finally
+			{
+				show.Dispose();
+			}
+		}
+
 		[Fact]
 		public void AVideoSharedPubliclyGetsItsPreviewAndThumbnail()
 		{

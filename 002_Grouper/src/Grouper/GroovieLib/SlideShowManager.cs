@@ -424,6 +424,8 @@ namespace Grouper.GroovieLib
 				preview.TranscodeDone+=new EventHandler(RenderToFileCompleted);
 				preview.Play();
 			}
+			else
+				throw new InvalidOperationException("There is nothing in this Groovie to create.");
 		}
 
 		private void RenderToFileCompleted(object sender, EventArgs e)
