@@ -101,6 +101,23 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void StoringAFileRootHashAlreadyStoredFails()
+		{
+			Run(StoringAFileRootHashAlreadyStoredFailsIn);
+		}
+
+		private static void StoringAFileRootHashAlreadyStoredFailsIn()
+		{
+			StartHost();
+			SharedFile file = (SharedFile)Child(ShareFolder("Hashed", "eps.txt"), "eps.txt");
+			FileRootHash frh = file.GenerateFileHash();
+
+			// the insert fails on the key; the caller hears of it instead of being told it is stored
+			using (DBCon con = DBCon.GetConnection())
+				Assert.ThrowsAny<Exception>(() => FileRootHash.CreateNew(con, frh.ID, frh.RootHash));
+		}
+
+		[Fact]
 		public void SharedFolderListsItsFilesAndARemovedFileLeaves()
 		{
 			Run(SharedFolderListsItsFilesAndARemovedFileLeavesIn);

@@ -58,8 +58,7 @@ namespace Grouper.Sharing
 
 		public static FileRootHash CreateNew(DBCon con, ItemLUID idFile, Hash rootHash)
 		{
-			// The object is returned even when the insert failed, because Insert swallows every
-			// exception.
+			// A failed insert is thrown to the caller; the object is returned only once stored.
 			return new FileRootHash(idFile, rootHash).AddToDatabase(con);
 		}
 
@@ -352,8 +351,8 @@ namespace Grouper.Sharing
 					// effect.
 					cmd.Connection = con.Con;
 
-					// Up to five attempts, sleeping 10, 20, 30, 40 and 50 ms after each failure
-					// (150 ms in all); after the fifth failure the insert is dropped silently.
+					// Up to five attempts, sleeping 10, 20, 30 and 40 ms after the first four
+					// failures; the fifth failure is thrown to the caller.
 					for (int ii = 1; ii <= 5; ++ii)
 					{
 						try
@@ -363,12 +362,11 @@ namespace Grouper.Sharing
 						}
 						catch (Exception)
 						{
+							if (ii == 5)
+								throw;
 							System.Threading.Thread.Sleep(10 * ii);
 						}
 					}
-				}
-				catch (Exception)
-				{
 				}
 				finally
 				{
