@@ -118,6 +118,31 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void AFileRootHashLookupThatFailsIsNotTakenForNoneStored()
+		{
+			Run(AFileRootHashLookupThatFailsIsNotTakenForNoneStoredIn);
+		}
+
+		private static void AFileRootHashLookupThatFailsIsNotTakenForNoneStoredIn()
+		{
+			StartHost();
+			SharedFile file = (SharedFile)Child(ShareFolder("Looked", "zeta.txt"), "zeta.txt");
+			FileRootHash frh = file.GenerateFileHash();
+
+			// as for a worker still looking up when the program closes the database
+			host.Stop();
+			try
+			{
+				Assert.ThrowsAny<Exception>(() => FileRootHash.Find(frh.ID));
+				Assert.ThrowsAny<Exception>(() => FileRootHash.Find(frh.RootHash));
+			}
+			finally
+			{
+				host.Start();
+			}
+		}
+
+		[Fact]
 		public void SharedFolderListsItsFilesAndARemovedFileLeaves()
 		{
 			Run(SharedFolderListsItsFilesAndARemovedFileLeavesIn);

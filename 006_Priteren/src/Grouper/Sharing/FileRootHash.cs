@@ -265,9 +265,6 @@ namespace Grouper.Sharing
 						}
 					}
 				}
-				catch (Exception)
-				{
-				}
 				finally
 				{
 					_ccFindFileByRootHash.ReleaseCommand(cmd);
@@ -311,9 +308,6 @@ namespace Grouper.Sharing
 							ReadValues(reader, result);
 						}
 					}
-				}
-				catch (Exception)
-				{
 				}
 				finally
 				{
