@@ -1,10 +1,14 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using BriraRex.Core;
 using BriraRex.Forms;
 using Grouper.Tests.Accounts;
+using Grouper.Tests.Network;
 using Xunit;
 
 namespace Grouper.Tests.Updater
@@ -64,6 +68,45 @@ namespace Grouper.Tests.Updater
 		{
 			Assert.Equal("Grouper Updater|", Check(true));
 			Assert.Equal("", Check(false));
+		}
+
+		[Fact]
+		public void AManifestThatIsNoXmlLeavesTheSiteReachable()
+		{
+			// a site that answers with a page, not the manifest (down for maintenance)
+			HttpListener site = new HttpListener();
+			int port = SoapListener.FreePort();
+			site.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			site.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext ctx = site.GetContext();
+						byte[] rgb = Encoding.UTF8.GetBytes("<html><body>Down for maintenance</body>");
+						ctx.Response.ContentLength64 = rgb.Length;
+						ctx.Response.OutputStream.Write(rgb, 0, rgb.Length);
+						ctx.Response.Close();
+					}
+				}
+				catch (Exception)
+				{
+					// the listener was closed
+				}
+			}) { IsBackground = true }.Start();
+			new App(new string[] { "-test", "-data", _dir, "-site", "http://127.0.0.1:" + port + "/" });
+			try
+			{
+				// two connections to a site at most: a third ask waits for one a failed ask kept
+				for (int i = 0; i < 3; i++)
+					Assert.Throws<XmlException>(() => UpdatesManager.GetPatchedManifest());
+			}
+			finally
+			{
+				site.Close();
+			}
 		}
 	}
 }

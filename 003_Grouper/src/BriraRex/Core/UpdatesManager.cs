@@ -152,12 +152,14 @@ namespace BriraRex.Core
             // Send an HTTP GET to fetch the manifest and its last modified date
             WebRequest wr = WebRequest.Create(urlManifest);
             wr.Method = "GET";
-            WebResponse wresp = wr.GetResponse();
-
             XmlDocument doc = new XmlDocument();
-            doc.Load(wresp.GetResponseStream());
-            string strLastModifiedDate = wresp.Headers["Last-Modified"];
-            wresp.Close();
+            string strLastModifiedDate;
+            // closed also when the manifest fails to load, or its connection stays taken
+            using (WebResponse wresp = wr.GetResponse())
+            {
+                doc.Load(wresp.GetResponseStream());
+                strLastModifiedDate = wresp.Headers["Last-Modified"];
+            }
             DateTime timeRemote = DateTime.Parse(strLastModifiedDate).ToUniversalTime();
             doc.DocumentElement.SetAttribute("generated", timeRemote.ToString("s"));
             return doc;
