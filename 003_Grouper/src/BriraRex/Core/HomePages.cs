@@ -16,7 +16,7 @@ namespace BriraRex.Core {
     /// Base for a locally served page. It downloads an XML document from the site, adds a
     /// &lt;local&gt; section built from client state, and serves it over the local HTTP port
     /// together with an XSL stylesheet. Each instance stays subscribed to the request and login
-    /// events for the life of the app.
+    /// events until the cache (Pages) drops it and calls Unsubscribe.
     /// </summary>
     public abstract class HomePage {
 
@@ -38,6 +38,16 @@ namespace BriraRex.Core {
             get {
                 return _idUser;
             }
+        }
+
+        /// <summary>
+        /// Unhooks the page from the request and login events, so that a dropped page no longer
+        /// answers them.
+        /// </summary>
+        public void Unsubscribe() {
+            App.AppInstance.ConnManager.ConnectionManager.HandleHomepageRequest -=
+                new ConnectionManager.HandleHomepageRequestDelegate(ConnectionManager_HandleHomepageRequest);
+            App.AppInstance.LocalUserLoginEvent -= new App.LocalUserLoginEventHandler(AppInstance_LocalUserLoginEvent);
         }
         #endregion
         #region abstract parts
@@ -529,11 +539,14 @@ namespace BriraRex.Core {
 		}
 
         /// <summary>
-        /// This drops the cached references, but the dropped pages stay subscribed to the events
-        /// and still answer requests for their files. _filesPage is not cleared here.
+        /// This drops the cached pages, unsubscribed from the events. _filesPage is not cleared here.
         /// </summary>
         public void PurgeAllPages() {
             
+            foreach (HomePage page in new HomePage[] { _myHomePage, _myMembersPage, _privatePage, _publicPage })
+                if (page != null) page.Unsubscribe();
+            foreach (HomePage page in _mapGroupPages.Values) page.Unsubscribe();
+            foreach (HomePage page in _mapMemberPages.Values) page.Unsubscribe();
             _myHomePage = null;
             _myMembersPage = null;
             _privatePage = null;
@@ -574,9 +587,10 @@ namespace BriraRex.Core {
         }
         public HomePage GetHomePage(UserID idUser) {
 
-            // The single-instance pages are replaced when the user id differs. The old instance
-            // stays subscribed to the events.
+            // The single-instance pages are replaced when the user id differs, the old instance
+            // unsubscribed from the events.
             if (_myHomePage == null || _myHomePage.UserID != idUser) {
+                if (_myHomePage != null) _myHomePage.Unsubscribe();
                 _myHomePage = new MyHome(idUser);
             }
             _currPage = _myHomePage;
@@ -585,6 +599,7 @@ namespace BriraRex.Core {
         public HomePage GetPublicPage(UserID idUser) {
 
             if (_publicPage == null || _publicPage.UserID != idUser) {
+                if (_publicPage != null) _publicPage.Unsubscribe();
                 _publicPage = new PublicPage(idUser);
             }
             _currPage = _publicPage;
@@ -593,6 +608,7 @@ namespace BriraRex.Core {
         public HomePage GetPrivatePage(UserID idUser) {
 
             if (_privatePage == null || _privatePage.UserID != idUser) {
+                if (_privatePage != null) _privatePage.Unsubscribe();
                 _privatePage = new PrivatePage(idUser);
             }
             _currPage = _privatePage;
@@ -601,6 +617,7 @@ namespace BriraRex.Core {
         public HomePage GetMyMembersPage(UserID idUser) {
 
             if (_myMembersPage == null || _myMembersPage.UserID != idUser) {
+                if (_myMembersPage != null) _myMembersPage.Unsubscribe();
                 _myMembersPage = new MyMembersPage(idUser);
             }
             _currPage = _myMembersPage;
@@ -610,6 +627,7 @@ namespace BriraRex.Core {
         public HomePage GetMyFilesPage(UserID idUser) {
 
             if (_filesPage == null || _filesPage.UserID != idUser) {
+                if (_filesPage != null) _filesPage.Unsubscribe();
                 _filesPage = new FilesPage(idUser);
             }
             _currPage = _filesPage;
