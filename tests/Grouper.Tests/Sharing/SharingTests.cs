@@ -253,6 +253,39 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void AStatsPeriodStillRunningKeepsItsCountsOverARestart()
+		{
+			Run(AStatsPeriodStillRunningKeepsItsCountsOverARestartIn);
+		}
+
+		private static void AStatsPeriodStillRunningKeepsItsCountsOverARestartIn()
+		{
+			StartHost();
+			HostSettings hs = host.Manager.HostSettings;
+			Stats stats = hs.Stats;
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Stats).GetMethod("InitPeriod", flags).Invoke(stats, new object[] { DateTime.Now, DateTime.Now });
+			stats.IncrKeywordSearchesRequested();
+			stats.IncrFoldersBrowsed();
+			stats.IncrGlogLinksActivated();
+			// a checkpoint writes Stats.xml, and the next start loads it
+			typeof(Stats).GetMethod("SaveStats", flags).Invoke(stats, new object[] { false });
+			hs.ReportStats = true;
+			try
+			{
+				Stats restarted = new Stats(hs);
+				Grouper.Network.UsersService.StatsInfo si = (Grouper.Network.UsersService.StatsInfo)typeof(Stats).GetField("_si", flags).GetValue(restarted);
+				Assert.Equal(1, si.periodKeywordSearchesRequested);
+				Assert.Equal(1, si.periodFoldersBrowsed);
+				Assert.Equal(1, si.periodGlogLinksActivated);
+			}
+			finally
+			{
+				hs.ReportStats = false;
+			}
+		}
+
+		[Fact]
 		public void SearchFindsAMatchAndNotAMiss()
 		{
 			Run(SearchFindsAMatchAndNotAMissIn);

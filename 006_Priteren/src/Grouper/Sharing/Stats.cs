@@ -541,7 +541,10 @@ namespace Grouper.Sharing {
 							if (XmlUtils.Read(doc.DocumentElement, "period-down-streams", out value)) si.periodDownStreams							= value;
 							if (XmlUtils.Read(doc.DocumentElement, "period-instant-messages-sent", out value)) si.periodInstantMessagesSent			= value;
 							if (XmlUtils.Read(doc.DocumentElement, "period-searches-requested", out value)) si.periodSearchesRequested				= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-keyword-searches-requested", out value)) si.periodKeywordSearchesRequested	= value;
 							if (XmlUtils.Read(doc.DocumentElement, "period-glog-entries-posted", out value)) si.periodGlogEntriesPosted			= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-folders-browsed", out value)) si.periodFoldersBrowsed					= value;
+							if (XmlUtils.Read(doc.DocumentElement, "period-glog-links-activated", out value)) si.periodGlogLinksActivated			= value;
 							if (XmlUtils.Read(doc.DocumentElement, "period-peak-up-bps", out value)) si.periodPeakUpBps								= value;
 							if (XmlUtils.Read(doc.DocumentElement, "period-peak-down-bps", out value)) si.periodPeakDownBps							= value;
 							if (XmlUtils.Read(doc.DocumentElement, "period-gurls-handled", out value)) si.periodGurlsHandled						= value;
@@ -661,7 +664,10 @@ namespace Grouper.Sharing {
 			root.SetAttribute("period-down-streams", _si.periodDownStreams.ToString());
 			root.SetAttribute("period-instant-messages-sent", _si.periodInstantMessagesSent.ToString());
 			root.SetAttribute("period-searches-requested", _si.periodSearchesRequested.ToString());
+			root.SetAttribute("period-keyword-searches-requested", _si.periodKeywordSearchesRequested.ToString());
 			root.SetAttribute("period-glog-entries-posted", _si.periodGlogEntriesPosted.ToString());
+			root.SetAttribute("period-folders-browsed", _si.periodFoldersBrowsed.ToString());
+			root.SetAttribute("period-glog-links-activated", _si.periodGlogLinksActivated.ToString());
 			root.SetAttribute("period-peak-up-bps", _si.periodPeakUpBps.ToString());
 			root.SetAttribute("period-peak-down-bps", _si.periodPeakDownBps.ToString());
 			root.SetAttribute("period-gurls-handled", _si.periodGurlsHandled.ToString());
