@@ -47,6 +47,14 @@ namespace Grouper.Tests.ShareUI
 			string[] rgRates = run.StalledUploadRates(_dir);
 			Assert.NotEqual(rgRates[0], rgRates[1]);
 		}
+
+		// The saved web uploads come back at sign-in; one to a group since left leaves only itself out.
+		[Fact]
+		public void SavedUploadToAGroupLeftDoesNotStopTheOthersRestoring()
+		{
+			UploadPanelRun run = Grouper.Tests.PeerToPeer.Peer.InDomain<UploadPanelRun>("saved uploads");
+			Assert.Equal("small.txt", run.RestoredUploadNames(_dir));
+		}
 	}
 
 	public class UploadPanelRun : MarshalByRefObject
@@ -172,6 +180,21 @@ namespace Grouper.Tests.ShareUI
 					System.Threading.Thread.Sleep(50);
 				}
 				return new string[] { strFirst, row.SubItems[3].Text };
+			});
+		}
+
+		/// <summary>The names of the uploads restored from a saved list: one to group 8, ann's no more, then one done to group 7.</summary>
+		public string RestoredUploadNames(string strDir)
+		{
+			return WithPanel(strDir, "small.txt", System.Text.Encoding.ASCII.GetBytes("small file"), (app, list, file, ann, bob) =>
+			{
+				System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+				doc.LoadXml("<uploads><web-upload file=\"" + file.ID.ID + "\" group=\"8\" name=\"gone\" started=\"2024-01-01T00:00:00\" />"
+					+ "<web-upload file=\"" + file.ID.ID + "\" group=\"" + file.Group.ID + "\" name=\"small\" completed=\"2024-01-01T00:01:00\" started=\"2024-01-01T00:00:00\" /></uploads>");
+				string strNames = "";
+				foreach (UserUpload ul in UserUploads.CreateFrom(app.CurrentUserSetting, doc.DocumentElement).Uploads)
+					strNames += ul.Name;
+				return strNames;
 			});
 		}
 

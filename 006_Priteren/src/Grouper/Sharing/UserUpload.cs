@@ -74,6 +74,8 @@ namespace Grouper.Sharing {
 
 		internal static UserUpload CreateFrom(UserUploads uploads, XmlElement elt) {
 			UserWebUpload	c = new UserWebUpload(uploads, elt);
+			if (c.Item == null)
+				return null;
 			return c;
 		}
 
@@ -186,8 +188,11 @@ namespace Grouper.Sharing {
 			if (XmlUtils.Read(elt, "completed", out _dateCompleted))
 				_completed = true;
 			XmlUtils.Read(elt, "started", out _dateStarted);
-			// The length comes from the local file as it is now, so restoring requires _file to be
-			// found; if the group or membership lookup fails _file stays null and this throws.
+			// The length comes from the local file as it is now. If the group or membership lookup
+			// fails (the group left, or the file no longer shared) _file stays null, nothing more is
+			// read or queued, and CreateFrom leaves the upload out.
+			if (_file == null)
+				return;
 			_length = new FileInfo(_file.LocalPath).Length;
 			// Unfinished uploads restored from XML rejoin the queue and resume from the server's
 			// offset.
