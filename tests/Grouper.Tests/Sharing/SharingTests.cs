@@ -285,6 +285,43 @@ namespace Grouper.Tests.Sharing
 			}
 		}
 
+		/// <summary>
+		/// The checkpoint after a period's end, the users service out of reach: the report fails
+		/// there and the period runs on (a throw out of the timer's callback ends the program).
+		/// </summary>
+		[Fact]
+		public void AStatsPeriodNotReportedRunsOn()
+		{
+			Run(AStatsPeriodNotReportedRunsOnIn);
+		}
+
+		private static void AStatsPeriodNotReportedRunsOnIn()
+		{
+			StartHost();
+			HostSettings hs = host.Manager.HostSettings;
+			Stats stats = hs.Stats;
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Stats).GetMethod("InitPeriod", flags).Invoke(stats, new object[] { DateTime.Now.AddDays(-2), DateTime.Now.AddDays(-2) });
+			stats.IncrFoldersBrowsed();
+			object settings = typeof(ConnectionManager).GetField("_settings", flags).GetValue(hs.ConnectionManager);
+			System.Reflection.FieldInfo url = settings.GetType().GetField("UsersServiceURL");
+			string strUrl = (string)url.GetValue(settings);
+			url.SetValue(settings, "http://127.0.0.1:1/");
+			hs.ReportStats = true;
+			try
+			{
+				typeof(Stats).GetMethod("OnCheckpointTimer", flags).Invoke(stats, new object[] { null });
+
+				Grouper.Network.UsersService.StatsInfo si = (Grouper.Network.UsersService.StatsInfo)typeof(Stats).GetField("_si", flags).GetValue(stats);
+				Assert.Equal(1, si.periodFoldersBrowsed);
+			}
+			finally
+			{
+				hs.ReportStats = false;
+				url.SetValue(settings, strUrl);
+			}
+		}
+
 		[Fact]
 		public void SearchFindsAMatchAndNotAMiss()
 		{

@@ -710,11 +710,17 @@ namespace Grouper.Sharing {
 
 					if (DateTime.Now >= _statsLocalStartTime.AddMinutes(_periodMinutes)) {
 						StatsInfo si							= _si;
-						ReportStats(_statsServerStartTime, _fPeriodCrashed, si);
-						// The new period starts at the current server and local time, not at the
-						// end of the old period, so the time between the two is not counted in
-						// either.
-						InitPeriod(_hs.ConnectionManager.ServerTime, DateTime.Now);
+						// A report that fails (the users service out of reach) leaves the period
+						// running, and a later checkpoint reports it.
+						try {
+							ReportStats(_statsServerStartTime, _fPeriodCrashed, si);
+							// The new period starts at the current server and local time, not at the
+							// end of the old period, so the time between the two is not counted in
+							// either.
+							InitPeriod(_hs.ConnectionManager.ServerTime, DateTime.Now);
+						}
+						catch (Exception) {
+						}
 					}
 
 					//
