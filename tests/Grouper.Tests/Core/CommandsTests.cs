@@ -117,6 +117,15 @@ namespace Grouper.Tests.Core
 			Assert.Equal(DialogResult.Cancel, _screens.NewAccountOutOfReach("dee@away.org"));
 		}
 
+		// Create New Member with a code mailed for an address that has an account: the service
+		// refuses to make it, and Create New Member shows again for another try.
+		[Fact]
+		public void NewAccountRefusedByTheServiceShowsCreateNewMemberAgain()
+		{
+			SignUp("gus@taken.org");
+			Assert.True(_screens.NewAccountRefusedShowsAgain("gus@new.org", _service.VerificationCode("gus@taken.org")));
+		}
+
 		// The program started with a playlist on its command line, signed in by its saved sign-in:
 		// the player opens in front of the main window.
 		[Fact]

@@ -277,6 +277,38 @@ namespace Grouper.Tests.Core
 				return dlg.ShowDialog();
 		}
 
+		/// <summary>
+		/// Create New Member's Create with a code mailed for another address, taken on Email
+		/// Verification (Yes), which the service refuses to make the account with (its message
+		/// answered): whether Create New Member then shows again (cancelled there).
+		/// </summary>
+		public bool NewAccountRefusedShowsAgain(string strEmail, Guid idToken)
+		{
+			bool fShown = false;
+			Answer<GNewAccount>(dlg =>
+			{
+				Fill(dlg, strEmail, "secret1");
+				Answer<GNewAccountEmailVerification>(code =>
+				{
+					Answer<Form>(box => box.DialogResult = DialogResult.Yes, "Another Email Verified");
+					code.Controls.Find("_validationCode", true)[0].Text = idToken.ToString("N");
+					code.DialogResult = DialogResult.OK;
+				});
+				Answer<Form>(box =>
+				{
+					Answer<GNewAccount>(again =>
+					{
+						fShown = true;
+						again.DialogResult = DialogResult.Cancel;
+					});
+					box.DialogResult = DialogResult.OK;
+				}, "Email Address In Use");
+				dlg.DialogResult = DialogResult.OK;
+			});
+			_app.Commands.NewAccountCommand();
+			return fShown;
+		}
+
 		// Answers the first screen of type T with the caption given that shows.
 		private static void Answer<T>(Action<T> answer, string strCaption) where T : Form
 		{

@@ -516,8 +516,9 @@ namespace BriraRex.Forms
 					    if (!CreateNewUserAccount(gemv.Token))
 					    {
 						    // A failed creation keeps the dialog alive so the user can retry. It
-						    // is still hidden from the earlier step.
+						    // was hidden for the server calls, so it is shown again.
 						    e.Cancel = true;
+						    Visible = true;
 					    }
 					    break;
 				    case ResultNewAccount:
