@@ -68,6 +68,19 @@ namespace Grouper.Tests.Sharing
 		}
 
 		/// <summary>
+		/// Closes the glog's window; the next look at the glog opens a new one.
+		/// </summary>
+		public void CloseViewer()
+		{
+			Run(delegate()
+			{
+				_form.Dispose();
+				_viewer = null;
+				return null;
+			});
+		}
+
+		/// <summary>
 		/// The glog's entries with pictures as the viewer shows them, after painting it: "title:picture"
 		/// where the viewer has the picture's thumbnail, "title:none" where not; sorted by title.
 		/// </summary>
@@ -201,6 +214,21 @@ namespace Grouper.Tests.Sharing
 
 			Assert.Equal("ann's:picture bob's:picture", _ann.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
 			Assert.Equal("ann's:picture bob's:picture", _bob.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
+		}
+
+		/// <summary>
+		/// ann's glog closed and opened again: bob's picture posted after that shows there too.
+		/// </summary>
+		[Fact]
+		public void GlogOpenedAgainShowsTheThumbnailOfAPicturePostedThen()
+		{
+			ProgramApp.StartInOneGroup(_service, _folder, "Photos", ref _ann, ref _bob);
+
+			_ann.PostPicture("Photos", Pictures("ann", Color.Red), "ann's");
+			_ann.CloseViewer();
+			_bob.PostPicture("Photos", Pictures("bob", Color.Blue), "bob's");
+
+			Assert.Equal("ann's:picture bob's:picture", _ann.WaitThumbnails("Photos", "ann's:picture bob's:picture", 30000));
 		}
 
 		/// <summary>

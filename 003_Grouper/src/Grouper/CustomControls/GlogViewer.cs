@@ -75,6 +75,17 @@ namespace Grouper.CustomControls
                 tmq = null;
                 if (components != null)
                     components.Dispose();
+
+                // The App, BrowseManager and ProfileCache events joined in OnLoad outlive this
+                // control. Left joined, they would keep it alive and call into it after disposal.
+                if (!DesignMode)
+                {
+                    App.AppInstance.BrowseManager.ThumbnailAddedEvent -= new BriraRex.Browsing.BrowseManager.OnThumbnailAddedHandler(BrowseManager_ThumbnailAddedEvent);
+                    App.AppInstance.BrowseManager.RemoteGlogEntryEvent -= new BriraRex.Browsing.BrowseManager.OnRemoteGlogEntry(OnRemoteGlogEntry);
+                    ProfileCache.Singleton.OnUserImageUpdated -= new ProfileCache.UserImageUpdatedDelegate(UserImageChanged);
+                    App.AppInstance.UserLeaveGroupEvent -= new BriraRex.Core.UserLeaveGroupEventHandler(AppInstance_UserLeaveGroupEvent);
+                    App.AppInstance.HostOnlineStatusChangedEvent -= new BriraRex.Core.HostOnlineStatusChangedEventHandler(AppInstance_HostOnlineStatusChangedEvent);
+                }
             }
             base.Dispose(disposing);
         }
