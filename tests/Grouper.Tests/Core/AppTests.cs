@@ -117,32 +117,18 @@ namespace Grouper.Tests.Core
 		[Fact]
 		public void HomePageIsServedAgainAndAgainFromTheSitesData()
 		{
-			HttpListener site = new HttpListener();
-			int port = SoapListener.FreePort();
-			site.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			site.Start();
-			new Thread(() =>
+			int hits = 0;
+			string siteUrl;
+			HttpListener site = SoapListener.Site(request =>
 			{
-				try
-				{
-					while (true)
-					{
-						HttpListenerContext ctx = site.GetContext();
-						byte[] rgb = Encoding.UTF8.GetBytes("<root><local/><note>from the site</note></root>");
-						ctx.Response.ContentLength64 = rgb.Length;
-						ctx.Response.OutputStream.Write(rgb, 0, rgb.Length);
-						ctx.Response.Close();
-					}
-				}
-				catch (Exception)
-				{
-					// the listener was closed
-				}
-			}) { IsBackground = true }.Start();
+				if (request.Url.AbsolutePath == "/App/MyHome.ashx")
+					Interlocked.Increment(ref hits);
+				return "<root><local/><note>from the site</note></root>";
+			}, out siteUrl);
 			using (SoapListener server = new SoapListener(Answer))
 			{
 				// a port of its own: other programs on this machine may listen on the default one
-				App app = new App(new string[] { "-test", "-data", _dir, "-service", server.Url, "-site", "http://127.0.0.1:" + port + "/" });
+				App app = new App(new string[] { "-test", "-data", _dir, "-service", server.Url, "-site", siteUrl });
 				app.SetSetting("ServerPort", SoapListener.FreePort().ToString());
 				Assert.Equal(0, app.Start());
 				try
@@ -152,10 +138,15 @@ namespace Grouper.Tests.Core
 					short nMaxGroups, nMaxMembers;
 					app.ConnManager.LoginAccount("ann@example.com", "hash", out user, out uei, out nMaxGroups, out nMaxMembers);
 					app.OnLoginSucceeded(user, "ann@example.com", false, true, "hash", null);
+					// the cache's pages are of earlier tests' programs: a Home page of this one, purged, then a new one
+					Pages.HomePages.PurgeAllPages();
+					Pages.HomePages.GetHomePage(user.ID);
 					Pages.HomePages.PurgeAllPages();
 					string url = Pages.HomePages.GetHomePage(user.ID).GetXmlDataFile();
 					for (int i = 0; i < 3; i++)
 						Assert.Contains("from the site", new WebClient().DownloadString(url));
+					// one ask of the site a page: a purged page no longer answers
+					Assert.Equal(3, hits);
 				}
 				finally
 				{

@@ -37,6 +37,37 @@ namespace Grouper.Tests.Network
 			return port;
 		}
 
+		/// <summary>
+		/// A web site on 127.0.0.1 for one test: answers each request with the page the handler
+		/// gives for it. Its address is given in url; closing the listener stops it.
+		/// </summary>
+		public static HttpListener Site(Func<HttpListenerRequest, string> page, out string url)
+		{
+			HttpListener site = new HttpListener();
+			url = "http://127.0.0.1:" + FreePort() + "/";
+			site.Prefixes.Add(url);
+			site.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						HttpListenerContext ctx = site.GetContext();
+						byte[] rgb = Encoding.UTF8.GetBytes(page(ctx.Request));
+						ctx.Response.ContentLength64 = rgb.Length;
+						ctx.Response.OutputStream.Write(rgb, 0, rgb.Length);
+						ctx.Response.Close();
+					}
+				}
+				catch (Exception)
+				{
+					// the listener was closed
+				}
+			}) { IsBackground = true }.Start();
+			return site;
+		}
+
 		private void Serve()
 		{
 			while (_listener.IsListening)

@@ -74,29 +74,9 @@ namespace Grouper.Tests.Updater
 		public void AManifestThatIsNoXmlLeavesTheSiteReachable()
 		{
 			// a site that answers with a page, not the manifest (down for maintenance)
-			HttpListener site = new HttpListener();
-			int port = SoapListener.FreePort();
-			site.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			site.Start();
-			new Thread(() =>
-			{
-				try
-				{
-					while (true)
-					{
-						HttpListenerContext ctx = site.GetContext();
-						byte[] rgb = Encoding.UTF8.GetBytes("<html><body>Down for maintenance</body>");
-						ctx.Response.ContentLength64 = rgb.Length;
-						ctx.Response.OutputStream.Write(rgb, 0, rgb.Length);
-						ctx.Response.Close();
-					}
-				}
-				catch (Exception)
-				{
-					// the listener was closed
-				}
-			}) { IsBackground = true }.Start();
-			new App(new string[] { "-test", "-data", _dir, "-site", "http://127.0.0.1:" + port + "/" });
+			string siteUrl;
+			HttpListener site = SoapListener.Site(request => "<html><body>Down for maintenance</body>", out siteUrl);
+			new App(new string[] { "-test", "-data", _dir, "-site", siteUrl });
 			try
 			{
 				// two connections to a site at most: a third ask waits for one a failed ask kept
