@@ -50,5 +50,31 @@ namespace Grouper.Tests.Groovie
 				File.Delete(path);
 			}
 		}
+
+		// the hidden Alt-click save panel of the Groovie editor, its file in a folder that isn't there
+		[Fact]
+		public void SavingToAFolderThatIsNotThereFails()
+		{
+			SlideShowManager show = new SlideShowManager("medium", null);
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "trip.groovie");
+			Assert.Throws<DirectoryNotFoundException>(() => show.SaveTo(path));
+		}
+
+		// the hidden Alt-click load panel of the Groovie editor, given a file that is no project
+		[Fact]
+		public void LoadingAFileThatIsNoProjectFails()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".groovie");
+			File.WriteAllText(path, "not a Groovie");
+			try
+			{
+				SlideShowManager show = new SlideShowManager("medium", null);
+				Assert.Throws<InvalidOperationException>(() => show.LoadFrom(path));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
 	}
 }

@@ -101,6 +101,48 @@ namespace Grouper.Tests.Sharing
 		}
 
 		[Fact]
+		public void StoringAFileRootHashAlreadyStoredFails()
+		{
+			Run(StoringAFileRootHashAlreadyStoredFailsIn);
+		}
+
+		private static void StoringAFileRootHashAlreadyStoredFailsIn()
+		{
+			StartHost();
+			SharedFile file = (SharedFile)Child(ShareFolder("Hashed", "eps.txt"), "eps.txt");
+			FileRootHash frh = file.GenerateFileHash();
+
+			// the insert fails on the key; the caller hears of it instead of being told it is stored
+			using (DBCon con = DBCon.GetConnection())
+				Assert.ThrowsAny<Exception>(() => FileRootHash.CreateNew(con, frh.ID, frh.RootHash));
+		}
+
+		[Fact]
+		public void AFileRootHashLookupThatFailsIsNotTakenForNoneStored()
+		{
+			Run(AFileRootHashLookupThatFailsIsNotTakenForNoneStoredIn);
+		}
+
+		private static void AFileRootHashLookupThatFailsIsNotTakenForNoneStoredIn()
+		{
+			StartHost();
+			SharedFile file = (SharedFile)Child(ShareFolder("Looked", "zeta.txt"), "zeta.txt");
+			FileRootHash frh = file.GenerateFileHash();
+
+			// as for a worker still looking up when the program closes the database
+			host.Stop();
+			try
+			{
+				Assert.ThrowsAny<Exception>(() => FileRootHash.Find(frh.ID));
+				Assert.ThrowsAny<Exception>(() => FileRootHash.Find(frh.RootHash));
+			}
+			finally
+			{
+				host.Start();
+			}
+		}
+
+		[Fact]
 		public void SharedFolderListsItsFilesAndARemovedFileLeaves()
 		{
 			Run(SharedFolderListsItsFilesAndARemovedFileLeavesIn);
@@ -208,6 +250,76 @@ namespace Grouper.Tests.Sharing
 			Assert.Equal(0, si.periodKeywordSearchesRequested);
 			Assert.Equal(0, si.periodFoldersBrowsed);
 			Assert.Equal(0, si.periodGlogLinksActivated);
+		}
+
+		[Fact]
+		public void AStatsPeriodStillRunningKeepsItsCountsOverARestart()
+		{
+			Run(AStatsPeriodStillRunningKeepsItsCountsOverARestartIn);
+		}
+
+		private static void AStatsPeriodStillRunningKeepsItsCountsOverARestartIn()
+		{
+			StartHost();
+			HostSettings hs = host.Manager.HostSettings;
+			Stats stats = hs.Stats;
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Stats).GetMethod("InitPeriod", flags).Invoke(stats, new object[] { DateTime.Now, DateTime.Now });
+			stats.IncrKeywordSearchesRequested();
+			stats.IncrFoldersBrowsed();
+			stats.IncrGlogLinksActivated();
+			// a checkpoint writes Stats.xml, and the next start loads it
+			typeof(Stats).GetMethod("SaveStats", flags).Invoke(stats, new object[] { false });
+			hs.ReportStats = true;
+			try
+			{
+				Stats restarted = new Stats(hs);
+				Grouper.Network.UsersService.StatsInfo si = (Grouper.Network.UsersService.StatsInfo)typeof(Stats).GetField("_si", flags).GetValue(restarted);
+				Assert.Equal(1, si.periodKeywordSearchesRequested);
+				Assert.Equal(1, si.periodFoldersBrowsed);
+				Assert.Equal(1, si.periodGlogLinksActivated);
+			}
+			finally
+			{
+				hs.ReportStats = false;
+			}
+		}
+
+		/// <summary>
+		/// The checkpoint after a period's end, the users service out of reach: the report fails
+		/// there and the period runs on (a throw out of the timer's callback ends the program).
+		/// </summary>
+		[Fact]
+		public void AStatsPeriodNotReportedRunsOn()
+		{
+			Run(AStatsPeriodNotReportedRunsOnIn);
+		}
+
+		private static void AStatsPeriodNotReportedRunsOnIn()
+		{
+			StartHost();
+			HostSettings hs = host.Manager.HostSettings;
+			Stats stats = hs.Stats;
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			typeof(Stats).GetMethod("InitPeriod", flags).Invoke(stats, new object[] { DateTime.Now.AddDays(-2), DateTime.Now.AddDays(-2) });
+			stats.IncrFoldersBrowsed();
+			object settings = typeof(ConnectionManager).GetField("_settings", flags).GetValue(hs.ConnectionManager);
+			System.Reflection.FieldInfo url = settings.GetType().GetField("UsersServiceURL");
+			string strUrl = (string)url.GetValue(settings);
+			url.SetValue(settings, "http://127.0.0.1:1/");
+			hs.ReportStats = true;
+			try
+			{
+				typeof(Stats).GetMethod("OnCheckpointTimer", flags).Invoke(stats, new object[] { null });
+
+				Grouper.Network.UsersService.StatsInfo si = (Grouper.Network.UsersService.StatsInfo)typeof(Stats).GetField("_si", flags).GetValue(stats);
+				Assert.Equal(1, si.periodFoldersBrowsed);
+			}
+			finally
+			{
+				hs.ReportStats = false;
+				url.SetValue(settings, strUrl);
+			}
 		}
 
 		[Fact]

@@ -1,10 +1,14 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml;
 using BriraRex.Core;
 using BriraRex.Forms;
 using Grouper.Tests.Accounts;
+using Grouper.Tests.Network;
 using Xunit;
 
 namespace Grouper.Tests.Updater
@@ -64,6 +68,25 @@ namespace Grouper.Tests.Updater
 		{
 			Assert.Equal("Grouper Updater|", Check(true));
 			Assert.Equal("", Check(false));
+		}
+
+		[Fact]
+		public void AManifestThatIsNoXmlLeavesTheSiteReachable()
+		{
+			// a site that answers with a page, not the manifest (down for maintenance)
+			string siteUrl;
+			HttpListener site = SoapListener.Site(request => "<html><body>Down for maintenance</body>", out siteUrl);
+			new App(new string[] { "-test", "-data", _dir, "-site", siteUrl });
+			try
+			{
+				// two connections to a site at most: a third ask waits for one a failed ask kept
+				for (int i = 0; i < 3; i++)
+					Assert.Throws<XmlException>(() => UpdatesManager.GetPatchedManifest());
+			}
+			finally
+			{
+				site.Close();
+			}
 		}
 	}
 }
