@@ -177,6 +177,27 @@ namespace Grouper.Tests.Core
 		}
 
 		/// <summary>
+		/// Email Verification's code box filled with the token mailed, then OK.
+		/// </summary>
+		static void EnterCode(GNewAccountEmailVerification code, Guid idToken)
+		{
+			code.Controls.Find("_validationCode", true)[0].Text = idToken.ToString("N");
+			code.DialogResult = DialogResult.OK;
+		}
+
+		/// <summary>
+		/// The sign-in screen, when it shows: its address handed on, then cancelled there.
+		/// </summary>
+		static void CancelSignIn(Action<string> shown)
+		{
+			Answer<GLoginDialog>(login =>
+			{
+				shown(login.Email);
+				login.DialogResult = DialogResult.Cancel;
+			});
+		}
+
+		/// <summary>
 		/// File > New Account with an address in use, Yes to signing in to it: the address the
 		/// sign-in screen then shows (cancelled there), or null when none shows.
 		/// </summary>
@@ -187,11 +208,7 @@ namespace Grouper.Tests.Core
 			{
 				Fill(dlg, strEmail, "secret1");
 				Answer<Form>(box => box.DialogResult = DialogResult.Yes, "Email Address In Use");
-				Answer<GLoginDialog>(login =>
-				{
-					strShown = login.Email;
-					login.DialogResult = DialogResult.Cancel;
-				});
+				CancelSignIn(strEmailShown => strShown = strEmailShown);
 				dlg.DialogResult = DialogResult.OK;
 			});
 			_app.Commands.NewAccountCommand();
@@ -214,11 +231,7 @@ namespace Grouper.Tests.Core
 					Answer<GNewAccount>(again => again.DialogResult = GNewAccount.ResultLogin);
 					ChangeItHere(verify);
 				});
-				Answer<GLoginDialog>(login =>
-				{
-					strShown = login.Email;
-					login.DialogResult = DialogResult.Cancel;
-				});
+				CancelSignIn(strEmailShown => strShown = strEmailShown);
 				dlg.DialogResult = DialogResult.OK;
 			});
 			_app.Commands.NewAccountCommand();
@@ -248,8 +261,7 @@ namespace Grouper.Tests.Core
 								strAgain = shown.Email;
 								shown.DialogResult = DialogResult.Cancel;
 							});
-							code.Controls.Find("_validationCode", true)[0].Text = idToken.ToString("N");
-							code.DialogResult = DialogResult.OK;
+							EnterCode(code, idToken);
 						});
 						again.DialogResult = DialogResult.OK;
 					});
@@ -291,8 +303,7 @@ namespace Grouper.Tests.Core
 				Answer<GNewAccountEmailVerification>(code =>
 				{
 					Answer<Form>(box => box.DialogResult = DialogResult.Yes, "Another Email Verified");
-					code.Controls.Find("_validationCode", true)[0].Text = idToken.ToString("N");
-					code.DialogResult = DialogResult.OK;
+					EnterCode(code, idToken);
 				});
 				Answer<Form>(box =>
 				{
