@@ -59,23 +59,36 @@ namespace Grouper.Tests.Accounts
 		// code it mailed.
 		public Guid VerificationCode(string email)
 		{
+			// a second code for the address comes in a mail after those already there
+			int nBefore = Mails(email, "verification").Count;
 			bool fExists;
 			using (Grouper.Network.UsersService.UsersService us = new Grouper.Network.UsersService.UsersService())
 			{
 				us.Url = Url;
 				us.VerifyEmailAddress(email, false, out fExists);
 			}
-			return MailedCode(email, "verification");
+			return MailedCode(email, "verification", nBefore);
 		}
 
 		// The last code of the given kind that the stand-in mailed to the address. Its output is
 		// read as it comes, so the mail may show a moment after the service has answered.
 		public Guid MailedCode(string email, string kind)
 		{
+			return MailedCode(email, kind, 0);
+		}
+
+		// The same, once more than nBefore such mails have come.
+		Guid MailedCode(string email, string kind, int nBefore)
+		{
 			MatchCollection mails = null;
-			for (int t = 0; t < 10000 && (mails = Regex.Matches(Log, "MAIL to <" + Regex.Escape(email) + ">[^\n]*\n(?:    [^\n]*\n)*?    [^\n]*" + kind + " code: ([0-9a-f]{32})")).Count == 0; t += 100)
+			for (int t = 0; t < 10000 && (mails = Mails(email, kind)).Count <= nBefore; t += 100)
 				Thread.Sleep(100);
 			return new Guid(mails[mails.Count - 1].Groups[1].Value);
+		}
+
+		MatchCollection Mails(string email, string kind)
+		{
+			return Regex.Matches(Log, "MAIL to <" + Regex.Escape(email) + ">[^\n]*\n(?:    [^\n]*\n)*?    [^\n]*" + kind + " code: ([0-9a-f]{32})");
 		}
 
 		public void Dispose()
